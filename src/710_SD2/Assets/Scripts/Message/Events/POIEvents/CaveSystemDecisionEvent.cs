@@ -1,0 +1,7 @@
+using UnityEngine;
+
+//Placeholder for new event type
+public class CaveSystemDecisionEvent : POIEvent
+{
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+//Placeholder
+public class ConstructionObjective : ObjectiveEventBase
+{
+
+}

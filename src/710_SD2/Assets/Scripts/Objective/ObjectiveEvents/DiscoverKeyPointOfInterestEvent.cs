@@ -1,0 +1,6 @@
+using UnityEngine;
+
+//Placeholder
+public class DiscoverKeyPointOfInterestEvent : ObjectiveEventBase
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FirstSpecialistEvent : ObjectiveEventBase
+{
+    public override void ActivateOutcome()
+    {
+        base.ActivateOutcome();
+    }
+}

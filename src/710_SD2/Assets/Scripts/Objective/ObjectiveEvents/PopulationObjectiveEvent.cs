@@ -1,0 +1,8 @@
+using UnityEngine;
+
+
+//Placeholder
+public class PopulationObjectiveEvent : ObjectiveEventBase
+{
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "NoDeathsCrewEvent", menuName = "ScriptableObjects/Events/Emergent_Events/NoDeathsCrewEvent")]
+public class NoDeathsCrewEvent : EmergentEvent
+{
+
+}

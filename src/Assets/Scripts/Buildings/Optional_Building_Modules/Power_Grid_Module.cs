@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class PowerGridModule : MonoBehaviour
+{
+    public float gridMaxPower;
+    public float gridCurrentPower;
+    public float gridCurrentDemand;
+
+    public float temporaryCurrentPower;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class ThreatTierRequirement
+{
+    public ThreatTierActivationRequirement Condition;
+    public BiomeTypes RequiredBiome;
+}

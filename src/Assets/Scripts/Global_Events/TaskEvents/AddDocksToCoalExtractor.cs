@@ -1,0 +1,124 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Linq;
+using UnityEngine;
+
+public class AddDocksToCoalExtractor : EventTaskBase
+{
+    private BuildingModule targetBuildingModule;
+    private List<BuildingModule> subscribedBuildingModules;
+
+    public override void TaskEnter()
+    {
+      
+        subscribedBuildingModules = new List<BuildingModule>();
+        targetBuildingModule = SceneReferenceController.SR.buildingManager.buildingModules.Where(x => x.buildingType == BuildingTypesEnum.CoalExtractor).LastOrDefault();
+        BuildingModule centralHubBM = SceneReferenceController.SR.buildingManager.buildingModules.Where(x => x.buildingType == BuildingTypesEnum.CentralHub).LastOrDefault();
+
+        if (targetBuildingModule != null && centralHubBM != null) 
+        {
+            if (!((!(targetBuildingModule.oxygenGridRef== null)) && targetBuildingModule.oxygenGridRef.Equals(centralHubBM.oxygenGridRef)))
+            {
+
+                
+                for (int i = 0; i < SceneReferenceController.SR.crewManager.allCrew.Count; i++)
+                {
+                    if ((SceneReferenceController.SR.crewManager.crewNavigationManager.CheckPathViaDocks(SceneReferenceController.SR.crewManager.allCrew[i], targetBuildingModule, true)) != null)
+                    {
+                        TaskComplete();
+                        return;
+                    }
+
+                }
+            }
+            targetBuildingModule.OnBuildingFullyFunctional += CheckDocksPath;
+            subscribedBuildingModules.Add(targetBuildingModule);
+        }
+
+        List<BuildingModule> docks1 = SceneReferenceController.SR.buildingManager.buildingModules.Where(x => x.buildingType == BuildingTypesEnum.Docks && x.BuildingStage != BuildingModule.BuildingConstructionStage.ConstructionComplete).ToList();
+        for (int i = 0; i < docks1.Count; i++)
+        {
+            docks1[i].OnBuildingFullyFunctional += CheckDocksPath;
+            subscribedBuildingModules.Add(docks1[i]);
+        }
+
+
+        SceneReferenceController.SR.buildingManager.buildingModules.CollectionChanged += new NotifyCollectionChangedEventHandler(ConstructionObjectiveCheck);
+        SceneReferenceController.SR.oxygenGridManager.OxygenGridCountEventHandler += CheckDocksPath;
+    }
+    public virtual void ConstructionObjectiveCheck(object sender, NotifyCollectionChangedEventArgs args)
+    {
+        IList newItems = args.NewItems;
+        if (newItems != null)
+        {
+            for (int i = 0; i < newItems.Count; i++)
+            {
+                BuildingModule bm = (BuildingModule)newItems[i];
+                if (bm.dockModule)
+                {
+                    bm.OnBuildingFullyFunctional += this.CheckDocksPath;
+                    subscribedBuildingModules.Add(bm);
+
+                }
+            }
+        }
+    }
+
+    private void CheckDocksPath(object sender, bool fullyFunctional)
+    {
+        CheckDocksPath();
+
+    }
+
+    private void CheckDocksPath(object sender, int oxygenGridCount)
+    {
+        CheckDocksPath();
+
+    }
+
+    public void CheckDocksPath()
+    {
+
+        List<BuildingModule> buildings = SceneReferenceController.SR.buildingManager.buildingModules.Where(x => x.buildingType == BuildingTypesEnum.CoalExtractor).ToList();
+        BuildingModule centralHubBM = SceneReferenceController.SR.buildingManager.buildingModules.Where(x => x.buildingType == BuildingTypesEnum.CentralHub).LastOrDefault();
+        if (buildings != null && centralHubBM != null)
+        {
+            for (int i = 0; i < buildings.Count; i++)
+            {
+                if (buildings[i] == null)
+                {
+                    continue;
+                }
+                if (buildings[i].oxygenGridRef != null && buildings[i].FullyFunctional &&(!buildings[i].oxygenGridRef.Equals (centralHubBM.oxygenGridRef)))
+                {
+                    for (int ii = 0; ii < SceneReferenceController.SR.crewManager.allCrew.Count; ii++)
+                    {
+                        if ((SceneReferenceController.SR.crewManager.crewNavigationManager.CheckPathViaDocks(SceneReferenceController.SR.crewManager.allCrew[ii], buildings[i], true)) != null)
+                        {
+                            TaskComplete();
+                            return;
+                        }
+                    }
+                }
+            }
+        }
+
+    }
+
+    public override void TaskComplete()
+    {
+        base.TaskComplete();
+        SceneReferenceController.SR.buildingManager.buildingModules.CollectionChanged -= ConstructionObjectiveCheck;
+        SceneReferenceController.SR.oxygenGridManager.OxygenGridCountEventHandler -= CheckDocksPath;
+        for (int i = 0; i < subscribedBuildingModules.Count; i++)
+        {
+            if (subscribedBuildingModules[i] == null)
+            {
+                continue;
+            }
+            subscribedBuildingModules[i].OnBuildingFullyFunctional -= this.CheckDocksPath;
+        }
+    }
+}

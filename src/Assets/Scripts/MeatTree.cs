@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MeatTree : MonoBehaviour
+{
+    private void Start()
+    {
+        SceneReferenceController.SR.objectPlacement.meatTreeTransform = transform;
+    }
+}

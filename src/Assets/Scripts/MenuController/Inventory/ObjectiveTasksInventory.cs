@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Assets.SimpleLocalization;
+
+public class ObjectiveTasksInventory : MonoBehaviour, IInventorySharedFunctionality
+{
+    public InventoryBase inventoryBase;
+
+    public MenuControllerMessagingSystem menuControllerMessaging;
+    public MenuControllerObjective menuControllerObjective;
+
+    public List<object> CreateInventory<T>(List<T> objectList)
+    {
+        for (int i = 0; i < objectList.Count; i++)
+        {
+            EventTaskBase eventTask = objectList[i] as EventTaskBase;
+
+            if(eventTask == null)
+            {
+                continue;
+            }
+
+            if (eventTask as AudioEventTask != null)
+            {
+                continue;
+            }
+
+            if (inventoryBase.queuedSlots.Count > i)
+            {
+                InventoryItem item = inventoryBase.GetInventoryItem(i);
+                PopulateInventoryUIElements(item, objectList[i], i);
+            }
+            else
+            {
+                InventoryItem newItem = inventoryBase.CreateInventorySlot(objectList[i]);
+                PopulateInventoryUIElements(newItem, objectList[i], i);
+            }
+        }
+
+        return inventoryBase.listOfInventoryItems;
+    }
+
+    public void PopulateInventoryUIElements(InventoryItem inventoryItem, object eventTaskBase, int inventoryIndex)
+    {
+        EventTaskBase eventTask = (EventTaskBase)eventTaskBase;
+
+        inventoryItem.textItemsTMP[0].text = LocalizationManager.Localize(eventTask.shortDescriptionKey);
+
+        if (eventTask.IsTaskComplete)
+        {
+            inventoryItem.gameObjects[0].SetActive(true);
+        }
+        else
+        {
+            inventoryItem.gameObjects[0].SetActive(false);
+        }
+
+        int tmpCount = 0;
+
+        for (int i = 0; i < eventTask.parentObjective.allObjectiveTasks.Count; i++)
+        {
+            if (eventTask.parentObjective.allObjectiveTasks[i].IsTaskComplete)
+            {
+                tmpCount++;
+            }
+        }
+
+        menuControllerMessaging.objectTaskCountTMP.text = tmpCount + "/" + eventTask.parentObjective.allObjectiveTasks.Count;
+    }
+}

@@ -1,0 +1,9 @@
+[System.Serializable]
+public class MeshMod : Mod
+{
+    public string modMeshName;
+    
+    public string modInteriorMeshName;
+
+    public string modNavMeshName;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class DiscoverBiomeEvent : ObjectiveEventBase
+{
+    public override void ActivateOutcome()
+    {
+        base.ActivateOutcome();
+    }
+   
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+[System.Serializable]
+public class PowerlineInfo
+{
+    public PowerlineInfo()
+    {
+
+    }
+
+
+}

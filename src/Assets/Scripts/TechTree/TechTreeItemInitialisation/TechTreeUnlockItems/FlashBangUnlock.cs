@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FlashBangUnlock : TechTreeUnlock
+{
+    public override void OnUnlock()
+    {
+        SceneReferenceController.SR.upgradeController.isFlashBangsUnlocked = true;
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class CloningSlotUpgrade : TechTreeUnlock
+{
+    public int slotsToUnlock;
+    public override void OnUnlock()
+    {
+        SceneReferenceController.SR.techTreeController.upgradeController.additionalSlotUpgrade = slotsToUnlock;
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class MaxPowerOutputUpgrade: TechTreeUnlock
+{
+    public BuildingTypesEnum buildingTypesEnum;
+    public float setMultiplier = 1f;
+
+    public override void OnUnlock()
+    {
+        SceneReferenceController.SR.upgradeController.GetBuildingModuleUpgrade(buildingTypesEnum).PowerGeneratorUpgrades.maxPowerOutputMult += setMultiplier;
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "TechTree Percentage Upgrade Item", menuName = "ScriptableObjects/TechTree Percentage Upgrade Item", order = 1)]
+public class TechTreePercentageUpgradeItem : TechTreeUpgradeItem
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class TechTreeUnlock : ScriptableObject
+{
+    public virtual void OnUnlock()
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ThreatEventBase : EventBase
+{
+    [Header("Threat Event")]
+    public MessageObject threatMessage;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class FloatingNumberUIItem : MonoBehaviour
+{
+    public Text numberText;
+    public Animator animator;
+}

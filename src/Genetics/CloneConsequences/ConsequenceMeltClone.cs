@@ -1,0 +1,15 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "MeltCloneConsequence", menuName = "CloneConsequences/MeltCloneConsequence")]
+public class ConsequenceMeltClone : GeneticConsequence
+{
+    [SerializeField] private MessageObject consequenceMessage;
+    public override bool DoConsequence(Crew crew, BuildingModule buildingModule)
+    {
+        SceneReferenceController.SR.menuController.menuControllerMessagingSystem.RecieveMessage(consequenceMessage, null);
+        
+        SceneReferenceController.SR.crewManager.crewDeathManager.KillCrew(crew, CrewDeathType.Decision, true, false);
+        
+        return true;
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class BuildingInteriorPosition : MonoBehaviour
+{
+    public Vector3 interiorPosition;
+    public bool isAvailable;
+}

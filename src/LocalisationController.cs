@@ -1,0 +1,5 @@
+using UnityEngine;
+using Assets.SimpleLocalization;
+public class LocalisationController : MonoBehaviour
+{
+}

@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class OutcomeManager : MonoBehaviour
+{
+    public List<EventOutcome> allObjectiveOutcomes;
+}

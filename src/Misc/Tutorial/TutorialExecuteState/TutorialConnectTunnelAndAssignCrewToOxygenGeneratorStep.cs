@@ -1,0 +1,77 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TutorialConnectTunnelAndAssignCrewToOxygenGeneratorStep : ITutorialExecuteState
+{
+    /// <summary>
+    /// Executes the step of the tutorial
+    /// </summary>
+    /// <param name="advisorController"></param>
+    /// <returns></returns>
+    public ITutorialExecuteState TutorialExecuteStep(AdvisorController advisorController)
+    {
+        if (advisorController.CheckAllObjectivesComplete())
+        {
+            SceneReferenceController.SR.menuController.menuControllerAdvisor.PromptContinueToNextStep("_AdvisorAssignCrewToOxygenGenCompleteDescriptionText");
+        }
+        if (advisorController.continueToNextStep)
+        {
+            return advisorController.tutorialPlaceLivingQuartersStep;
+        }
+        return advisorController.tutorialConnectTunnelAndAssignCrewToOxygenGeneratorStep;
+    }
+    /// <summary>
+    /// Check the First Objective in this step
+    /// </summary>
+    /// <param name="advisorController"></param>
+    /// <returns></returns>
+    public bool TutorialExecuteObjetive1(AdvisorController advisorController)
+    {
+        if (advisorController.CheckForSuccesfulTunnelConnection())
+        {
+            SceneReferenceController.SR.menuController.menuControllerAdvisor.Objective1Complete();
+            SceneReferenceController.SR.menuController.menuControllerAdvisor.ToggleConnectingTunnelHighlight(!advisorController.active);
+            return true;
+        }
+        return false;
+    }
+    /// <summary>
+    /// Check the Second Objective in this step
+    /// </summary>
+    /// <param name="advisorController"></param>
+    /// <returns></returns>
+    public bool TutorialExecuteObjective2(AdvisorController advisorController)
+    {
+        //unused
+        return true;
+    }
+    /// <summary>
+    /// Check the Third Objective in this step
+    /// </summary>
+    /// <param name="advisorController"></param>
+    /// <returns></returns>
+    public bool TutorialExecuteObjective3(AdvisorController advisorController)
+    {
+        //unused
+        return true;
+    }
+    /// <summary>
+    /// Exit the state of this tutorial step
+    /// </summary>
+    /// <param name="advisorController"></param>
+    public void TutorialExitState(AdvisorController advisorController)
+    {
+        // Unused: This step has no exit functionality.
+    }
+    /// <summary>
+    /// Start the state of this tutorial step
+    /// </summary>
+    /// <param name="advisorController"></param>
+    public void TutorialStartState(AdvisorController advisorController)
+    {
+        SceneReferenceController.SR.menuController.menuControllerAdvisor.SetStateDescription("_AdvisorAssignCrewToOxygenGenDescriptionText");
+        SceneReferenceController.SR.menuController.menuControllerAdvisor.SetObjective1("_AdvisorAssignCrewToOxygenGenEvent1Text");
+        SceneReferenceController.SR.menuController.menuControllerAdvisor.ToggleConnectingTunnelHighlight(advisorController.active);
+    }
+}

@@ -1,0 +1,80 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TutorialExtractGeneticSampleStep : ITutorialExecuteState
+{
+    /// <summary>
+    /// Executes the step of the tutorial
+    /// </summary>
+    /// <param name="advisorController"></param>
+    /// <returns></returns>
+    public ITutorialExecuteState TutorialExecuteStep(AdvisorController advisorController)
+    {
+        if (advisorController.CheckAllObjectivesComplete())
+        {
+            SceneReferenceController.SR.menuController.menuControllerAdvisor.PromptContinueToNextStep("_AdvisorExtractGeneticSampleCompleteDescriptionText");
+        }
+        if (advisorController.continueToNextStep)
+        {
+            return advisorController.tutorialCreateGeneticBatchStep;
+        }
+        return advisorController.tutorialExtractGeneticSampleStep;
+    }
+    /// <summary>
+    /// Check the First Objective in this step
+    /// </summary>
+    /// <param name="advisorController"></param>
+    /// <returns></returns>
+    public bool TutorialExecuteObjetive1(AdvisorController advisorController)
+    {
+        if (SceneReferenceController.SR.menuController.menuControllerAdvisor.IsFullScreenPanelOpen(BuildingTypesEnum.CloningLab))
+        {
+            SceneReferenceController.SR.menuController.menuControllerAdvisor.Objective1Complete();
+            SceneReferenceController.SR.menuController.menuControllerAdvisor.ToggleOpenGeneticsMenuHighlight(!advisorController.active);
+            SceneReferenceController.SR.menuController.menuControllerAdvisor.ToggleFishInventoryHighlight(advisorController.active);
+            return true;
+        }
+        return false;
+    }
+    /// <summary>
+    /// Check the Second Objective in this step
+    /// </summary>
+    /// <param name="advisorController"></param>
+    /// <returns></returns>
+    public bool TutorialExecuteObjective2(AdvisorController advisorController)
+    {
+        //unused
+        return false;
+    }
+    /// <summary>
+    /// Check the Third Objective in this step
+    /// </summary>
+    /// <param name="advisorController"></param>
+    /// <returns></returns>
+    public bool TutorialExecuteObjective3(AdvisorController advisorController)
+    {
+        //unused
+        return false;
+    }
+    /// <summary>
+    /// Exit the state of this tutorial step
+    /// </summary>
+    /// <param name="advisorController"></param>
+    public void TutorialExitState(AdvisorController advisorController)
+    {
+        // Unused: This step has no exit functionality.
+    }
+    /// <summary>
+    /// Start the state of this tutorial step
+    /// </summary>
+    /// <param name="advisorController"></param>
+    public void TutorialStartState(AdvisorController advisorController)
+    {
+        SceneReferenceController.SR.menuController.menuControllerAdvisor.SetStateDescription("_AdvisorOpenGeneticsMenuDescriptionText");
+        SceneReferenceController.SR.menuController.menuControllerAdvisor.SetObjective1("_AdvisorOpenGeneticsMenuEvent1Text");
+        SceneReferenceController.SR.menuController.menuControllerAdvisor.SetObjective2("_AdvisorSelectGeneticSampleEvent2Text");
+        SceneReferenceController.SR.menuController.menuControllerAdvisor.SetObjective3("_AdvisorExtractGeneticSampleEvent1Text");
+        SceneReferenceController.SR.menuController.menuControllerAdvisor.ToggleOpenGeneticsMenuHighlight(advisorController.active);
+    }
+}

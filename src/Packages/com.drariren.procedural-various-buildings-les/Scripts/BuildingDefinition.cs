@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BuildingDefinition : MonoBehaviour
+{
+	public int buildingID;
+}

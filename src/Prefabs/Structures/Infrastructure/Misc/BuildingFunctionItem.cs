@@ -1,0 +1,9 @@
+[System.Serializable]
+public class BuildingFunctionItem
+{
+    public BuildingFunctionType buildingFunctionType;
+    public string description;
+    public ResourceType resourceType;
+    public string amount;
+    public bool isPercentage;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MenuControllerIcons : MonoBehaviour
+{
+    public Sprite[] spritesToUse;
+}

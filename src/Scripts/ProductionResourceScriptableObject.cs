@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class ProductionResourceScriptableObject : ScriptableObject
+{
+    public ProductionResource productionResource = new ProductionResource();
+}

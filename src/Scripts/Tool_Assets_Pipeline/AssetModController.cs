@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class AssetModController : MonoBehaviour
+{
+    public ObjectModViewer modViewer;
+
+    public ModEditorMenuController menuControllerModEditor;
+    public TextAssetGenerator textAssetGenerator;
+
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class CrewCloneSelection : MonoBehaviour
+{
+    public InventoryItem inventoryItem;
+
+    public void ShowHoveredCrewInfo()
+    {
+
+    }
+
+    public void ShowSelectedCrewInfo()
+    {
+
+    }
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public abstract class ThreatPrimaryAttack : ThreatSingleTimeEffect
+{
+
+}

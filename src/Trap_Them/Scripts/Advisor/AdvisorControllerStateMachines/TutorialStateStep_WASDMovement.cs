@@ -1,0 +1,52 @@
+using UnityEngine;
+
+public class TutorialWASDMovementStep : ITutorialExecuteState
+{
+	public ITutorialExecuteState TutorialExecuteStep(AdvisorController advisorController)
+	{
+		if (advisorController.CheckAllObjectivesComplete())
+		{
+			SceneReferenceController.SR.menuController.menuControllerAdvisor.PromptContinueToNextStep("_AdvisorPressWASDCompleteDescriptionText");
+		}
+		
+		if (advisorController.continueToNextStep)
+		{
+			return advisorController.tutorialRotateCameraStep;
+		}
+		
+		return advisorController.currentStateInterface;
+	}
+
+	public bool TutorialExecuteObjetive1(AdvisorController advisorController)
+	{
+		if (advisorController.inputController.movementVector2.y > 0.5f || advisorController.inputController.movementVector2.y < -0.5f ||
+		    advisorController.inputController.movementVector2.x > 0.5f || advisorController.inputController.movementVector2.x < -0.5f)
+		{
+			SceneReferenceController.SR.menuController.menuControllerAdvisor.Objective1Complete();
+			return true;
+		}
+
+		return false;
+	}
+
+	public bool TutorialExecuteObjective2(AdvisorController advisorController)
+	{
+		return true;
+	}
+
+	public bool TutorialExecuteObjective3(AdvisorController advisorController)
+	{
+		return true;
+	}
+
+	public void TutorialExitState(AdvisorController advisorController)
+	{
+		
+	}
+
+	public void TutorialStartState(AdvisorController advisorController)
+	{
+		SceneReferenceController.SR.menuController.menuControllerAdvisor.SetStateDescription("_AdvisorPressWASDDescriptionText");
+		SceneReferenceController.SR.menuController.menuControllerAdvisor.SetObjective1("_AdvisorPressWASDEvent1Text");
+	}
+}
