@@ -1,0 +1,2 @@
+// Stand-in for UnityEngine: placeholder so the project builds.
+namespace UnityEngine { }
