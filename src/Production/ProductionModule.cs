@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using System.Linq;
-using Habitat;
-using Resource;
+using static Habitat;
+using static Resource;
 
 
 public class ProductionModule : MonoBehaviour, ISaveable, IModdable, IBuildingFunctions
@@ -69,7 +69,7 @@ public class ProductionModule : MonoBehaviour, ISaveable, IModdable, IBuildingFu
     
     
     
-    public Resource.Resource resourceExtracting;
+    public Resource resourceExtracting;
     
     public BuildingProductionState state;
     

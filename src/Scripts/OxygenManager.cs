@@ -51,6 +51,7 @@ public class OxygenManager : MonoBehaviour, IInitialise
         Safe,
         Unsafe,
         Dangerous,
+        Good = Safe,
     }
 
     [Header("Lens Related")]

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -46,7 +47,7 @@ namespace TMPro
         [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] int m_Value;
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
-        public TMP_Text captionText { get => m_CaptionText; set => m_CaptionText = value; }
+        public TMP_Text captionText { get => m_CaptionText != null ? m_CaptionText : m_CaptionText = Part<TextMeshProUGUI>("Label"); set => m_CaptionText = value; }
         public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public int value { get => m_Value; set => Set(value); }

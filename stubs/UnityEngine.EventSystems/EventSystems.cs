@@ -3,7 +3,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
 {
-    public abstract class UIBehaviour : MonoBehaviour { public virtual bool IsActive() => isActiveAndEnabled; }
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        public virtual bool IsActive() => isActiveAndEnabled;
+        // A part a scene's UI element always has (dropdown label, slider fill), made blank on first use when nothing was wired.
+        internal T Part<T>(string name) where T : Component { var go = new GameObject(name); go.transform.SetParent(transform, false); return go.AddComponent<T>(); }
+    }
 
     public class EventSystem : UIBehaviour
     {

@@ -68,26 +68,16 @@ namespace UnityEngine.InputSystem
         {
             internal InputAction m_Action; internal InputActionPhase m_Phase; internal object m_Value; internal InputControl m_Control;
             public InputAction action => m_Action;
-            public InputActionPhase phase => m_Phase;
             public bool started => m_Phase == InputActionPhase.Started;
             public bool performed => m_Phase == InputActionPhase.Performed;
             public bool canceled => m_Phase == InputActionPhase.Canceled;
             public InputControl control => m_Control;
             public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(m_Value);
             public bool ReadValueAsButton() => m_Value is float f ? f >= 0.5f : m_Value is bool b && b;
-            public object ReadValueAsObject() => m_Value;
-            public override string ToString() => $"{{ action={m_Action} phase={m_Phase} }}";
         }
 
-        internal readonly List<InputBinding> m_Bindings; // only for an action outside any map
-        object m_Value; InputControl m_Control; int m_PerformedFrame = -1, m_ReleasedFrame = -1;
+        object m_Value; InputControl m_Control; int m_PerformedFrame = -1;
 
-        public InputAction(string name = null, InputActionType type = default, string binding = null, string interactions = null, string processors = null, string expectedControlType = null)
-        {
-            this.name = name; this.type = type; this.expectedControlType = expectedControlType; id = Guid.NewGuid();
-            m_Bindings = new List<InputBinding>();
-            if (binding != null) m_Bindings.Add(new InputBinding(binding, name, null, processors, interactions));
-        }
         internal InputAction(InputActionMap map, string name, InputActionType type, Guid id, string expectedControlType)
         { actionMap = map; this.name = name; this.type = type; this.id = id; this.expectedControlType = expectedControlType; }
 
@@ -98,15 +88,14 @@ namespace UnityEngine.InputSystem
         public InputActionMap actionMap { get; }
         public bool enabled { get; private set; }
         public InputActionPhase phase { get; private set; }
-        public InputControl activeControl => m_Control;
-        public bool triggered => WasPerformedThisFrame();
+        public bool triggered => WasPressedThisFrame();
         public event Action<CallbackContext> started, performed, canceled;
 
-        internal List<InputBinding> bindingList => actionMap?.m_Bindings ?? m_Bindings;
-        internal bool Owns(InputBinding b) => actionMap == null || string.Equals(b.action, name, StringComparison.OrdinalIgnoreCase) || b.action == id.ToString() || b.action == id.ToString("B");
+        internal List<InputBinding> bindingList => actionMap.m_Bindings;
+        internal bool Owns(InputBinding b) => string.Equals(b.action, name, StringComparison.OrdinalIgnoreCase) || b.action == id.ToString() || b.action == id.ToString("B");
         internal IEnumerable<int> bindingIndices => Enumerable.Range(0, bindingList.Count).Where(i => Owns(bindingList[i]));
         public ReadOnlyArray<InputBinding> bindings => new ReadOnlyArray<InputBinding>(bindingIndices.Select(i => bindingList[i]).ToArray());
-        internal bool live => actionMap?.asset is null || actionMap.asset != null;
+        internal bool live => actionMap.asset is null || actionMap.asset != null;
 
         public void Enable()
         {
@@ -126,12 +115,9 @@ namespace UnityEngine.InputSystem
         }
 
         public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(m_Value);
-        public object ReadValueAsObject() => m_Value;
         public bool IsPressed() => phase == InputActionPhase.Started || phase == InputActionPhase.Performed;
         public bool WasPressedThisFrame() => m_PerformedFrame == Time.frameCount;
-        public bool WasPerformedThisFrame() => m_PerformedFrame == Time.frameCount;
-        public bool WasReleasedThisFrame() => m_ReleasedFrame == Time.frameCount;
-        public override string ToString() => actionMap != null ? $"{actionMap.name}/{name}" : name;
+        public override string ToString() => $"{actionMap.name}/{name}";
 
         // In Unity these are InputActionRebindingExtensions methods; here on the action, as a caller without that namespace's using expects.
         public string GetBindingDisplayString(InputBinding.DisplayStringOptions options = default, string group = null)
@@ -153,7 +139,7 @@ namespace UnityEngine.InputSystem
             string Part(string n) => string.Join("/", parts.Where(p => string.Equals(p.name, n, StringComparison.OrdinalIgnoreCase)).Select(p => ControlDisplayName(Path(p))));
             var kind = (b.path ?? "").Split('(')[0].ToLowerInvariant();
             if (kind == "2dvector" || kind == "dpad") return $"{Part("up")}/{Part("left")}/{Part("down")}/{Part("right")}";
-            if (kind.Contains("modifier")) return string.Join("+", parts.Where(p => p.name.StartsWith("modifier", StringComparison.OrdinalIgnoreCase)).Concat(parts.Where(p => !p.name.StartsWith("modifier", StringComparison.OrdinalIgnoreCase))).Select(p => ControlDisplayName(Path(p))));
+            if (kind.Contains("modifier")) return string.Join("+", parts.Where(p => (p.name ?? "").StartsWith("modifier", StringComparison.OrdinalIgnoreCase)).Concat(parts.Where(p => !(p.name ?? "").StartsWith("modifier", StringComparison.OrdinalIgnoreCase))).Select(p => ControlDisplayName(Path(p))));
             return string.Join("/", parts.Select(p => ControlDisplayName(Path(p))));
         }
 
@@ -227,6 +213,7 @@ namespace UnityEngine.InputSystem
                 m_Value = value;
                 m_Control = new ButtonControl(control, device == "mouse" ? Mouse.current : Keyboard.current);
                 if (type != InputActionType.PassThrough) Fire(started, InputActionPhase.Started);
+                if (!enabled) return;
                 m_PerformedFrame = Time.frameCount;
                 Fire(performed, InputActionPhase.Performed);
                 if (enabled) InputSystem.s_Pending.Add((this, Time.frameCount));
@@ -237,7 +224,7 @@ namespace UnityEngine.InputSystem
         internal void Release()
         {
             if (!IsPressed()) return;
-            m_Value = null; m_ReleasedFrame = Time.frameCount;
+            m_Value = null;
             if (type == InputActionType.PassThrough) Fire(performed, InputActionPhase.Performed); else Fire(canceled, InputActionPhase.Canceled);
             if (enabled) phase = InputActionPhase.Waiting;
         }
@@ -359,14 +346,6 @@ namespace UnityEngine.InputSystem
     {
         public static void ApplyBindingOverride(this InputAction action, int bindingIndex, string path)
         { var list = action.bindingList; int i = action.bindingIndices.ElementAt(bindingIndex); var b = list[i]; b.overridePath = path; list[i] = b; }
-        public static void ApplyBindingOverride(this InputAction action, string newPath, string group = null, string path = null)
-        {
-            var list = action.bindingList;
-            foreach (int i in action.bindingIndices.ToList())
-                if (!list[i].isComposite && (group == null || InputBinding.MaskByGroup(group).Matches(list[i])) && (path == null || list[i].path == path))
-                { var b = list[i]; b.overridePath = newPath; list[i] = b; }
-        }
-        public static void RemoveBindingOverride(this InputAction action, int bindingIndex) => action.ApplyBindingOverride(bindingIndex, null);
         public static void RemoveAllBindingOverrides(this InputAction action)
         { var list = action.bindingList; foreach (int i in action.bindingIndices.ToList()) { var b = list[i]; b.overridePath = null; list[i] = b; } }
         public static void RemoveAllBindingOverrides(this IInputActionCollection2 actions) { foreach (var a in actions) a.RemoveAllBindingOverrides(); }

@@ -25,7 +25,6 @@ namespace UnityEngine.InputSystem.Controls
     {
         public ButtonControl(string name, InputDevice device) : base(name, device) { }
         public bool isPressed => InputSystem.IsHeld(device?.name, name);
-        public bool wasPressedThisFrame => isPressed;
         public override float ReadValue() => isPressed ? 1f : 0f;
     }
 
@@ -45,7 +44,6 @@ namespace UnityEngine.InputSystem
         public string name { get; }
         public InputDevice device { get; }
         public string path => device == this ? "/" + name : device.path + "/" + name;
-        public abstract object ReadValueAsObject();
         public override string ToString() => path;
     }
 
@@ -53,7 +51,6 @@ namespace UnityEngine.InputSystem
     {
         protected InputControl(string name, InputDevice device) : base(name, device) { }
         public abstract TValue ReadValue();
-        public override object ReadValueAsObject() => ReadValue();
     }
 
     public class InputDevice : InputControl
@@ -62,7 +59,6 @@ namespace UnityEngine.InputSystem
         public InputDevice(string name) : base(name, null) { deviceId = ++s_NextId; }
         public int deviceId { get; }
         public bool enabled { get; internal set; } = true;
-        public override object ReadValueAsObject() => null;
     }
 
     public enum InputDeviceChange { Added, Removed, Disconnected, Reconnected, Enabled, Disabled }

@@ -48,7 +48,7 @@ namespace UnityEngine.UI
         public float maxValue { get => m_MaxValue; set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value); } }
         public virtual float value { get => m_Value; set => Set(value); }
         public Direction direction { get => m_Direction; set => m_Direction = value; }
-        public RectTransform fillRect { get => m_FillRect; set => m_FillRect = value; }
+        public RectTransform fillRect { get => m_FillRect != null ? m_FillRect : m_FillRect = Part<Image>("Fill").rectTransform; set => m_FillRect = value; }
         public RectTransform handleRect { get => m_HandleRect; set => m_HandleRect = value; }
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
         protected virtual void Set(float input, bool sendCallback = true)
@@ -89,7 +89,7 @@ namespace UnityEngine.UI
         [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] int m_Value;
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
-        public Text captionText { get => m_CaptionText; set => m_CaptionText = value; }
+        public Text captionText { get => m_CaptionText != null ? m_CaptionText : m_CaptionText = Part<Text>("Label"); set => m_CaptionText = value; }
         public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public int value { get => m_Value; set => Set(value); }

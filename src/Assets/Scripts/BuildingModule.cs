@@ -65,6 +65,7 @@ public class BuildingModule : NonLivingObject, ISaveable, IModdable, IBuildingFu
 		UnderConstruction = 1,
 		ConstructionComplete = 2,
 		NotPlaced = 3,
+		AwaitingConstruction = Placed,
 	}
 
 	public enum BuildingIntegrityState {
@@ -76,6 +77,7 @@ public class BuildingModule : NonLivingObject, ISaveable, IModdable, IBuildingFu
 		Repairing = 5,
 		Destroyed = 6,
 		Load = 7,
+		Undamaged = Normal,
 	}
 
 	[Header("Attached Modules")]

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Habitat = Biome.BiomeSettings.Habitat;
+// using Habitat = Biome.BiomeSettings.Habitat;
 
 public class WildlifeManager : MonoBehaviour, IInitialise , ISaveable 
 {

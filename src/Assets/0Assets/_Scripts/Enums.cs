@@ -119,6 +119,7 @@ public interface ICrewState {
     void OnExitState(CrewManager crewManager, Crew currentCrew);
     ICrewState OnUpdateState(CrewManager crewManager, Crew currentCrew);
 }
+#if false // declared (with its comments) in _MyFiles/Scripts/ComputerScripts/TutorialSystem/TutorialStep-MineSteel.cs
 public interface ITutorialExecuteState{
     void TutorialStartState(AdvisorController advisorController);
     ITutorialExecuteState TutorialExecuteStep(AdvisorController advisorController);
@@ -127,6 +128,7 @@ public interface ITutorialExecuteState{
     bool TutorialExecuteObjective3(AdvisorController advisorController);
     void TutorialExitState(AdvisorController advisorController);
 }
+#endif
 public interface IAnimalDoCurrentState{
     void OnActiveObject(WildlifeManager wildlifeManager, AnimalInstance currentAnimal, ObjectToPool currentObject);
     void AnimalStartState(WildlifeManager wildlifeManager, AnimalInstance currentAnimal);
@@ -167,13 +169,15 @@ public enum GameTimeState{
     Intro,
     Early,
     Mid,
-    Late 
+    Late,
+    Prologue = Intro
 }
 
 public enum ObjectToPlaceState{
     NoPlacement,
     ObjectToPlace,
-    Preview
+    Preview,
+    NoObjectToPlace = NoPlacement
 }
 
 public enum CommonButton{
@@ -357,6 +361,7 @@ public enum ECATrait{
     Unemployable,
     Uncanny,
     ReduceMutations,
+    NONE = None,
 }
 
 public enum CrewHealthAffector
@@ -392,7 +397,12 @@ public enum ResourceType{
     HighQualityFood,
     OxygenCollection,
     HydroCurrent,
-    Ammo
+    Ammo,
+    SonarTowerObject,
+    BuildingMaterial,
+    FuelResources,
+    NONE = None,
+    NullType = None
 }
 public enum GroundTextureType{
     Sand1,
@@ -440,7 +450,8 @@ public enum VideoTypes{
 public enum ItemState{
     Available,
     Unavailable,
-    Unlocked
+    Unlocked,
+    Locked = Available
 }
 
 
@@ -485,7 +496,8 @@ public enum RoleType{
     Recreation,
     Submarine,
     None,
-    Prisoner
+    Prisoner,
+    Specialist
 }
 
 public enum ResearchModuleType {
@@ -516,7 +528,10 @@ public enum ResourceAttributeType{
 
 public enum ResourceCategory{
     Resource,
-    Fuel
+    Fuel,
+    Rawmaterial = Resource,
+    Minerals = Resource,
+    Ore = Resource
 }
 
 [Flags, Serializable]
@@ -703,7 +718,8 @@ public enum BuildingTypesEnum{
     CoolingBuilding,
     DemolitionBeacon,
     DefensiveTower,
-    MunitionsFactory
+    MunitionsFactory,
+    Null = None
     
 }
 public enum BuildingWallType{
@@ -723,7 +739,8 @@ public enum CloneStates{
     Queued,
     Failed,
     InProgress,
-    Complete //Requires Manual Clearing
+    Complete, //Requires Manual Clearing
+    Empty
 }
 internal enum CrewDeath{
     Location,
@@ -809,6 +826,7 @@ public enum Messagetype{
     Request,
     Danger,
     AnomalyTumor,
+    Environmental,
 }
 
 public enum ScenarioDifficulty{
@@ -837,7 +855,8 @@ public enum ObjectPoolableType{
     OceanFloorType,
     LowSwiming,
     MidSwimming,
-    HighSwimming
+    HighSwimming,
+    HighSwiming = HighSwimming
 }
 
 public struct FlockAvoidTargets{
@@ -964,7 +983,8 @@ public enum SavableType {
     Submarine, 
     Preinstantiated, 
     CrewManager,
-    EventManager
+    EventManager,
+    GeneralManager
 }
 
 
@@ -1179,3 +1199,79 @@ public enum UnityPlayerPrefKeys{
 
 
 }
+
+// Enums and constant sets the scripts use that were declared nowhere (numbers follow what the callers rely on).
+public enum AffectorType { Cumulative, Persistent }
+public enum AnimalRarity { Bait, Abundant, Common, Uncommon, Rare, Vanilla } // bait for a rarity is rarity - 1; habitats draw rarities from 1
+[Flags] public enum AnimalRarityMask { Bait = 1 << (int)AnimalRarity.Bait, Abundant = 1 << (int)AnimalRarity.Abundant, Common = 1 << (int)AnimalRarity.Common, Uncommon = 1 << (int)AnimalRarity.Uncommon, Rare = 1 << (int)AnimalRarity.Rare, Vanilla = 1 << (int)AnimalRarity.Vanilla }
+public enum AnimalTypes { }
+public enum AutoCompleteTaskType { FireThreatWave, EndGame }
+public enum BiomeDetailNoiseType { Normal }
+public enum BiomeEffectType { }
+public enum BiomeTypes { SeaGrassDunes, CoralReef, KelpForest, DarkGlows, Anomalous, Volcanic } // MenuControllerCloning.GetBiomeOrder
+public enum BuildingCategoryEnum { LifeSupport, Genetics, Power, Infrastructure, Exploration, Resources, Research, Population, Unused, Agriculture } // MenuGenerator list indexes
+public enum BuildingFunctionType { GeneralAbility, Resource, AttachmentFunctions, Submarines, AirQuality, OxygenOutput, PowerOutput, ResearchData, CrewHousing, Prison }
+public enum BuildingProductionState { Inactive, Active }
+public static class BuildingRoleType { public const RoleType OperationsRole = RoleType.Workplace; }
+public static class CrewSpecialists { public const CrewSpecialistType None = CrewSpecialistType.Generalist; } // no specialism
+public static class Specialists { public const CrewSpecialistType None = CrewSpecialistType.Generalist; }
+public static class ResourceEnum { public const ResourceType Ammo = ResourceType.Ammo; }
+public enum ScenesEnum { DimensionScene = 2 } // the MainScene build index
+public enum SonarScanType { Ore, Fuel, Habitat, PointOfInterest, CreepTumor, Demolition, Biome, Ambush, // beacon buttons pass these indexes
+    StandardResource = Ore, LiquidFuel = Fuel, RareResource = Ore, PoI = PointOfInterest, HabitatBeacon = Habitat, Creature = CreepTumor, HuntMonster = Demolition, CurrentBiome = Biome }
+public enum SplineType { Tunnel, Powerline }
+public enum StockpileTypeEnum { BuildingMaterial, Food, Fuel, AllResources }
+public enum SubmarineType { MiningDrone, ConstructionDrone, Exploration, NULL, Transportation, MiningTank, Mining = MiningDrone } // NULL is the hunting drone
+public enum SubmarineUpgradeType { ImprovedDrillBit }
+public enum TechTreeCategory { Population, ResearchGenetics, LifeSupport, Power, Exploration, Resources } // MenuControllerTechTree starts on 2 = LifeSupport
+public enum TechTreeItemType { Default, Unlock, Upgrade }
+public enum TechTreeSlotDirection { None = 0, up = 1, right = 2, down = 3, leftright = 9, downup = 10 } // TechTreeSlot.lines: 0 None, 1 Up … 9 Horizontal, 10 Vertical
+public enum TechTreeSlotStates { Hidden, available, unlocked } // stateColor: 0 Hidden, 1 Locked (available), 2 Unlocked
+public enum TechTreeUpgradeCategory { Capacity, Percentage }
+public enum TechTreeUpgradeType { Standard, Cloning, Production }
+public enum TerrainPixelError { }
+public enum ThreatAttackGroup { Small, Large, PartialReveal, Big, Dome, Extractor, Long, Tall, Unique }
+public enum TutorialSectionEnum { None, BaseGameplayIntroduction, ExplorationAndResourceGathering, TechTree, IntroductionToGenetics, Wildlife }
+public enum Urgency { }
+public enum UpgradeableValuesType { LightsAngle, OxygenGeneratorOutput, CloningLabCost, LabPointCap, AlloyFurnaceScrapCost } // tech tree upgrade item ids
+
+// Status tags: a building tag's id is the number of its SubTagTypes (the sprite index in MenuControllerStatusTags.objectStatusTagSprites).
+public enum SubTagTypes { None = 0, Unlit = 1, Unpowered = 2, RequiresOxygen = 3, UnderConstruction = 4, BuildingDamaged = 5, RawMaterial = 6, Fuel = 7, RequiresCrew = 8,
+    Crew = 9, UnderAttack = 10, PowerlineRequired = 11, ManuallyPoweredDown = 12, Objective = 13, PointOfInterestEvent = 14, Integrity = 15, TimedTag = 16, Biome = 17,
+    Habitat = 18, NoBait = 19, NoMiningRelays = 20, FaunaPopulationEmpty = 21, Unknown = 22, WaitingForResourcesToBeDelivered = 23, Building = 24,
+    BuildingDestoryed = 29, AirQuality = 32, RequiresCooling = 33, AnomalyTumor = 34, Null = 35 } // 25-28: habitat rarities (Habitat.rarityTagIndex)
+public enum AlertType { NoMiningRelays = (int)SubTagTypes.NoMiningRelays }
+public enum InformationalTags { habitationGenomeHunting_requiredBaitMissing = (int)SubTagTypes.NoBait, habitationGenomeHunting_habitatDepleted = (int)SubTagTypes.FaunaPopulationEmpty }
+public enum ObjectStatusTags { AutomaticFaunaHarvesterActive }
+public enum ObjectStatusTagType { MissingRequirements = 30 }
+public enum TagClassification { Health }
+public enum Tags { RedTag }
+public static class NotificationsController { public enum NotificationTypes { AbleToRetrieveRuins = 31 } }
+public static class TerminalModule { public static class MessageManager { public static class ImportanceLevels { public const int Low = 1; } } }
+public static class MessageBoxType { public const int Expeditions = 2; } // MenuControllerFullscreenMenus panel index
+
+// Vital ids: CrewManager.HEALTH/HUNGER/OXYGEN/SANITY
+public static class CrewVitalEnum { public const int Health = CrewManager.HEALTH; }
+public static class VitalsEnum { public const int Health = CrewManager.HEALTH, Hunger = CrewManager.HUNGER, Oxygen = CrewManager.OXYGEN; }
+public static class VitalsList { public const int Health = CrewManager.HEALTH; }
+public enum VitalTypes { Health = CrewManager.HEALTH }
+public enum VitalReference { HungerVitalId = CrewManager.HUNGER }
+
+// UI: values index serialized lists (UIStyle, inventories, crewAssignmentColours, tab buttons)
+public static class ClickableObjectUI { public enum ClickablePanels { BuildingSelected } public enum ClickableMainPanels { PointOfInterestSelected = 2, ControllableUnitSelected = 3 } } // mainSelectionPanels: 0 building, 1 crew, 2 POI/habitat
+public enum CrewListColours { Background_Default, InjuredBackground, MutedBuildingAssignment, Lifespan, HealthVitalCauseOfDeath }
+public enum InventoryButtonData { Submit, AddToSelection, RemoveFromSelection }
+public enum InventoryGameObjectData { ActiveSlotIndicator, NoSlotIndicator, GeneCostPanel, LinkIcon }
+public enum InventoryImageData { BuildingIcon, CircleBackground, BuildingIconBorder, BackgroundColour, SpecialistBorder, SpecialistIcon, IntegrityValue, TraitCheckCircle,
+    CautionImage, HeartBackgroundIcon, HeartIcon, SpecialistTypeIcon, SpecialistBackground, TraitBackgroundCircle }
+public enum InventoryTextData { CrewRoleText, CrewNameText, LifespanValueText, EmptySlotText, IntegrityValue, MoraleText, HealthText, PlaceInQueue, TimeSpentInTheHospital }
+public enum ToolTipStyle { Default, Simple, LargeDescription }
+public enum TypeOfInvalid { Placement, Warning }
+public enum UIColours { DAFFEA, Black, Grey, Red, Green, Blue, Turquoise, Purple, Pink, PowerYellow, ResourceOrange, FuelOrange,
+    DarkRed, DarkGreen, DarkBlue, DarkTurquoise, DarkPurple, DarkPink, DarkPowerYellow, DarkResourceOrange, DarkFuelOrange,
+    GeneralCrew, Scientists, Engineers, Explorer, BasicCrew, Genius, GeneralCrewDark, ScientistsDark, EngineersDark, ExplorerDark, BasicCrewDark, GeniusDark }
+public enum UIPanelsEnum { BuildingUI_Engineering }
+public enum UISprites { Resource, Population, Research, Power, Oxygen, Air, Food, Fuel, Warning, Gene, Genome, Bait, Fauna, Habitat, PoI, SubPropeller, SubCommand,
+    Coal, Oil, Glass, Concrete, Steel, Copper, Aluminum, Lead, Iron, Uranium, Ammo, Abundant, Common, Uncommon, Rare,
+    Generalist, Scientist, Engineer, Explorer, BasicCrew, GeniusCrew, Crew, Unemployed, Death, AutomatedRole,
+    LightBulb, Halt, Delete, Cancel, Checkmark, Lock, Clock, MainObjective }

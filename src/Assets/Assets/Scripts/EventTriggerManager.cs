@@ -426,7 +426,7 @@ public class EventTriggerManager : MonoBehaviour, IInitialise
     public void ActivateAggresionInjuryEvent(Crew aggressiveCrew, Crew injuredCrew, BuildingModule associatedBuilding)
     {
         AggressionInjuryEvent newEvent;
-        if(aggressiveCrew.crewSpecialistType == Crew.CrewSpecialistType.None)
+        if(aggressiveCrew.crewSpecialistType == CrewSpecialistType.Generalist)
         {
             newEvent = (AggressionInjuryEvent)SceneReferenceController.SR.eventTriggerManager.CreateCopyScriptableObject(aggresionInjuryEventGeneralist);
         }

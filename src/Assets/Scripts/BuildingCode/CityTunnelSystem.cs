@@ -1,8 +1,8 @@
 using System;
 using Pathfinding;
-using SplineMesh;
+using SplineMeshAsset;
 using UnityEngine;
-using S = SplineMesh;
+using S = SplineMeshAsset;
 using Random = UnityEngine.Random;
 
 public class Astartwiring : MonoBehaviour

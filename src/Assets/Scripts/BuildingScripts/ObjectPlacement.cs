@@ -18,6 +18,8 @@ using Random = UnityEngine.Random;
 
 public class ObjectPlacement : MonoBehaviour, IInitialise, ISaveable
 {
+  public static class ObjectPlacementFunctionality { public const global::ObjectToPlaceState NULL = global::ObjectToPlaceState.NoPlacement; } // older names of NoPlacement
+  public static class BuildModeState { public const global::ObjectToPlaceState Empty = global::ObjectToPlaceState.NoPlacement; }
   #region VARIABLES
 
   [Header("Managers")]
@@ -1233,7 +1235,7 @@ public class ObjectPlacement : MonoBehaviour, IInitialise, ISaveable
   {
     if (buildingModule != null)
     {
-      foreach (IFunctionComponent component in buildingModule.FunctionComponents)
+      foreach (IBuildingFunctions component in buildingModule.FunctionComponents)
       {
         component.OnCancelPrePlacement();
       }
@@ -2191,7 +2193,7 @@ public class ObjectPlacement : MonoBehaviour, IInitialise, ISaveable
 
       if (isBuildingPlacementValid == true)
       {
-        foreach (IFunctionComponent component in buildingModule.FunctionComponents)
+        foreach (IBuildingFunctions component in buildingModule.FunctionComponents)
         {
           ValidityResponse valid = component.OnValidityCheck();
           isBuildingPlacementValid = valid.Valid;
@@ -2658,7 +2660,7 @@ public class ObjectPlacement : MonoBehaviour, IInitialise, ISaveable
 
     BuildingPlacementOverlapBox(buildingModuleToPlace);
 
-    foreach (IFunctionComponent FunctionComponent in buildingModuleToPlace.FunctionComponents)
+    foreach (IBuildingFunctions FunctionComponent in buildingModuleToPlace.FunctionComponents)
     {
       FunctionComponent.OnPlacementComplete();
     }
@@ -2677,13 +2679,13 @@ public class ObjectPlacement : MonoBehaviour, IInitialise, ISaveable
         currentSnappingBuildingModule.attachmentModules.Add(buildingModuleToPlace.attachmentModuleBuilding);
       }
 
-      foreach (IFunctionComponent FunctionComponent in buildingModuleToPlace.FunctionComponents)
+      foreach (IBuildingFunctions FunctionComponent in buildingModuleToPlace.FunctionComponents)
       {
         FunctionComponent.OnConnectionCompleteMale(currentSnappingBuildingModule);
       }
 
 
-      foreach (IFunctionComponent FunctionComponent in currentSnappingBuildingModule.FunctionComponents)
+      foreach (IBuildingFunctions FunctionComponent in currentSnappingBuildingModule.FunctionComponents)
       {
         FunctionComponent.OnConnectionCompleteFemale(buildingModuleToPlace);
       }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Game;
+using static Game;
 public class BiomeController : MonoBehaviour, IInitialise
 {
     public List<Vector2> biomePositions;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Game;
+using static Game;
 using PrimeTween;
 using UnityEngine;
 using UnityEngine.Audio;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Habitat;
+using static Habitat;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -56,19 +56,19 @@ public class AccidentAtWorkEvent : EmergentEvent
 
     public List<BuildingModule> ReturnPowerGens()
     {
-        return SceneReferenceController.SR.buildingManager.buildingModules.Where(x => x.buildingType != BuildingTypesEnum.CentralHub && x.powerGeneratorModule != null && x.currentBuildingIntegrityState == Building.BuildingIntegrityState.Normal && x.buildingEfficiencyScore < 100 && x.FullyFunctional).ToList();
+        return SceneReferenceController.SR.buildingManager.buildingModules.Where(x => x.buildingType != BuildingTypesEnum.CentralHub && x.powerGeneratorModule != null && x.currentBuildingIntegrityState == BuildingModule.BuildingIntegrityState.Normal && x.buildingEfficiencyScore < 100 && x.FullyFunctional).ToList();
     }
 
 
     public List<BuildingModule> ReturnOxygenGens()
     {
-        return SceneReferenceController.SR.buildingManager.buildingModules.Where(x => x.buildingType != BuildingTypesEnum.CentralHub && x.powerGeneratorModule != null && x.currentBuildingIntegrityState == Building.BuildingIntegrityState.Normal && x.buildingEfficiencyScore < 100 && x.FullyFunctional).ToList();
+        return SceneReferenceController.SR.buildingManager.buildingModules.Where(x => x.buildingType != BuildingTypesEnum.CentralHub && x.powerGeneratorModule != null && x.currentBuildingIntegrityState == BuildingModule.BuildingIntegrityState.Normal && x.buildingEfficiencyScore < 100 && x.FullyFunctional).ToList();
     }
 
 
     public List<BuildingModule> ReturnResearchLabs()
     {
-        return SceneReferenceController.SR.buildingManager.buildingModules.Where(x => x.buildingType != BuildingTypesEnum.CentralHub && x.powerGeneratorModule != null && x.currentBuildingIntegrityState == Building.BuildingIntegrityState.Normal && x.buildingEfficiencyScore < 100 && x.FullyFunctional).ToList();
+        return SceneReferenceController.SR.buildingManager.buildingModules.Where(x => x.buildingType != BuildingTypesEnum.CentralHub && x.powerGeneratorModule != null && x.currentBuildingIntegrityState == BuildingModule.BuildingIntegrityState.Normal && x.buildingEfficiencyScore < 100 && x.FullyFunctional).ToList();
     }
 
     public enum MalfunctionBuildingType

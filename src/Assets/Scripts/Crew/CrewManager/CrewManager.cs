@@ -852,8 +852,8 @@ public class CrewManager : MonoBehaviour, ISaveable, IInitialise
     /// </summary>
     public void ProcessFood()
     {
-        float currentHighQualityFood = SceneReferenceController.SR.resourceController.allResources[(int)Resources.HighQualityFood];
-        float currentLowQualityFood = SceneReferenceController.SR.resourceController.allResources[(int)Resources.Food];
+        float currentHighQualityFood = SceneReferenceController.SR.resourceController.allResources[(int)ResourceType.HighQualityFood];
+        float currentLowQualityFood = SceneReferenceController.SR.resourceController.allResources[(int)ResourceType.LowQualityFood];
 
         float foodConsumptionPerTick = 0;
 
@@ -976,11 +976,11 @@ public class CrewManager : MonoBehaviour, ISaveable, IInitialise
             }
         }
 
-        SceneReferenceController.SR.resourceController.allResources[(int)Resources.HighQualityFood] = currentHighQualityFood;
-        SceneReferenceController.SR.resourceController.allResources[(int)Resources.Food] = currentLowQualityFood;
+        SceneReferenceController.SR.resourceController.allResources[(int)ResourceType.HighQualityFood] = currentHighQualityFood;
+        SceneReferenceController.SR.resourceController.allResources[(int)ResourceType.LowQualityFood] = currentLowQualityFood;
 
-        SceneReferenceController.SR.resourceController.highQualityFoodEventHandler?.Invoke(this, (int)SceneReferenceController.SR.resourceController.allResources[(int)Resources.HighQualityFood]);
-        SceneReferenceController.SR.resourceController.lowQualityFoodEventHandler?.Invoke(this, (int)SceneReferenceController.SR.resourceController.allResources[(int)Resources.Food]);
+        SceneReferenceController.SR.resourceController.highQualityFoodEventHandler?.Invoke(this, (int)SceneReferenceController.SR.resourceController.allResources[(int)ResourceType.HighQualityFood]);
+        SceneReferenceController.SR.resourceController.lowQualityFoodEventHandler?.Invoke(this, (int)SceneReferenceController.SR.resourceController.allResources[(int)ResourceType.LowQualityFood]);
     }
 
     /// <summary>

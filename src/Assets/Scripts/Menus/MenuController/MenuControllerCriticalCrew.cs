@@ -2,7 +2,7 @@ using Assets.SimpleLocalization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Habitat;
+using static Habitat;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using static CrewManager;

@@ -37,7 +37,7 @@ public class AnimalDefinition : ScriptableObject
 
     public ObjectPoolableType objectPoolableType;
     public BiomeTypes preferredBiome;
-    public WildlifeStates currentState;
+    public WildlifeState currentState;
     public IAnimalDoCurrentState currentStateInterface;
     public bool hasArtAsset;
     public Sprite animalSprite;

@@ -9,6 +9,7 @@ using UnityEngine.UI;
 
 public partial class MenuControllerClickableObject : MonoBehaviour, IInitialise
 {
+#if false // these members are declared again (fuller) in Assets/Scripts/UI/ClickableObject/MenuControllerClickableObject.cs and Assets/Scripts/MenuControllers/MenuControllerClickableObject.cs
     public BuildingModule CurrentBuildingModule { get; set; }
 
     [Header("General References")]
@@ -75,6 +76,7 @@ public partial class MenuControllerClickableObject : MonoBehaviour, IInitialise
     public GameObject baitSelectionPanel;
 
     public List<SubFactoryConstruction> buildSubs;
+#endif
 
     public void CycleBuildingsOfType(bool forward)
     {

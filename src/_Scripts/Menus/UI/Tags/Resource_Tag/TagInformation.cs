@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-public enum TagType { Resource, PointOfInterest, Habitat, Tumor, Biome }
+public enum TagType { Resource, PointOfInterest, Habitat, Tumor, Biome, Building, ObjectTag, IncidentTag, Submarine, None }
 
 public class TagInformation
 {

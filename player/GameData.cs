@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using static Kit;
+using Object = UnityEngine.Object;
+
+// The data the scenes hold, in its plainest working form: a few items each, made in code as the project's assets would be.
+public static partial class GameData
+{
+    public const int SaveVersion = 1;
+    public static readonly List<Object> All = new();
+    public static UIStyle Style;
+    public static ScenarioScriptableObject DefaultScenario, TutorialScenario;
+    public static ScenarioScriptableObject[] Scenarios;
+    public static TextAsset BuildingCostCsv, SubmarineCostCsv;
+    public static Biome[] Biomes;
+    public static GameObject InventoryItemPrefab, ModInventoryItemPrefab;
+    public static ScenarioButton ScenarioButtonPrefab;
+
+    static T Asset<T>(string name, Action<T> fill = null) where T : ScriptableObject
+    {
+        var so = ScriptableObject.CreateInstance<T>();
+        so.name = name;
+        fill?.Invoke(so);
+        All.Add(so);
+        return so;
+    }
+
+    public static void Build()
+    {
+        All.Clear();
+        Style = Asset<UIStyle>("UIStyle", s => s.Set("Colours", Enumerable.Range(0, Enum.GetNames(typeof(UIColours)).Length).Select(i => Color.HSVToRGB(i / 33f, 0.6f, 0.9f)).ToList())
+            .Set("Sprites", Enum.GetNames(typeof(UISprites)).Select(Sprite).ToList()));
+        DefaultScenario = Asset<ScenarioScriptableObject>("DefaultScenario", s => s.customScenarioSettings = new CustomScenarioSettings
+        {
+            uniqueID = "0", scenarioName = "Standard", scenarioDescription = "_ScenarioStandardDescription", scenarioDifficulty = ScenarioDifficulty.Medium,
+        });
+        TutorialScenario = Asset<ScenarioScriptableObject>("IntroductionScenario", s => s.customScenarioSettings = new CustomScenarioSettings
+        {
+            uniqueID = "1", scenarioName = "Introduction", scenarioDescription = "_ScenarioIntroductionDescription", scenarioDifficulty = ScenarioDifficulty.Easy,
+            isIntroductionObjectivesActive = true,
+        });
+        var hard = Asset<ScenarioScriptableObject>("ScarceScenario", s => s.customScenarioSettings = new CustomScenarioSettings
+        {
+            uniqueID = "2", scenarioName = "Scarcity", scenarioDescription = "_ScenarioScarcityDescription", scenarioDifficulty = ScenarioDifficulty.Hard,
+            numberOfGeneralistCrew = 8, startResourceAmount_lowQualityFood = 20, startResourceAmount_highQualityFood = 10, startResourceAmount_steel = 25, startResourceAmount_concrete = 30,
+        });
+        Scenarios = new[] { DefaultScenario, TutorialScenario, hard };
+        BuildingCostCsv = new TextAsset(CostSheet(Enum.GetNames(typeof(BuildingTypesEnum)), BuildingCosts)) { name = "BuildingResourceCost" };
+        SubmarineCostCsv = new TextAsset(CostSheet(Enum.GetNames(typeof(SubmarineType)), SubmarineCosts)) { name = "SubmarineResourceCost" };
+        Biomes = BuildBiomes();
+        InventoryItemPrefab = Engine.Asset(() => UIItem<InventoryItem>("InventoryItem"));
+        ModInventoryItemPrefab = Engine.Asset(() => UIItem<ModSceneInventoryItem>("ModSceneInventoryItem"));
+        ScenarioButtonPrefab = Engine.Asset(() => new GameObject("ScenarioButton", typeof(ScenarioButton)).GetComponent<ScenarioButton>());
+    }
+
+    public static Sprite Sprite(string name) { var s = UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f)); s.name = name; return s; }
+
+    // A UI list item: the text, image, button and object lists its scripts index, with a few entries each.
+    static GameObject UIItem<T>(string name) where T : InventoryItem
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        var item = go.AddComponent<T>();
+        GameObject Part(string n) { var c = new GameObject(n, typeof(RectTransform)); c.transform.SetParent(go.transform, false); return c; }
+        item.textItemsTMP = Enumerable.Range(0, 8).Select(i => Part("TMP" + i).AddComponent<TMPro.TextMeshProUGUI>()).ToList();
+        item.textItems = Enumerable.Range(0, 8).Select(i => Part("Text" + i).AddComponent<UnityEngine.UI.Text>()).ToList();
+        item.imagesItems = Enumerable.Range(0, 8).Select(i => Part("Image" + i).AddComponent<UnityEngine.UI.Image>()).ToList();
+        item.buttons = Enumerable.Range(0, 4).Select(i => Part("Button" + i).AddComponent<UnityEngine.UI.Button>()).ToList();
+        item.gameObjects = Enumerable.Range(0, 8).Select(i => Part("Object" + i)).ToList();
+        return go;
+    }
+
+    // Cost sheet as the importers read it: a header, then one row per enum value, "Name,cost of ResourceType 0,1,2…", lines ending "\r\n".
+    static string CostSheet(string[] rows, Dictionary<string, (ResourceType, int)[]> costs)
+    {
+        var resources = Enum.GetNames(typeof(ResourceType));
+        var sb = new StringBuilder("Name," + string.Join(",", resources) + "\r\n");
+        foreach (var row in rows)
+        {
+            var line = new int[resources.Length];
+            if (costs.TryGetValue(row, out var c)) foreach (var (r, n) in c) line[(int)r] = n;
+            sb.Append(row).Append(',').Append(string.Join(",", line)).Append("\r\n");
+        }
+        return sb.ToString();
+    }
+
+    static readonly Dictionary<string, (ResourceType, int)[]> BuildingCosts = new()
+    {
+        ["LivingQuarters"] = new[] { (ResourceType.Concrete, 10), (ResourceType.Steel, 5) },
+        ["ConnectingTunnel"] = new[] { (ResourceType.Concrete, 2) },
+        ["IncandescentLight"] = new[] { (ResourceType.Steel, 2), (ResourceType.QuartzGlass, 2) },
+        ["FuelBurningGenerator"] = new[] { (ResourceType.Steel, 10), (ResourceType.Iron, 5) },
+        ["LowQualityFarm"] = new[] { (ResourceType.Concrete, 8), (ResourceType.QuartzGlass, 6) },
+        ["OxygenGenerator"] = new[] { (ResourceType.Steel, 8), (ResourceType.Concrete, 4) },
+        ["BasicResearchLab"] = new[] { (ResourceType.Steel, 10), (ResourceType.QuartzGlass, 10) },
+        ["PowerLine"] = new[] { (ResourceType.Copper, 1) },
+        ["FoodStockpile"] = new[] { (ResourceType.Concrete, 6) },
+    };
+
+    static readonly Dictionary<string, (ResourceType, int)[]> SubmarineCosts = new()
+    {
+        ["ConstructionDrone"] = new[] { (ResourceType.Steel, 10), (ResourceType.Iron, 5) },
+        ["MiningDrone"] = new[] { (ResourceType.Steel, 8), (ResourceType.Iron, 8) },
+        ["Exploration"] = new[] { (ResourceType.Steel, 15), (ResourceType.Aluminium, 5) },
+        ["Transportation"] = new[] { (ResourceType.Steel, 12) },
+    };
+
+    // A flat 1024 m tile: heights 0.5 of 200 m, 13 ground layers (as TerrainGenerator3 paints them).
+    public static TerrainData TerrainTile()
+    {
+        var data = new TerrainData { heightmapResolution = 513, size = new Vector3(1024, 200, 1024) };
+        var h = new float[513, 513];
+        for (int y = 0; y < 513; y++) for (int x = 0; x < 513; x++) h[y, x] = 0.5f;
+        data.SetHeights(0, 0, h);
+        data.alphamapResolution = 512;
+        data.terrainLayers = Enumerable.Range(0, 13).Select(i => new TerrainLayer { name = "Layer" + i }).ToArray();
+        return data;
+    }
+
+    static Biome[] BuildBiomes()
+    {
+        var curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
+        Biome Make(string name, BiomeTypes type) => Asset<Biome>(name, b =>
+        {
+            b.biomeName = name; b.biomeType = type;
+            b.biomeEdgeGradient = curve; b.biomeEdgeGradient2 = curve; b.biomeEdgeGradientEdgeNoise = curve;
+            b.treeDensities = new float[0];
+        });
+        return new[] { Make("Shallows", BiomeTypes.SeaGrassDunes), Make("Coral Reef", BiomeTypes.CoralReef), Make("Kelp Forest", BiomeTypes.KelpForest), Make("Volcanic", BiomeTypes.Volcanic), Make("Anomalous", BiomeTypes.Anomalous) };
+    }
+}
