@@ -242,7 +242,7 @@ public class Tier
         return calcFinalPos;
     }
 
-    public void TryToPlaceBiome(Biome biome, BiomeDetails biomeDetails, Vector3 center, List<Biome> placedBiomes, int recursionCount)
+    public void TryToPlaceBiome(Biome biome, BiomeDetails biomeDetails, Vector3 center, List<Biome> placedBiomes, int recursionCount = 0)
     {
         if (!biomesInTier.Contains(biome))
         {

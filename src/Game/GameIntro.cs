@@ -24,7 +24,7 @@ public class GameIntro : MonoBehaviour, IInitialise
 
             if (!DeveloperMode.DM.skipIntro && !isLoaded)
             {
-                SceneReferenceController.SR.timeController.SetTime(pause: 0);
+                SceneReferenceController.SR.timeController.SetTime(0);
 
                 Vector3 terrainCenter = SceneReferenceController.SR.terrainUtilities.GetCenterOfTerrain(SceneReferenceController.SR.objectPlacement.startingTerrain);
 

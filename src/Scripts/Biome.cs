@@ -93,6 +93,9 @@ public class Biome : ScriptableObject
     // Bounds are used to store the extents of the biome for faster calculations, such as checking if a position is within the biome.
     public Bounds bounds;
 
+    // Heightmap resolution the biome's noise is sampled at (the terrain tile's), as CheckWithinBiomeThreshold expects.
+    public float biomeResolution => SceneReferenceController.SR.terrainUtilities.terrainList[0].terrainData.heightmapResolution;
+
     [HideInInspector] public bool biomeThresholdMet;
     [HideInInspector] public float perlinBiome;  //biome heightmap
     [HideInInspector] public float perlinEdgeNoise; //biome edge perlin noise

@@ -228,7 +228,7 @@ public class TerrainGridHandler : MonoBehaviour, ISaveable
         premadeMainTexture.Apply();
     }
 
-    public void SetTerrainGridSquares(GameObject objectToPlace, Bounds bounds, Color gridColour, SeekerTag seekerTag, bool validGridSquare, int offset, Action callback = null, Footprint footprint = null)
+    public void SetTerrainGridSquares(GameObject objectToPlace, Bounds bounds, Color gridColour, SeekerTag seekerTag, bool validGridSquare, int offset = 0, Action callback = null, Footprint footprint = null)
     {
         float positionX = Mathf.Floor((objectToPlace.transform.position.x - offset) / 8);
         float positionZ = Mathf.Floor((objectToPlace.transform.position.z - offset) / 8);

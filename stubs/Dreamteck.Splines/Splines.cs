@@ -40,6 +40,11 @@ namespace Dreamteck.Splines
         public void SetPoints(SplinePoint[] points, Space space = Space.World) => this.points = Array.ConvertAll(points ?? new SplinePoint[0], p => From(p, space));
         public SplinePoint[] GetPoints(Space space = Space.World) => Array.ConvertAll(points, p => To(p, space));
         public SplinePoint GetPoint(int index, Space space = Space.World) => To(points[index], space);
+        public void SetPoint(int index, SplinePoint point, Space space = Space.World)
+        {
+            if (index >= points.Length) Array.Resize(ref points, index + 1);
+            points[index] = From(point, space);
+        }
         public Vector3 GetPointPosition(int index, Space space = Space.World) => GetPoint(index, space).position;
         public void Rebuild(bool forceUpdateAll = false) { }
         public void RebuildImmediate(bool calculateSamples = true, bool forceUpdateAll = false) { }
@@ -85,5 +90,6 @@ namespace Dreamteck.Splines
         public Vector2 uvScale = Vector2.one;
         [SerializeField] List<Channel> channels = new List<Channel>();
         public Channel GetChannel(int index) { while (channels.Count <= index) channels.Add(new Channel()); return channels[index]; }
+        public void RebuildImmediate() { }
     }
 }

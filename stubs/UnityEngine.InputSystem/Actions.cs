@@ -138,7 +138,7 @@ namespace UnityEngine.InputSystem
             for (int j = i + 1; j < list.Count && list[j].isPartOfComposite; j++) parts.Add(list[j]);
             string Part(string n) => string.Join("/", parts.Where(p => string.Equals(p.name, n, StringComparison.OrdinalIgnoreCase)).Select(p => ControlDisplayName(Path(p))));
             var kind = (b.path ?? "").Split('(')[0].ToLowerInvariant();
-            if (kind == "2dvector" || kind == "dpad") return $"{Part("up")}/{Part("left")}/{Part("down")}/{Part("right")}";
+            if (kind == "2dvector" || kind == "dpad") return string.Join("/", new[] { Part("up"), Part("left"), Part("down"), Part("right") }.Where(x => x.Length > 0));
             if (kind.Contains("modifier")) return string.Join("+", parts.Where(p => (p.name ?? "").StartsWith("modifier", StringComparison.OrdinalIgnoreCase)).Concat(parts.Where(p => !(p.name ?? "").StartsWith("modifier", StringComparison.OrdinalIgnoreCase))).Select(p => ControlDisplayName(Path(p))));
             return string.Join("/", parts.Select(p => ControlDisplayName(Path(p))));
         }
@@ -150,7 +150,7 @@ namespace UnityEngine.InputSystem
             var c = path.Substring(path.LastIndexOf('/') + 1);
             switch (c) { case "leftButton": return "LMB"; case "rightButton": return "RMB"; case "middleButton": return "MMB"; }
             if (c.Length == 1) return c.ToUpperInvariant();
-            var words = System.Text.RegularExpressions.Regex.Replace(c, "(?<=[a-z])(?=[A-Z0-9])", " ");
+            var words = System.Text.RegularExpressions.Regex.Replace(c, "(?<=[a-z0-9])(?=[A-Z])", " ");
             return string.Join(" ", words.Split(' ').Select(w => w.Length > 0 ? char.ToUpperInvariant(w[0]) + w.Substring(1) : w));
         }
 

@@ -907,7 +907,7 @@ public class BuildingModule : NonLivingObject, ISaveable, IModdable, IBuildingFu
 		}
 	}
 	
-	public void CompleteConstruction(object sender, bool value) {
+	public void CompleteConstruction(object sender = null, bool value = false) {
 		BuildingStage = BuildingConstructionStage.ConstructionComplete;
 		
 		buildingParentBiome = SceneReferenceController.SR.biomeController.GetNearestBiome(transform.position, 400);

@@ -132,7 +132,7 @@ public class HUDStatUIItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHa
         UpdateMaxStorageUI(resourceType);
     }
 
-    public void SetText(int newValue, bool isDeficit, string newText = null)
+    public void SetText(int newValue, bool isDeficit = false, string newText = null)
     {
         if (isDeficit)
         { lowThresold = 0; }

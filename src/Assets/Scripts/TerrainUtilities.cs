@@ -524,7 +524,7 @@ public class TerrainUtilities : MonoBehaviour
         }
     }
 
-    public void FlattenTerrainUnderObject(Vector3 objectPosition, float objectLength, float objectWidth, int terrainTex, float fixedHeight, FlattenTerrainType flattenTerrainType, int buildingLevel)
+    public void FlattenTerrainUnderObject(Vector3 objectPosition, float objectLength, float objectWidth, int terrainTex, float fixedHeight, FlattenTerrainType flattenTerrainType = FlattenTerrainType.Normal, int buildingLevel = 0)
     {
         List<Terrain> terrains = new List<Terrain>();
         List<TerrainData> terrainDatas = new List<TerrainData>();
@@ -989,7 +989,7 @@ public class TerrainUtilities : MonoBehaviour
         return height / worldPositions.Length;
     }
 
-    public bool IsTerrainFlat(Footprint footprint, Vector3 origin, float errorMargin)
+    public bool IsTerrainFlat(Footprint footprint, Vector3 origin, float errorMargin = 0.1f)
     {
         var worldPositions = footprint.GetWorldPositions(origin);
         float height = 0;

@@ -20,7 +20,7 @@ public class HospitalManager : MonoBehaviour, ISaveable
 
                 if (SceneReferenceController.SR.crewManager.crewAssignmentManager.AssignPatientToHospital(crewToAssign, hospitalBuildings[i].secondaryBuildingRoles[j]))
                 {
-                    crewToAssign.SetWorkplaceBuildingModule(hospitalBuildings[i], roleSetter: true);
+                    crewToAssign.SetWorkplaceBuildingModule(hospitalBuildings[i], searchForNextRole: true);
                     hospitalBuildings[i].medicalBayModule.CheckTreatableCrew();
                     return;
                 }

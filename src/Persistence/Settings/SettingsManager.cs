@@ -715,6 +715,9 @@ public partial class SettingsManager : MonoBehaviour, ISaveable
         }
     }
 
+    // Applies edited frame settings back to a camera (FrameSettings is a struct, so edits are made on a copy).
+    private void SetFrameSettings(HDAdditionalCameraData cam, FrameSettings settings) => cam.renderingPathCustomFrameSettings = settings;
+
     // Sets the volumetric fog level
     public void SetFogLevel(int n)
     {

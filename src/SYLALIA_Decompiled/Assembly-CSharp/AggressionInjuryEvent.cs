@@ -37,7 +37,7 @@ public class AggressionInjuryEvent : EventBase, ISaveable
 		}
 		if (aggressiveCrew.crewSpecialistType != 0 && associatedBuilding != SceneReferenceController.SR.buildingManager.centralHubModule)
 		{
-			associatedBuilding.buildingIntegrity -= 15f;
+			associatedBuilding.buildingIntegrity -= 15;
 		}
 		SceneReferenceController.SR.crewManager.crewAggressionManager.EventActive = false;
 	}

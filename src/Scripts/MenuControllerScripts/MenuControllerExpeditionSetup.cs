@@ -413,7 +413,7 @@ public class MenuControllerExpeditionSetup : MonoBehaviour
         expeditionCrewAssignment.SetActive(false);
 
         SceneReferenceController.SR.resourceController.DeductFood(FoodCost);
-        SceneReferenceController.SR.resourceController.AddResource(ResourceType.Coal, -CoalCost);
+        SceneReferenceController.SR.resourceController.AddResource((int)ResourceType.Coal, -CoalCost);
 
         for (int i = 0; i < selectedSubmarine.explorationSubmarineModule.submarineRoles.Count; i++)
         {

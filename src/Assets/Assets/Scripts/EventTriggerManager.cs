@@ -132,7 +132,7 @@ public class EventTriggerManager : MonoBehaviour, IInitialise
       }
     }
 
-    public void AddStrand(ObjectiveEventStrand objectiveEventStrand, bool loaded)
+    public void AddStrand(ObjectiveEventStrand objectiveEventStrand, bool loaded = false)
     {
         //Make a copy of the strand
         if(!loaded)

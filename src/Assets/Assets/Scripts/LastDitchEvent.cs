@@ -67,7 +67,7 @@ public class LastDitchEvent : EventBase {
         
         ResourceController resourceController = SceneReferenceController.SR.resourceController;
         CrewManager crewManager = SceneReferenceController.SR.crewManager;
-        List<BuildingModule> buildingModules = SceneReferenceController.SR.buildingManager.buildingModules;
+        IList<BuildingModule> buildingModules = SceneReferenceController.SR.buildingManager.buildingModules;
         CriticalCrewController criticalCrewController = SceneReferenceController.SR.criticalCrewController;
         
         

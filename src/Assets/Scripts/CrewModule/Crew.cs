@@ -1160,17 +1160,17 @@ public class Crew : ISaveable
 					if (crewWorkplaceRole != null)
 					{
 						SaveData.currentBuildingModuleUID = crewWorkplaceRole.buildingModule.savableEntity.uniqueID;
-						SceneReferenceController.SR.crewManager.crewAssignmentManager.TryToNavigateCrewToDestination(this, crewWorkplaceRole.buildingModule, forceNav: true);
+						SceneReferenceController.SR.crewManager.crewAssignmentManager.TryToNavigateCrewToDestination(this, crewWorkplaceRole.buildingModule);
 					}
 					else if (crewResidentialRole != null)
 					{
 						SaveData.currentBuildingModuleUID = crewResidentialRole.buildingModule.savableEntity.uniqueID;
-						SceneReferenceController.SR.crewManager.crewAssignmentManager.TryToNavigateCrewToDestination(this, crewResidentialRole.buildingModule, forceNav: true);
+						SceneReferenceController.SR.crewManager.crewAssignmentManager.TryToNavigateCrewToDestination(this, crewResidentialRole.buildingModule);
 					}
 					else if (crewHoldingRole != null)
 					{
 						SaveData.currentBuildingModuleUID = crewHoldingRole.buildingModule.savableEntity.uniqueID;
-						SceneReferenceController.SR.crewManager.crewAssignmentManager.TryToNavigateCrewToDestination(this, crewHoldingRole.buildingModule, forceNav: true);
+						SceneReferenceController.SR.crewManager.crewAssignmentManager.TryToNavigateCrewToDestination(this, crewHoldingRole.buildingModule);
 					}
 					else
 					{
@@ -1193,7 +1193,7 @@ public class Crew : ISaveable
 			currentBuildingModule = SceneReferenceController.SR.prefabManager.GetUniqueBuildingModule(SaveData.currentBuildingModuleUID);
 			if (crewWorkplaceRole != null && currentBuildingModule != crewWorkplaceRole.buildingModule)
 			{
-				SceneReferenceController.SR.crewManager.crewAssignmentManager.TryToNavigateCrewToDestination(this, crewWorkplaceRole.buildingModule, forceNav: true);
+				SceneReferenceController.SR.crewManager.crewAssignmentManager.TryToNavigateCrewToDestination(this, crewWorkplaceRole.buildingModule);
 			}
 		}
 		else
@@ -1216,11 +1216,11 @@ public class Crew : ISaveable
 		}
 		if (iCurrentState == SceneReferenceController.SR.crewManager.crewStateManager.crewMovingToBuilding && destinationBuildingModule != null)
 		{
-			SceneReferenceController.SR.crewManager.crewAssignmentManager.TryToNavigateCrewToDestination(this, destinationBuildingModule, forceNav: true);
+			SceneReferenceController.SR.crewManager.crewAssignmentManager.TryToNavigateCrewToDestination(this, destinationBuildingModule);
 		}
 	}
 
-	public void SetWorkplaceBuildingModule(BuildingModule buildingModule, bool searchForNextRole)
+	public void SetWorkplaceBuildingModule(BuildingModule buildingModule, bool searchForNextRole = true)
 	{
 		workplaceBuildingModule = buildingModule;
 		if (!searchForNextRole)

@@ -286,7 +286,7 @@ public class BiomeController : MonoBehaviour, IInitialise
         return inRangeBiomes;
     }
     
-    public void SetBuildingBiomeEffects(BuildingModule buildingModule, int biomeIndex)
+    public void SetBuildingBiomeEffects(BuildingModule buildingModule, int biomeIndex = -1)
     {
         if (biomeIndex != -1)
         {

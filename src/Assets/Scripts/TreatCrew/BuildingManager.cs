@@ -264,7 +264,7 @@ public class BuildingManager : MonoBehaviour, IInitialise
         DestroyBuilding(bm, false);
     }
 
-    public bool DestroyBuilding(BuildingModule buildingToDestroy, bool playAudio)
+    public bool DestroyBuilding(BuildingModule buildingToDestroy, bool playAudio = false)
     {
         if (!CanDestroyBuilding(buildingToDestroy))
             return false;

@@ -91,11 +91,11 @@ public class UVAttachmentModule : AttachmentBase, ISaveable, IInitialise
 	{
 		if (!sentData.BuildingActivityToggle)
 		{
-			attachmentBuildingModule.ToggleActivity(status: false, ignoreActivityBool: true);
+			attachmentBuildingModule.ToggleActivity(active: false, playAudio: false);
 		}
 		else
 		{
-			attachmentBuildingModule.ToggleActivity(status: true, ignoreActivityBool: true);
+			attachmentBuildingModule.ToggleActivity(active: true, playAudio: false);
 		}
 	}
 

@@ -635,7 +635,7 @@ public class CrewAssignmentManager : MonoBehaviour
     /// <param name="buildingRole">The building role to assign to.</param>
     /// <param name="manualAssignment">Has this crew been assigned from user interaction?</param>
     /// <returns>Returns true if crew was successfully assigned to building.</returns>
-    public bool AssignCrewToBuilding(Crew currentCrew, BuildingRole buildingRole, bool manualAssignment, bool teleport = false)
+    public bool AssignCrewToBuilding(Crew currentCrew, BuildingRole buildingRole, bool manualAssignment = true, bool teleport = false)
     {
 
         //Validate.
@@ -708,9 +708,9 @@ public class CrewAssignmentManager : MonoBehaviour
             return true;
         }
 
-        checkPathDetails = crewManager.crewNavigationManager.CheckPathViaDocks(currentCrew, buildingModule, assignPath);
+        var checkPathViaDockDetails = crewManager.crewNavigationManager.CheckPathViaDocks(currentCrew, buildingModule, assignPath);
 
-        if (checkPathDetails != null)
+        if (checkPathViaDockDetails != null)
         {
             navigationCache.AddResult(cache, true);
             return true;
@@ -772,7 +772,7 @@ public class CrewAssignmentManager : MonoBehaviour
     /// <param name="crewToRemove">Crew to remove.</param>
     /// <param name="buildingModule">Building to remove from.</param>
     /// <param name="manuallyRemoved">Was the removal manually removed or not. If manually removed stop the crew from beeing reasigned.</param>
-    public void RemoveCrewFromBuilding(Crew crewToRemove, BuildingModule buildingModule, bool manuallyRemoved, bool addToUnemployedCrewList, bool teleport = false, bool assigningToNewBuilding = false)
+    public void RemoveCrewFromBuilding(Crew crewToRemove, BuildingModule buildingModule, bool manuallyRemoved = true, bool addToUnemployedCrewList = true, bool teleport = false, bool assigningToNewBuilding = false)
     {
         var buildingToRemove = buildingModule;
 

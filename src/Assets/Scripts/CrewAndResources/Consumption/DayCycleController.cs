@@ -14,7 +14,7 @@ public class DayCycleController : MonoBehaviour, ISaveable, IInitialise
     private int currentNumberedDay;
     public int currentDayOfTheWeekIndex;
     public DayOfTheWeek dayOfTheWeek;
-    public double lengthOfDayInSeconds;
+    public float lengthOfDayInSeconds;
     public double currentTimeDouble;
     public double currentTime24Clock;
     public TimeSpan timespan;

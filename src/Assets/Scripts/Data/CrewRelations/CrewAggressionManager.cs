@@ -233,4 +233,6 @@ public partial class CrewAggressionManager : MonoBehaviour, ISaveable, IInitiali
     {
 
     }
+
+    [System.Serializable] public struct SaveEntityData { }
 }

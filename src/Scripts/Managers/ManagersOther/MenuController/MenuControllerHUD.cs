@@ -271,7 +271,7 @@ public class MenuControllerHUD : MonoBehaviour, IInitialise
             }
 
             int airQualityBalance = newGrid.AirQualityDisplayValue;
-            airQualityStatUIItem.SetText(value: airQualityBalance, false, text: $"{airQualityBalance}%");
+            airQualityStatUIItem.SetText(newValue: airQualityBalance, false, newText: $"{airQualityBalance}%");
         }
         else
         {

@@ -144,4 +144,6 @@ public partial class CrewSicknessManager : MonoBehaviour, ISaveable, IInitialise
     {
 
     }
+
+    [System.Serializable] public struct SaveEntityData { }
 }

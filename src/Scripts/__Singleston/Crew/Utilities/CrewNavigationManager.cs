@@ -430,7 +430,7 @@ public class CrewNavigationManager : MonoBehaviour
         else
         {
             // send the crew to the kitchen (they will probably eat if they are hungry)
-            SceneReferenceController.SR.crewManager.crewAssignmentManager.AssignCrewToCentralHub(currentObject.crew, needToPullNewCrew: true);
+            SceneReferenceController.SR.crewManager.crewAssignmentManager.AssignCrewToCentralHub(currentObject.crew);
         }
     }
 
@@ -443,7 +443,7 @@ public class CrewNavigationManager : MonoBehaviour
         }
         else
         {
-            SceneReferenceController.SR.crewManager.crewAssignmentManager.AssignCrewToCentralHub(currentObject.crew, needToPullNewCrew: true);
+            SceneReferenceController.SR.crewManager.crewAssignmentManager.AssignCrewToCentralHub(currentObject.crew);
         }
     }
 

@@ -38,7 +38,7 @@ public class CrewDeathManager : MonoBehaviour, ISaveable
         StartCoroutine(CheckCrewAllowedDeaths());
     }
 
-    public void KillCrew(Crew c, CrewDeathType crewDeathType, bool isInstantDeath, bool suppressAlert = false)
+    public void KillCrew(Crew c, CrewDeathType crewDeathType, bool isInstantDeath = false, bool suppressAlert = false)
     {
         if (DeveloperMode.DM.godMode)
         {

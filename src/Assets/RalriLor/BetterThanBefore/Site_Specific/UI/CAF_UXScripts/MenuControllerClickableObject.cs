@@ -368,7 +368,7 @@ public partial class MenuControllerClickableObject : MonoBehaviour, IInitialise
     public void OnClickDestroyBuilding()
     {
         //Activates the building demolition drone functionality.
-        if (SceneReferenceController.SR.buildingManager.DestroyBuilding(CurrentBuildingModule))
+        if (SceneReferenceController.SR.buildingManager.DestroyBuilding(CurrentBuildingModule, true))
         {
             CloseAllPanels();
         }
