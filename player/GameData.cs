@@ -16,8 +16,10 @@ public static partial class GameData
     public static ScenarioScriptableObject[] Scenarios;
     public static TextAsset BuildingCostCsv, SubmarineCostCsv;
     public static Biome[] Biomes;
-    public static GameObject InventoryItemPrefab, ModInventoryItemPrefab;
+    public static GameObject InventoryItemPrefab, ModInventoryItemPrefab, BuildingSelectionPrefab;
     public static ScenarioButton ScenarioButtonPrefab;
+    public static GameObject ExpeditionDestinationPrefab;
+    public static UnityEngine.Audio.AudioMixerGroup MixerGroup;
 
     static T Asset<T>(string name, Action<T> fill = null) where T : ScriptableObject
     {
@@ -28,9 +30,11 @@ public static partial class GameData
         return so;
     }
 
+    public static readonly Dictionary<(Type, string), GameObject> PrefabCache = new();
+
     public static void Build()
     {
-        All.Clear();
+        All.Clear(); PrefabCache.Clear();
         Style = Asset<UIStyle>("UIStyle", s => s.Set("Colours", Enumerable.Range(0, Enum.GetNames(typeof(UIColours)).Length).Select(i => Color.HSVToRGB(i / 33f, 0.6f, 0.9f)).ToList())
             .Set("Sprites", Enum.GetNames(typeof(UISprites)).Select(Sprite).ToList()));
         DefaultScenario = Asset<ScenarioScriptableObject>("DefaultScenario", s => s.customScenarioSettings = new CustomScenarioSettings
@@ -51,7 +55,19 @@ public static partial class GameData
         BuildingCostCsv = new TextAsset(CostSheet(Enum.GetNames(typeof(BuildingTypesEnum)), BuildingCosts)) { name = "BuildingResourceCost" };
         SubmarineCostCsv = new TextAsset(CostSheet(Enum.GetNames(typeof(SubmarineType)), SubmarineCosts)) { name = "SubmarineResourceCost" };
         Biomes = BuildBiomes();
+        MixerGroup = new UnityEngine.Audio.AudioMixerGroup { name = "Master", audioMixer = new UnityEngine.Audio.AudioMixer { name = "MasterMixer" } };
+        All.Add(MixerGroup);
+        ExpeditionDestinationPrefab = Engine.Asset(() => new GameObject("BiomeExpeditionDestination", typeof(ExpeditionObject)));
+        ExpeditionDestinationPrefab.GetComponent<ExpeditionObject>().expeditionDestinationObjectType = ExpeditionDestinationObjectType.Biome;
+        Tiers = BuildTiers();
+        BuildWildlife();
+        BuildWorldPrefabs();
+        BuildUIPrefabs();
+        BuildPrefabs();
+        BuildTechTree();
+        BuildEvents();
         InventoryItemPrefab = Engine.Asset(() => UIItem<InventoryItem>("InventoryItem"));
+        BuildingSelectionPrefab = Engine.Asset(() => { var go = Obj("BuildingSelection", null, typeof(RectTransform), typeof(BuildingSelectionBehaviour)); Scenes.FinishPrefab(go); return go; });
         ModInventoryItemPrefab = Engine.Asset(() => UIItem<ModSceneInventoryItem>("ModSceneInventoryItem"));
         ScenarioButtonPrefab = Engine.Asset(() => new GameObject("ScenarioButton", typeof(ScenarioButton)).GetComponent<ScenarioButton>());
     }
@@ -119,15 +135,4 @@ public static partial class GameData
         return data;
     }
 
-    static Biome[] BuildBiomes()
-    {
-        var curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
-        Biome Make(string name, BiomeTypes type) => Asset<Biome>(name, b =>
-        {
-            b.biomeName = name; b.biomeType = type;
-            b.biomeEdgeGradient = curve; b.biomeEdgeGradient2 = curve; b.biomeEdgeGradientEdgeNoise = curve;
-            b.treeDensities = new float[0];
-        });
-        return new[] { Make("Shallows", BiomeTypes.SeaGrassDunes), Make("Coral Reef", BiomeTypes.CoralReef), Make("Kelp Forest", BiomeTypes.KelpForest), Make("Volcanic", BiomeTypes.Volcanic), Make("Anomalous", BiomeTypes.Anomalous) };
-    }
 }

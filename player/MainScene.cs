@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Pathfinding;
-using Unity.AI.Navigation;
+using UnityEngine.AI;
 using UnityEngine;
 using UnityEngine.Rendering.HighDefinition;
 using static Kit;
@@ -30,6 +30,10 @@ public static partial class Scenes
         var intro = Root("IntroCamera", typeof(Camera), typeof(HDAdditionalCameraData));
         var cameras = Root("SceneCameras", typeof(SceneCameras)).GetComponent<SceneCameras>();
         cameras.allCameras = new[] { cam.GetComponent<HDAdditionalCameraData>(), intro.GetComponent<HDAdditionalCameraData>() };
+        var controller = rig.GetComponent<CameraController>();
+        controller.cameraParent = rig; controller.cameraChild = cam;
+        controller.cameraParentTarget = Root("CameraParentTarget"); controller.cameraOrbitTarget = Root("CameraOrbitTarget"); controller.cameraOrbitRaycaster = Root("CameraOrbitRaycaster");
+        controller.terrainLayerMask = LayerMask.GetMask("Terrain");
         var move = rig.GetComponent<CameraMovmentTemp>();
         move.minWorldXRestriction = move.minWorldZRestriction = 256; move.maxWorldXRestriction = move.maxWorldZRestriction = 3840;
 
@@ -50,11 +54,25 @@ public static partial class Scenes
                 Root(f.FieldType.Name, f.FieldType);
         foreach (var t in MainSceneExtras) if (!roots.Any(r => r.GetComponentInChildren(t, true) != null)) Root(t.Name, t);
 
-        sr.mainCamera = cam.GetComponent<Camera>();
-        sr.introCamera = intro.GetComponent<Camera>();
+        Finish(roots, "MainScene", t => persistentTypes.Contains(t) || MenuType(t) || typeof(SceneReferenceController).GetFields().Any(f => copiedAtRuntime.Contains(f.Name) && f.FieldType == t));
         SetupManagers(roots);
-        Wire(roots, GameData.All);
-        Dump("MainScene", roots);
+        WireCameras(roots, cam, intro);
+        GameData.Pools(roots.Select(r => r.GetComponentInChildren<LensController>(true)).First(c => c != null).lensObjectPooler, 8, ("TCMarker", GameData.TunnelConnectionMarkerPrefab));
+        GameData.Pools(roots.Select(r => r.GetComponentInChildren<PathController>(true)).First(c => c != null).tunnelObjectPooler, 4, GameData.TunnelSegments.Zip(GameData.TunnelSegmentPrefabs).ToArray());
+        Record(mainTypes, roots);
+    }
+
+    // The scene's camera references by name: the player's (main) camera, or the intro camera; others (photo mode…) keep their own.
+    static void WireCameras(List<GameObject> roots, GameObject main, GameObject intro)
+    {
+        foreach (var c in roots.SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true)).Where(c => c.GetType().Assembly == typeof(GameController).Assembly))
+            foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (f.FieldType != typeof(Camera) && f.FieldType != typeof(GameObject)) continue;
+                var n = f.Name.ToLowerInvariant();
+                var go = n.EndsWith("introcamera") ? intro : n.EndsWith("maincamera") || n.EndsWith("playercamera") || n == "currentcamera" ? main : null;
+                if (go != null) f.SetValue(c, f.FieldType == typeof(Camera) ? go.GetComponent<Camera>() : go);
+            }
     }
 
     // Components the managers reference that the hub does not hold.
@@ -75,6 +93,7 @@ public static partial class Scenes
             {
                 int index = xi / 2 * 8 + xi % 2 * 2 + zi / 2 * 4 + zi % 2;
                 var tile = Obj("Terrain " + index, root.transform, typeof(Terrain), typeof(TerrainCollider));
+                tile.layer = LayerMask.NameToLayer("Terrain");
                 tile.transform.position = new Vector3(xi * 1024, 0, zi * 1024);
                 var data = GameData.TerrainTile();
                 tiles[index] = tile.GetComponent<Terrain>();
@@ -97,11 +116,74 @@ public static partial class Scenes
     static void SetupManagers(List<GameObject> roots)
     {
         T Find<T>() where T : Component => roots.Select(r => r.GetComponentInChildren<T>(true)).First(c => c != null);
+        Find<CrewObjectPoolManager>().allCrewOjectPrefabs = GameData.CrewBodies.ToList();
+        var relations = Find<CrewRelationsManager>();
+        relations.verylowThresold = 10; relations.lowThresold = 30; relations.mediumThresold = 50; relations.highThresold = 70; relations.veryHighThresold = 90;
+        relations.baseCrewRelationValue = relations.currentCrewRelationValue = relations.currentDisplayCrewRelationValue = 60;
+        relations.crewRelationTick = 5; relations.moveTowardsSpeed = 5;
+        relations.individualCrewDeathAffector = GameData.DeathAffector; relations.individualCrewUnhousedAffector = GameData.UnhousedAffector;
+        relations.individualCrewNoLightAffector = GameData.NoLightAffector; relations.individualCrewUnemployedAffector = GameData.UnemployedAffector;
+        relations.individualCrewHungryAffector = GameData.HungryAffector; relations.individualCrewStarvingAffector = GameData.StarvingAffector;
+        relations.Set("crewRelationsEventAffector", GameData.EventAffector).Set("persistantRecreationAffector", GameData.RecreationAffector);
         var resources = Find<ResourceController>();
         resources.startingStockpileLimit = 500;
         var terrain = Find<TerrainGenerator3>();
         terrain.listOfBiomeScriptableObjects = GameData.Biomes.ToList();
+        terrain.tiers = GameData.Tiers; terrain.rapidTestingTiers = GameData.Tiers;
+        terrain.habitatPrefab = terrain.anomalyHabitatPrefab = GameData.HabitatPrefab;
+        terrain.minSeed = 0; terrain.maxSeed = 10000; terrain.firstTierInnerRadius = 150; terrain.startingAreaFlattenRadius = 96;
+        terrain.numberOfStarterHabitats = 2; terrain.maxResourceChance = 100; terrain.resourceChance = 10; terrain.smoothingPasses = 1;
+        typeof(TerrainGenerator3).GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(terrain, null); // as the editor does on a scene change
+        // The selection wheel: one category per building category, listing the buildings the prefab manager has in it.
+        var wheel = Find<WheelSelectionController>();
+        foreach (BuildingCategoryEnum category in Enum.GetValues(typeof(BuildingCategoryEnum)))
+        {
+            if (category == BuildingCategoryEnum.Unused) continue;
+            var w = Obj(category + "Wheel", wheel.transform, typeof(WheelCategory)).GetComponent<WheelCategory>();
+            w.categoryType = category;
+            w.allBuildings = GameData.Prefabs.buildings.Where(b => b.buildingModule.buildingCategory == category).Select(b => b.buildingModule.buildingType).ToList();
+            w.currentWheelSelectionCategoryLocalisationKeys = w.allBuildings.Select(b => "_Building" + b).ToList();
+            w.currentWheelCategoryLocalisationKey = "_BuildingCategory" + category;
+            wheel.allWheelCategories.Add(w);
+        }
+        Find<TechTreeController>().tierBiomeRequirements = GameData.TierBiomeRequirements;
+        var triggers = Find<EventTriggerManager>();
+        triggers.firstObjectiveEventStrandNormal = GameData.FirstStrandNormal; triggers.firstObjectiveEventStrandTutorial = GameData.FirstStrandTutorial;
+        triggers.anomalyEventStrand = GameData.AnomalyStrand; triggers.unlockUVModeStrand = GameData.UVModeStrand;
+        triggers.biomeScanEvent = GameData.BiomeScanEvent; triggers.distressBeaconEvent = GameData.DistressBeaconEvent;
+        triggers.anomalyDarknessAttack = GameData.DarknessAttackEvent; triggers.anomalyTentacleAttack = GameData.TentacleAttackEvent;
+        triggers.Set("lastDitchEvent", GameData.LastDitchEvent).Set("aggresionInjuryEventGeneralist", GameData.InjuryEventGeneralist).Set("aggresionInjuryEventSpecalist", GameData.InjuryEventSpecialist);
+        var cine = Find<CineMachineManager>();
+        cine.virtualCamera1.gameObject.AddComponent<Cinemachine.CinemachineOrbitalTransposer>();
+        cine.cinematicCamera.SetActive(false);
+        var culling = Find<TerrainCameraCulling>();
+        culling.pixelErrors = new[] { 5, 10, 20, 40 }; culling.highestPixelError = 40; culling.cutoffPixelError = 5; culling.Set("lowestQualityDistance", 512);
+        var placement = Find<ObjectPlacement>().Items(4, "buildingGridMovementAudio");
+        Find<GameAudioController>().Items(3, "attackImpactSounds", "buildingSelectionAudioSources");
+        placement.spawnablePointsOfInterest = GameData.PointsOfInterest.ToList();
+        placement.resourceSpawnMinimumDistanceFromCentralHub = 100;
+        Find<AreaLightManager>().resourceLayer = 1 << GameData.ResourceLayer;
         var biomes = Find<BiomeController>();
         biomes.defaultBiome = GameData.Biomes[0];
+        biomes.Set("newBiomeExpeditionDestinationGameobject", GameData.ExpeditionDestinationPrefab);
+        var gridMat = new Material(Shader.Find("Shader Graphs/TerrainGrid")) { name = "TerrainGrid" };
+        gridMat.SetFloat("_GridSpacing", 0.04f); // 8 m squares: ObjectPlacement.SetUpGridSpacing turns it into 200 × spacing
+        var grid = Find<TerrainGridHandler>().Set("gridMat", gridMat);
+        // The grid textures (8 m a pixel): the premade main grid is valid ground with an out-of-bounds border, as the editor tools bake it.
+        Texture2D Tex(string name) => new Texture2D(512, 512, TextureFormat.RGB24, false) { name = name };
+        grid.premadeMainTexture = Tex("PremadeMainGrid"); grid.texLights = Tex("LightArea"); grid.texAnomaly = Tex("AnomalyArea"); grid.biomeTexture2D = Tex("Biomes");
+        grid.Set("heightMapTexture2D", Tex("HeightMap"));
+        grid.pixelBounds = 32; grid.resourceColour = new Color(1f, 0.5f, 0f);
+        grid.invalidMainGridColours = new[] { grid.invalidMainGridColour, grid.resourceColour };
+        grid.invalidDirectGridColours = new[] { grid.invalidMainGridColour };
+        grid.validPowerlineGridColours = new[] { grid.validPowerlineGridColour };
+        grid.invalidPowerlineGridColours = new[] { grid.invalidPowerlineGridColour };
+        grid.SetPixelOutOfBounds();
+        grid.ResetTexture();
+        var tutorials = Find<TutorialManager>();
+        tutorials.displayTime = tutorials.timer = 5;
+        var day = Find<DayCycleController>();
+        day.lengthOfDayInSeconds = 180; day.workStartTime = 8; day.workEndTime = 18; day.isDayNightCycle = true;
+        day.Set("resourceConsumptionTime", 12).Set("scienceGenerationTime", 18);
     }
 }

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Scripts.Developer.DeveloperConsole;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -16,6 +18,12 @@ public static partial class Scenes
 {
     public const int MainMenu = 0, Loading = 1, Main = 2, UI = 3, ModEditor = 4;
     public static GameObject PersistentControllerPrefab { get; private set; }
+
+    // Which scene holds which of the project's components: a scene file can only reference its own objects.
+    static readonly HashSet<Type> persistentTypes = new(), mainTypes = new(), uiTypes = new();
+    static void Record(HashSet<Type> set, IEnumerable<GameObject> roots) { set.Clear(); set.UnionWith(roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).Select(c => c.GetType()).Where(Singleton)); }
+    static bool HubType(Type t) => typeof(SceneReferenceController).GetFields().Any(f => f.FieldType == t);
+    static bool MenuType(Type t) => t == typeof(MenuController) || t == typeof(MenuGenerator) || t == typeof(GameEnding) || typeof(MenuController).GetFields().Any(f => f.FieldType == t);
 
     /// <summary>Starts the game as the player does: data and prefabs, the build settings, then scene 0 and one frame.</summary>
     public static void Boot()
@@ -50,9 +58,13 @@ public static partial class Scenes
         menu.menuButtons = menu.Children("MenuButton", 6);
         menu.secondLevelMenuObjects = menu.Children("SecondaryMenu", 5).ToList();
         menu.tertiaryMenuButtons = menu.Children("TertiaryButton", 4);
-        var settings = Obj("Settings", root.transform, typeof(SettingsManager), typeof(SettingsSaveController));
+        var settings = Obj("Settings", root.transform, typeof(SettingsManager), typeof(SettingsSaveController)).GetComponent<SettingsManager>().Items(5);
+        // The defaults the inspector shows: the class's own initial values (its copy constructor run on itself).
+        var config = (SettingsManager.SettingsConfig)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(SettingsManager.SettingsConfig));
+        typeof(SettingsManager.SettingsConfig).GetConstructor(new[] { typeof(SettingsManager.SettingsConfig) }).Invoke(config, new object[] { config });
+        settings.defaultSettings = config;
         Obj("GlobalConfirmationPanel", root.transform, typeof(GlobalConfirmationPanel));
-        Obj("ToolTipManager", root.transform, typeof(ToolTipManager));
+        Obj("ToolTipManager", root.transform, typeof(ToolTipManager)).GetComponent<ToolTipManager>().Items(4, "toolTipInfoItems");
         var scenarios = Obj("Scenarios", root.transform, typeof(ScenarioManager)).GetComponent<ScenarioManager>();
         var defaults = Obj("DefaultScenarios", scenarios.transform, typeof(DefaultScenariosInventory), typeof(InventoryBase));
         var customs = Obj("CustomScenarios", scenarios.transform, typeof(CustomScenarioInventory), typeof(InventoryBase));
@@ -66,7 +78,8 @@ public static partial class Scenes
         root.Add<PersistantController>();
         var save = root.GetComponent<SaveGameController>();
         save.isAutoSave = true; save.numberOfAutoSavesAllowed = 3; save.latestSaveVersion = GameData.SaveVersion;
-        Wire(new[] { root }, GameData.All);
+        Finish(new[] { root }, "PersistantController", t => HubType(t) || MenuType(t));
+        Record(persistentTypes, new[] { root });
         return root;
     }
 
@@ -81,15 +94,94 @@ public static partial class Scenes
         var menu = Obj("MainMenuSceneController", null, typeof(MainMenuSceneController)).GetComponent<MainMenuSceneController>();
         menu.persistantControllerObj = PersistentControllerPrefab;
         menu.Set("cameraTransform", cam.transform);
-        Wire(new[] { volume, cam, cameras.gameObject, menu.gameObject }, GameData.All);
+        Finish(new[] { volume, cam, cameras.gameObject, menu.gameObject }, "MainMenuScene", t => persistentTypes.Contains(t));
     }
 
     // Scene 1: the loading screen.
     static void BuildLoading()
     {
         var loader = Obj("SceneLoader", null, typeof(SceneLoader));
-        Wire(new[] { loader }, GameData.All);
+        Finish(new[] { loader }, "LoadingScene", t => persistentTypes.Contains(t));
     }
+
+    // What every scene file ends with: its parts completed, list panels given their item prefab, references wired.
+    static void Finish(IList<GameObject> roots, string scene, Func<Type, bool> external)
+    {
+        Complete(roots, external);
+        // A list item shows texts, images, buttons and objects by index.
+        foreach (var item in roots.SelectMany(r => r.GetComponentsInChildren<InventoryItem>(true)))
+        {
+            var empty = new[] { "textItemsTMP", "textItems", "imagesItems", "buttons", "gameObjects" }.Where(n => item.Get(n) is not System.Collections.ICollection { Count: > 0 }).ToArray();
+            if (empty.Length > 0) item.Items(8, empty);
+        }
+        foreach (var inventory in roots.SelectMany(r => r.GetComponentsInChildren<InventoryBase>(true)))
+            if (inventory.specificInventoryObject == null || inventory.specificInventoryObject.GetComponent<InventoryItem>() == null) inventory.specificInventoryObject = GameData.InventoryItemPrefab;
+        // A message a component sends (an alert, a report) is a message asset of its own, named after the field.
+        Wire(roots, GameData.All, (t, name) => t == typeof(MessageObject) ? GameData.Message(char.ToUpperInvariant(name[0]) + name.Substring(1)) : null);
+        PrefabFields(roots);
+        PanelDefaults(roots);
+        Dump(scene, roots);
+    }
+
+    // Prefab references (GameObject fields) whose instances the code reads a component from: a prefab holding that component.
+    static readonly Dictionary<(Type, string), Type[]> Prefabs = new()
+    {
+        [(typeof(MenuControllerStatusTags), "objectTagPrefab")] = new[] { typeof(RectTransform), typeof(ObjectTag) },
+        [(typeof(MenuControllerStatusTags), "resourceTagPrefab")] = new[] { typeof(RectTransform), typeof(ResourceTag) },
+        [(typeof(MenuControllerStatusTags), "buildingStatusTagPrefab")] = new[] { typeof(RectTransform), typeof(BuildingStatusTag) },
+        [(typeof(MenuControllerTechTree), "techTreeSlotPrefab")] = new[] { typeof(RectTransform), typeof(TechTreeSlot) },
+        [(typeof(MenuControllerTutorialPrompt), "TutorialSelectionButtonPrefab")] = new[] { typeof(RectTransform), typeof(TutorialSelectionItem) },
+        [(typeof(MenuGenerator), "hudItemPrefab")] = new[] { typeof(RectTransform), typeof(HUDStatUIItem) },
+        [(typeof(ControllableUnitManager), "destroyedSubPrefab")] = new[] { typeof(DestroyedSubmarine) },
+        [(typeof(GameplayEventManager), "tentacleObj")] = new[] { typeof(Animator) },
+        [(typeof(ObjectPlacement), "tunnelPreviewLineRendererPrefab")] = new[] { typeof(LineRenderer) },
+        [(typeof(PowerlineBuilder), "powerSplinePrefab")] = new[] { typeof(TunnelSplineModule) },
+        [(typeof(TunnelBuilder), "tunnelSplinePrefab")] = new[] { typeof(TunnelSplineModule) },
+        [(typeof(SaveGameController), "previousSavePrefab")] = new[] { typeof(RectTransform), typeof(SavedGameButtonBehaviour) },
+    };
+    static void PrefabFields(IList<GameObject> roots)
+    {
+        foreach (var c in roots.SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true)))
+            foreach (var ((owner, field), types) in Prefabs)
+            {
+                if (!owner.IsInstanceOfType(c)) continue;
+                var f = owner.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (f?.FieldType != typeof(GameObject)) continue;
+                if (f.GetValue(c) is GameObject g && g != null && g.GetComponent(types.Last()) != null) continue;
+                if (!GameData.PrefabCache.TryGetValue((owner, field), out var prefab))
+                    GameData.PrefabCache[(owner, field)] = prefab = Engine.Asset(() => { var go = Obj(field, null, types); FinishPrefab(go); return go; });
+                f.SetValue(c, prefab);
+            }
+    }
+
+    // What a panel's lists hold in its scene file: icons and colours (by resource, category, message type…), localisation
+    // keys, and highlight/panel objects by index (tabs, categories, speeds). Lists the game fills at run time are left empty.
+    static readonly string[] RuntimeLists = { "generated", "active", "spawned", "instantiated", "queued", "pooled", "current" };
+    static void PanelDefaults(IList<GameObject> roots)
+    {
+        foreach (var c in roots.SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true)).Where(c => c.GetType().Assembly == typeof(GameController).Assembly))
+            for (var t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(HideInInspector))) continue;
+                    var ft = f.FieldType;
+                    var et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+                    if (et == null && ft == typeof(Sprite) && f.GetValue(c) as Sprite == null) f.SetValue(c, GameData.Sprite(f.Name));
+                    if (et == null || f.GetValue(c) is System.Collections.ICollection { Count: > 0 }) continue;
+                    var name = f.Name.ToLowerInvariant();
+                    Func<int, object> item = et == typeof(Sprite) ? i => GameData.Sprite(f.Name + i)
+                        : et == typeof(Color) ? i => Color.HSVToRGB(i / 24f, 0.6f, 0.9f)
+                        : et == typeof(string) && name.Contains("locali") ? i => "_" + f.Name + i
+                        : et == typeof(GameObject) && !RuntimeLists.Any(name.Contains) ? i => Obj(f.Name + i, c.transform)
+                        : null;
+                    if (item == null) continue;
+                    var value = Array.CreateInstance(et, 12);
+                    for (int i = 0; i < 12; i++) value.SetValue(item(i), i);
+                    f.SetValue(c, ft.IsArray ? value : Activator.CreateInstance(ft, value));
+                }
+    }
+
+    internal static void FinishPrefab(GameObject root) => Finish(new[] { root }, root.name, t => HubType(t) || MenuType(t) || persistentTypes.Contains(t));
 
     internal static GameObject GlobalVolume()
     {

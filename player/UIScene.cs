@@ -21,9 +21,54 @@ public static partial class Scenes
         var menu = Obj("MenuController", canvas.transform, typeof(MenuController)).GetComponent<MenuController>();
         foreach (var f in fields) f.SetValue(menu, made[f.Name]);
         menu.UICanvasesMainCamera = new[] { canvas.GetComponent<Canvas>() };
+        // Panels' element lists, as many as the panel shows.
+        menu.menuControllerWheelSelection.Items(10, "allDividers", "allTexts", "buildingConsoleSelectionItems", "buildingSelectionCategoryHighlights");
+        BuildTechTreeUI(menu.menuControllerTechTree);
+        // The crew lists' sort orders, in the order the code switches on them.
+        var crewSorts = new[] { "HealthHighToLow", "HealthLowToHigh", "LastName", "Employment", "AgeYoungest", "AgeOldest" };
+        menu.menuControllerClickableObject.Set("crewFilterLocalisation", crewSorts.Select(k => "_CrewFilter" + k).ToArray());
+        menu.menuControllerClickableObject.crewFilter.options = crewSorts.Select(k => new UnityEngine.UI.Dropdown.OptionData("_CrewFilter" + k)).ToList();
+        menu.menuControllerCrewManagement.crewFilter.options = new[] { "LastName", "HealthLowToHigh", "HealthHighToLow", "Oxygen", "Food", "Age", "Ailments", "Employment" }
+            .Select(k => new TMPro.TMP_Dropdown.OptionData("_CrewSort" + k)).ToList();
+        menu.menuControllerPause.Items(4, "buttonSelectedList", "buttonExplorationSelectedList"); // time speeds 0-3
+        menu.menuControllerTechTree.Items(Enum.GetNames(typeof(TechTreeCategory)).Length, "allCategoryHighlightImages");
         menu.UICanvasesIntroCamera = new Canvas[0];
-        Wire(roots, GameData.All);
-        Dump("UIScene", roots);
+        menu.menuGenerator.buildingSelectionPrefab = GameData.BuildingSelectionPrefab;
+        menu.menuGenerator.Items(9, "buildingSelectionMenuStartTransform");
+        Finish(roots, "UIScene", t => persistentTypes.Contains(t) || mainTypes.Contains(t) || HubType(t));
+        foreach (var n in new[] { menu.menuControllerGeneral, menu.menuControllerAlerts })
+            GameData.Pools(n.notificationPool, 4, ("Notification", GameData.NotificationPrefab), ("ThreatInformation", GameData.NotificationPrefab));
+        GameData.Pools(menu.menuControllerMissionRewards.notificationPool, 4, ("MissionReward", GameData.MissionRewardPrefab));
+        GameData.Pools(menu.menuControllerClickableObject.mccoObjectPooler, 4, ("ToggleButton", GameData.ToggleButtonPrefab));
+        // The HUD's stat items, each with its own id (floating numbers are requested by id).
+        var hud = menu.menuControllerHUD;
+        hud.allStatUIItem = typeof(MenuControllerHUD).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .Where(f => f.FieldType == typeof(HUDStatUIItem)).Select(f => (HUDStatUIItem)f.GetValue(hud)).Where(i => i != null).Distinct().ToList();
+        for (int i = 0; i < hud.allStatUIItem.Count; i++) hud.allStatUIItem[i].id = i + 1;
+        // What the editor generates and saves in the scene: the build menu's buttons, one per building.
+        menu.menuGenerator.ResetBuildingSelectionOrder();
+        menu.menuGenerator.GenerateBuildingSelectionList();
+    }
+
+    // The tech tree screen: a tier group per tier, each with 7 rows × 3 columns of slots; a header per category.
+    static void BuildTechTreeUI(MenuControllerTechTree tree)
+    {
+        tree.localisedHeaders = Enum.GetNames(typeof(TechTreeCategory)).Select(c => "_TechTreeCategory" + c).ToArray();
+        for (int tier = 0; tier < GameData.TierBiomeRequirements.Length; tier++)
+        {
+            var group = Obj("TierGroup" + tier, tree.transform, typeof(TierGroupInfo)).GetComponent<TierGroupInfo>();
+            group.tierNumber = tier; group.tierGroupLocalisationKey = "_TechTreeTier" + (tier + 1);
+            for (int i = 0; i < 21; i++)
+            {
+                var slot = Obj("TechTreeSlot" + i, group.transform, typeof(TechTreeSlot)).GetComponent<TechTreeSlot>();
+                slot.tierNumber = tier; slot.rowNumber = i % 7; slot.columnNumber = i / 7;
+                slot.Items(11, "lines", "allLineImages");
+                slot.stateColor = new List<Color> { Color.clear, Color.grey, Color.white, Color.green };
+                group.slotPositions.Add(slot);
+            }
+            tree.tierGroupInfos.Add(group);
+        }
+        tree.Set("allTierGroupInfos", tree.tierGroupInfos.ToList());
     }
 
     static void BuildModEditor()
@@ -36,7 +81,6 @@ public static partial class Scenes
         var inv = Obj("ModSceneInventory", root.transform, typeof(ModSceneInventory), typeof(InventoryBase));
         inv.GetComponent<InventoryBase>().specificInventoryObject = GameData.ModInventoryItemPrefab;
         Obj("Main Camera", root.transform, typeof(Camera)).tag = "MainCamera";
-        Wire(new[] { root }, GameData.All);
-        Dump("ModEditor", new[] { root });
+        Finish(new[] { root }, "ModEditorScene", t => persistentTypes.Contains(t));
     }
 }

@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using static Kit;
+
+// The prefabs the prefab manager lists: a few buildings with their modules, resources, points of interest and units.
+public static partial class GameData
+{
+    public static PrefabManagerScriptableObject Prefabs;
+
+    static Mesh Square(float size, float height = 0)
+    {
+        var m = new Mesh { name = "Square" + size };
+        float h = size / 2;
+        m.vertices = new[] { new Vector3(-h, 0, -h), new Vector3(h, 0, -h), new Vector3(h, height, h), new Vector3(-h, height, h) };
+        m.triangles = new[] { 0, 2, 1, 0, 3, 2 };
+        m.RecalculateBounds();
+        return m;
+    }
+
+    static MeshRenderer Renderer(Transform parent, string name)
+    {
+        var go = Obj(name, parent, typeof(MeshFilter), typeof(MeshRenderer));
+        var r = go.GetComponent<MeshRenderer>();
+        r.sharedMaterials = new[] { new Material(Shader.Find("HDRP/Lit")) { name = name } };
+        return r;
+    }
+
+    /// <summary>A building prefab: BuildingModule with its footprint, volume, exterior and the given modules on the root.</summary>
+    static BuildingPrefab Building(BuildingTypesEnum type, BuildingCategoryEnum category, float size, Action<BuildingModule> fill, params Type[] modules)
+    {
+        var go = Engine.Asset(() => BuildingObject(type, category, size, fill, modules));
+        return new BuildingPrefab { gameObject = go, buildingModule = go.GetComponent<BuildingModule>(), buildingSelectionSprite = Sprite(type + "Icon") };
+    }
+    static GameObject BuildingObject(BuildingTypesEnum type, BuildingCategoryEnum category, float size, Action<BuildingModule> fill, Type[] modules)
+    {
+        var go = Obj(type.ToString());
+        var module = go.AddComponent<BuildingModule>();
+        module.buildingType = type; module.buildingCategory = category; module.objectName = "_Building" + type;
+        module.savableEntity = go.AddComponent<SavableEntity>();
+        foreach (var t in modules) go.AddComponent(t);
+        var footprint = Obj("Footprint", go.transform, typeof(MeshCollider), typeof(MeshFilter), typeof(MeshRenderer));
+        footprint.GetComponent<MeshCollider>().sharedMesh = Square(size);
+        module.buildingFootprintCollider = footprint.GetComponent<MeshCollider>();
+        module.buildingFootprintMeshRenderer = footprint.GetComponent<MeshRenderer>();
+        var volume = Obj("Volume", go.transform, typeof(BoxCollider));
+        volume.GetComponent<BoxCollider>().size = new Vector3(size, 10, size);
+        module.buildingVolumeCollider = volume.GetComponent<BoxCollider>();
+        var assets = Obj("BuildingAssets", go.transform, typeof(ChildBuildingPrefab));
+        module.buildingAssets = assets;
+        module.childBuildingPrefab = assets.GetComponent<ChildBuildingPrefab>();
+        module.childBuildingPrefab.exteriorMeshes = new Renderer[] { Renderer(assets.transform, "Exterior") };
+        module.childBuildingPrefab.buildingLODs = new List<GameObject>();
+        var nav = Obj("NavMesh", assets.transform, typeof(MeshFilter));
+        nav.GetComponent<MeshFilter>().sharedMesh = Square(size * 0.6f);
+        module.childBuildingPrefab.navMeshFilter = nav.GetComponent<MeshFilter>();
+        fill?.Invoke(module);
+        Scenes.FinishPrefab(go);
+        return go;
+    }
+
+    static void BuildPrefabs()
+    {
+        var hubLight = Asset<LightSettingsSC>("HubLightSettings", l => l.lightSettings = new LightSettings { placeableRange = 96, innerAngle = 60, outerAngle = 90, maxIntensity = 1000, distance = 120 });
+        var smallLight = Asset<LightSettingsSC>("IncandescentLightSettings", l => l.lightSettings = new LightSettings { placeableRange = 48, innerAngle = 50, outerAngle = 80, maxIntensity = 600, distance = 80 });
+        void Light(BuildingModule b, LightSettingsSC settings) { var l = b.GetComponent<LightModule>(); l.lightSettingsSC = l.LimitedRangeLightSettingsSC = settings; }
+        var buildings = new List<BuildingPrefab>
+        {
+            Building(BuildingTypesEnum.CentralHub, BuildingCategoryEnum.Infrastructure, 32, b => { b.buildingRequiresConstruction = false; b.playerCanDestroyInMenu = false; Light(b, hubLight); },
+                typeof(HabitationModule), typeof(StockpileModule), typeof(LightModule)),
+            Building(BuildingTypesEnum.DestroyedCentralHub, BuildingCategoryEnum.Research, 32, b =>
+            {
+                b.buildingRequiresConstruction = false; b.playerCanDestroyInMenu = false;
+                b.childBuildingPrefab.exteriorMeshes = new[] { "Repaired", "Glass", "Destroyed", "GlassBroken" }.Select(n => (Renderer)Renderer(b.buildingAssets.transform, n)).ToArray();
+                var poi = b.GetComponent<PointOfInterest>(); poi.pointOfInterestType = PointOfInterestTypes.DestroyedCentralHub; poi.objectName = "_POIDestroyedCentralHub";
+                var target = b.GetComponent<ExpeditionObject>(); target.expeditionDestinationObjectType = ExpeditionDestinationObjectType.PointOfInterest; target.destinationPointOfInterest = poi;
+            }, typeof(DestroyedLabModule), typeof(PointOfInterest), typeof(ExpeditionObject)),
+            Building(BuildingTypesEnum.LivingQuarters, BuildingCategoryEnum.Population, 16, null, typeof(HabitationModule)),
+            Building(BuildingTypesEnum.ConnectingTunnel, BuildingCategoryEnum.Infrastructure, 8, null, typeof(TunnelModule)),
+            Building(BuildingTypesEnum.PowerLine, BuildingCategoryEnum.Power, 4, null, typeof(PowerLineModule)),
+            Building(BuildingTypesEnum.IncandescentLight, BuildingCategoryEnum.Infrastructure, 8, b => Light(b, smallLight), typeof(LightModule)),
+            Building(BuildingTypesEnum.FuelBurningGenerator, BuildingCategoryEnum.Power, 16, null, typeof(PowerGeneratorModule)),
+            Building(BuildingTypesEnum.OxygenGenerator, BuildingCategoryEnum.LifeSupport, 16, null, typeof(OxygenGeneratorModule)),
+            Building(BuildingTypesEnum.LowQualityFarm, BuildingCategoryEnum.Agriculture, 16, null, typeof(ProductionModule)),
+            Building(BuildingTypesEnum.BasicResearchLab, BuildingCategoryEnum.Research, 16, null, typeof(ResearchModule)),
+            Building(BuildingTypesEnum.FoodStockpile, BuildingCategoryEnum.Resources, 16, null, typeof(StockpileModule)),
+        };
+        Prefabs = Asset<PrefabManagerScriptableObject>("Prefab Manager", p =>
+        {
+            p.masterAudioMixerGroup = MixerGroup;
+            p.buildings = buildings;
+            p.resourcePrefabs = ResourcePrefabs;
+            p.pointOfInterestPrefabs = PointsOfInterest.Select(g => new PointOfInterestPrefab { gameObject = g, pointOfInterestScript = g.GetComponent<PointOfInterest>(), localizationKey = "_POI" + g.name, pointOfInterestSprite = Sprite(g.name + "Sprite") }).ToList();
+            p.allPrefabs = buildings.Select(b => b.gameObject).Concat(ResourcePrefabs.Select(r => r.gameObject)).Concat(PointsOfInterest).Append(TumorPrefab).Append(HabitatPrefab).ToList();
+        });
+        // Save ids: each prefab's index in allPrefabs; instances made from it get their own unique id on Awake.
+        foreach (var go in Prefabs.allPrefabs)
+        {
+            var entity = go.GetComponent<SavableEntity>();
+            if (entity == null) continue;
+            entity.PrefabManagerScriptableObject = Prefabs;
+            entity.GeneratePrefabID(); entity.SetSavabletype(); entity.isInstantiated = true;
+        }
+    }
+}
