@@ -80,11 +80,11 @@ public static partial class GameData
         var go = new GameObject(name, typeof(RectTransform));
         var item = go.AddComponent<T>();
         GameObject Part(string n) { var c = new GameObject(n, typeof(RectTransform)); c.transform.SetParent(go.transform, false); return c; }
-        item.textItemsTMP = Enumerable.Range(0, 8).Select(i => Part("TMP" + i).AddComponent<TMPro.TextMeshProUGUI>()).ToList();
-        item.textItems = Enumerable.Range(0, 8).Select(i => Part("Text" + i).AddComponent<UnityEngine.UI.Text>()).ToList();
-        item.imagesItems = Enumerable.Range(0, 8).Select(i => Part("Image" + i).AddComponent<UnityEngine.UI.Image>()).ToList();
-        item.buttons = Enumerable.Range(0, 4).Select(i => Part("Button" + i).AddComponent<UnityEngine.UI.Button>()).ToList();
-        item.gameObjects = Enumerable.Range(0, 8).Select(i => Part("Object" + i)).ToList();
+        item.textItemsTMP = Enumerable.Range(0, 4).Select(i => Part("TMP" + i).AddComponent<TMPro.TextMeshProUGUI>()).ToList();
+        item.textItems = Enumerable.Range(0, 4).Select(i => Part("Text" + i).AddComponent<UnityEngine.UI.Text>()).ToList();
+        item.imagesItems = Enumerable.Range(0, 4).Select(i => Part("Image" + i).AddComponent<UnityEngine.UI.Image>()).ToList();
+        item.buttons = Enumerable.Range(0, 2).Select(i => Part("Button" + i).AddComponent<UnityEngine.UI.Button>()).ToList();
+        item.gameObjects = Enumerable.Range(0, 4).Select(i => Part("Object" + i)).ToList();
         return go;
     }
 

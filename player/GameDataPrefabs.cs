@@ -65,6 +65,12 @@ public static partial class GameData
         var hubLight = Asset<LightSettingsSC>("HubLightSettings", l => l.lightSettings = new LightSettings { placeableRange = 96, innerAngle = 60, outerAngle = 90, maxIntensity = 1000, distance = 120 });
         var smallLight = Asset<LightSettingsSC>("IncandescentLightSettings", l => l.lightSettings = new LightSettings { placeableRange = 48, innerAngle = 50, outerAngle = 80, maxIntensity = 600, distance = 80 });
         void Light(BuildingModule b, LightSettingsSC settings) { var l = b.GetComponent<LightModule>(); l.lightSettingsSC = l.LimitedRangeLightSettingsSC = settings; }
+        // Crew slots: beds (residential) or jobs (workplace, for the given specialism).
+        void Roles(BuildingModule b, RoleType type, int n, CrewSpecialistType specialist = CrewSpecialistType.Any)
+        {
+            for (int i = 0; i < n; i++) b.buildingRoles.Add(new BuildingRole { roleType = type, specialistTypeRequired = specialist, buildingModule = b });
+            if (type == RoleType.Workplace) { b.requiresCrew = true; b.buildingRequiredSpecialistType = specialist; }
+        }
         var buildings = new List<BuildingPrefab>
         {
             Building(BuildingTypesEnum.CentralHub, BuildingCategoryEnum.Infrastructure, 32, b => { b.buildingRequiresConstruction = false; b.playerCanDestroyInMenu = false; Light(b, hubLight); },
@@ -76,14 +82,14 @@ public static partial class GameData
                 var poi = b.GetComponent<PointOfInterest>(); poi.pointOfInterestType = PointOfInterestTypes.DestroyedCentralHub; poi.objectName = "_POIDestroyedCentralHub";
                 var target = b.GetComponent<ExpeditionObject>(); target.expeditionDestinationObjectType = ExpeditionDestinationObjectType.PointOfInterest; target.destinationPointOfInterest = poi;
             }, typeof(DestroyedLabModule), typeof(PointOfInterest), typeof(ExpeditionObject)),
-            Building(BuildingTypesEnum.LivingQuarters, BuildingCategoryEnum.Population, 16, null, typeof(HabitationModule)),
+            Building(BuildingTypesEnum.LivingQuarters, BuildingCategoryEnum.Population, 16, b => Roles(b, RoleType.Residential, 8), typeof(HabitationModule)),
             Building(BuildingTypesEnum.ConnectingTunnel, BuildingCategoryEnum.Infrastructure, 8, null, typeof(TunnelModule)),
             Building(BuildingTypesEnum.PowerLine, BuildingCategoryEnum.Power, 4, null, typeof(PowerLineModule)),
             Building(BuildingTypesEnum.IncandescentLight, BuildingCategoryEnum.Infrastructure, 8, b => Light(b, smallLight), typeof(LightModule)),
-            Building(BuildingTypesEnum.FuelBurningGenerator, BuildingCategoryEnum.Power, 16, null, typeof(PowerGeneratorModule)),
-            Building(BuildingTypesEnum.OxygenGenerator, BuildingCategoryEnum.LifeSupport, 16, null, typeof(OxygenGeneratorModule)),
-            Building(BuildingTypesEnum.LowQualityFarm, BuildingCategoryEnum.Agriculture, 16, null, typeof(ProductionModule)),
-            Building(BuildingTypesEnum.BasicResearchLab, BuildingCategoryEnum.Research, 16, null, typeof(ResearchModule)),
+            Building(BuildingTypesEnum.FuelBurningGenerator, BuildingCategoryEnum.Power, 16, b => Roles(b, RoleType.Workplace, 2, CrewSpecialistType.Generalist), typeof(PowerGeneratorModule)),
+            Building(BuildingTypesEnum.OxygenGenerator, BuildingCategoryEnum.LifeSupport, 16, b => Roles(b, RoleType.Workplace, 2, CrewSpecialistType.Generalist), typeof(OxygenGeneratorModule)),
+            Building(BuildingTypesEnum.LowQualityFarm, BuildingCategoryEnum.Agriculture, 16, b => Roles(b, RoleType.Workplace, 3, CrewSpecialistType.Generalist), typeof(ProductionModule)),
+            Building(BuildingTypesEnum.BasicResearchLab, BuildingCategoryEnum.Research, 16, b => Roles(b, RoleType.Workplace, 2, CrewSpecialistType.Scientist), typeof(ResearchModule)),
             Building(BuildingTypesEnum.FoodStockpile, BuildingCategoryEnum.Resources, 16, null, typeof(StockpileModule)),
         };
         Prefabs = Asset<PrefabManagerScriptableObject>("Prefab Manager", p =>

@@ -37,7 +37,10 @@ public static partial class Scenes
         var move = rig.GetComponent<CameraMovmentTemp>();
         move.minWorldXRestriction = move.minWorldZRestriction = 256; move.maxWorldXRestriction = move.maxWorldZRestriction = 3840;
 
-        Root("AstarPath", typeof(AstarPath));
+        // A* over the whole map: one node per 8 m grid square (the grid textures' pixels).
+        var astar = Root("AstarPath", typeof(AstarPath)).GetComponent<AstarPath>();
+        astar.data.gridGraph.width = astar.data.gridGraph.depth = 512;
+        astar.data.gridGraph.nodeSize = 8; astar.data.gridGraph.center = new Vector3(2048, 0, 2048);
         Root("NavMeshSurface", typeof(NavMeshSurface));
         var terrain = BuildTerrain(); roots.Add(terrain);
 
@@ -57,6 +60,7 @@ public static partial class Scenes
         Finish(roots, "MainScene", t => persistentTypes.Contains(t) || MenuType(t) || typeof(SceneReferenceController).GetFields().Any(f => copiedAtRuntime.Contains(f.Name) && f.FieldType == t));
         SetupManagers(roots);
         WireCameras(roots, cam, intro);
+        Sounds(roots);
         GameData.Pools(roots.Select(r => r.GetComponentInChildren<LensController>(true)).First(c => c != null).lensObjectPooler, 8, ("TCMarker", GameData.TunnelConnectionMarkerPrefab));
         GameData.Pools(roots.Select(r => r.GetComponentInChildren<PathController>(true)).First(c => c != null).tunnelObjectPooler, 4, GameData.TunnelSegments.Zip(GameData.TunnelSegmentPrefabs).ToArray());
         Record(mainTypes, roots);
@@ -147,6 +151,9 @@ public static partial class Scenes
             wheel.allWheelCategories.Add(w);
         }
         Find<TechTreeController>().tierBiomeRequirements = GameData.TierBiomeRequirements;
+        var upgrades = Find<UpgradeController>();
+        upgrades.ResetModuleUpgrades(); // the editor's "Reset Module Upgrades": one entry per building type, saved with the scene
+        foreach (var u in upgrades.allModuleUpgrades) Serialized(u);
         var triggers = Find<EventTriggerManager>();
         triggers.firstObjectiveEventStrandNormal = GameData.FirstStrandNormal; triggers.firstObjectiveEventStrandTutorial = GameData.FirstStrandTutorial;
         triggers.anomalyEventStrand = GameData.AnomalyStrand; triggers.unlockUVModeStrand = GameData.UVModeStrand;
@@ -159,7 +166,7 @@ public static partial class Scenes
         var culling = Find<TerrainCameraCulling>();
         culling.pixelErrors = new[] { 5, 10, 20, 40 }; culling.highestPixelError = 40; culling.cutoffPixelError = 5; culling.Set("lowestQualityDistance", 512);
         var placement = Find<ObjectPlacement>().Items(4, "buildingGridMovementAudio");
-        Find<GameAudioController>().Items(3, "attackImpactSounds", "buildingSelectionAudioSources");
+        Find<GameAudioController>().Items(3, "attackImpactSounds", "buildingSelectionAudioSources", "musicAudioSources", "mediumTensionAudioSources", "highTensionAudioSources", "threatVocalSound");
         placement.spawnablePointsOfInterest = GameData.PointsOfInterest.ToList();
         placement.resourceSpawnMinimumDistanceFromCentralHub = 100;
         Find<AreaLightManager>().resourceLayer = 1 << GameData.ResourceLayer;

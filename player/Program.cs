@@ -89,7 +89,7 @@ public static class Program
 
     public static Type FindType(string name) => AppDomain.CurrentDomain.GetAssemblies()
         .Where(a => a.GetName().Name is "Assembly-CSharp" or "UnityStandIns")
-        .Select(a => a.GetType(name) ?? a.GetTypes().FirstOrDefault(t => t.FullName == name || t.FullName?.Replace('+', '.') == name))
+        .Select(a => a.GetType(name) ?? a.GetTypes().FirstOrDefault(t => t.FullName?.Replace('+', '.') == name || t.Name == name && t.IsPublic))
         .FirstOrDefault(t => t != null);
 
     static object Convert(string text, Type type)

@@ -48,17 +48,14 @@ public static partial class Scenes
         var root = Obj("PersistantController");
         root.tag = "MainController";
         // Awake order is component order: the save list is read by PersistantController.Awake.
-        root.Add<DeveloperMode>(); root.Add<VersionController>(); root.Add<LuaController>();
-        root.Add<SaveGameController>(); root.Add<TimeController>(); root.Add<SceneController>();
-        root.Add<ModLoader>(); root.Add<PersistentInputSystem>(); root.Add<RebindController>();
-        root.Add<DeveloperConsoleBehaviour>(); root.Add<UserReportingScript>();
+        foreach (var t in new[] { typeof(DeveloperMode), typeof(VersionController), typeof(LuaController), typeof(SaveGameController), typeof(TimeController), typeof(SceneController),
+                 typeof(ModLoader), typeof(PersistentInputSystem), typeof(RebindController), typeof(DeveloperConsoleBehaviour), typeof(UserReportingScript) })
+            root.AddComponent(t);
         var audio = Obj("Audio", root.transform, typeof(PersistentAudioController)).GetComponent<PersistentAudioController>();
         Obj("EventSystem", root.transform, typeof(EventSystem), typeof(InputSystemUIInputModule), typeof(EventSystemPersistentController));
         var menu = Obj("SharedMenu", root.transform, typeof(MenuControllerGameStart)).GetComponent<MenuControllerGameStart>();
-        menu.menuButtons = menu.Children("MenuButton", 6);
-        menu.secondLevelMenuObjects = menu.Children("SecondaryMenu", 5).ToList();
-        menu.tertiaryMenuButtons = menu.Children("TertiaryButton", 4);
-        var settings = Obj("Settings", root.transform, typeof(SettingsManager), typeof(SettingsSaveController)).GetComponent<SettingsManager>().Items(5);
+        menu.Items(6, "menuButtons").Items(5, "secondLevelMenuObjects").Items(4, "tertiaryMenuButtons"); // SetGameUI/OpenSecondaryMenu indexes
+        var settings = Obj("Settings", root.transform, typeof(SettingsManager), typeof(SettingsSaveController)).GetComponent<SettingsManager>().ItemsOf(5, typeof(SharedButtonBehaviour)); // each setting's option buttons
         // The defaults the inspector shows: the class's own initial values (its copy constructor run on itself).
         var config = (SettingsManager.SettingsConfig)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(SettingsManager.SettingsConfig));
         typeof(SettingsManager.SettingsConfig).GetConstructor(new[] { typeof(SettingsManager.SettingsConfig) }).Invoke(config, new object[] { config });
@@ -75,11 +72,14 @@ public static partial class Scenes
         scenarios.defaultIntroductionObjectivesScenarioSettings = GameData.TutorialScenario;
         scenarios.devCreatedScenarios = GameData.Scenarios.ToList();
         scenarios.scenarioButtonPrefab = GameData.ScenarioButtonPrefab;
-        root.Add<PersistantController>();
+        root.AddComponent<PersistantController>();
         var save = root.GetComponent<SaveGameController>();
         save.isAutoSave = true; save.numberOfAutoSavesAllowed = 3; save.latestSaveVersion = GameData.SaveVersion;
+        // The persistent controller's parts: what sits on it and what it references (other scenes can't hold these).
+        persistentTypes.Clear();
+        persistentTypes.UnionWith(root.GetComponents<MonoBehaviour>().Select(c => c.GetType()).Concat(typeof(PersistantController).GetFields().Select(f => f.FieldType))
+            .Where(t => typeof(MonoBehaviour).IsAssignableFrom(t)));
         Finish(new[] { root }, "PersistantController", t => HubType(t) || MenuType(t));
-        Record(persistentTypes, new[] { root });
         return root;
     }
 
@@ -101,7 +101,7 @@ public static partial class Scenes
     static void BuildLoading()
     {
         var loader = Obj("SceneLoader", null, typeof(SceneLoader));
-        Finish(new[] { loader }, "LoadingScene", t => persistentTypes.Contains(t));
+        Finish(new[] { loader, GlobalVolume() }, "LoadingScene", t => persistentTypes.Contains(t));
     }
 
     // What every scene file ends with: its parts completed, list panels given their item prefab, references wired.
@@ -112,7 +112,7 @@ public static partial class Scenes
         foreach (var item in roots.SelectMany(r => r.GetComponentsInChildren<InventoryItem>(true)))
         {
             var empty = new[] { "textItemsTMP", "textItems", "imagesItems", "buttons", "gameObjects" }.Where(n => item.Get(n) is not System.Collections.ICollection { Count: > 0 }).ToArray();
-            if (empty.Length > 0) item.Items(8, empty);
+            if (empty.Length > 0) item.Items(4, empty);
         }
         foreach (var inventory in roots.SelectMany(r => r.GetComponentsInChildren<InventoryBase>(true)))
             if (inventory.specificInventoryObject == null || inventory.specificInventoryObject.GetComponent<InventoryItem>() == null) inventory.specificInventoryObject = GameData.InventoryItemPrefab;
@@ -120,7 +120,7 @@ public static partial class Scenes
         Wire(roots, GameData.All, (t, name) => t == typeof(MessageObject) ? GameData.Message(char.ToUpperInvariant(name[0]) + name.Substring(1)) : null);
         PrefabFields(roots);
         PanelDefaults(roots);
-        Dump(scene, roots);
+        Sounds(roots);
     }
 
     // Prefab references (GameObject fields) whose instances the code reads a component from: a prefab holding that component.
@@ -165,7 +165,7 @@ public static partial class Scenes
                 {
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(HideInInspector))) continue;
                     var ft = f.FieldType;
-                    var et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+                    var et = ElementType(ft);
                     if (et == null && ft == typeof(Sprite) && f.GetValue(c) as Sprite == null) f.SetValue(c, GameData.Sprite(f.Name));
                     if (et == null || f.GetValue(c) is System.Collections.ICollection { Count: > 0 }) continue;
                     var name = f.Name.ToLowerInvariant();
@@ -175,10 +175,22 @@ public static partial class Scenes
                         : et == typeof(GameObject) && !RuntimeLists.Any(name.Contains) ? i => Obj(f.Name + i, c.transform)
                         : null;
                     if (item == null) continue;
-                    var value = Array.CreateInstance(et, 12);
-                    for (int i = 0; i < 12; i++) value.SetValue(item(i), i);
+                    int n = et == typeof(GameObject) ? 8 : 24;
+                    var value = Array.CreateInstance(et, n);
+                    for (int i = 0; i < n; i++) value.SetValue(item(i), i);
                     f.SetValue(c, ft.IsArray ? value : Activator.CreateInstance(ft, value));
                 }
+    }
+
+    // Every audio source plays a (silent) clip: music and ambience a long one, effects a short one.
+    internal static void Sounds(IEnumerable<GameObject> roots)
+    {
+        foreach (var source in roots.SelectMany(r => r.GetComponentsInChildren<AudioSource>(true)).Where(s => s.clip == null))
+        {
+            var n = source.name.ToLowerInvariant();
+            float seconds = new[] { "music", "track", "tension", "ambien", "bg" }.Any(n.Contains) ? 180 : 2;
+            source.clip = AudioClip.Create(source.name, (int)(seconds * 44100), 2, 44100, false);
+        }
     }
 
     internal static void FinishPrefab(GameObject root) => Finish(new[] { root }, root.name, t => HubType(t) || MenuType(t) || persistentTypes.Contains(t));

@@ -31,6 +31,7 @@ public static partial class Scenes
         menu.menuControllerCrewManagement.crewFilter.options = new[] { "LastName", "HealthLowToHigh", "HealthHighToLow", "Oxygen", "Food", "Age", "Ailments", "Employment" }
             .Select(k => new TMPro.TMP_Dropdown.OptionData("_CrewSort" + k)).ToList();
         menu.menuControllerPause.Items(4, "buttonSelectedList", "buttonExplorationSelectedList"); // time speeds 0-3
+        menu.menuControllerResources.Items(Enum.GetNames(typeof(ResourceType)).Length, "resourceHUDStatItem"); // one per resource type
         menu.menuControllerTechTree.Items(Enum.GetNames(typeof(TechTreeCategory)).Length, "allCategoryHighlightImages");
         menu.UICanvasesIntroCamera = new Canvas[0];
         menu.menuGenerator.buildingSelectionPrefab = GameData.BuildingSelectionPrefab;
@@ -78,9 +79,10 @@ public static partial class Scenes
         Obj("AssetModController", root.transform, typeof(AssetModController), typeof(TextAssetGenerator), typeof(MeshCombiner));
         Obj("ObjectModViewer", root.transform, typeof(ObjectModViewer), typeof(ModelLoader));
         Obj("ModEditorMenuController", root.transform, typeof(ModEditorMenuController));
+        Obj("PrefabManager", root.transform, typeof(PrefabManager));
         var inv = Obj("ModSceneInventory", root.transform, typeof(ModSceneInventory), typeof(InventoryBase));
         inv.GetComponent<InventoryBase>().specificInventoryObject = GameData.ModInventoryItemPrefab;
         Obj("Main Camera", root.transform, typeof(Camera)).tag = "MainCamera";
-        Finish(new[] { root }, "ModEditorScene", t => persistentTypes.Contains(t));
+        Finish(new[] { root, GlobalVolume() }, "ModEditorScene", t => persistentTypes.Contains(t) || HubType(t) || MenuType(t));
     }
 }

@@ -20,6 +20,6 @@ public static class Play
 
     public static T Print<T>(string path) => (T)Program.Print(path);
 
-    /// <summary>From the main menu into a new game, run until the game loop is ready.</summary>
-    public static void NewGame() => Type("wait 3", "call PersistantController.NewGame", "wait 10");
+    /// <summary>From the main menu into a new game, run until the game loop is ready, and skip the intro.</summary>
+    public static void NewGame() => Type("wait 3", "call PersistantController.NewGame", "wait 10", "key Space", "wait 1");
 }

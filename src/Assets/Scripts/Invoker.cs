@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-/// <summary>Runs an action after a delay of game time, through a hidden runner that outlives scene loads.</summary>
+/// <summary>Runs an action after a delay of real time (it runs while the game is paused, as the loading screen needs), through a hidden runner that outlives scene loads.</summary>
 public static class Invoker
 {
     private class Runner : MonoBehaviour { }
@@ -23,7 +23,7 @@ public static class Invoker
 
     private static IEnumerator Run(Action action, float delay)
     {
-        yield return new WaitForSeconds(delay);
+        yield return new WaitForSecondsRealtime(delay);
         // A method of a destroyed component is not called, as Unity's own Invoke would not call it.
         if (action.Target is UnityEngine.Object target && target == null) yield break;
         action();

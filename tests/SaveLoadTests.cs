@@ -1,0 +1,105 @@
+using System.IO;
+using System.Linq;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class SaveLoadTests
+{
+    static SaveGameController Saves => SceneReferenceController.SR?.persistantController.saveGameController
+        ?? UnityEngine.Object.FindObjectOfType<SaveGameController>();
+    static float Steel => SceneReferenceController.SR.resourceController.allResources[15];
+
+    [Fact]
+    public void SavedGamesAreListedWithTheirNamesPlayTimeAndVersion()
+    {
+        Play.Start();
+        Play.NewGame();
+        Play.Type("call SaveGameController.OnClickConfirmNewSaveFile First", "wait 1", "call SaveGameController.OnClickConfirmNewSaveFile Second", "call SaveGameController.InitialiseSaveLoadMenu 0",
+            "call SaveGameController.OnClickDisplayPreviousSaves True");
+        Assert.Equal(new[] { "First.gd", "Second.gd" }, Saves.saveFileInfo.Select(f => f.Name).OrderBy(n => n));
+        Play.Type("call SavedGameButtonBehaviour.OnClickSaveGameButton");
+        var shown = Play.Print<string>("SaveGameController.saveFileDisplayName.text");
+        Assert.Contains(shown, new[] { "First.gd", "Second.gd" });
+        Assert.Matches(@"^\d\d:\d\d:\d\d$", Play.Print<string>("SaveGameController.saveFileDisplayTimePlayed.text"));
+        Assert.Equal(Saves.latestSaveVersion.ToString(), Play.Print<string>("SaveGameController.saveFileDisplaySaveVersion.text"));
+    }
+
+    [Fact]
+    public void QuickSaveAndTheAutoSaveOnItsTimerWriteSaves()
+    {
+        var folder = Play.Start();
+        Saves.autoSaveTimer = 5;
+        Play.NewGame();
+        Play.Type("call SaveGameController.QuickSaveAction", "wait 1");
+        Assert.Single(Directory.GetFiles(Path.Combine(folder, "Saves"), "QUICKSAVE*.gd"));
+        Play.Type("wait 6");
+        Assert.NotEmpty(Directory.GetFiles(Path.Combine(folder, "AutoSave"), "AUTOSAVE*.gd"));
+    }
+
+    [Fact]
+    public void LoadingASaveRestoresItsResourcesBuildingsAndCrew()
+    {
+        var folder = Play.Start();
+        Play.NewGame();
+        float steel = Steel;
+        int crew = Play.Print<int>("CrewManager.allCrew.Count");
+        int buildings = Play.Print<int>("BuildingManager.buildingModules.Count");
+        Play.Type("call SaveGameController.OnClickConfirmNewSaveFile Colony", "wait 1",
+            "call ResourceController.ConsoleAddResourceToStockpile 50 15", "wait 1");
+        Assert.NotEqual(steel, Steel);
+        Play.Type("call SaveGameController.LoadGame " + Path.Combine(folder, "Saves", "Colony.gd"), "wait 10");
+        Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
+        Assert.True(Play.Print<bool>("GameController.loadedFromSaveFile"));
+        Assert.Equal(steel, Steel);
+        Assert.Equal(crew, Play.Print<int>("CrewManager.allCrew.Count"));
+        Assert.Equal(buildings, Play.Print<int>("BuildingManager.buildingModules.Count"));
+    }
+
+    [Fact]
+    public void ContinueLoadsTheNewestSave()
+    {
+        Play.Start();
+        Play.NewGame();
+        Play.Type("call SaveGameController.OnClickConfirmNewSaveFile Older", "wait 2",
+            "call ResourceController.ConsoleAddResourceToStockpile 50 15", "call SaveGameController.OnClickConfirmNewSaveFile Newer", "wait 1");
+        float steel = Steel;
+        Play.Type("call PersistantController.ReturnToMainMenu", "wait 3", "call PersistantController.Continue", "wait 10");
+        Assert.True(Play.Print<bool>("GameController.loadedFromSaveFile"));
+        Assert.Equal(steel, Steel);
+    }
+
+    [Fact]
+    public void ADeletedSaveIsNoLongerListed()
+    {
+        var folder = Play.Start();
+        Play.NewGame();
+        Play.Type("call SaveGameController.OnClickConfirmNewSaveFile Doomed", "wait 1", "call SaveGameController.OnClickDisplayPreviousSaves True");
+        Assert.Contains(Saves.saveFileInfo, f => f.Name == "Doomed.gd");
+        Play.Type("call SaveGameController.DeleteSaveConfirmation " + Path.Combine(folder, "Saves", "Doomed.gd"));
+        Assert.DoesNotContain(Saves.saveFileInfo, f => f.Name == "Doomed.gd");
+        Assert.False(File.Exists(Path.Combine(folder, "Saves", "Doomed.gd")));
+    }
+
+    [Fact]
+    public void ASaveOfAnOlderVersionIsRefusedWithTheGamesMessage()
+    {
+        var folder = Play.Start();
+        Play.NewGame();
+        Play.Type("call SaveGameController.OnClickConfirmNewSaveFile Old", "wait 1");
+        Saves.latestSaveVersion++;
+        Play.Type("call SaveGameController.LoadGame " + Path.Combine(folder, "Saves", "Old.gd"), "wait 3");
+        Assert.Equal(Assets.SimpleLocalization.LocalizationManager.Localize("_SLOutdatedSaveFileText"), Play.Print<string>("GlobalConfirmationPanel.headerText.text"));
+        Assert.False(Play.Print<bool>("GameController.loadedFromSaveFile"));
+    }
+
+    [Fact]
+    public void AFinishedGameWritesItsMarkAndTheMenuShowsTheFinishedBackground()
+    {
+        var folder = Play.Start();
+        Play.NewGame();
+        Play.Type("call SaveGameController.CreateEndGameFile", "call PersistantController.ReturnToMainMenu", "wait 3");
+        Assert.True(File.Exists(Path.Combine(folder, "AutoSave", "GameFinished.gg")));
+        Assert.True(Play.Print<bool>("MainMenuSceneController.finishedBackground.activeSelf"));
+        Assert.False(Play.Print<bool>("MainMenuSceneController.normalBackground.activeSelf"));
+    }
+}
