@@ -35,6 +35,8 @@ public static partial class GameData
     public static void Build()
     {
         All.Clear(); PrefabCache.Clear();
+        InventoryItemPrefab = Engine.Asset(() => UIItem<InventoryItem>("InventoryItem"));
+        ModInventoryItemPrefab = Engine.Asset(() => UIItem<ModSceneInventoryItem>("ModSceneInventoryItem"));
         Style = Asset<UIStyle>("UIStyle", s => s.Set("Colours", Enumerable.Range(0, Enum.GetNames(typeof(UIColours)).Length).Select(i => Color.HSVToRGB(i / 33f, 0.6f, 0.9f)).ToList())
             .Set("Sprites", Enum.GetNames(typeof(UISprites)).Select(Sprite).ToList()));
         DefaultScenario = Asset<ScenarioScriptableObject>("DefaultScenario", s => s.customScenarioSettings = new CustomScenarioSettings
@@ -52,8 +54,8 @@ public static partial class GameData
             numberOfGeneralistCrew = 8, startResourceAmount_lowQualityFood = 20, startResourceAmount_highQualityFood = 10, startResourceAmount_steel = 25, startResourceAmount_concrete = 30,
         });
         Scenarios = new[] { DefaultScenario, TutorialScenario, hard };
-        BuildingCostCsv = new TextAsset(CostSheet(Enum.GetNames(typeof(BuildingTypesEnum)), BuildingCosts)) { name = "BuildingResourceCost" };
-        SubmarineCostCsv = new TextAsset(CostSheet(Enum.GetNames(typeof(SubmarineType)), SubmarineCosts)) { name = "SubmarineResourceCost" };
+        BuildingCostCsv = new TextAsset(CostSheet(typeof(BuildingTypesEnum), BuildingCosts)) { name = "BuildingResourceCost" };
+        SubmarineCostCsv = new TextAsset(CostSheet(typeof(SubmarineType), SubmarineCosts)) { name = "SubmarineResourceCost" };
         Biomes = BuildBiomes();
         MixerGroup = new UnityEngine.Audio.AudioMixerGroup { name = "Master", audioMixer = new UnityEngine.Audio.AudioMixer { name = "MasterMixer" } };
         All.Add(MixerGroup);
@@ -66,9 +68,7 @@ public static partial class GameData
         BuildPrefabs();
         BuildTechTree();
         BuildEvents();
-        InventoryItemPrefab = Engine.Asset(() => UIItem<InventoryItem>("InventoryItem"));
         BuildingSelectionPrefab = Engine.Asset(() => { var go = Obj("BuildingSelection", null, typeof(RectTransform), typeof(BuildingSelectionBehaviour)); Scenes.FinishPrefab(go); return go; });
-        ModInventoryItemPrefab = Engine.Asset(() => UIItem<ModSceneInventoryItem>("ModSceneInventoryItem"));
         ScenarioButtonPrefab = Engine.Asset(() => new GameObject("ScenarioButton", typeof(ScenarioButton)).GetComponent<ScenarioButton>());
     }
 
@@ -88,16 +88,18 @@ public static partial class GameData
         return go;
     }
 
-    // Cost sheet as the importers read it: a header, then one row per enum value, "Name,cost of ResourceType 0,1,2…", lines ending "\r\n".
-    static string CostSheet(string[] rows, Dictionary<string, (ResourceType, int)[]> costs)
+    // Cost sheet as the importers read it: a header, then row i+1 for enum value i, "Name,cost of ResourceType 0,1,2…", lines
+    // ending "\r\n". The importers count rows and columns by enum names (aliases included), the game indexes them by value.
+    static string CostSheet(Type rowEnum, Dictionary<string, (ResourceType, int)[]> costs)
     {
-        var resources = Enum.GetNames(typeof(ResourceType));
-        var sb = new StringBuilder("Name," + string.Join(",", resources) + "\r\n");
-        foreach (var row in rows)
+        string Name(Type t, int v) => Enum.GetName(t, v) ?? "Unused" + v;
+        int columns = Enum.GetNames(typeof(ResourceType)).Length;
+        var sb = new StringBuilder("Name," + string.Join(",", Enumerable.Range(0, columns).Select(v => Name(typeof(ResourceType), v))) + "\r\n");
+        for (int i = 0; i < Enum.GetNames(rowEnum).Length; i++)
         {
-            var line = new int[resources.Length];
-            if (costs.TryGetValue(row, out var c)) foreach (var (r, n) in c) line[(int)r] = n;
-            sb.Append(row).Append(',').Append(string.Join(",", line)).Append("\r\n");
+            var line = new int[columns];
+            if (costs.TryGetValue(Name(rowEnum, i), out var c)) foreach (var (r, n) in c) line[(int)r] = n;
+            sb.Append(Name(rowEnum, i)).Append(',').Append(string.Join(",", line)).Append("\r\n");
         }
         return sb.ToString();
     }
@@ -134,5 +136,4 @@ public static partial class GameData
         data.terrainLayers = Enumerable.Range(0, 13).Select(i => new TerrainLayer { name = "Layer" + i }).ToArray();
         return data;
     }
-
 }

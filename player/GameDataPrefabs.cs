@@ -60,6 +60,23 @@ public static partial class GameData
         return go;
     }
 
+    /// <summary>A submarine or drone: the unit, its pathfinding and its one module, with a body to see and click.</summary>
+    static ControllableUnitPrefab Unit(SubmarineType type, Type module)
+    {
+        var go = Engine.Asset(() =>
+        {
+            var unit = Obj(type + "Unit", null, typeof(ControllableUnit), typeof(Pathfinding.Seeker), typeof(MovingObjectPathfinding), typeof(SavableEntity), module, typeof(BoxCollider));
+            var u = unit.GetComponent<ControllableUnit>();
+            u.submarineType = type; u.objectName = "_Submarine" + type;
+            u.meshRenderer = Renderer(unit.transform, "Hull");
+            u.visualMeshGameObject = u.visableObject = u.meshRenderer.gameObject;
+            unit.GetComponent<BoxCollider>().size = new Vector3(4, 2, 6);
+            Scenes.FinishPrefab(unit);
+            return unit;
+        });
+        return new ControllableUnitPrefab { gameObject = go, controllableUnitScript = go.GetComponent<ControllableUnit>(), localizationKey = "_Submarine" + type, controllableUnitSprite = Sprite(type + "Icon") };
+    }
+
     static void BuildPrefabs()
     {
         var hubLight = Asset<LightSettingsSC>("HubLightSettings", l => l.lightSettings = new LightSettings { placeableRange = 96, innerAngle = 60, outerAngle = 90, maxIntensity = 1000, distance = 120 });
@@ -73,8 +90,17 @@ public static partial class GameData
         }
         var buildings = new List<BuildingPrefab>
         {
-            Building(BuildingTypesEnum.CentralHub, BuildingCategoryEnum.Infrastructure, 32, b => { b.buildingRequiresConstruction = false; b.playerCanDestroyInMenu = false; Light(b, hubLight); },
-                typeof(HabitationModule), typeof(StockpileModule), typeof(LightModule)),
+            Building(BuildingTypesEnum.CentralHub, BuildingCategoryEnum.Infrastructure, 32, b =>
+            {
+                b.buildingRequiresConstruction = false; b.playerCanDestroyInMenu = false; Light(b, hubLight);
+                // Four docks around the hub, where the drones rest.
+                b.GetComponent<DockModule>().dockingPoints = Enumerable.Range(0, 4).Select(i =>
+                {
+                    var dock = Obj("DockingPoint" + i, b.transform);
+                    dock.transform.localPosition = Quaternion.Euler(0, 90 * i, 0) * new Vector3(0, 8, 20);
+                    return new DockingPoint { isFree = true, pos = dock.transform };
+                }).ToList();
+            }, typeof(HabitationModule), typeof(StockpileModule), typeof(LightModule), typeof(DockModule)),
             Building(BuildingTypesEnum.DestroyedCentralHub, BuildingCategoryEnum.Research, 32, b =>
             {
                 b.buildingRequiresConstruction = false; b.playerCanDestroyInMenu = false;
@@ -92,13 +118,23 @@ public static partial class GameData
             Building(BuildingTypesEnum.BasicResearchLab, BuildingCategoryEnum.Research, 16, b => Roles(b, RoleType.Workplace, 2, CrewSpecialistType.Scientist), typeof(ResearchModule)),
             Building(BuildingTypesEnum.FoodStockpile, BuildingCategoryEnum.Resources, 16, null, typeof(StockpileModule)),
         };
+        var units = new List<ControllableUnitPrefab>
+        {
+            Unit(SubmarineType.ConstructionDrone, typeof(ConstructionSubmarineModule)),
+            Unit(SubmarineType.MiningDrone, typeof(MiningSubmarineModule)),
+            Unit(SubmarineType.Exploration, typeof(ExplorationSubmarineModule)),
+            Unit(SubmarineType.Transportation, typeof(TransportationSubmarineModule)),
+            Unit(SubmarineType.NULL, typeof(HuntingSubmarineModule)),
+        };
         Prefabs = Asset<PrefabManagerScriptableObject>("Prefab Manager", p =>
         {
             p.masterAudioMixerGroup = MixerGroup;
             p.buildings = buildings;
             p.resourcePrefabs = ResourcePrefabs;
             p.pointOfInterestPrefabs = PointsOfInterest.Select(g => new PointOfInterestPrefab { gameObject = g, pointOfInterestScript = g.GetComponent<PointOfInterest>(), localizationKey = "_POI" + g.name, pointOfInterestSprite = Sprite(g.name + "Sprite") }).ToList();
-            p.allPrefabs = buildings.Select(b => b.gameObject).Concat(ResourcePrefabs.Select(r => r.gameObject)).Concat(PointsOfInterest).Append(TumorPrefab).Append(HabitatPrefab).ToList();
+            p.controllableUnitPrefabs = units;
+            p.allPrefabs = buildings.Select(b => b.gameObject).Concat(ResourcePrefabs.Select(r => r.gameObject)).Concat(PointsOfInterest).Append(TumorPrefab).Append(HabitatPrefab)
+                .Concat(units.Select(u => u.gameObject)).Concat(CrewBodies.Select(c => c.gameObject)).ToList();
         });
         // Save ids: each prefab's index in allPrefabs; instances made from it get their own unique id on Awake.
         foreach (var go in Prefabs.allPrefabs)

@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Pathfinding;
-using UnityEngine.AI;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityEngine.Rendering.HighDefinition;
 using static Kit;
 
@@ -20,8 +19,8 @@ public static partial class Scenes
         var roots = new List<GameObject>();
         GameObject Root(string name, params Type[] types) { var go = Obj(name, null, types); roots.Add(go); return go; }
 
-        var sr = Root("SceneReferenceController", typeof(SceneReferenceController)).GetComponent<SceneReferenceController>();
-        var volume = GlobalVolume(); roots.Add(volume);
+        Root("SceneReferenceController", typeof(SceneReferenceController)); // first: its Awake sets SR for the others
+        roots.Add(GlobalVolume());
 
         // Camera rig: the controller moves the parent; the main camera (tag MainCamera) sits under it; a separate intro camera.
         var rig = Root("CameraRig", typeof(CameraController), typeof(CameraMovmentTemp), typeof(CameraOrbitFunctionality));
@@ -42,7 +41,7 @@ public static partial class Scenes
         astar.data.gridGraph.width = astar.data.gridGraph.depth = 512;
         astar.data.gridGraph.nodeSize = 8; astar.data.gridGraph.center = new Vector3(2048, 0, 2048);
         Root("NavMeshSurface", typeof(NavMeshSurface));
-        var terrain = BuildTerrain(); roots.Add(terrain);
+        roots.Add(BuildTerrain());
 
         var game = Root("GameController", typeof(GameController), typeof(ObjectPlacement), typeof(GameIntro));
         game.GetComponent<GameController>().Set("persistantControllerPrefab", PersistentControllerPrefab);
@@ -57,13 +56,14 @@ public static partial class Scenes
                 Root(f.FieldType.Name, f.FieldType);
         foreach (var t in MainSceneExtras) if (!roots.Any(r => r.GetComponentInChildren(t, true) != null)) Root(t.Name, t);
 
-        Finish(roots, "MainScene", t => persistentTypes.Contains(t) || MenuType(t) || typeof(SceneReferenceController).GetFields().Any(f => copiedAtRuntime.Contains(f.Name) && f.FieldType == t));
+        Finish(roots, t => persistentTypes.Contains(t) || MenuType(t) || typeof(SceneReferenceController).GetFields().Any(f => copiedAtRuntime.Contains(f.Name) && f.FieldType == t));
         SetupManagers(roots);
+        Savables(roots);
         WireCameras(roots, cam, intro);
         Sounds(roots);
         GameData.Pools(roots.Select(r => r.GetComponentInChildren<LensController>(true)).First(c => c != null).lensObjectPooler, 8, ("TCMarker", GameData.TunnelConnectionMarkerPrefab));
         GameData.Pools(roots.Select(r => r.GetComponentInChildren<PathController>(true)).First(c => c != null).tunnelObjectPooler, 4, GameData.TunnelSegments.Zip(GameData.TunnelSegmentPrefabs).ToArray());
-        Record(mainTypes, roots);
+        mainTypes.Clear(); mainTypes.UnionWith(roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).Select(c => c.GetType()).Where(Singleton));
     }
 
     // The scene's camera references by name: the player's (main) camera, or the intro camera; others (photo mode…) keep their own.
@@ -121,6 +121,7 @@ public static partial class Scenes
     {
         T Find<T>() where T : Component => roots.Select(r => r.GetComponentInChildren<T>(true)).First(c => c != null);
         Find<CrewObjectPoolManager>().allCrewOjectPrefabs = GameData.CrewBodies.ToList();
+        Find<ControllableUnitManager>().Set("startingDrones", new List<SubmarineType> { SubmarineType.ConstructionDrone, SubmarineType.ConstructionDrone, SubmarineType.MiningDrone });
         var relations = Find<CrewRelationsManager>();
         relations.verylowThresold = 10; relations.lowThresold = 30; relations.mediumThresold = 50; relations.highThresold = 70; relations.veryHighThresold = 90;
         relations.baseCrewRelationValue = relations.currentCrewRelationValue = relations.currentDisplayCrewRelationValue = 60;

@@ -20,8 +20,12 @@ public static partial class Scenes
     public static GameObject PersistentControllerPrefab { get; private set; }
 
     // Which scene holds which of the project's components: a scene file can only reference its own objects.
-    static readonly HashSet<Type> persistentTypes = new(), mainTypes = new(), uiTypes = new();
-    static void Record(HashSet<Type> set, IEnumerable<GameObject> roots) { set.Clear(); set.UnionWith(roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).Select(c => c.GetType()).Where(Singleton)); }
+    // The persistent controller's parts are what sits on it and what it references.
+    static readonly Type[] PersistentRoot = { typeof(DeveloperMode), typeof(VersionController), typeof(LuaController), typeof(SaveGameController), typeof(TimeController), typeof(SceneController),
+        typeof(ModLoader), typeof(PersistentInputSystem), typeof(RebindController), typeof(DeveloperConsoleBehaviour), typeof(UserReportingScript) };
+    static readonly HashSet<Type> persistentTypes = PersistentRoot.Concat(typeof(PersistantController).GetFields().Select(f => f.FieldType)).Append(typeof(PersistantController))
+        .Where(t => typeof(MonoBehaviour).IsAssignableFrom(t)).ToHashSet();
+    static readonly HashSet<Type> mainTypes = new();
     static bool HubType(Type t) => typeof(SceneReferenceController).GetFields().Any(f => f.FieldType == t);
     static bool MenuType(Type t) => t == typeof(MenuController) || t == typeof(MenuGenerator) || t == typeof(GameEnding) || typeof(MenuController).GetFields().Any(f => f.FieldType == t);
 
@@ -48,10 +52,8 @@ public static partial class Scenes
         var root = Obj("PersistantController");
         root.tag = "MainController";
         // Awake order is component order: the save list is read by PersistantController.Awake.
-        foreach (var t in new[] { typeof(DeveloperMode), typeof(VersionController), typeof(LuaController), typeof(SaveGameController), typeof(TimeController), typeof(SceneController),
-                 typeof(ModLoader), typeof(PersistentInputSystem), typeof(RebindController), typeof(DeveloperConsoleBehaviour), typeof(UserReportingScript) })
-            root.AddComponent(t);
-        var audio = Obj("Audio", root.transform, typeof(PersistentAudioController)).GetComponent<PersistentAudioController>();
+        foreach (var t in PersistentRoot) root.AddComponent(t);
+        Obj("Audio", root.transform, typeof(PersistentAudioController));
         Obj("EventSystem", root.transform, typeof(EventSystem), typeof(InputSystemUIInputModule), typeof(EventSystemPersistentController));
         var menu = Obj("SharedMenu", root.transform, typeof(MenuControllerGameStart)).GetComponent<MenuControllerGameStart>();
         menu.Items(6, "menuButtons").Items(5, "secondLevelMenuObjects").Items(4, "tertiaryMenuButtons"); // SetGameUI/OpenSecondaryMenu indexes
@@ -75,11 +77,7 @@ public static partial class Scenes
         root.AddComponent<PersistantController>();
         var save = root.GetComponent<SaveGameController>();
         save.isAutoSave = true; save.numberOfAutoSavesAllowed = 3; save.latestSaveVersion = GameData.SaveVersion;
-        // The persistent controller's parts: what sits on it and what it references (other scenes can't hold these).
-        persistentTypes.Clear();
-        persistentTypes.UnionWith(root.GetComponents<MonoBehaviour>().Select(c => c.GetType()).Concat(typeof(PersistantController).GetFields().Select(f => f.FieldType))
-            .Where(t => typeof(MonoBehaviour).IsAssignableFrom(t)));
-        Finish(new[] { root }, "PersistantController", t => HubType(t) || MenuType(t));
+        Finish(new[] { root }, t => HubType(t) || MenuType(t));
         return root;
     }
 
@@ -94,18 +92,18 @@ public static partial class Scenes
         var menu = Obj("MainMenuSceneController", null, typeof(MainMenuSceneController)).GetComponent<MainMenuSceneController>();
         menu.persistantControllerObj = PersistentControllerPrefab;
         menu.Set("cameraTransform", cam.transform);
-        Finish(new[] { volume, cam, cameras.gameObject, menu.gameObject }, "MainMenuScene", t => persistentTypes.Contains(t));
+        Finish(new[] { volume, cam, cameras.gameObject, menu.gameObject }, t => persistentTypes.Contains(t));
     }
 
     // Scene 1: the loading screen.
     static void BuildLoading()
     {
         var loader = Obj("SceneLoader", null, typeof(SceneLoader));
-        Finish(new[] { loader, GlobalVolume() }, "LoadingScene", t => persistentTypes.Contains(t));
+        Finish(new[] { loader, GlobalVolume() }, t => persistentTypes.Contains(t));
     }
 
     // What every scene file ends with: its parts completed, list panels given their item prefab, references wired.
-    static void Finish(IList<GameObject> roots, string scene, Func<Type, bool> external)
+    static void Finish(IList<GameObject> roots, Func<Type, bool> external)
     {
         Complete(roots, external);
         // A list item shows texts, images, buttons and objects by index.
@@ -155,7 +153,8 @@ public static partial class Scenes
     }
 
     // What a panel's lists hold in its scene file: icons and colours (by resource, category, message type…), localisation
-    // keys, and highlight/panel objects by index (tabs, categories, speeds). Lists the game fills at run time are left empty.
+    // keys, and UI elements and highlight/panel objects by index (tabs, categories, speeds). Lists the game fills at run
+    // time are left empty.
     static readonly string[] RuntimeLists = { "generated", "active", "spawned", "instantiated", "queued", "pooled", "current" };
     static void PanelDefaults(IList<GameObject> roots)
     {
@@ -173,14 +172,17 @@ public static partial class Scenes
                         : et == typeof(Color) ? i => Color.HSVToRGB(i / 24f, 0.6f, 0.9f)
                         : et == typeof(string) && name.Contains("locali") ? i => "_" + f.Name + i
                         : et == typeof(GameObject) && !RuntimeLists.Any(name.Contains) ? i => Obj(f.Name + i, c.transform)
+                        : UIElement(ConcreteOf(et)) && !RuntimeLists.Any(name.Contains) ? i => Obj(f.Name + i, c.transform, ConcreteOf(et)).GetComponent(et)
                         : null;
                     if (item == null) continue;
-                    int n = et == typeof(GameObject) ? 8 : 24;
+                    int n = et == typeof(GameObject) || UIElement(ConcreteOf(et)) ? 8 : 24;
                     var value = Array.CreateInstance(et, n);
                     for (int i = 0; i < n; i++) value.SetValue(item(i), i);
                     f.SetValue(c, ft.IsArray ? value : Activator.CreateInstance(ft, value));
                 }
     }
+
+    static bool UIElement(Type t) => !t.IsAbstract && (typeof(UnityEngine.UI.Graphic).IsAssignableFrom(t) || typeof(UnityEngine.UI.Selectable).IsAssignableFrom(t) || t == typeof(RectTransform));
 
     // Every audio source plays a (silent) clip: music and ambience a long one, effects a short one.
     internal static void Sounds(IEnumerable<GameObject> roots)
@@ -193,7 +195,7 @@ public static partial class Scenes
         }
     }
 
-    internal static void FinishPrefab(GameObject root) => Finish(new[] { root }, root.name, t => HubType(t) || MenuType(t) || persistentTypes.Contains(t));
+    internal static void FinishPrefab(GameObject root) => Finish(new[] { root }, t => HubType(t) || MenuType(t) || persistentTypes.Contains(t));
 
     internal static GameObject GlobalVolume()
     {

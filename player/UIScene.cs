@@ -14,12 +14,12 @@ public static partial class Scenes
         var roots = new List<GameObject> { canvas };
         var fields = typeof(MenuController).GetFields(BindingFlags.Instance | BindingFlags.Public)
             .Where(f => typeof(MonoBehaviour).IsAssignableFrom(f.FieldType) && f.FieldType.Assembly == typeof(MenuController).Assembly).ToList();
-        var made = new Dictionary<string, Component>();
+        var panels = new Dictionary<string, Component>();
         // One object per menu controller MenuController holds (the two notification panels are two objects).
-        foreach (var f in fields) made[f.Name] = Obj(f.Name, canvas.transform, f.FieldType).GetComponent(f.FieldType);
+        foreach (var f in fields) panels[f.Name] = Obj(f.Name, canvas.transform, f.FieldType).GetComponent(f.FieldType);
         // Last, so that every menu controller has woken when MenuController.Awake starts the game.
         var menu = Obj("MenuController", canvas.transform, typeof(MenuController)).GetComponent<MenuController>();
-        foreach (var f in fields) f.SetValue(menu, made[f.Name]);
+        foreach (var f in fields) f.SetValue(menu, panels[f.Name]);
         menu.UICanvasesMainCamera = new[] { canvas.GetComponent<Canvas>() };
         // Panels' element lists, as many as the panel shows.
         menu.menuControllerWheelSelection.Items(10, "allDividers", "allTexts", "buildingConsoleSelectionItems", "buildingSelectionCategoryHighlights");
@@ -33,10 +33,9 @@ public static partial class Scenes
         menu.menuControllerPause.Items(4, "buttonSelectedList", "buttonExplorationSelectedList"); // time speeds 0-3
         menu.menuControllerResources.Items(Enum.GetNames(typeof(ResourceType)).Length, "resourceHUDStatItem"); // one per resource type
         menu.menuControllerTechTree.Items(Enum.GetNames(typeof(TechTreeCategory)).Length, "allCategoryHighlightImages");
-        menu.UICanvasesIntroCamera = new Canvas[0];
         menu.menuGenerator.buildingSelectionPrefab = GameData.BuildingSelectionPrefab;
         menu.menuGenerator.Items(9, "buildingSelectionMenuStartTransform");
-        Finish(roots, "UIScene", t => persistentTypes.Contains(t) || mainTypes.Contains(t) || HubType(t));
+        Finish(roots, t => persistentTypes.Contains(t) || mainTypes.Contains(t) || HubType(t));
         foreach (var n in new[] { menu.menuControllerGeneral, menu.menuControllerAlerts })
             GameData.Pools(n.notificationPool, 4, ("Notification", GameData.NotificationPrefab), ("ThreatInformation", GameData.NotificationPrefab));
         GameData.Pools(menu.menuControllerMissionRewards.notificationPool, 4, ("MissionReward", GameData.MissionRewardPrefab));
@@ -83,6 +82,6 @@ public static partial class Scenes
         var inv = Obj("ModSceneInventory", root.transform, typeof(ModSceneInventory), typeof(InventoryBase));
         inv.GetComponent<InventoryBase>().specificInventoryObject = GameData.ModInventoryItemPrefab;
         Obj("Main Camera", root.transform, typeof(Camera)).tag = "MainCamera";
-        Finish(new[] { root, GlobalVolume() }, "ModEditorScene", t => persistentTypes.Contains(t) || HubType(t) || MenuType(t));
+        Finish(new[] { root, GlobalVolume() }, t => persistentTypes.Contains(t) || HubType(t) || MenuType(t));
     }
 }
