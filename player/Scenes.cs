@@ -53,6 +53,12 @@ public static partial class Scenes
         root.tag = "MainController";
         // Awake order is component order: the save list is read by PersistantController.Awake.
         foreach (var t in PersistentRoot) root.AddComponent(t);
+        var anomalySpawn = ScriptableObject.CreateInstance<AnomalySpawnCommand>();
+        anomalySpawn.prefab = GameData.TumorPrefab;
+        var console = root.GetComponent<DeveloperConsoleBehaviour>();
+        console.uiCanvas.SetActive(false); // the console's canvas starts hidden
+        console.commands = new ConsoleCommand[] { anomalySpawn, ScriptableObject.CreateInstance<DarknessAttackCommand>(),
+            ScriptableObject.CreateInstance<EventCommand>(), ScriptableObject.CreateInstance<SetResourcesToNumber>(), ScriptableObject.CreateInstance<ThreatAttackCommand>() };
         Obj("Audio", root.transform, typeof(PersistentAudioController));
         Obj("EventSystem", root.transform, typeof(EventSystem), typeof(InputSystemUIInputModule), typeof(EventSystemPersistentController));
         var menu = Obj("SharedMenu", root.transform, typeof(MenuControllerGameStart)).GetComponent<MenuControllerGameStart>();

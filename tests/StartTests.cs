@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -15,5 +16,8 @@ public class StartTests
         Assert.True(scenario.hasBeenActivated);
         Assert.Equal(scenario.CalculateTotalStartingCrew(), Play.Print<int>("CrewManager.allCrew.Count"));
         Assert.Equal(scenario.startResourceAmount_steel, SceneReferenceController.SR.resourceController.allResources[15]);
+        var unset = typeof(SceneReferenceController).GetFields().Where(f => !f.IsStatic && !(f.GetValue(SceneReferenceController.SR) as UnityEngine.Object))
+            .Select(f => f.Name);
+        Assert.Empty(unset);
     }
 }
