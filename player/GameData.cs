@@ -9,7 +9,7 @@ using Object = UnityEngine.Object;
 // The data the scenes hold, in its plainest working form: a few items each, made in code as the project's assets would be.
 public static partial class GameData
 {
-    public const int SaveVersion = 1;
+    public const int SaveVersion = 2; // the save format the code writes (EventManager keeps event unique ids from version 2)
     public static readonly List<Object> All = new();
     public static UIStyle Style;
     public static ScenarioScriptableObject DefaultScenario, TutorialScenario;
@@ -59,7 +59,7 @@ public static partial class GameData
         Biomes = BuildBiomes();
         MixerGroup = new UnityEngine.Audio.AudioMixerGroup { name = "Master", audioMixer = new UnityEngine.Audio.AudioMixer { name = "MasterMixer" } };
         All.Add(MixerGroup);
-        ExpeditionDestinationPrefab = Engine.Asset(() => new GameObject("BiomeExpeditionDestination", typeof(ExpeditionObject)));
+        ExpeditionDestinationPrefab = Engine.Asset(() => new GameObject("BiomeExpeditionDestination", typeof(ExpeditionObject), typeof(SavableEntity)));
         ExpeditionDestinationPrefab.GetComponent<ExpeditionObject>().expeditionDestinationObjectType = ExpeditionDestinationObjectType.Biome;
         Tiers = BuildTiers();
         BuildWildlife();

@@ -103,7 +103,7 @@ public static partial class GameData
             }, typeof(HabitationModule), typeof(StockpileModule), typeof(LightModule), typeof(DockModule)),
             Building(BuildingTypesEnum.DestroyedCentralHub, BuildingCategoryEnum.Research, 32, b =>
             {
-                b.buildingRequiresConstruction = false; b.playerCanDestroyInMenu = false;
+                b.playerCanDestroyInMenu = false; // built on the spot (SpawnBuildingAndPlaceAtLocation), so it joins the buildings list as a loaded one does
                 b.childBuildingPrefab.exteriorMeshes = new[] { "Repaired", "Glass", "Destroyed", "GlassBroken" }.Select(n => (Renderer)Renderer(b.buildingAssets.transform, n)).ToArray();
                 var poi = b.GetComponent<PointOfInterest>(); poi.pointOfInterestType = PointOfInterestTypes.DestroyedCentralHub; poi.objectName = "_POIDestroyedCentralHub";
                 var target = b.GetComponent<ExpeditionObject>(); target.expeditionDestinationObjectType = ExpeditionDestinationObjectType.PointOfInterest; target.destinationPointOfInterest = poi;
@@ -134,7 +134,7 @@ public static partial class GameData
             p.pointOfInterestPrefabs = PointsOfInterest.Select(g => new PointOfInterestPrefab { gameObject = g, pointOfInterestScript = g.GetComponent<PointOfInterest>(), localizationKey = "_POI" + g.name, pointOfInterestSprite = Sprite(g.name + "Sprite") }).ToList();
             p.controllableUnitPrefabs = units;
             p.allPrefabs = buildings.Select(b => b.gameObject).Concat(ResourcePrefabs.Select(r => r.gameObject)).Concat(PointsOfInterest).Append(TumorPrefab).Append(HabitatPrefab)
-                .Concat(units.Select(u => u.gameObject)).Concat(CrewBodies.Select(c => c.gameObject)).ToList();
+                .Concat(units.Select(u => u.gameObject)).Concat(CrewBodies.Select(c => c.gameObject)).Append(ExpeditionDestinationPrefab).ToList();
         });
         // Save ids: each prefab's index in allPrefabs; instances made from it get their own unique id on Awake.
         foreach (var go in Prefabs.allPrefabs)
@@ -143,6 +143,7 @@ public static partial class GameData
             if (entity == null) continue;
             entity.PrefabManagerScriptableObject = Prefabs;
             entity.GeneratePrefabID(); entity.SetSavabletype(); entity.isInstantiated = true;
+            entity.isReadyToSave = go.GetComponent<BuildingModule>() == null; // as the editor's UpdateReadyToSave leaves them: a building gets ready once placed
         }
     }
 }

@@ -121,6 +121,8 @@ public static partial class Scenes
     {
         T Find<T>() where T : Component => roots.Select(r => r.GetComponentInChildren<T>(true)).First(c => c != null);
         Find<CrewObjectPoolManager>().allCrewOjectPrefabs = GameData.CrewBodies.ToList();
+        var crew = Find<CrewManager>(); // hunger out of 100: hungry below 50, one food restores 10
+        crew.hungryThreshold = 50; crew.hungerDepleteBaseAmount = 1; crew.foodEatenHungerBaseAmount = 10;
         Find<ControllableUnitManager>().Set("startingDrones", new List<SubmarineType> { SubmarineType.ConstructionDrone, SubmarineType.ConstructionDrone, SubmarineType.MiningDrone });
         var relations = Find<CrewRelationsManager>();
         relations.verylowThresold = 10; relations.lowThresold = 30; relations.mediumThresold = 50; relations.highThresold = 70; relations.veryHighThresold = 90;
@@ -164,6 +166,11 @@ public static partial class Scenes
         var cine = Find<CineMachineManager>();
         cine.virtualCamera1.gameObject.AddComponent<Cinemachine.CinemachineOrbitalTransposer>();
         cine.cinematicCamera.SetActive(false);
+        // Photo mode's free camera is the photo mode camera (off until photo mode), orbiting through its own virtual camera.
+        var photo = Find<PhotoModeController2>();
+        photo.photoModeFreeCamera.virtualCamera1.gameObject.AddComponent<Cinemachine.CinemachineOrbitalTransposer>();
+        photo.photoModeCamera = photo.photoModeFreeCamera.gameObject; photo.photoModeCamera.SetActive(false);
+        photo.photoModeCamera.AddComponent<Camera>(); photo.photoModeCamera.AddComponent<Cinemachine.CinemachineVirtualCamera>();
         var culling = Find<TerrainCameraCulling>();
         culling.pixelErrors = new[] { 5, 10, 20, 40 }; culling.highestPixelError = 40; culling.cutoffPixelError = 5; culling.Set("lowestQualityDistance", 512);
         var placement = Find<ObjectPlacement>().Items(4, "buildingGridMovementAudio");

@@ -30,6 +30,7 @@ public static partial class Scenes
         menu.menuControllerClickableObject.crewFilter.options = crewSorts.Select(k => new UnityEngine.UI.Dropdown.OptionData("_CrewFilter" + k)).ToList();
         menu.menuControllerCrewManagement.crewFilter.options = new[] { "LastName", "HealthLowToHigh", "HealthHighToLow", "Oxygen", "Food", "Age", "Ailments", "Employment" }
             .Select(k => new TMPro.TMP_Dropdown.OptionData("_CrewSort" + k)).ToList();
+        menu.menuControllerPhotoMode.photoModeMenu.SetActive(false); // shown by photo mode
         menu.menuControllerPause.Items(4, "buttonSelectedList", "buttonExplorationSelectedList"); // time speeds 0-3
         menu.menuControllerResources.Items(Enum.GetNames(typeof(ResourceType)).Length, "resourceHUDStatItem"); // one per resource type
         menu.menuControllerTechTree.Items(Enum.GetNames(typeof(TechTreeCategory)).Length, "allCategoryHighlightImages");

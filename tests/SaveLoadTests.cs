@@ -5,8 +5,7 @@ using Xunit;
 
 public class SaveLoadTests
 {
-    static SaveGameController Saves => SceneReferenceController.SR?.persistantController.saveGameController
-        ?? UnityEngine.Object.FindObjectOfType<SaveGameController>();
+    static SaveGameController Saves => UnityEngine.Object.FindObjectOfType<SaveGameController>();
     static float Steel => SceneReferenceController.SR.resourceController.allResources[15];
 
     [Fact]

@@ -662,7 +662,7 @@ public class SaveGameController : MonoBehaviour, IInitialise
 
     //Reload after instantiating prefabs
     public void LoadObjectData(SavableType savableType){
-        if(savableType == SavableType.Preinstantiated || savableType == SavableType.CrewManager || savableType == SavableType.GeneralManager || savableType == SavableType.EventManager){
+        if(savableType == SavableType.Terrain || savableType == SavableType.Preinstantiated || savableType == SavableType.CrewManager || savableType == SavableType.GeneralManager || savableType == SavableType.EventManager){
             RestoreFromCache(savableType);
         }else{
             for(int i = instantiatedSavableEntities.Count - 1; i >= 0; i--){
