@@ -63,7 +63,8 @@ public static partial class Scenes
         Obj("EventSystem", root.transform, typeof(EventSystem), typeof(InputSystemUIInputModule), typeof(EventSystemPersistentController));
         var menu = Obj("SharedMenu", root.transform, typeof(MenuControllerGameStart)).GetComponent<MenuControllerGameStart>();
         menu.Items(6, "menuButtons").Items(5, "secondLevelMenuObjects").Items(4, "tertiaryMenuButtons"); // SetGameUI/OpenSecondaryMenu indexes
-        var settings = Obj("Settings", root.transform, typeof(SettingsManager), typeof(SettingsSaveController)).GetComponent<SettingsManager>().ItemsOf(5, typeof(SharedButtonBehaviour)); // each setting's option buttons
+        var settings = Obj("Settings", root.transform, typeof(SettingsManager), typeof(SettingsSaveController)).GetComponent<SettingsManager>()
+            .Items(3, "fullscreenSettingsMenus", "fullscreenSettingsMenuButtons").ItemsOf(5, typeof(SharedButtonBehaviour)); // the video/audio/key-binding tabs, each setting's option buttons
         // The defaults the inspector shows: the class's own initial values (its copy constructor run on itself).
         var config = (SettingsManager.SettingsConfig)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(SettingsManager.SettingsConfig));
         typeof(SettingsManager.SettingsConfig).GetConstructor(new[] { typeof(SettingsManager.SettingsConfig) }).Invoke(config, new object[] { config });
