@@ -67,12 +67,9 @@ namespace UnityEngine.UI
         public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
     }
 
-    public class Dropdown : Selectable
+    /// <summary>What Dropdown and TMP_Dropdown share: the options, the chosen value (firing onValueChanged) and its caption.</summary>
+    public abstract class DropdownBase<TCaption> : Selectable where TCaption : Component
     {
-        protected internal class DropdownItem : MonoBehaviour
-        {
-            public Text text; public Image image; public RectTransform rectTransform; public Toggle toggle;
-        }
         [Serializable] public class OptionData
         {
             [SerializeField] string m_Text; [SerializeField] Sprite m_Image;
@@ -84,12 +81,11 @@ namespace UnityEngine.UI
             public Sprite image { get => m_Image; set => m_Image = value; }
         }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
-        [SerializeField] Text m_CaptionText;
+        [SerializeField] protected TCaption m_CaptionText;
         [SerializeField] Image m_CaptionImage;
-        [SerializeField] List<OptionData> m_Options = new List<OptionData>();
-        [SerializeField] int m_Value;
+        [SerializeField] protected List<OptionData> m_Options = new List<OptionData>();
+        [SerializeField] protected int m_Value;
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
-        public Text captionText { get => m_CaptionText != null ? m_CaptionText : m_CaptionText = Part<Text>("Label"); set => m_CaptionText = value; }
         public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public int value { get => m_Value; set => Set(value); }
@@ -104,9 +100,20 @@ namespace UnityEngine.UI
         public void RefreshShownValue()
         {
             var data = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value] : null;
-            if (m_CaptionText != null) m_CaptionText.text = data?.text ?? "";
+            if (m_CaptionText != null) SetCaption(m_CaptionText, data?.text ?? "");
             if (m_CaptionImage != null) m_CaptionImage.sprite = data?.image;
         }
+        protected abstract void SetCaption(TCaption caption, string text);
+    }
+
+    public class Dropdown : DropdownBase<Text>
+    {
+        protected internal class DropdownItem : MonoBehaviour
+        {
+            public Text text; public Image image; public RectTransform rectTransform; public Toggle toggle;
+        }
+        public Text captionText { get => m_CaptionText != null ? m_CaptionText : m_CaptionText = Part<Text>("Label"); set => m_CaptionText = value; }
+        protected override void SetCaption(Text caption, string text) => caption.text = text;
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
         protected virtual GameObject CreateDropdownList(GameObject template) => Instantiate(template);
         protected virtual void DestroyDropdownList(GameObject dropdownList) => Destroy(dropdownList);
