@@ -1,0 +1,96 @@
+using System.IO;
+using Assets.SimpleLocalization;
+using UnityEngine;
+using Xunit;
+
+// The main menu's jobs through what its buttons call: scenarios, settings, language, exit.
+public class MenuTests
+{
+    // Boots to the main menu (past the splash) in a fresh PlayerData folder, or again in the given one.
+    static string Menu(string folder = null)
+    {
+        if (folder == null) folder = Play.Start();
+        else { Engine.Reset(); Engine.PersistentDataPath = folder; Scenes.Boot(); }
+        Play.Type("wait 3");
+        return folder;
+    }
+
+    [Fact]
+    public void ScenarioIsChosenEditedSavedAndDeletedThroughTheConfirmation()
+    {
+        var folder = Menu();
+        Play.Type("call ScenarioManager.CycleThroughScenarios 1");
+        Assert.Equal("Introduction", Play.Print<string>("ScenarioManager.selectedScenarioSettings.scenarioName"));
+        Play.Type("call ScenarioManager.ScenarioEditorToggle false", "call ScenarioManager.set_ScenarioName Reef", "call ScenarioManager.set_StartResourceAmount_steel 420");
+        Assert.True(Play.Print<bool>("ScenarioManager.hasScenarioBeenChanged"));
+        Play.Type("call ScenarioManager.OnClickSaveCustomScenario");
+        var path = Path.Combine(folder, "Scenarios", "Reef.gd");
+        Assert.True(File.Exists(path));
+        var manager = Object.FindObjectOfType<ScenarioManager>();
+        var saved = manager.LoadScenarioFromPath(path);
+        Assert.Equal(("Reef", 100, true), (saved.scenarioName, saved.startResourceAmount_steel, saved.isCustom)); // clamped to 100
+        Assert.Equal("Reef", manager.selectedScenarioSettings.scenarioName);
+        Assert.False(manager.hasScenarioBeenChanged);
+
+        // The saved scenario's list item: its delete button asks, the confirmation (Return) deletes.
+        var item = Object.FindObjectOfType<CustomScenarioInventory>().customInventoryBase.GetInventoryItem(0);
+        item.buttons[0].onClick.Invoke();
+        var panel = Object.FindObjectOfType<GlobalConfirmationPanel>();
+        Assert.True(panel.gameObject.activeSelf);
+        Assert.True(File.Exists(path));
+        Play.Type("key Return");
+        Assert.False(File.Exists(path));
+        Assert.False(panel.gameObject.activeSelf);
+        Assert.Equal("Standard", manager.selectedScenarioSettings.scenarioName);
+    }
+
+    [Fact]
+    public void ConfirmedSettingsAreSavedAndReadBackOnTheNextBoot()
+    {
+        var folder = Menu();
+        Assert.True(Play.Print<bool>("SettingsManager.settingsConfig.edgeScrollingActive"));
+        Play.Type("call MenuControllerGameStart.OpenSecondaryMenu 2", "call SettingsManager.ToggleEdgeScrolling false", "call SettingsManager.SetMasterVolume 0.25",
+            "call SettingsManager.OnClickConfirmSettingsChanged");
+        var file = Path.Combine(folder, "settings.gd");
+        Assert.True(File.Exists(file));
+        var written = File.GetLastWriteTimeUtc(file);
+
+        Menu(folder);
+        Assert.Equal(written, File.GetLastWriteTimeUtc(file)); // read, not rewritten with defaults
+        Assert.False(Play.Print<bool>("SettingsManager.settingsConfig.edgeScrollingActive"));
+        Assert.Equal(0.25f, Play.Print<float>("SettingsManager.settingsConfig.masterVolumeFloat"));
+        Assert.False(Play.Print<bool>("SettingsManager.edgeScrollingEnabled"));
+    }
+
+    [Fact]
+    public void ChoosingGermanRelocalisesTheScenarioDescription()
+    {
+        Menu();
+        try
+        {
+            Play.Type("call ScenarioManager.CycleThroughScenarios 1");
+            var description = Play.Print<TMPro.TextMeshProUGUI>("ScenarioManager.selectedScenarioDescriptionTMP");
+            var english = description.text;
+            Assert.Equal(LocalizationManager.Localize("_ScenarioIntroductionDescription"), english);
+            Play.Type("call MenuControllerGameStart.LanguageSelected German", "call ScenarioManager.CycleThroughScenarios 0");
+            Assert.Equal("German", LocalizationManager.Language);
+            Assert.Equal("German", Play.Print<string>("PersistantController.selectedLanguage"));
+            Assert.NotEqual(english, description.text);
+            Assert.StartsWith("Der Berater", description.text);
+        }
+        finally { LocalizationManager.Language = "English"; }
+    }
+
+    [Fact]
+    public void ExitAsksForConfirmationThenQuits()
+    {
+        Menu();
+        Play.Type("call PersistantController.OnClickExitGame");
+        var panel = Object.FindObjectOfType<GlobalConfirmationPanel>();
+        Assert.True(panel.gameObject.activeSelf);
+        Assert.False(Engine.QuitRequested);
+        panel.primaryConfirmationButton.onClick.Invoke();
+        Assert.True(Engine.QuitRequested);
+        Assert.False(panel.gameObject.activeSelf);
+    }
+}
