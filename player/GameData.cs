@@ -68,6 +68,7 @@ public static partial class GameData
         BuildPrefabs();
         BuildTechTree();
         BuildEvents();
+        BuildVehicleData();
         BuildingSelectionPrefab = Engine.Asset(() => { var go = Obj("BuildingSelection", null, typeof(RectTransform), typeof(BuildingSelectionBehaviour)); Scenes.FinishPrefab(go); return go; });
         ScenarioButtonPrefab = Engine.Asset(() => new GameObject("ScenarioButton", typeof(ScenarioButton)).GetComponent<ScenarioButton>());
     }

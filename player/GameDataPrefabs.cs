@@ -118,6 +118,7 @@ public static partial class GameData
             Building(BuildingTypesEnum.BasicResearchLab, BuildingCategoryEnum.Research, 16, b => Roles(b, RoleType.Workplace, 2, CrewSpecialistType.Scientist), typeof(ResearchModule)),
             Building(BuildingTypesEnum.FoodStockpile, BuildingCategoryEnum.Resources, 16, null, typeof(StockpileModule)),
         };
+        buildings.AddRange(VehicleBuildings());
         var units = new List<ControllableUnitPrefab>
         {
             Unit(SubmarineType.ConstructionDrone, typeof(ConstructionSubmarineModule)),

@@ -58,6 +58,7 @@ public static partial class Scenes
 
         Finish(roots, t => persistentTypes.Contains(t) || MenuType(t) || typeof(SceneReferenceController).GetFields().Any(f => copiedAtRuntime.Contains(f.Name) && f.FieldType == t));
         SetupManagers(roots);
+        GameData.SetupVehicles(roots);
         Savables(roots);
         WireCameras(roots, cam, intro);
         Sounds(roots);

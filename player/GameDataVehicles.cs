@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using static Kit;
+
+// Vehicles, exploration, sonar and the anomaly: the vehicle bay, command building, sonar tower and both beacons, the
+// defensive tower; the threat tiers and wave tuning; a decision event per point-of-interest type; the UV mode research.
+public static partial class GameData
+{
+    public static List<ThreatTier> ThreatTiers;
+    public static ThreatSingleTimeEffect TentacleAttack;
+    public static List<POIEvent> PoiEvents;
+
+    static void Workplaces(BuildingModule b, int n)
+    {
+        for (int i = 0; i < n; i++) b.buildingRoles.Add(new BuildingRole { roleType = RoleType.Workplace, specialistTypeRequired = CrewSpecialistType.Generalist, buildingModule = b });
+        b.requiresCrew = true; b.buildingRequiredSpecialistType = CrewSpecialistType.Generalist;
+    }
+
+    static AreaOfEffectModule Area(BuildingModule b, float radius) => b.GetComponent<AreaOfEffectModule>().Set("moddableValues", new AreaOfEffectModule.ModdableValues { tickRate = 1, radius = radius });
+
+    static GameObject Effect(string name, params Type[] types) => Prefab(name, go => { foreach (var f in new[] { "model", "vfx", "bombObject", "explosionObject" }) if (go.GetComponent(types.Last()) is Component c && c.GetType().GetField(f, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public) != null) c.Set(f, Obj(f, go.transform)); }, types);
+
+    /// <summary>The buildings of vehicles, sonar and defence, added to the prefab manager's list.</summary>
+    static IEnumerable<BuildingPrefab> VehicleBuildings()
+    {
+        var flashBang = Effect("FlashBang", typeof(FlashBang));
+        var torpedo = Effect("DemolitionTorpedo", typeof(AudioSource), typeof(DemolitionBeaconBomb));
+        return new[]
+        {
+            Building(BuildingTypesEnum.VehicleManufacturing, BuildingCategoryEnum.Exploration, 24, b =>
+            {
+                Workplaces(b, 2);
+                var v = b.GetComponent<VehicleManufacturingModule>();
+                v.droneSpawnPoint = Obj("DroneSpawnPoint", b.transform); v.droneSpawnPoint.transform.localPosition = new Vector3(0, 4, 16);
+                v.droneIdleRestingPoint = Obj("DroneRestingPoint", b.transform);
+            }, typeof(VehicleManufacturingModule)),
+            Building(BuildingTypesEnum.SubmarineCommand, BuildingCategoryEnum.Exploration, 16, b =>
+            {
+                Workplaces(b, 1);
+                var c = b.GetComponent<SubmarineCommandModule>(); c.dockingPoint1 = Obj("DockingPoint", b.transform); c.repairCooldownTime = 30;
+                Area(b, 100);
+            }, typeof(SubmarineCommandModule), typeof(AreaOfEffectModule)),
+            Building(BuildingTypesEnum.SonarTower, BuildingCategoryEnum.Exploration, 16, b =>
+            {
+                Workplaces(b, 1);
+                b.objectAreaOfEffect = Obj("AreaOfEffect", b.transform);
+                b.GetComponent<SonarTowerModule>().Set("sonarPingGO", Obj("SonarPing", b.transform, typeof(ParticleSystem)));
+            }, typeof(SonarTowerModule)),
+            Building(BuildingTypesEnum.SonarBeacon, BuildingCategoryEnum.Exploration, 4, b =>
+            {
+                b.buildingRequiresConstruction = false;
+                Area(b, 100);
+            }, typeof(SonarModule), typeof(AreaOfEffectModule)),
+            Building(BuildingTypesEnum.DemolitionBeacon, BuildingCategoryEnum.Exploration, 4, b =>
+            {
+                b.buildingRequiresConstruction = false;
+                Area(b, 60);
+            }, typeof(DemolitionBeaconModule), typeof(AreaOfEffectModule)),
+            Building(BuildingTypesEnum.DefensiveTower, BuildingCategoryEnum.Exploration, 16, b =>
+            {
+                Workplaces(b, 1);
+                b.objectAreaOfEffect = Obj("AreaOfEffect", b.transform);
+                var t = b.GetComponent<DefensiveTowerModule>();
+                List<Transform> Points(string name, int n) => Enumerable.Range(0, n).Select(i => { var p = Obj(name + i, b.transform); p.transform.localPosition = new Vector3(i * 2 - 3, 10, 0); return p.transform; }).ToList();
+                t.Set("TorpedoPrefab", torpedo).Set("FlashBangPrefab", flashBang).Set("deployTransforms", Points("Deploy", 4)).Set("deployTransformsFirePosition", Points("Fire", 4))
+                    .Set("doors", Points("Door", 2)).Set("doorOpenRotations", Points("DoorOpen", 2));
+            }, typeof(DefensiveTowerModule)),
+        };
+    }
+
+    static void BuildVehicleData()
+    {
+        // The list item's selection button and its highlight (the exploration map's and the expedition lists' items press and light them).
+        var item = InventoryItemPrefab.GetComponent<InventoryItem>();
+        item.inventoryItemSelectionButton = item.buttons[0];
+        item.inventoryItemSelectionButtonBehavior = item.buttons[0].gameObject.AddComponent<SharedButtonBehaviour>();
+        item.inventoryItemHighlight = item.gameObjects[3];
+        item.groupedUIItems = Enumerable.Range(0, 3).Select(g => new InventoryItem.GroupedUIImages { groupedImages = item.imagesItems.Take(2).ToList() }).ToList();
+
+        // The anomaly: the first tier acts in the dark and flickers lights out; the second, once the volcanic vents are found, sends tentacles.
+        var creep = Prefab("AnomalyCreep", null, typeof(Anomaly_Creep_Controller));
+        var tentacle = Prefab("TentacleAttack", go => Obj("Tentacle", go.transform, typeof(Animator)), typeof(TentacleEventHandler));
+        TentacleAttack = Asset<ThreatTentcleAttack>("ThreatTentacleAttack", a =>
+        {
+            a.tentacleAttackSmallPrefab = a.tentacleAttackLargePrefab = a.tentaclePartialRevealPrefab = tentacle;
+            a.attackLightGameObject = Prefab("AttackLight", null); a.attackLightGameObjectYOffset = 20;
+        });
+        ThreatTiers = new List<ThreatTier>
+        {
+            new()
+            {
+                threatTierRequirement = new ThreatTierRequirement(),
+                ThreatEffects = new List<ThreatConstantEffect> { Asset<DarknessThreatEffect>("ThreatDarkness") },
+                ThreatAttacks = new List<ThreatPrimaryAttack> { Asset<ThreatLightFlickerAttack>("ThreatLightFlicker") },
+                ThreatAmbients = new List<ThreatAmbientEffect> { Asset<ShadowAmbientEffect>("ThreatShadowCreep", s => s.Set("ThreatCreepPrefab", creep)) },
+            },
+            new()
+            {
+                threatTierRequirement = new ThreatTierRequirement { Condition = Asset<BiomeTierRequirement>("BiomeTierRequirement"), RequiredBiome = BiomeTypes.Volcanic },
+                ThreatEffects = new List<ThreatConstantEffect>(),
+                ThreatAttacks = new List<ThreatPrimaryAttack> { (ThreatPrimaryAttack)TentacleAttack, Asset<ThreatAnomalyCreep>("ThreatAnomalyCreep", s => s.Set("ThreatCreepPrefab", creep)) },
+                ThreatAmbients = new List<ThreatAmbientEffect>(),
+            },
+        };
+
+        // A decision event per point-of-interest type (the list is indexed by the type): investigate for research data, or leave it.
+        PoiEvents = Enum.GetValues(typeof(PointOfInterestTypes)).Cast<PointOfInterestTypes>().Select(t => Asset<POIEvent>("POIEvent" + t, e =>
+        {
+            e.eventBaseName = "_EventPOI" + t; e.eventID = "POI" + t; e.eventIndex = Events.allEvents.Count;
+            e.eventActivateMessage = Message("POI" + t, Messagetype.DecisionMaking);
+            e.allObjectiveTasks = new List<EventTaskBase>(); e.successEventOutcomes = new List<EventOutcome>(); e.failureEventOutcomes = new List<EventOutcome>();
+            var research = Asset<ResearchDataOutcome>("POIResearch" + t, o => { o.outcomeAmount = 25; o.outcomeDescription = "_OutcomeResearchData"; });
+            e.decisions = new List<Decision> { new("_DecisionInvestigate", 100, outcomes: new List<EventOutcome> { research }), new("_DecisionLeave", 100, outcomes: new List<EventOutcome>()) };
+            e.isSingleTimeEvent = false;
+            Events.allEvents.Add(e);
+        })).ToList();
+
+        // UV mode: an upgrade in the exploration column of the second tier.
+        var uv = Asset<UVModeUnlockUpgrade>("TechTreeUVMode", i =>
+        {
+            i.techTreeItemType = TechTreeItemType.Upgrade; i.techTreeCategory = TechTreeCategory.Exploration; i.techTreeTierNum = 1;
+            i.itemID = TechTree.techTreeItems.Count; i.sciencePointCostToUnlock = 40; i.itemState = ItemState.Available;
+            i.techTreeRowNumber = 0; i.techTreeColumnNumber = 0;
+            i.itemName = "_TechTreeUVModeName"; i.itemShortDescription = "_TechTreeUVModeShort"; i.itemDetailedDescription = "_TechTreeUVModeDescription";
+            i.prerequisiteTechTreeItems = new List<TechTreeItem>();
+            i.techTreeUnlock = new TechTreeUnlock[] { Asset<UVModeUnlock>("UVModeUnlock", u => u.isUVModeUnlocked = true) };
+        });
+        TechTree.techTreeItems.Add(uv);
+    }
+
+    /// <summary>What the main scene's managers hold for these: wave tuning, the tiers, the POI events, the sonar interval.</summary>
+    public static void SetupVehicles(IList<GameObject> roots)
+    {
+        T Find<T>() where T : Component => roots.Select(r => r.GetComponentInChildren<T>(true)).First(c => c != null);
+        var threat = Find<ThreatManager>();
+        threat.ThreatTiers = ThreatTiers;
+        threat.Set("tentacleAttack", TentacleAttack);
+        threat.attackDamage = 100; threat.threatInactiveTimePeriod = 600; threat.waveWarningTimePeriod = 30;
+        threat.baseDuration = 60; threat.baseAttackPowerModifier = 1; threat.baseTimeBetweenWaves = 600; threat.maxNumberOfAttacksDuringWave = 2; threat.baseAttackCooldown = 10;
+        threat.stateMultipliers = new[] { 1f, 1.5f, 2f }; threat.attackNumberMultipliers = new[] { 1f, 1.5f, 2f };
+        threat.buildingsToIgnore = new[] { BuildingTypesEnum.ConnectingTunnel, BuildingTypesEnum.PowerLine };
+        threat.uvModeColour = new Color(0.5f, 0.2f, 1f);
+        Find<EventTriggerManager>().Set("allPOIEvents", PoiEvents);
+        var sonar = Find<SonarTowerManager>();
+        sonar.scanIntervalInSeconds = 30; sonar.MaxNumberOfScannedResources = 10;
+    }
+}
