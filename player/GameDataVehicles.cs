@@ -74,9 +74,7 @@ public static partial class GameData
     {
         // The list item's selection button and its highlight (the exploration map's and the expedition lists' items press and light them).
         var item = InventoryItemPrefab.GetComponent<InventoryItem>();
-        item.inventoryItemSelectionButton = item.buttons[0];
-        item.inventoryItemSelectionButtonBehavior = item.buttons[0].gameObject.AddComponent<SharedButtonBehaviour>();
-        item.inventoryItemHighlight = item.gameObjects[3];
+        item.inventoryItemSelectionButtonBehavior = item.inventoryItemSelectionButton.gameObject.AddComponent<SharedButtonBehaviour>();
         item.groupedUIItems = Enumerable.Range(0, 3).Select(g => new InventoryItem.GroupedUIImages { groupedImages = item.imagesItems.Take(2).ToList() }).ToList();
 
         // The anomaly: the first tier acts in the dark and flickers lights out; the second, once the volcanic vents are found, sends tentacles.
