@@ -35,6 +35,7 @@ public static partial class Scenes
         controller.terrainLayerMask = LayerMask.GetMask("Terrain");
         var move = rig.GetComponent<CameraMovmentTemp>();
         move.minWorldXRestriction = move.minWorldZRestriction = 256; move.maxWorldXRestriction = move.maxWorldZRestriction = 3840;
+        move.MaxSpeed = 60; move.accelerationRate = 2; move.deaccelerationRate = 4;
 
         // A* over the whole map: one node per 8 m grid square (the grid textures' pixels).
         var astar = Root("AstarPath", typeof(AstarPath)).GetComponent<AstarPath>();

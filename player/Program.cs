@@ -6,7 +6,7 @@ using System.Reflection;
 using UnityEngine;
 
 // The start: what the Unity player does for this game. It loads scene 0, runs frames, and reads the user's input
-// from standard input, one line a command: call, key, wait, print, quit (see README).
+// from standard input, one line a command: call, key, hold, mouse, type, wait, print, set, quit (see README).
 public static class Program
 {
     public static int Main(string[] args)
@@ -31,44 +31,109 @@ public static class Program
         {
             case "quit": return false;
             case "wait": Engine.RunSeconds(float.Parse(rest, CultureInfo.InvariantCulture)); break;
-            case "key": Engine.PressKey(rest); Engine.RunFrames(2); break;
+            case "key": foreach (var name in rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)) Engine.PressKey(name); Engine.RunFrames(2); break;
+            case "hold": Hold(rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)); break;
+            case "mouse": Mouse(rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(Number).ToArray()); break;
+            case "type": if (!Engine.TypeText(rest)) Console.WriteLine("! no input field has the focus"); Engine.Frame(); break;
             case "call": Call(rest); Engine.Frame(); break;
             case "print": Console.WriteLine(Format(Print(rest))); break;
+            case "set": Set(rest); Engine.Frame(); break;
             default: Console.WriteLine("! unknown command: " + parts[0]); break;
         }
         return true;
     }
 
-    /// <summary>call Type.Method [args]: the public method of the live component of that type (or a static one) taking that many arguments.</summary>
-    public static object Call(string text)
+    static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
+
+    /// <summary>hold Name S [X Y]: a key or mouse button held for S seconds while frames run; with X Y the pointer glides there meanwhile (a drag).</summary>
+    static void Hold(string[] words)
     {
-        var words = text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        var dot = words[0].LastIndexOf('.');
-        var type = FindType(words[0].Substring(0, dot));
-        var name = words[0].Substring(dot + 1);
-        var args = words.Skip(1).ToArray();
-        var method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-            .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length)
-            ?? throw new MissingMethodException(type.Name, name + " with " + args.Length + " argument(s)");
-        var target = method.IsStatic ? null : Live(type);
-        var values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
-        return method.Invoke(target, values);
+        float seconds = Number(words[1]);
+        Engine.HoldKey(words[0], seconds);
+        if (words.Length > 3) Engine.MovePointer(Number(words[2]), Number(words[3]), seconds);
+        Engine.RunFrames(Engine.Frames(seconds) + 1);
     }
 
-    /// <summary>print Type.member[.member…]: a value of the live component of that type, or a static one.</summary>
+    /// <summary>mouse X Y [S]: the pointer to screen pixel X,Y (origin bottom-left), gliding over S seconds if given.</summary>
+    static void Mouse(float[] xys)
+    {
+        float seconds = xys.Length > 2 ? xys[2] : 0;
+        Engine.MovePointer(xys[0], xys[1], seconds);
+        Engine.RunFrames(Math.Max(Engine.Frames(seconds), 2));
+    }
+
+    /// <summary>call Type[Pick].Method [args]: the public method of the live component of that type (or a static one) whose arguments parse
+    /// (a number goes to a number before an enum, a word to an enum before a string).</summary>
+    public static object Call(string text)
+    {
+        var (head, argText) = Head(text);
+        var (type, pick, names) = Parse(head);
+        var name = names[^1];
+        var args = argText.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        foreach (var method in type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+            .Where(m => m.Name == name && m.GetParameters().Length == args.Length).OrderBy(m => m.GetParameters().Sum(p => p.ParameterType == typeof(string) ? 2 : p.ParameterType.IsEnum ? 1 : 0)))
+        {
+            object[] values;
+            try { values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray(); }
+            catch (Exception e) when (e is FormatException or InvalidCastException or ArgumentException or OverflowException) { continue; }
+            return method.Invoke(method.IsStatic ? null : Live(type, pick), values);
+        }
+        throw new MissingMethodException(type.Name, name + " with " + args.Length + " argument(s) that parse");
+    }
+
+    /// <summary>print Type[Pick].member[.member…]: a value of the live component of that type, or a static one.</summary>
     public static object Print(string path)
     {
-        var names = path.Split('.');
-        int i = names.Length - 1;
-        Type type = null;
-        for (; i > 0; i--) if ((type = FindType(string.Join(".", names.Take(i)))) != null) break;
-        if (type == null) throw new ArgumentException("no type in " + path);
-        object value = null;
-        var first = type.GetMember(names[i], BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance).FirstOrDefault();
-        bool isStatic = first is FieldInfo f ? f.IsStatic : first is PropertyInfo p && p.GetMethod.IsStatic;
-        if (!isStatic) value = Live(type);
-        for (; i < names.Length; i++) value = Member(value, value?.GetType() ?? type, names[i]);
+        var (type, pick, names) = Parse(path);
+        object value = Root(type, pick, names[0]);
+        foreach (var name in names) value = Member(value, value?.GetType() ?? type, name);
         return value;
+    }
+
+    /// <summary>set Type[Pick].member[.member…] value: what Unity's inspector sets.</summary>
+    public static void Set(string text)
+    {
+        var (path, valueText) = Head(text);
+        var (type, pick, names) = Parse(path);
+        object target = Root(type, pick, names[0]);
+        foreach (var name in names.Take(names.Length - 1)) target = Member(target, target?.GetType() ?? type, name);
+        const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+        for (var t = target?.GetType() ?? type; t != null; t = t.BaseType)
+        {
+            if (t.GetField(names[^1], all) is FieldInfo field) { field.SetValue(target, Convert(valueText, field.FieldType)); return; }
+            if (t.GetProperty(names[^1], all) is PropertyInfo prop && prop.CanWrite) { prop.SetValue(target, Convert(valueText, prop.PropertyType)); return; }
+        }
+        throw new MissingMemberException(type.Name, names[^1]);
+    }
+
+    // The first word of a line, where a [Pick] may hold spaces, and the rest.
+    static (string head, string rest) Head(string text)
+    {
+        int space = text.IndexOf(' ', Math.Max(0, text.IndexOf(']')));
+        return space < 0 ? (text, "") : (text.Substring(0, space), text.Substring(space + 1).Trim());
+    }
+
+    // "Type.member.member" or "Type[Pick].member…": the type, the pick, and the member names.
+    static (Type type, string pick, string[] names) Parse(string path)
+    {
+        int open = path.IndexOf('[');
+        if (open >= 0)
+        {
+            int close = path.IndexOf(']', open);
+            return (FindType(path.Substring(0, open)) ?? throw new ArgumentException("no type " + path.Substring(0, open)), path.Substring(open + 1, close - open - 1), path.Substring(close + 2).Split('.'));
+        }
+        var names = path.Split('.');
+        for (int i = names.Length - 1; i > 0; i--)
+            if (FindType(string.Join(".", names.Take(i))) is Type type) return (type, null, names.Skip(i).ToArray());
+        throw new ArgumentException("no type in " + path);
+    }
+
+    // The live component a member is read from, or null where the member is static.
+    static object Root(Type type, string pick, string member)
+    {
+        var first = type.GetMember(member, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.FlattenHierarchy).FirstOrDefault();
+        bool isStatic = first is FieldInfo f ? f.IsStatic : first is PropertyInfo p ? p.GetMethod.IsStatic : first is MethodInfo m && m.IsStatic;
+        return isStatic ? null : Live(type, pick);
     }
 
     static object Member(object target, Type type, string name)
@@ -84,8 +149,15 @@ public static class Program
         throw new MissingMemberException(type.Name, name);
     }
 
-    static object Live(Type type) => UnityEngine.Object.FindObjectOfType(type, true)
-        ?? throw new InvalidOperationException("no live " + type.Name);
+    // The live component of that type; with a pick, the one whose GameObject has that name (or that name and "(Clone)"), or the pick-th.
+    static object Live(Type type, string pick = null)
+    {
+        var all = UnityEngine.Object.FindObjectsOfType(type, true);
+        var found = pick == null ? all.FirstOrDefault()
+            : int.TryParse(pick, out int i) ? all.ElementAtOrDefault(i)
+            : all.FirstOrDefault(o => o.name == pick) ?? all.FirstOrDefault(o => o.name == pick + "(Clone)");
+        return found ?? throw new InvalidOperationException("no live " + type.Name + (pick == null ? "" : "[" + pick + "]"));
+    }
 
     public static Type FindType(string name) => AppDomain.CurrentDomain.GetAssemblies()
         .Where(a => a.GetName().Name is "Assembly-CSharp" or "UnityStandIns")

@@ -27,6 +27,8 @@ namespace TMPro
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public string text { get => m_Text; set { value ??= ""; if (m_Text == value) return; m_Text = value; m_OnValueChanged.Invoke(value); } }
+        public override void OnSelect(BaseEventData eventData) => Focus();
+        internal override string typedText { get => text; set => text = value; }
     }
 
     public class TMP_Dropdown : DropdownBase<TMP_Text>

@@ -216,7 +216,7 @@ namespace UnityEngine.InputSystem
                 if (!enabled) return;
                 m_PerformedFrame = Time.frameCount;
                 Fire(performed, InputActionPhase.Performed);
-                if (enabled) InputSystem.s_Pending.Add((this, Time.frameCount));
+                if (enabled) InputSystem.s_Pending.Add((this, Input.raisingUntil));
                 return;
             }
         }

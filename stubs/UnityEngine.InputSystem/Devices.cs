@@ -75,7 +75,7 @@ namespace UnityEngine.InputSystem
         protected Pointer(string name) : base(name)
         {
             position = new Vector2Control("position", this, () => (Vector2)Input.mousePosition);
-            delta = new Vector2Control("delta", this, () => Vector2.zero);
+            delta = new Vector2Control("delta", this, () => Input.mouseDelta);
         }
         public Vector2Control position { get; }
         public Vector2Control delta { get; }
@@ -104,8 +104,8 @@ namespace UnityEngine.InputSystem
         public static void EnableDevice(InputDevice device)
         { if (device.enabled) return; device.enabled = true; onDeviceChange?.Invoke(device, InputDeviceChange.Enabled); }
 
-        // The stand-in's key feed: a key pressed through Engine.PressKey is down for that frame; enabled actions bound to it
-        // get started+performed then, and canceled in the next frame.
+        // The stand-in's key feed: a key pressed through Engine.PressKey is down for that frame (through Engine.HoldKey, for
+        // the frames it is held); enabled actions bound to it get started+performed then, and canceled in the frame after.
         static readonly Dictionary<string, int> s_Down = new Dictionary<string, int>();
         internal static readonly List<InputAction> s_Enabled = new List<InputAction>();
         internal static readonly List<(InputAction action, int frame)> s_Pending = new List<(InputAction, int)>();
@@ -117,7 +117,7 @@ namespace UnityEngine.InputSystem
             if ((object)s_Runner != null && s_Runner == null) { s_Runner = null; s_Down.Clear(); s_Pending.Clear(); s_Enabled.RemoveAll(a => !a.live); } // after Engine.Reset
         }
         internal static bool IsHeld(string device, string control) =>
-            device != null && s_Down.TryGetValue((device + "/" + control).ToLowerInvariant(), out int f) && f == Time.frameCount;
+            device != null && s_Down.TryGetValue((device + "/" + control).ToLowerInvariant(), out int f) && f >= Time.frameCount;
 
         static void OnKey(string keyName)
         {
@@ -131,7 +131,7 @@ namespace UnityEngine.InputSystem
             Release();
             var (device, control) = PathOf(keyName);
             if (device == "keyboard" && !Keyboard.current.enabled || device == "mouse" && !Mouse.current.enabled) return;
-            s_Down[device + "/" + control] = Time.frameCount;
+            s_Down[device + "/" + control] = Input.raisingUntil;
             foreach (var action in s_Enabled.ToArray()) action.Press(device, control);
         }
 

@@ -17,6 +17,20 @@ namespace UnityEngine.UI
         public virtual void Select() { if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject); }
         public virtual void OnSelect(BaseEventData eventData) { }
         public virtual void OnDeselect(BaseEventData eventData) { }
+
+        // The input field that has the keyboard's focus; as in uGUI, its text is all selected when it gets the focus, so typing replaces it.
+        internal static Selectable s_Focused;
+        static bool s_SelectAll;
+        internal void Focus() { s_Focused = this; s_SelectAll = true; }
+        internal virtual string typedText { get => null; set { } }
+        internal static bool TypeIntoFocused(string typed)
+        {
+            var field = s_Focused != null && s_Focused.isActiveAndEnabled ? s_Focused : null;
+            if (field == null) return false;
+            field.typedText = s_SelectAll ? typed : field.typedText + typed;
+            s_SelectAll = false;
+            return true;
+        }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -130,6 +144,8 @@ namespace UnityEngine.UI
         public ContentType contentType { get => m_ContentType; set => m_ContentType = value; }
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public string text { get => m_Text; set { value ??= ""; if (m_Text == value) return; m_Text = value; m_OnValueChanged.Invoke(value); } }
-        public void ActivateInputField() { }
+        public void ActivateInputField() => Focus();
+        public override void OnSelect(BaseEventData eventData) => Focus();
+        internal override string typedText { get => text; set => text = value; }
     }
 }

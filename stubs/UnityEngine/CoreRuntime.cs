@@ -193,14 +193,29 @@ namespace UnityEngine
 
     public class Input
     {
-        internal static readonly List<string> pending = new();
+        internal static readonly List<(string name, int frames)> pending = new();
+        static readonly Dictionary<KeyCode, int> held = new(); // a key that is down, and the last frame it stays down
         static HashSet<KeyCode> down = new(), up = new();
-        internal static void Clear() { pending.Clear(); down.Clear(); up.Clear(); }
+        static Vector3 pointer = new(960, 540, 0), lastPointer = pointer, glideTo;
+        static int glideFrames;
+        internal static Vector2 mouseDelta;
+        internal static int raisingUntil;
+        internal static void Clear() { pending.Clear(); held.Clear(); down.Clear(); up.Clear(); pointer = lastPointer = new(960, 540, 0); glideFrames = 0; mouseDelta = Vector2.zero; }
+        internal static void MovePointer(Vector3 to, int frames) { if (frames > 0) { glideTo = to; glideFrames = frames; } else { pointer = to; glideFrames = 0; } }
         internal static void NextFrame()
         {
-            up = down; down = new HashSet<KeyCode>();
-            var names = pending.ToArray(); pending.Clear();
-            foreach (var n in names) { if (Parse(n) is KeyCode k) down.Add(k); Engine.RaiseKey(n); }
+            int frame = Time.frameCount;
+            down = new HashSet<KeyCode>(); up = new HashSet<KeyCode>();
+            foreach (var k in held.Where(h => h.Value < frame).Select(h => h.Key).ToArray()) { held.Remove(k); up.Add(k); }
+            if (glideFrames > 0) { pointer += (glideTo - pointer) / glideFrames; glideFrames--; }
+            mouseDelta = pointer - lastPointer; lastPointer = pointer;
+            var keys = pending.ToArray(); pending.Clear();
+            foreach (var (n, frames) in keys)
+            {
+                raisingUntil = frame + Math.Max(frames, 1) - 1;
+                if (Parse(n) is KeyCode k) { if (!held.ContainsKey(k)) down.Add(k); held[k] = raisingUntil; }
+                Engine.RaiseKey(n);
+            }
         }
         static KeyCode? Parse(string n)
         {
@@ -210,7 +225,7 @@ namespace UnityEngine
             var alias = n.ToLowerInvariant() switch { "up" => "UpArrow", "down" => "DownArrow", "left" => "LeftArrow", "right" => "RightArrow", "enter" => "Return", "esc" => "Escape", "ctrl" or "leftctrl" => "LeftControl", "shift" => "LeftShift", _ => n };
             return Enum.TryParse<KeyCode>(alias, true, out var k) ? k : null;
         }
-        public static bool GetKey(KeyCode key) => down.Contains(key);
+        public static bool GetKey(KeyCode key) => held.ContainsKey(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static bool GetKey(string name) => Parse(name) is KeyCode k && GetKey(k);
@@ -224,10 +239,10 @@ namespace UnityEngine
         public static bool GetButtonUp(string buttonName) => false;
         public static float GetAxis(string axisName) => 0f;
         public static float GetAxisRaw(string axisName) => 0f;
-        public static bool anyKey => down.Count > 0;
+        public static bool anyKey => held.Count > 0;
         public static bool anyKeyDown => down.Count > 0;
         public static string inputString => "";
-        public static Vector3 mousePosition => new(960, 540, 0);
+        public static Vector3 mousePosition => pointer;
         public static Vector2 mouseScrollDelta => Vector2.zero;
         public static int touchCount => 0;
     }

@@ -30,11 +30,17 @@ namespace UnityEngine
             if (Core.assetDepth == 0) Core.ReleaseAssets();
             return result;
         }
-        public static void PressKey(string keyName) => Input.pending.Add(keyName);
+        public static void PressKey(string keyName) => Input.pending.Add((keyName, 1));
+        public static void HoldKey(string keyName, float seconds) => Input.pending.Add((keyName, Frames(seconds)));
+        // The pointer in screen pixels (origin bottom-left); over the given seconds it glides there, a step a frame.
+        public static void MovePointer(float x, float y, float seconds = 0) => Input.MovePointer(new Vector3(x, y, 0), Frames(seconds));
+        // Keyboard text into the input field that has the focus (the one last activated or selected); false when none has it.
+        public static bool TypeText(string text) => UI.Selectable.TypeIntoFocused(text);
+        public static int Frames(float seconds) => (int)Math.Round(seconds / Dt);
         internal static void RaiseKey(string name) { foreach (Action<string> h in KeyPressed?.GetInvocationList() ?? Array.Empty<Delegate>()) Messages.Safe(() => h(name)); }
 
         public static void RunFrames(int n) { for (int i = 0; i < n; i++) Frame(); }
-        public static void RunSeconds(float seconds) => RunFrames((int)Math.Round(seconds / Dt));
+        public static void RunSeconds(float seconds) => RunFrames(Frames(seconds));
         public static void Frame()
         {
             Core.frameCount++;
