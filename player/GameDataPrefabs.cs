@@ -119,6 +119,7 @@ public static partial class GameData
             Building(BuildingTypesEnum.FoodStockpile, BuildingCategoryEnum.Resources, 16, null, typeof(StockpileModule)),
         };
         buildings.AddRange(VehicleBuildings());
+        EconomyPrefabs(buildings);
         var units = new List<ControllableUnitPrefab>
         {
             Unit(SubmarineType.ConstructionDrone, typeof(ConstructionSubmarineModule)),

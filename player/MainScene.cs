@@ -202,5 +202,6 @@ public static partial class Scenes
         var day = Find<DayCycleController>();
         day.lengthOfDayInSeconds = 180; day.workStartTime = 8; day.workEndTime = 18; day.isDayNightCycle = true;
         day.Set("resourceConsumptionTime", 12).Set("scienceGenerationTime", 18);
+        GameData.EconomyManagers(t => roots.Select(r => r.GetComponentInChildren(t, true)).First(c => c != null));
     }
 }

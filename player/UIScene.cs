@@ -36,6 +36,7 @@ public static partial class Scenes
         menu.menuControllerTechTree.Items(Enum.GetNames(typeof(TechTreeCategory)).Length, "allCategoryHighlightImages");
         menu.menuGenerator.buildingSelectionPrefab = GameData.BuildingSelectionPrefab;
         menu.menuGenerator.Items(9, "buildingSelectionMenuStartTransform");
+        GameData.EconomyUI(menu);
         Finish(roots, t => persistentTypes.Contains(t) || mainTypes.Contains(t) || HubType(t));
         foreach (var n in new[] { menu.menuControllerGeneral, menu.menuControllerAlerts })
             GameData.Pools(n.notificationPool, 4, ("Notification", GameData.NotificationPrefab), ("ThreatInformation", GameData.NotificationPrefab));

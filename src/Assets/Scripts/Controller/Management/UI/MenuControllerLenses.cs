@@ -253,7 +253,6 @@ public class MenuControllerLenses : MonoBehaviour
     public void ToggleBiomeLens()
     {
         ToggleBiomeLens(SceneReferenceController.SR.lensController.biomeLensActive == false);
-        SceneReferenceController.SR.lensController.biomeLensActive = !SceneReferenceController.SR.lensController.biomeLensActive;
     }
 
     public void ToggleBiomeLens(bool enable)

@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using static Kit;
+
+// The economy's data: stockpile, generator and production tuning on the building prefabs, the production recipes,
+// the oxygen thresholds, and the rows of the lens keys.
+public static partial class GameData
+{
+    public static List<ProductionResourceScriptableObject> ProductionResources;
+    // The deposits the resource and fuel lenses count (one key row each), as the lens panel lists them.
+    static readonly ResourceType[] LensResources = { ResourceType.Concrete, ResourceType.Iron, ResourceType.Copper, ResourceType.Aluminium, ResourceType.Lead, ResourceType.QuartzGlass, ResourceType.Uranium, ResourceType.Coal, ResourceType.Oil };
+
+    /// <summary>Module tuning on the building prefabs, as their prefab files hold it.</summary>
+    static void EconomyPrefabs(List<BuildingPrefab> buildings)
+    {
+        BuildingModule B(BuildingTypesEnum t) => buildings.First(b => b.buildingModule.buildingType == t).buildingModule;
+        ProductionResources = new List<ProductionResourceScriptableObject>
+        {
+            Asset<ProductionResourceScriptableObject>("LowQualityFoodProduction", p => p.productionResource = new ProductionResource
+                { id = 0, inputResources = new List<ResourceType>(), inputResourcesAmounts = new List<float>(), outputResource = ResourceType.LowQualityFood, outputResourcesAmounts = 2, baseProductionTime = 10 }),
+        };
+
+        var hub = B(BuildingTypesEnum.CentralHub);
+        var hubStockpile = hub.GetComponent<StockpileModule>(); hubStockpile.stockpileType = StockpileTypeEnum.AllResources; hubStockpile.maxStockpileIncreaseAmount = 500; // what a loaded game's caps start from (ResourceController.SetStockpileMaxStorage), as a new game's startingStockpileLimit
+        var foodStockpile = B(BuildingTypesEnum.FoodStockpile).GetComponent<StockpileModule>(); foodStockpile.stockpileType = StockpileTypeEnum.Food; foodStockpile.maxStockpileIncreaseAmount = 300;
+
+        var farm = B(BuildingTypesEnum.LowQualityFarm);
+        var production = farm.GetComponent<ProductionModule>();
+        production.resource = ResourceType.LowQualityFood; production.productionRate = 2; production.BaseProductionTime = 10;
+        production.inputProductionResource = production.inputProductionResource2 = ResourceType.None;
+        production.allAvailableProductionIDs = new List<int> { 0 };
+
+        var generator = B(BuildingTypesEnum.FuelBurningGenerator);
+        var power = generator.GetComponent<PowerGeneratorModule>();
+        power.Set("maxPowerOutput", 50f).Set("fuelBurnTime", 10f);
+        power.Set("moddableValues", new PowerGeneratorModule.ModdableValues { maxPowerOutput = 50, requiresFuel = true, amountOfResourceToUse = 1, resourceType = ResourceType.Coal });
+        generator.airQualityModifier = -40; // burning fuel fouls the air
+        generator.requiresOxygen = true; generator.RequiredOxygen = 5;
+
+        var oxygen = B(BuildingTypesEnum.OxygenGenerator);
+        oxygen.GetComponent<OxygenGeneratorModule>().MaxOxygenOutput = 40;
+        oxygen.requiresPower = true; oxygen.RequiredPower = 10; oxygen.airQualityModifier = 20;
+
+        // The hub makes its own air (OxygenGeneratorModule.CalculateOxygenOutputFromScore gives the hub its full output).
+        var hubOxygen = hub.gameObject.AddComponent<OxygenGeneratorModule>();
+        hub.oxygenGeneratorModule = hubOxygen; hubOxygen.buildingModule = hub; hubOxygen.MaxOxygenOutput = 30;
+        hub.requiresOxygen = true; hub.RequiredOxygen = 10;
+    }
+
+    /// <summary>The values the main scene holds on the economy's managers.</summary>
+    public static void EconomyManagers(Func<Type, Component> find)
+    {
+        var oxygen = (OxygenManager)find(typeof(OxygenManager));
+        oxygen.SafeThreshold1 = 70; oxygen.UnsafeLowerThreshold1 = 40; // air quality out of 100: safe from 70, unsafe from 40, dangerous below
+        ((ProductionManager)find(typeof(ProductionManager))).allProductionResources = ProductionResources.ToList();
+    }
+
+    /// <summary>The UI scene's lens key rows; the resource menu starts closed.</summary>
+    public static void EconomyUI(MenuController menu)
+    {
+        var resources = menu.menuControllerResources;
+        resources.resourceMenu.SetActive(false);
+        var lenses = menu.menuControllerLenses.Items(LensResources.Length, "resourceLensInfos").Items(Enum.GetNames(typeof(BiomeTypes)).Length, "biomeHabitatListingItems");
+        lenses.resourceTypes = LensResources.ToList();
+        lenses.fuelTypes = new List<ResourceType> { ResourceType.Coal, ResourceType.Oil };
+        lenses.Set("habitatsInUseItem", Obj("HabitatsInUse", lenses.transform, typeof(ResourceLensInfo)).GetComponent<ResourceLensInfo>());
+    }
+}
