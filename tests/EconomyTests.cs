@@ -1,0 +1,66 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class EconomyTests
+{
+    static SceneReferenceController SR => SceneReferenceController.SR;
+
+    [Fact]
+    public void TheResourceMenuAndTheStockpileCapsAndEachLensOnAndOff()
+    {
+        Play.Start();
+        Play.NewGame();
+        var resources = SR.menuController.menuControllerResources;
+        Assert.False(resources.resourceMenu.activeSelf);
+        Play.Type("call MenuControllerResources.OpenCloseResourceMenu 0", "call MenuControllerResources.SwitchResourceCategory 1");
+        Assert.True(resources.resourceMenu.activeSelf);
+        Assert.Equal(new[] { 1 }, Enumerable.Range(0, resources.resourceCategories.Count).Where(i => resources.resourceCategories[i].activeSelf));
+        Play.Type("call MenuControllerResources.OpenCloseResourceMenu 0");
+        Assert.False(resources.resourceMenu.activeSelf);
+
+        // At the cap, more is not stored.
+        int iron = (int)ResourceType.Iron;
+        Assert.Equal(500, SR.resourceController.allResourcesMaxStorage[iron]);
+        Play.Type($"call ResourceController.AddResource {iron} 1000");
+        Assert.Equal(500, SR.resourceController.allResources[iron]);
+
+        var lenses = SR.menuController.menuControllerLenses;
+        var lens = SR.lensController;
+        bool Panel(string name) => Play.Print<bool>($"MenuControllerLenses.{name}.activeSelf");
+        void OnAndOff(string toggle, System.Func<bool> active, string panel, System.Action whileOn = null)
+        {
+            Play.Type($"call MenuControllerLenses.{toggle}");
+            Assert.True(active(), toggle);
+            Assert.True(Panel(panel), toggle);
+            whileOn?.Invoke();
+            Play.Type($"call MenuControllerLenses.{toggle}");
+            Assert.False(active(), toggle);
+            Assert.False(Panel(panel), toggle);
+        }
+        OnAndOff("ToggleO2Lens", () => lens.o2LensActive, "oxygenLensKeyPanel");
+        OnAndOff("TogglePowerLens", () => lens.powerLensActive, "powerLensKeyPanel");
+        OnAndOff("ToggleCrewLens", () => lens.crewLensActive, "crewLensKeyPanel");
+        OnAndOff("ToggleBiomeLens", () => lens.biomeLensActive, "biomePanel");
+        OnAndOff("ToggleRecreationLens", () => lens.recreationLensActive, "recreationLensKeyPanel");
+        OnAndOff("ToggleHabitatLens", () => lens.habitatLensActive, "habitatKeyPanel",
+            () => Assert.Equal(SR.biomeController.generatedBiomes.Count(b => b.biomeType == BiomeTypes.SeaGrassDunes) > 0 ? "Shallows" : "???", lenses.biomeHabitatListingItems[0].resourceName.text));
+
+        // The resource and fuel keys list the deposits of their own category, with the discovered amounts.
+        Play.Type("call MenuControllerLenses.ToggleResourceLens");
+        Assert.True(lens.resourceLensActive);
+        Assert.True(lenses.resourceLensKeyPanel.activeSelf);
+        var shown = lenses.resourceLensInfos.Where(r => r.gameObject.activeSelf).Select(r => (ResourceType)r.resourceType).ToList();
+        Assert.Contains(ResourceType.Iron, shown);
+        Assert.DoesNotContain(ResourceType.Coal, shown);
+        var ironRow = lenses.resourceLensInfos.First(r => r.resourceType == iron);
+        Assert.Equal(lenses.GetTotalResources(ResourceType.Iron).ToString(), ironRow.resourceAmount.text);
+        Play.Type("call MenuControllerLenses.ToggleFuelLens"); // one lens at a time
+        Assert.False(lens.resourceLensActive);
+        Assert.True(lens.fuelLensActive);
+        Assert.Equal(new[] { ResourceType.Coal, ResourceType.Oil }, lenses.resourceLensInfos.Where(r => r.gameObject.activeSelf).Select(r => (ResourceType)r.resourceType));
+        Play.Type("call MenuControllerLenses.ToggleFuelLens");
+        Assert.False(lens.fuelLensActive);
+        Assert.False(lenses.resourceLensKeyPanel.activeSelf);
+    }
+}
