@@ -69,6 +69,7 @@ public static partial class GameData
         BuildTechTree();
         BuildEvents();
         BuildVehicleData();
+        BuildStory();
         BuildingSelectionPrefab = Engine.Asset(() => { var go = Obj("BuildingSelection", null, typeof(RectTransform), typeof(BuildingSelectionBehaviour)); Scenes.FinishPrefab(go); return go; });
         ScenarioButtonPrefab = Engine.Asset(() => new GameObject("ScenarioButton", typeof(ScenarioButton)).GetComponent<ScenarioButton>());
     }

@@ -57,8 +57,8 @@ public static partial class GameData
         DarknessAttackEvent = Event<EventBase>("DarknessAttack", Messagetype.Danger);
         TentacleAttackEvent = Event<EventBase>("TentacleAttack", Messagetype.Danger);
         LastDitchEvent = Event<EventBase>("LastDitch", Messagetype.Danger);
-        InjuryEventGeneralist = Event<EventBase>("AggressionInjuryGeneralist", Messagetype.Danger);
-        InjuryEventSpecialist = Event<EventBase>("AggressionInjurySpecialist", Messagetype.Danger);
+        InjuryEventGeneralist = Event<AggressionInjuryEvent>("AggressionInjuryGeneralist", Messagetype.Danger);
+        InjuryEventSpecialist = Event<AggressionInjuryEvent>("AggressionInjurySpecialist", Messagetype.Danger);
 
         Events = Asset<EventSCManager>("EventSCManager", m =>
         {

@@ -24,7 +24,7 @@ public static partial class GameData
         int panels = Enum.GetNames(typeof(OutcomePanels)).Length;
         NotificationPrefab = Prefab("Notification", go => go.GetComponent<NotificationUIItem>().Items(panels, "outcomePanels", "outcomePanelInventories").Items(4, "notificationPanelImages", "notificationPanelTexts"),
             typeof(RectTransform), typeof(NotificationUIItem));
-        MissionRewardPrefab = Prefab("MissionReward", go => go.GetComponent<MissionRewardUiItem>().Items(4, "outcomesGameObjects", "outcomeInventoryItem"), typeof(RectTransform), typeof(MissionRewardUiItem));
+        MissionRewardPrefab = Prefab("MissionReward", go => RewardPanels(go.GetComponent<MissionRewardUiItem>().Items(4, "outcomesGameObjects", "outcomeInventoryItem")), typeof(RectTransform), typeof(MissionRewardUiItem));
         TunnelConnectionMarkerPrefab = Prefab("TCMarker", go => Renderer(go.transform, "Marker"));
         ToggleButtonPrefab = Prefab("ToggleButton", null, typeof(RectTransform), typeof(Toggle), typeof(SharedButtonBehaviour));
         TunnelSegmentPrefabs = TunnelSegments.Select(n => Prefab(n, go =>

@@ -199,6 +199,7 @@ public static partial class Scenes
         grid.ResetTexture();
         var tutorials = Find<TutorialManager>();
         tutorials.displayTime = tutorials.timer = 5;
+        GameData.WireStory(triggers, tutorials);
         var day = Find<DayCycleController>();
         day.lengthOfDayInSeconds = 180; day.workStartTime = 8; day.workEndTime = 18; day.isDayNightCycle = true;
         day.Set("resourceConsumptionTime", 12).Set("scienceGenerationTime", 18);

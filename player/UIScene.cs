@@ -38,6 +38,7 @@ public static partial class Scenes
         menu.menuGenerator.Items(9, "buildingSelectionMenuStartTransform");
         GameData.EconomyUI(menu);
         Finish(roots, t => persistentTypes.Contains(t) || mainTypes.Contains(t) || HubType(t));
+        GameData.WireStoryUI(menu);
         foreach (var n in new[] { menu.menuControllerGeneral, menu.menuControllerAlerts })
             GameData.Pools(n.notificationPool, 4, ("Notification", GameData.NotificationPrefab), ("ThreatInformation", GameData.NotificationPrefab));
         GameData.Pools(menu.menuControllerMissionRewards.notificationPool, 4, ("MissionReward", GameData.MissionRewardPrefab));

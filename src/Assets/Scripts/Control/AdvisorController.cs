@@ -25,7 +25,7 @@ public class AdvisorController : MonoBehaviour, IInitialise
     [Header("Interface References")]
     public ITutorialExecuteState previousStateInterface;
     public ITutorialExecuteState currentStateInterface;
-    public TutorialSection currentTutorialSection;
+    [System.NonSerialized] public TutorialSection currentTutorialSection;
 
     [Header("Tutorial Sections")]
     public List<TutorialSection> tutorialSections = new List<TutorialSection>();

@@ -1,0 +1,92 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using static Kit;
+
+// The story's data: an emergent event with decisions (outcomes, a requirement, a following audio message), the narrative
+// objectives, the key words the prompts colour, the tutorial prompts, and the UI lists the event, objective and tutorial
+// panels show.
+public static partial class GameData
+{
+    public static List<EmergentEvent> EmergentEvents;
+    public static List<Tutorial> Tutorials;
+    public static GameObject TutorialSelectionPrefab;
+
+    static void BuildStory()
+    {
+        Asset<SpecialWordsManager>("SpecialWordsManager", w => { w.allKeyPhrases.Add("hub"); w.allResourceRelatedPhrases.Add("steel"); });
+        // A drifting supply pod: salvage it (steel and research data), trade steel for its survivors (needs more steel than
+        // a new colony has), or take its one survivor in and follow its beacon (a crew member, then an audio message).
+        MessageObject Choices(string key, params string[] choices) { var m = Message(key, Messagetype.DecisionMaking); m.messageHasChoices = true; m.choiceTextList = choices.Select(c => "_Choice" + c).ToList(); return m; }
+        T Outcome<T>(string name, int amount, System.Action<T> fill = null) where T : EventOutcome => Asset<T>(name, o => { o.outcomeAmount = amount; o.outcomeDescription = "_Outcome" + name; fill?.Invoke(o); Events.eventOutcomes.Add(o); });
+        EmergentEvent Emergent(string name, MessageObject message, params Decision[] decisions) => Asset<EmergentEvent>(name, e =>
+        {
+            e.eventBaseName = "_Event" + name; e.eventIndex = Events.allEvents.Count; e.eventID = name; e.eventActivateMessage = message;
+            e.decisions = decisions.ToList(); e.successEventOutcomes = new List<EventOutcome>(); e.failureEventOutcomes = new List<EventOutcome>();
+            e.isSingleTimeEvent = true;
+            Events.allEvents.Add(e);
+        });
+        Decision Choice(params EventOutcome[] outcomes) => new(chanceOfSuccess: 100, decisionRequirements: new List<DecisionRequirements>(), outcomes: outcomes.ToList(), tasks: new List<EventTaskBase>());
+        var beacon = Asset<AudioEventTask>("PodBeaconAudio", t => { t.uniqueId = "PodBeaconAudio"; t.audioTextKey = "_AudioPodBeacon"; t.shortDescriptionKey = "_TaskPodBeacon"; t.audio = AudioClip.Create("PodBeacon", 44100 * 4, 1, 44100, false); Events.allEventTasks.Add(t); });
+        var followUp = Emergent("PodBeacon", Message("PodBeacon", Messagetype.Information));
+        followUp.isAudioEvent = true; followUp.allObjectiveTasks = new List<EventTaskBase> { beacon }; beacon.parentObjective = followUp;
+        var pod = Emergent("SupplyPod", Choices("SupplyPod", "Salvage", "Trade", "Rescue"),
+            Choice(Outcome<ResourceOutcome>("SalvageSteel", 25, o => o.resourceType = ResourceType.Steel), Outcome<ResearchDataOutcome>("SalvageResearch", 15)),
+            Choice(Outcome<ResourceOutcome>("TradeSteel", -5000, o => o.resourceType = ResourceType.Steel), Outcome<AddCrewOutcome>("TradeCrew", 3)),
+            Choice(Outcome<AddCrewOutcome>("RescueCrew", 1), Outcome<ActivateEventOutcome>("FollowBeacon", 0, o => o.eventToActivate = followUp)));
+        EmergentEvents = new List<EmergentEvent> { pod };
+
+        // The first strand's last step: the colony stands, and the game is won.
+        var endGame = Asset<AutoCompleteTask>("EndGame", t => { t.uniqueId = "EndGame"; t.autoCompleteTaskType = AutoCompleteTaskType.EndGame; t.shortDescriptionKey = "_TaskEndGame"; Events.allEventTasks.Add(t); });
+        var established = Asset<ObjectiveEventBase>("ColonyEstablished", e =>
+        {
+            e.eventBaseName = "_EventColonyEstablished"; e.eventIndex = Events.allEvents.Count; e.eventID = "ColonyEstablished"; e.eventActivateMessage = Message("ColonyEstablished", Messagetype.Objective);
+            e.allObjectiveTasks = new List<EventTaskBase> { endGame }; endGame.parentObjective = e; e.parentObjectiveEventStrand = FirstStrandNormal;
+            e.decisions = new List<Decision>(); e.successEventOutcomes = new List<EventOutcome>(); e.failureEventOutcomes = new List<EventOutcome>(); e.isSingleTimeEvent = true;
+            Events.allEvents.Add(e); Events.objectiveEvents.Add(e);
+        });
+        FirstStrandNormal.objectiveEvents.Add(established); FirstStrandNormal.delayTimeBeforeEventStep.Add(5f);
+
+        // The tutorial prompts: one a building's first placement opens (its tutorialId), one for the log's first page.
+        Tutorial Prompt(string name, int steps) => Asset<Tutorial>("Tutorial" + name, t => t.tutorialPromptInformation = new TutorialPromptInformation
+        {
+            id = -1, tutorialHeaderKey = "_Tutorial" + name + "Header", tutorialDescriptionKey = "_Tutorial" + name + "Description", strategyDescriptionLocalisationKey = "_Tutorial" + name + "StrategyDescription",
+            tutorialSteps = Enumerable.Range(1, steps).Select(i => new TutorialStepInformation { descriptionLocalisationKey = "_Tutorial" + name + "Step" + i + "Description", tutorialMedia = new List<TutorialMedia> { new() { sprite = Sprite(name + i) } } }).ToList(),
+        });
+        Tutorials = new List<Tutorial> { Prompt("Basics", 2), Prompt("LivingQuarters", 3) };
+        for (int i = 0; i < Tutorials.Count; i++) Tutorials[i].tutorialPromptInformation.id = i; // the editor's "Update Tutorial Id's"
+        TutorialSelectionPrefab = Prefab("TutorialSelection", go =>
+        {
+            var item = go.GetComponent<TutorialSelectionItem>();
+            item.Set("_labelText", Obj("Label", go.transform, typeof(Text), typeof(Assets.SimpleLocalization.LocalizedText)).GetComponent<Assets.SimpleLocalization.LocalizedText>());
+            item.Set("_selectedLabelText", Obj("SelectedLabel", go.transform, typeof(Text), typeof(Assets.SimpleLocalization.LocalizedText)).GetComponent<Assets.SimpleLocalization.LocalizedText>());
+        }, typeof(RectTransform), typeof(TutorialSelectionItem));
+    }
+
+    // A mission reward's header, research and expedition panels, each a list item of its own.
+    static void RewardPanels(MissionRewardUiItem reward)
+    {
+        foreach (var panel in new[] { "headerPanel", "researchOutcomeInventory", "expeditionInventory" })
+            reward.Set(panel, Obj(panel, reward.transform, typeof(RectTransform), typeof(InventoryItem)).GetComponent<InventoryItem>());
+    }
+
+    /// <summary>The story's references in MainScene, then the UI lists of the panels that show events, objectives and tutorials.</summary>
+    public static void WireStory(EventTriggerManager triggers, TutorialManager tutorials)
+    {
+        triggers.allEmergentEvents = EmergentEvents.ToList();
+        triggers.narrativeObjectiveEvents = new List<EventBase> { DistressBeaconEvent };
+        tutorials.tutorialsScriptableObjects = Tutorials.ToList();
+    }
+
+    public static void WireStoryUI(MenuController menu)
+    {
+        var prompts = menu.menuControllerCrewRelations.Items(3, "uIPromptSelections", "eventSelectionPrompts", "eventSelectionPromptColors");
+        foreach (var colors in prompts.eventSelectionPromptColors) colors.Set("mutedColorGraphics", new List<Graphic>()).Set("fullColorGraphics", new List<Graphic>());
+        var objectives = menu.menuControllerObjective.Items(4, "sideObjectivesUI");
+        foreach (var ui in objectives.sideObjectivesUI) { ui.Items(4, "UIObjectiveTasks"); ui.gameObject.SetActive(false); }
+        var tutorialPrompt = menu.menuControllerTutorialPrompt.Items(3, "tutorialStepUIObjects");
+        foreach (var step in tutorialPrompt.tutorialStepUIObjects) step.Items(3, "images", "videoClipRawImages");
+        tutorialPrompt.TutorialSelectionButtonPrefab = TutorialSelectionPrefab;
+    }
+}
