@@ -34,7 +34,8 @@ public static partial class GameData
 
         var generator = B(BuildingTypesEnum.FuelBurningGenerator);
         var power = generator.GetComponent<PowerGeneratorModule>();
-        power.Set("maxPowerOutput", 50f).Set("fuelBurnTime", 10f);
+        power.Set("maxPowerOutput", 50f).Set("fuelBurnTime", 30f); // one coal burns 30 s for 50 power
+        power.requiresFuel = true; power.amountOfResourceToUse = 1; power.resourceType = ResourceType.Coal;
         power.Set("moddableValues", new PowerGeneratorModule.ModdableValues { maxPowerOutput = 50, requiresFuel = true, amountOfResourceToUse = 1, resourceType = ResourceType.Coal });
         generator.airQualityModifier = -40; // burning fuel fouls the air
         generator.requiresOxygen = true; generator.RequiredOxygen = 5;
