@@ -62,6 +62,7 @@ public static partial class Scenes
         GameData.SetupVehicles(roots);
         Savables(roots);
         WireCameras(roots, cam, intro);
+        GameData.PhotoModeRig(roots, rig, cam);
         Sounds(roots);
         GameData.Pools(roots.Select(r => r.GetComponentInChildren<LensController>(true)).First(c => c != null).lensObjectPooler, 8, ("TCMarker", GameData.TunnelConnectionMarkerPrefab));
         GameData.Pools(roots.Select(r => r.GetComponentInChildren<PathController>(true)).First(c => c != null).tunnelObjectPooler, 4, GameData.TunnelSegments.Zip(GameData.TunnelSegmentPrefabs).ToArray());

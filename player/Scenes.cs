@@ -57,6 +57,7 @@ public static partial class Scenes
         anomalySpawn.prefab = GameData.TumorPrefab;
         var console = root.GetComponent<DeveloperConsoleBehaviour>();
         console.uiCanvas.SetActive(false); // the console's canvas starts hidden
+        GameData.DeveloperConsole(console);
         console.commands = new ConsoleCommand[] { anomalySpawn, ScriptableObject.CreateInstance<DarknessAttackCommand>(),
             ScriptableObject.CreateInstance<EventCommand>(), ScriptableObject.CreateInstance<SetResourcesToNumber>(), ScriptableObject.CreateInstance<ThreatAttackCommand>() };
         Obj("Audio", root.transform, typeof(PersistentAudioController));

@@ -237,8 +237,16 @@ namespace UnityEngine
         public static bool GetButton(string buttonName) => false;
         public static bool GetButtonDown(string buttonName) => false;
         public static bool GetButtonUp(string buttonName) => false;
-        public static float GetAxis(string axisName) => 0f;
-        public static float GetAxisRaw(string axisName) => 0f;
+        // The default Input Manager axes: Horizontal A/D and arrows, Vertical W/S and arrows, Mouse X/Y the pointer's delta (sensitivity 0.1); unsmoothed.
+        public static float GetAxis(string axisName) => GetAxisRaw(axisName);
+        public static float GetAxisRaw(string axisName) => axisName switch
+        {
+            "Horizontal" => (GetKey(KeyCode.D) || GetKey(KeyCode.RightArrow) ? 1f : 0f) - (GetKey(KeyCode.A) || GetKey(KeyCode.LeftArrow) ? 1f : 0f),
+            "Vertical" => (GetKey(KeyCode.W) || GetKey(KeyCode.UpArrow) ? 1f : 0f) - (GetKey(KeyCode.S) || GetKey(KeyCode.DownArrow) ? 1f : 0f),
+            "Mouse X" => mouseDelta.x * 0.1f,
+            "Mouse Y" => mouseDelta.y * 0.1f,
+            _ => 0f
+        };
         public static bool anyKey => held.Count > 0;
         public static bool anyKeyDown => down.Count > 0;
         public static string inputString => "";

@@ -19,13 +19,13 @@ public class AnomalySpawnCommand : ConsoleCommand
         Vector3 spawnPosition = SceneReferenceController.SR.clickController.raycastHitTerrain.point;
         GameObject anomaly = Instantiate(prefab, spawnPosition, Quaternion.identity);
 
-        if (int.TryParse(args[0], out int xRotation))
+        if (int.TryParse(args.ElementAtOrDefault(0), out int xRotation))
         {
 
             anomaly.transform.Rotate(Vector3.up, xRotation);
         }
 
-        if (int.TryParse(args[1], out int zRotation))
+        if (int.TryParse(args.ElementAtOrDefault(1), out int zRotation))
         {
 
             anomaly.transform.Rotate(Vector3.right, zRotation);
@@ -69,7 +69,7 @@ public class EventCommand : ConsoleCommand
         {
             return false;
         }
-        EventBase desiredEvent = SceneReferenceController.SR.eventManager.eventTriggerManager.eventSCManager.allEvents.FirstOrDefault(x => x != null && x.name.ToLower() == args[0]);
+        EventBase desiredEvent = SceneReferenceController.SR.eventManager.eventTriggerManager.eventSCManager.allEvents.FirstOrDefault(x => x != null && x.name.ToLower() == args[0].ToLower());
         if (desiredEvent == null)
         {
             return false;
@@ -127,7 +127,7 @@ public class ThreatAttackCommand : ConsoleCommand
     #region Command Behaviour
     public override bool Operation(string[] args)
     {
-        if (int.TryParse(args[0], out int number))
+        if (int.TryParse(args.ElementAtOrDefault(0), out int number))
         {
             SceneReferenceController.SR.threatManager.StartThreatWave(number);
             return true;
