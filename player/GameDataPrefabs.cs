@@ -120,6 +120,7 @@ public static partial class GameData
         };
         buildings.AddRange(VehicleBuildings());
         EconomyPrefabs(buildings);
+        buildings.AddRange(CrewBuildings());
         var units = new List<ControllableUnitPrefab>
         {
             Unit(SubmarineType.ConstructionDrone, typeof(ConstructionSubmarineModule)),

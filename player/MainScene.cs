@@ -126,6 +126,7 @@ public static partial class Scenes
         Find<CrewObjectPoolManager>().allCrewOjectPrefabs = GameData.CrewBodies.ToList();
         var crew = Find<CrewManager>(); // hunger out of 100: hungry below 50, one food restores 10
         crew.hungryThreshold = 50; crew.hungerDepleteBaseAmount = 1; crew.foodEatenHungerBaseAmount = 10;
+        GameData.CrewSurvival(crew);
         Find<ControllableUnitManager>().Set("startingDrones", new List<SubmarineType> { SubmarineType.ConstructionDrone, SubmarineType.ConstructionDrone, SubmarineType.MiningDrone });
         var relations = Find<CrewRelationsManager>();
         relations.verylowThresold = 10; relations.lowThresold = 30; relations.mediumThresold = 50; relations.highThresold = 70; relations.veryHighThresold = 90;

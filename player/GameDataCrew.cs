@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using UnityEngine;
+using static Kit;
+
+// The crew's care and conduct: a hospital, a brig and a garden dome for recreation; the death manager's allowance and
+// the crew's survival tuning as the main scene holds them.
+public static partial class GameData
+{
+    static void Beds(List<BuildingRole> roles, BuildingModule b, RoleType type, int n)
+    {
+        for (int i = 0; i < n; i++) roles.Add(new BuildingRole { roleType = type, specialistTypeRequired = CrewSpecialistType.Any, buildingModule = b });
+    }
+
+    /// <summary>The crew's buildings, added to the prefab manager's list.</summary>
+    static IEnumerable<BuildingPrefab> CrewBuildings() => new[]
+    {
+        // A doctor's post and four patients' beds; each treatment takes 10 off every health affector, four a day.
+        Building(BuildingTypesEnum.Hospital, BuildingCategoryEnum.LifeSupport, 16, b =>
+        {
+            Workplaces(b, 1); Beds(b.secondaryBuildingRoles, b, RoleType.Patient, 4);
+            var h = b.GetComponent<HospitalModule>(); h.affectorDecreaseRate = 10; h.numberOfTreatmentsPerDay = 4;
+        }, typeof(HospitalModule)),
+        // Two cells.
+        Building(BuildingTypesEnum.Brig, BuildingCategoryEnum.Population, 16, b => Beds(b.buildingRoles, b, RoleType.Prisoner, 2), typeof(BrigModule)),
+        // A garden for the crew working within 60 m (recreation places are added as crew come in range).
+        Building(BuildingTypesEnum.GardenDome, BuildingCategoryEnum.Population, 16, b =>
+        {
+            b.GetComponent<RecreationalModule>().recreationBuildingType = RecreationBuildingTypes.Garden;
+            b.objectAreaOfEffect = Obj("AreaOfEffect", b.transform);
+            Area(b, 60);
+        }, typeof(RecreationalModule), typeof(AreaOfEffectModule)),
+    };
+
+    /// <summary>The crew managers' tuning: one death allowed a minute (three at most in hand), starvation taking 5 health
+    /// a food tick, incapacitated below 30 health, sickness likelier the lower the health.</summary>
+    public static void CrewSurvival(CrewManager crew)
+    {
+        crew.crewDeathManager.maxTime = 60; crew.crewDeathManager.maxAllowedDeaths = 3; crew.crewDeathManager.crewDeathAvailable = true;
+        crew.noFoodHealthDecrease = 5; crew.lowQualityFoodHealthDecrease = 1; crew.lowQualityFoodHealthIncrease = 1;
+        crew.crewIncapacitatedHealthThreshold = 30;
+        crew.crewSicknessManager.Set("crewHealthSicknessChanceCurve", new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.8f, 0)));
+    }
+}
