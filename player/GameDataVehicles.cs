@@ -145,3 +145,27 @@ public static partial class GameData
         sonar.scanIntervalInSeconds = 30; sonar.MaxNumberOfScannedResources = 10;
     }
 }
+
+public static partial class GameData
+{
+    /// <summary>The UI scene's vehicle and expedition panels: a build button per submarine type, the expedition's crew slots.</summary>
+    public static void VehicleUI(MenuController menu)
+    {
+        var panel = menu.menuControllerClickableObject;
+        panel.buildSubs = Enum.GetValues(typeof(SubmarineType)).Cast<SubmarineType>().Distinct().OrderBy(t => (int)t).Select(t =>
+        {
+            var go = Obj(t.ToString(), panel.transform, typeof(RectTransform), typeof(SubFactoryConstruction), typeof(VehicleSelectionBehaviour));
+            var button = go.GetComponent<VehicleSelectionBehaviour>();
+            button.vehicleID = (int)t; button.vehicleSelectionName = "_Submarine" + t;
+            button.Set("associatedSubFactory", go.GetComponent<SubFactoryConstruction>());
+            return go.GetComponent<SubFactoryConstruction>();
+        }).ToList();
+        // Added after the scene is finished: more shared button behaviours would leave the panels' single ones unwired.
+        var setup = menu.menuControllerExploration.expeditionSetup;
+        foreach (var slot in (List<InternalCrewAssignment>)setup.Items(4, "internalCrewSlots").Get("internalCrewSlots"))
+        {
+            slot.Items(8, "images", "gameObjects").Items(2, "buttons");
+            slot.Set("menuControllerExpeditionSetup", setup).Set("menuControllerClickableObject", panel);
+        }
+    }
+}

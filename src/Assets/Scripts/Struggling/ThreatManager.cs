@@ -995,6 +995,10 @@ public class ThreatManager : MonoBehaviour, ISaveable, IInitialise
     #region Unlock States
     public void SetUVModeUnlockState()
     {
+        foreach (UnityEngine.UI.Button button in SceneReferenceController.SR.menuController.menuControllerThreat.ultraVioletButtons)
+        {
+            button.interactable = SceneReferenceController.SR.upgradeController.isUVModeUnlocked;
+        }
     }
     #endregion
 

@@ -75,6 +75,7 @@ public class MenuControllerThreat : MonoBehaviour
         isUVActive = !isUVActive;
         StartCoroutine(DisableToggleTemp());
         SceneReferenceController.SR.threatManager.UVMode = isUVActive;
+        isUVActive = SceneReferenceController.SR.threatManager.UVMode;
         ToggleFuelStatUI(isUVActive);
         if (isUVActive)
         {
