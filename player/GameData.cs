@@ -54,6 +54,7 @@ public static partial class GameData
             numberOfGeneralistCrew = 8, startResourceAmount_lowQualityFood = 20, startResourceAmount_highQualityFood = 10, startResourceAmount_steel = 25, startResourceAmount_concrete = 30,
         });
         Scenarios = new[] { DefaultScenario, TutorialScenario, hard };
+        foreach (var c in ResearchBuildingCosts) BuildingCosts[c.Key] = c.Value;
         BuildingCostCsv = new TextAsset(CostSheet(typeof(BuildingTypesEnum), BuildingCosts)) { name = "BuildingResourceCost" };
         SubmarineCostCsv = new TextAsset(CostSheet(typeof(SubmarineType), SubmarineCosts)) { name = "SubmarineResourceCost" };
         Biomes = BuildBiomes();
@@ -67,6 +68,7 @@ public static partial class GameData
         BuildUIPrefabs();
         BuildPrefabs();
         BuildTechTree();
+        BuildResearch();
         BuildEvents();
         BuildVehicleData();
         BuildStory();

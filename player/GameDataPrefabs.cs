@@ -121,6 +121,7 @@ public static partial class GameData
         buildings.AddRange(VehicleBuildings());
         EconomyPrefabs(buildings);
         buildings.AddRange(CrewBuildings());
+        buildings.AddRange(ResearchBuildings());
         var units = new List<ControllableUnitPrefab>
         {
             Unit(SubmarineType.ConstructionDrone, typeof(ConstructionSubmarineModule)),

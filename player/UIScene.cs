@@ -24,6 +24,7 @@ public static partial class Scenes
         // Panels' element lists, as many as the panel shows.
         menu.menuControllerWheelSelection.Items(10, "allDividers", "allTexts", "buildingConsoleSelectionItems", "buildingSelectionCategoryHighlights");
         BuildTechTreeUI(menu.menuControllerTechTree);
+        GameData.TechTreePanel(menu.menuControllerTechTree);
         // The crew lists' sort orders, in the order the code switches on them.
         var crewSorts = new[] { "HealthHighToLow", "HealthLowToHigh", "LastName", "Employment", "AgeYoungest", "AgeOldest" };
         menu.menuControllerClickableObject.Set("crewFilterLocalisation", crewSorts.Select(k => "_CrewFilter" + k).ToArray());

@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using static Kit;
+
+// Research, fauna genomes and cloning: the lab's science output, the genetics buildings, tech tree items of each kind
+// (building unlock, upgrade, FlashBang/LongRangeScan unlocks; UV mode is in GameDataVehicles) and the tech tree panel's lists.
+public static partial class GameData
+{
+    public static TechTreeUIObject TechTreeItemPrefab;
+
+    // The genetics buildings, with their modules as their prefabs hold them.
+    static IEnumerable<BuildingPrefab> ResearchBuildings()
+    {
+        void Workers(BuildingModule b, int n, CrewSpecialistType specialist)
+        {
+            for (int i = 0; i < n; i++) b.buildingRoles.Add(new BuildingRole { roleType = RoleType.Workplace, specialistTypeRequired = specialist, buildingModule = b });
+            b.requiresCrew = true; b.buildingRequiredSpecialistType = specialist;
+        }
+        yield return Building(BuildingTypesEnum.CloningLab, BuildingCategoryEnum.Research, 16, b =>
+        {
+            Workers(b, 2, CrewSpecialistType.Scientist);
+            var lab = b.GetComponent<CloningLabModule>(); lab.numOfGenomeSlots = 4; lab.chanceOfSuccess = 80; lab.tempTimeToClone = 10;
+        }, typeof(CloningLabModule));
+        yield return Building(BuildingTypesEnum.GenomeHunter, BuildingCategoryEnum.Research, 8, null, typeof(GenomeHuntingModule));
+        yield return Building(BuildingTypesEnum.ObservationTower, BuildingCategoryEnum.Research, 8, b => Workers(b, 1, CrewSpecialistType.Scientist), typeof(ObservationModule));
+        yield return Building(BuildingTypesEnum.MarineStabiliser, BuildingCategoryEnum.Research, 8, null, typeof(StabiliserModule), typeof(AreaOfEffectModule));
+    }
+
+    static readonly Dictionary<string, (ResourceType, int)[]> ResearchBuildingCosts = new()
+    {
+        ["CloningLab"] = new[] { (ResourceType.Steel, 15), (ResourceType.QuartzGlass, 10) },
+        ["GenomeHunter"] = new[] { (ResourceType.Steel, 5) },
+        ["ObservationTower"] = new[] { (ResourceType.Steel, 8), (ResourceType.QuartzGlass, 4) },
+        ["MarineStabiliser"] = new[] { (ResourceType.Steel, 10), (ResourceType.Concrete, 5) },
+    };
+
+    // After the tech tree's building unlocks: the lab's output, an upgrade, and the items whose unlocks do the work.
+    static void BuildResearch()
+    {
+        Prefabs.buildings.First(b => b.buildingModule.buildingType == BuildingTypesEnum.BasicResearchLab).gameObject.GetComponent<ResearchModule>().Set("baseSciencePerDay", 10f);
+        var items = TechTree.techTreeItems;
+        T Item<T>(string name, TechTreeItemType type, TechTreeCategory category, int tier, float cost, params TechTreeUnlock[] unlocks) where T : TechTreeItem => Asset<T>("TechTree" + name, i =>
+        {
+            i.techTreeItemType = type; i.techTreeCategory = category; i.techTreeTierNum = tier; i.itemID = items.Count; i.sciencePointCostToUnlock = cost;
+            i.techTreeRowNumber = items.Count(x => x.techTreeCategory == category && x.techTreeTierNum == tier); i.techTreeColumnNumber = 0;
+            i.itemState = ItemState.Available; i.unlockRequiredForAchievement = true;
+            i.itemName = "_TechTree" + name + "Name"; i.itemShortDescription = "_TechTree" + name + "Short"; i.itemDetailedDescription = "_TechTree" + name + "Description";
+            i.prerequisiteTechTreeItems = new List<TechTreeItem>(); i.techTreeUnlock = unlocks;
+            items.Add(i);
+        });
+        void Unlock(BuildingTypesEnum building, float cost)
+        {
+            var i = Item<TechTreeUnlockItem>(building.ToString(), TechTreeItemType.Unlock, TechTreeCategory.ResearchGenetics, 0, cost);
+            i.buildingType = building; i.buildingCategoryType = BuildingCategoryEnum.Research; i.buildingLocalisationKey = "_Building" + building;
+        }
+        Unlock(BuildingTypesEnum.GenomeHunter, 10); Unlock(BuildingTypesEnum.ObservationTower, 15); Unlock(BuildingTypesEnum.MarineStabiliser, 20);
+        Item<TechTreeItem>("Genetics", TechTreeItemType.Default, TechTreeCategory.ResearchGenetics, 0, 30, Asset<BuildingUnlock>("CloningLabUnlock", u => u.buildingType = BuildingTypesEnum.CloningLab));
+        var upgrade = Item<TechTreeUpgradeItem>("LabEfficiency", TechTreeItemType.Upgrade, TechTreeCategory.ResearchGenetics, 0, 25);
+        upgrade.techTreeUpgradeType = TechTreeUpgradeType.Standard; upgrade.techTreeUpgradeCategory = TechTreeUpgradeCategory.Percentage;
+        upgrade.buildingToUpgrade = BuildingTypesEnum.BasicResearchLab; upgrade.upgradeMultiplier = 2; upgrade.multiplierDescriptionValue = "100%";
+        Item<TechTreeItem>("FlashBang", TechTreeItemType.Default, TechTreeCategory.Exploration, 0, 20, Asset<FlashBangUnlock>("FlashBangUnlock"));
+        Item<TechTreeItem>("LongRangeScan", TechTreeItemType.Default, TechTreeCategory.Exploration, 0, 20, Asset<LongRangeScanUnlock>("LongRangeScanUnlock"));
+        foreach (var p in Prefabs.buildings.Where(p => p.techTreeItem == null))
+            p.techTreeItem = items.OfType<TechTreeUnlockItem>().FirstOrDefault(i => i.buildingType == p.buildingModule.buildingType);
+        TechTreeItemPrefab = Engine.Asset(() =>
+        {
+            var go = Obj("TechTreeItem", null, typeof(RectTransform), typeof(TechTreeUIObject));
+            Scenes.FinishPrefab(go);
+            return go.GetComponent<TechTreeUIObject>();
+        });
+    }
+
+    // The tech tree panel's description lists, as many as a building shows: its costs, crew slots and functions.
+    public static void TechTreePanel(MenuControllerTechTree tree)
+    {
+        tree.TechTreeItemPrefab = TechTreeItemPrefab;
+        tree.Items(Enum.GetNames(typeof(ResourceType)).Length, "buildingCostBehaviours").Items(8, "internalCrewSlots", "buildingFunctionUIItems");
+        foreach (var slot in tree.GetComponentsInChildren<InternalCrewAssignment>(true)) slot.Items(2, "buttons");
+    }
+}
