@@ -18,27 +18,38 @@ public static partial class GameData
             for (int i = 0; i < n; i++) b.buildingRoles.Add(new BuildingRole { roleType = RoleType.Workplace, specialistTypeRequired = specialist, buildingModule = b });
             b.requiresCrew = true; b.buildingRequiredSpecialistType = specialist;
         }
-        yield return Building(BuildingTypesEnum.CloningLab, BuildingCategoryEnum.Research, 16, b =>
+        yield return Building(BuildingTypesEnum.CloningLab, BuildingCategoryEnum.Genetics, 16, b =>
         {
             Workers(b, 2, CrewSpecialistType.Scientist);
             var lab = b.GetComponent<CloningLabModule>(); lab.numOfGenomeSlots = 4; lab.chanceOfSuccess = 80; lab.tempTimeToClone = 10;
         }, typeof(CloningLabModule));
-        yield return Building(BuildingTypesEnum.GenomeHunter, BuildingCategoryEnum.Research, 8, null, typeof(GenomeHuntingModule));
-        yield return Building(BuildingTypesEnum.ObservationTower, BuildingCategoryEnum.Research, 8, b => Workers(b, 1, CrewSpecialistType.Scientist), typeof(ObservationModule));
-        yield return Building(BuildingTypesEnum.MarineStabiliser, BuildingCategoryEnum.Research, 8, null, typeof(StabiliserModule), typeof(AreaOfEffectModule));
+        // The trap snaps onto a habitat and catches from the one it stands on (habitats' colliders sit on the Habitat layer).
+        yield return Building(BuildingTypesEnum.GenomeHunter, BuildingCategoryEnum.Genetics, 8, b =>
+        {
+            b.snapToResource = true; b.snapToType = SnapToType.Habitat;
+            var trap = b.GetComponent<GenomeHuntingModule>(); trap.habitatRadius = 8; trap.habitatLayer = LayerMask.GetMask("Habitat");
+            trap.Set("capturableRarities", AnimalRarityMask.Abundant | AnimalRarityMask.Common | AnimalRarityMask.Uncommon);
+        }, typeof(GenomeHuntingModule));
+        yield return Building(BuildingTypesEnum.ObservationTower, BuildingCategoryEnum.Genetics, 8, b =>
+        {
+            Workers(b, 1, CrewSpecialistType.Scientist);
+            b.GetComponent<ObservationModule>().radius = 300; b.GetComponent<ObservationModule>().Set("minWaitTime", 5).Set("maxWaitTime", 10);
+        }, typeof(ObservationModule));
+        yield return Building(BuildingTypesEnum.MarineStabiliser, BuildingCategoryEnum.Genetics, 8, null, typeof(StabiliserModule), typeof(AreaOfEffectModule));
     }
 
     static readonly Dictionary<string, (ResourceType, int)[]> ResearchBuildingCosts = new()
     {
-        ["CloningLab"] = new[] { (ResourceType.Steel, 15), (ResourceType.QuartzGlass, 10) },
-        ["GenomeHunter"] = new[] { (ResourceType.Steel, 5) },
-        ["ObservationTower"] = new[] { (ResourceType.Steel, 8), (ResourceType.QuartzGlass, 4) },
-        ["MarineStabiliser"] = new[] { (ResourceType.Steel, 10), (ResourceType.Concrete, 5) },
+        ["CloningLab"] = new[] { (ResourceType.Iron, 15), (ResourceType.QuartzGlass, 10) },
+        ["GenomeHunter"] = new[] { (ResourceType.Iron, 5) },
+        ["ObservationTower"] = new[] { (ResourceType.Iron, 8), (ResourceType.QuartzGlass, 4) },
+        ["MarineStabiliser"] = new[] { (ResourceType.Iron, 10), (ResourceType.Concrete, 5) },
     };
 
     // After the tech tree's building unlocks: the lab's output, an upgrade, and the items whose unlocks do the work.
     static void BuildResearch()
     {
+        foreach (var c in HabitatPrefab.GetComponentsInChildren<Collider>(true)) c.gameObject.layer = LayerMask.NameToLayer("Habitat");
         Prefabs.buildings.First(b => b.buildingModule.buildingType == BuildingTypesEnum.BasicResearchLab).gameObject.GetComponent<ResearchModule>().Set("baseSciencePerDay", 10f);
         var items = TechTree.techTreeItems;
         T Item<T>(string name, TechTreeItemType type, TechTreeCategory category, int tier, float cost, params TechTreeUnlock[] unlocks) where T : TechTreeItem => Asset<T>("TechTree" + name, i =>
@@ -53,7 +64,7 @@ public static partial class GameData
         void Unlock(BuildingTypesEnum building, float cost)
         {
             var i = Item<TechTreeUnlockItem>(building.ToString(), TechTreeItemType.Unlock, TechTreeCategory.ResearchGenetics, 0, cost);
-            i.buildingType = building; i.buildingCategoryType = BuildingCategoryEnum.Research; i.buildingLocalisationKey = "_Building" + building;
+            i.buildingType = building; i.buildingCategoryType = BuildingCategoryEnum.Genetics; i.buildingLocalisationKey = "_Building" + building;
         }
         Unlock(BuildingTypesEnum.GenomeHunter, 10); Unlock(BuildingTypesEnum.ObservationTower, 15); Unlock(BuildingTypesEnum.MarineStabiliser, 20);
         Item<TechTreeItem>("Genetics", TechTreeItemType.Default, TechTreeCategory.ResearchGenetics, 0, 30, Asset<BuildingUnlock>("CloningLabUnlock", u => u.buildingType = BuildingTypesEnum.CloningLab));
@@ -72,11 +83,13 @@ public static partial class GameData
         });
     }
 
-    // The tech tree panel's description lists, as many as a building shows: its costs, crew slots and functions.
+    // The tech tree panel's description lists, as many as a building shows: its costs, crew slots (each with its panels,
+    // images and two buttons) and functions. Made after the scene's parts are completed, so that its buttons stay its own.
     public static void TechTreePanel(MenuControllerTechTree tree)
     {
-        tree.TechTreeItemPrefab = TechTreeItemPrefab;
         tree.Items(Enum.GetNames(typeof(ResourceType)).Length, "buildingCostBehaviours").Items(8, "internalCrewSlots", "buildingFunctionUIItems");
-        foreach (var slot in tree.GetComponentsInChildren<InternalCrewAssignment>(true)) slot.Items(2, "buttons");
+        foreach (var slot in tree.GetComponentsInChildren<InternalCrewAssignment>(true)) slot.Items(3, "images", "gameObjects").Items(2, "buttons");
+        // A tech tree slot holds no item until the tree spawns one into it (not a blank part of its own).
+        foreach (var slot in tree.GetComponentsInChildren<TechTreeSlot>(true).Where(s => s.techTreeUIObject != null)) { UnityEngine.Object.DestroyImmediate(slot.techTreeUIObject.gameObject); slot.techTreeUIObject = null; }
     }
 }

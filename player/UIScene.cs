@@ -24,7 +24,7 @@ public static partial class Scenes
         // Panels' element lists, as many as the panel shows.
         menu.menuControllerWheelSelection.Items(10, "allDividers", "allTexts", "buildingConsoleSelectionItems", "buildingSelectionCategoryHighlights");
         BuildTechTreeUI(menu.menuControllerTechTree);
-        GameData.TechTreePanel(menu.menuControllerTechTree);
+        menu.menuControllerTechTree.TechTreeItemPrefab = GameData.TechTreeItemPrefab;
         // The crew lists' sort orders, in the order the code switches on them.
         var crewSorts = new[] { "HealthHighToLow", "HealthLowToHigh", "LastName", "Employment", "AgeYoungest", "AgeOldest" };
         menu.menuControllerClickableObject.Set("crewFilterLocalisation", crewSorts.Select(k => "_CrewFilter" + k).ToArray());
@@ -41,6 +41,7 @@ public static partial class Scenes
         Finish(roots, t => persistentTypes.Contains(t) || mainTypes.Contains(t) || HubType(t));
         GameData.WireStoryUI(menu);
         GameData.VehicleUI(menu);
+        GameData.TechTreePanel(menu.menuControllerTechTree);
         foreach (var n in new[] { menu.menuControllerGeneral, menu.menuControllerAlerts })
             GameData.Pools(n.notificationPool, 4, ("Notification", GameData.NotificationPrefab), ("ThreatInformation", GameData.NotificationPrefab));
         GameData.Pools(menu.menuControllerMissionRewards.notificationPool, 4, ("MissionReward", GameData.MissionRewardPrefab));
