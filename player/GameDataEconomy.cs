@@ -44,6 +44,13 @@ public static partial class GameData
         oxygen.GetComponent<OxygenGeneratorModule>().MaxOxygenOutput = 40;
         oxygen.requiresPower = true; oxygen.RequiredPower = 10; oxygen.airQualityModifier = 20;
 
+        // A mining relay: its range finds the lit deposits the mining submarines are sent to.
+        buildings.Add(Building(BuildingTypesEnum.MiningRelay, BuildingCategoryEnum.Resources, 8, b =>
+        {
+            b.GetComponent<MiningRelayModule>().miningRange = 120;
+            b.GetComponent<AreaOfEffectModule>().Set("moddableValues", new AreaOfEffectModule.ModdableValues { radius = 120, tickRate = 2 });
+        }, typeof(MiningRelayModule), typeof(AreaOfEffectModule)));
+
         // The hub makes its own air (OxygenGeneratorModule.CalculateOxygenOutputFromScore gives the hub its full output).
         var hubOxygen = hub.gameObject.AddComponent<OxygenGeneratorModule>();
         hub.oxygenGeneratorModule = hubOxygen; hubOxygen.buildingModule = hub; hubOxygen.MaxOxygenOutput = 30;
