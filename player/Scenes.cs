@@ -85,6 +85,7 @@ public static partial class Scenes
         root.AddComponent<PersistantController>();
         var save = root.GetComponent<SaveGameController>();
         save.isAutoSave = true; save.numberOfAutoSavesAllowed = 3; save.latestSaveVersion = GameData.SaveVersion;
+        GameData.WireMods(root);
         Finish(new[] { root }, t => HubType(t) || MenuType(t));
         return root;
     }

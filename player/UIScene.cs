@@ -88,6 +88,7 @@ public static partial class Scenes
         var inv = Obj("ModSceneInventory", root.transform, typeof(ModSceneInventory), typeof(InventoryBase));
         inv.GetComponent<InventoryBase>().specificInventoryObject = GameData.ModInventoryItemPrefab;
         Obj("Main Camera", root.transform, typeof(Camera)).tag = "MainCamera";
+        GameData.WireModEditor(root);
         Finish(new[] { root, GlobalVolume() }, t => persistentTypes.Contains(t) || HubType(t) || MenuType(t));
     }
 }

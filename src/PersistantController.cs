@@ -78,7 +78,7 @@ public class PersistantController : MonoBehaviour
     }
     public void ToggleTutorial(bool active)
     {
-        SceneReferenceController.SR.persistantController.scenarioManager.SetSelectedScenario(SYLALIAUtilities.CreateCopyScriptableObject(SceneReferenceController.SR.persistantController.scenarioManager.defaultIntroductionObjectivesScenarioSettings).customScenarioSettings);
+        scenarioManager.SetSelectedScenario(SYLALIAUtilities.CreateCopyScriptableObject(scenarioManager.defaultIntroductionObjectivesScenarioSettings).customScenarioSettings);
         NewGame();
     }
     public void ToggleCustomScenarioPanel()

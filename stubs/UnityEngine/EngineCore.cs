@@ -325,7 +325,7 @@ namespace UnityEngine
             if (t.IsArray) return t.GetArrayRank() == 1 && IsElement(t.GetElementType());
             if (IsList(t)) return IsElement(t.GetGenericArguments()[0]);
             if (t.IsAbstract || t.IsInterface || t.IsGenericTypeDefinition) return false;
-            if (t.Assembly == StandIns) return true;
+            if (t.Assembly == StandIns) return t.Namespace != "TriLibCore"; // TriLib's loader types are plain classes, which Unity leaves null
             if (t.Assembly == typeof(object).Assembly || (t.Namespace ?? "").StartsWith("System")) return false;
             return t.IsDefined(typeof(SerializableAttribute), false);
         }

@@ -2086,6 +2086,16 @@ public class BuildingModule : NonLivingObject, ISaveable, IModdable, IBuildingFu
 	}
 	
 	public void SyncModdableValues(object values) {
+		ModdableValues v = (ModdableValues)values;
+		moddableValues = v;
+		buildingCategory = v.buildingCategory;
+		requiresCrew = v.requiresCrew;
+		requiresOxygen = v.requiresOxygen;
+		RequiredOxygen = v.requiredOxygen;
+		requiresPower = v.requiresPower;
+		RequiredPower = v.requiredPower;
+		canConnectTunnels = v.canConnectTunnels;
+		buildingRequiredSpecialistType = v.buildingRequiredSpecialistType;
 	}
 
 	public void SetModdableValuesVariable() {

@@ -69,15 +69,15 @@ public class ModLoader : MonoBehaviour
                 buildingMod.modName = directoryNames[i];
                 foreach (var model in modelFiles)
                 {
-                    if(object.Equals(model.Name, "_Exterior.fbx"))
+                    if(model.Name.EndsWith("_Exterior.fbx"))
                     {
                         buildingMod.modMeshName = model.Name;
                     }
-                    else if(object.Equals(model.Name, "_Interior.fbx"))
+                    else if(model.Name.EndsWith("_Interior.fbx"))
                     {
                         buildingMod.modInteriorMeshName = model.Name;
                     }
-                    else if(object.Equals(model.Name, "_Nav.fbx"))
+                    else if(model.Name.EndsWith("_Nav.fbx"))
                     {
                         buildingMod.modNavMeshName = model.Name;
                     }

@@ -25,7 +25,7 @@ public class ModSceneInputController : MonoBehaviour
 
     private void Start()
     {
-        inputManager = new InputManager();
+        inputManager ??= new InputManager();
         inputManager.PlayerControls.Pitch.performed += ctx => pitchVector2 = ctx.ReadValue<Vector2>();
         inputManager.PlayerControls.MouseDelta.performed += ctx => middleMouseDeltaValue = ctx.ReadValue<Vector2>();
         inputManager.PlayerControls.Orbit.performed += ctx => orbitVector2 = ctx.ReadValue<Vector2>();
@@ -53,7 +53,7 @@ public class ModSceneInputController : MonoBehaviour
 
     public void OnEnable()
     {
-        inputManager.PlayerControls.Enable();
+        (inputManager ??= new InputManager()).PlayerControls.Enable();
     }
 
     public void OnDisable()

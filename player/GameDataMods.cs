@@ -1,0 +1,59 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using static Kit;
+
+// What the scenarios and mods rest on: the fourth built-in scenario, the building prefabs' moddable modules and values,
+// and the mod list's toggle prefab.
+public static partial class GameData
+{
+    public static GameObject ModTogglePrefab;
+
+    static void BuildMods()
+    {
+        // ScenarioManager takes the slot after four built-in scenarios as the custom-scenario panel.
+        Scenarios = Scenarios.Append(Asset<ScenarioScriptableObject>("AbundanceScenario", s => s.customScenarioSettings = new CustomScenarioSettings
+        {
+            uniqueID = "3", scenarioName = "Abundance", scenarioDescription = "_ScenarioAbundanceDescription", scenarioDifficulty = ScenarioDifficulty.Easy,
+            numberOfGeneralistCrew = 16, numberOfScientistCrew = 2, numberOfEngieerCrew = 2, startResourceAmount_steel = 90, startResourceAmount_concrete = 95, startResourceAmount_copper = 20,
+        })).ToArray();
+        // Each building prefab lists its modules by kind, and holds their moddable values as the editor's
+        // "Update moddableValues variable" leaves them: the building's own values.
+        foreach (var building in Prefabs.buildings.Select(b => b.buildingModule))
+        {
+            foreach (var f in typeof(BuildingModule.AttachedModules).GetFields()) f.SetValue(building.attachedModules, building.GetComponent(f.FieldType));
+            foreach (var module in building.GetComponents<IModdable>().Where(m => m != building)) module.SetModdableValuesVariable();
+            building.Set("moddableValues", new BuildingModule.ModdableValues
+            {
+                buildingCategory = building.buildingCategory, requiresCrew = building.requiresCrew, requiresOxygen = building.requiresOxygen, requiredOxygen = (float)building.Get("requiredOxygen"),
+                requiresPower = building.requiresPower, requiredPower = (float)building.Get("requiredPower"), canConnectTunnels = building.canConnectTunnels,
+                buildingRequiredSpecialistType = building.buildingRequiredSpecialistType,
+            });
+        }
+        ModTogglePrefab = Engine.Asset(() =>
+        {
+            var go = Obj("ModToggle", null, typeof(RectTransform), typeof(ModToggle));
+            var toggle = go.GetComponent<ModToggle>();
+            toggle.modNameText = Obj("Label", go.transform, typeof(Text)).GetComponent<Text>();
+            toggle.toggle = Obj("Toggle", go.transform, typeof(Toggle)).GetComponent<Toggle>();
+            return go;
+        });
+    }
+
+    /// <summary>The persistent controller's scenario and mod parts that its prefab holds: the selected scenario's name text and the mod toggle prefab.</summary>
+    public static void WireMods(GameObject root)
+    {
+        var scenarios = root.GetComponentInChildren<ScenarioManager>(true);
+        scenarios.selectedScenarioNameText = Obj("SelectedScenarioName", scenarios.transform, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TMP_Text>();
+        root.GetComponent<ModLoader>().Set("modToggleObject", ModTogglePrefab.GetComponent<ModToggle>());
+    }
+
+    /// <summary>The mod editor's two views: the scene's main camera, and the top-down camera footprint mode switches to.</summary>
+    public static void WireModEditor(GameObject root)
+    {
+        var viewer = root.GetComponentInChildren<ObjectModViewer>(true);
+        viewer.mainCamera = root.GetComponentsInChildren<Camera>(true).First(c => c.CompareTag("MainCamera"));
+        viewer.topDownCamera = Obj("TopDownCamera", root.transform, typeof(Camera)).GetComponent<Camera>();
+        viewer.topDownCamera.gameObject.SetActive(false);
+    }
+}
