@@ -17,12 +17,10 @@ public static partial class GameData
             uniqueID = "3", scenarioName = "Abundance", scenarioDescription = "_ScenarioAbundanceDescription", scenarioDifficulty = ScenarioDifficulty.Easy,
             numberOfGeneralistCrew = 16, numberOfScientistCrew = 2, numberOfEngieerCrew = 2, startResourceAmount_steel = 90, startResourceAmount_concrete = 95, startResourceAmount_copper = 20,
         })).ToArray();
-        // Each building prefab lists its modules by kind, and holds their moddable values as the editor's
-        // "Update moddableValues variable" leaves them: the building's own values.
+        // Each building prefab lists its modules by kind, and its moddable values are the building's own (what spawning syncs back).
         foreach (var building in Prefabs.buildings.Select(b => b.buildingModule))
         {
             foreach (var f in typeof(BuildingModule.AttachedModules).GetFields()) f.SetValue(building.attachedModules, building.GetComponent(f.FieldType));
-            foreach (var module in building.GetComponents<IModdable>().Where(m => m != building)) module.SetModdableValuesVariable();
             building.Set("moddableValues", new BuildingModule.ModdableValues
             {
                 buildingCategory = building.buildingCategory, requiresCrew = building.requiresCrew, requiresOxygen = building.requiresOxygen, requiredOxygen = (float)building.Get("requiredOxygen"),
@@ -44,7 +42,9 @@ public static partial class GameData
     public static void WireMods(GameObject root)
     {
         var scenarios = root.GetComponentInChildren<ScenarioManager>(true);
-        scenarios.selectedScenarioNameText = Obj("SelectedScenarioName", scenarios.transform, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TMP_Text>();
+        var name = new GameObject("SelectedScenarioName", typeof(TMPro.TextMeshProUGUI)); // its own text, not one the scene's other text fields share
+        name.transform.SetParent(scenarios.transform, false);
+        scenarios.selectedScenarioNameText = name.GetComponent<TMPro.TMP_Text>();
         root.GetComponent<ModLoader>().Set("modToggleObject", ModTogglePrefab.GetComponent<ModToggle>());
     }
 

@@ -60,7 +60,7 @@ namespace TriLibCore
                 onProgress?.Invoke(context, 1);
                 onMaterialsLoad?.Invoke(context);
             };
-            dialog.GetComponent<UnityEngine.UI.InputField>().Select();
+            dialog.GetComponent<UnityEngine.UI.InputField>().ActivateInputField();
         }
     }
 
