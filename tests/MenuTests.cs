@@ -7,7 +7,7 @@ using Xunit;
 public class MenuTests
 {
     // Boots to the main menu (past the splash) in a fresh PlayerData folder, or again in the given one.
-    static string Menu(string folder = null)
+    internal static string Menu(string folder = null)
     {
         if (folder == null) folder = Play.Start();
         else { Engine.Reset(); Engine.PersistentDataPath = folder; Scenes.Boot(); }

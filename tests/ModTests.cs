@@ -8,13 +8,7 @@ public class ModTests
 {
     static SceneReferenceController SR => SceneReferenceController.SR;
 
-    static string Menu(string folder = null)
-    {
-        if (folder == null) folder = Play.Start();
-        else { Engine.Reset(); Engine.PersistentDataPath = folder; Scenes.Boot(); }
-        Play.Type("wait 3");
-        return folder;
-    }
+    static string Menu(string folder = null) => MenuTests.Menu(folder);
 
     [Fact]
     public void ScenarioChosenInTheListOrByCyclingPastBothEndsStartsTheGameWithItsCrewAndResources()
