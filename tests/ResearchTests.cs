@@ -49,4 +49,30 @@ public class ResearchTests
         Assert.Equal(1, tree.currentUnlockedTier);
         Assert.True(SR.menuController.menuControllerTechTree.tierGroupInfos[1].TierUnlocked);
     }
+
+    static BuildingModule Build(BuildingTypesEnum type, Vector3 at) => SR.objectPlacement.SpawnBuildingAndPlaceAtLocation(SR.prefabManager.prefabManagerScriptableObject.GetBuildingListIndex(type), at);
+
+    [Fact]
+    public void AStaffedLabAddsScienceEachDayAndItsUpgradeRaisesItsOutput()
+    {
+        Play.Start();
+        Play.NewGame();
+        var lab = Build(BuildingTypesEnum.BasicResearchLab, SR.buildingManager.centralHubModule.transform.position + new Vector3(48, 0, 0));
+        foreach (var role in lab.buildingRoles) // what the crew list's assign button does for each of its slots
+            SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
+        Play.Type("key 3", "wait 5");
+        var diag = $"crew {lab.allWorkplaceCrew.Count} functional {lab.FullyFunctional} score {lab.buildingEfficiencyScore} max {lab.researchModule.maxSciencePerDay}";
+        Assert.True(lab.allWorkplaceCrew.Count == 2, diag);
+        int output = lab.researchModule.CurrentScienceOutput;
+        Assert.True(output > 0, diag + $" out {output}");
+        var before = SR.techTreeController.TotalResearchData;
+        Play.Type("wait 50"); // a day and a bit
+        Assert.True(SR.techTreeController.TotalResearchData > before && (SR.techTreeController.TotalResearchData - before) % output == 0, $"{before} -> {SR.techTreeController.TotalResearchData} by {output}");
+
+        var max = lab.researchModule.maxSciencePerDay;
+        Play.Type("call MenuControllerFullscreenMenus.OpenFullScreenPanels 1", "wait 0.5", "call MenuControllerTechTree.OnClickCategory 1", "wait 0.5");
+        Play.Type($"call TechTreeUIObject[{LabUpgrade}].ActivateSelected true", "call MenuControllerTechTree.StartResearch", "wait 0.5");
+        Assert.Equal(ItemState.Unlocked, Item("LabEfficiency").itemState);
+        Assert.Equal(2 * max, lab.researchModule.maxSciencePerDay);
+    }
 }
