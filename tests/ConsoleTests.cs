@@ -1,8 +1,15 @@
+using System.Linq;
+using Cinemachine;
 using Scripts.Developer.DeveloperConsole;
+using UnityEngine;
+using UnityEngine.Rendering.HighDefinition;
 using Xunit;
 
 public class ConsoleTests
 {
+    static SceneReferenceController SR => SceneReferenceController.SR;
+    static DeveloperConsoleBehaviour DC => DeveloperConsoleBehaviour.DC;
+
     [Fact]
     public void ATypedConsoleLineRunsItsCommand()
     {
@@ -11,13 +18,94 @@ public class ConsoleTests
         Play.Type("key BackQuote");
         Assert.False(DeveloperConsoleBehaviour.DC.uiCanvas.activeSelf); // only in developer mode
         Play.Type("set DeveloperMode.isDevMode true");
-        int queued = SceneReferenceController.SR.eventManager.currentQueuedEvents.Count + SceneReferenceController.SR.eventManager.currentActiveEvents.Count;
+        int Events() => SceneReferenceController.SR.eventManager.currentQueuedEvents.Count + SceneReferenceController.SR.eventManager.currentActiveEvents.Count;
+        int queued = Events();
         Play.Type("key BackQuote");
         Assert.True(DeveloperConsoleBehaviour.DC.uiCanvas.activeSelf);
         Play.Type("type event distressbeacon", "key Return");
         Assert.Equal("event distressbeacon", DeveloperConsoleBehaviour.DC.previousCommands[^1]);
-        Assert.Equal(queued + 1, SceneReferenceController.SR.eventManager.currentQueuedEvents.Count + SceneReferenceController.SR.eventManager.currentActiveEvents.Count);
+        Assert.Equal(queued + 1, Events());
         Play.Type("type nosuchcommand", "key Return");
         Assert.Equal("nosuchcommand (failed)", DeveloperConsoleBehaviour.DC.previousCommands[^1]);
+
+        // The event's name as its asset is written; an event that does not exist, and a number that is not one, are refused.
+        Play.Type("type Event DistressBeacon", "key Return", "type event nosuchevent", "key Return", "type setresourcestonumber many", "key Return");
+        Assert.Equal(queued + 2, Events());
+        Assert.Equal(new[] { "Event DistressBeacon", "event nosuchevent (failed)", "setresourcestonumber many (failed)" }, DC.previousCommands.TakeLast(3));
+
+        int anomalies = Object.FindObjectsOfType<AnomalyTumor>().Length;
+        Assert.False(SR.threatManager.ActiveInDarkness);
+        Assert.False(SR.threatManager.ThreatActive);
+        Play.Type("type anomalyspawn", "key Return", "type darknessattack", "key Return", "type threatattack", "key Return");
+        Assert.Equal(new[] { "anomalyspawn", "darknessattack", "threatattack" }, DC.previousCommands.TakeLast(3));
+        Assert.Equal(anomalies + 1, Object.FindObjectsOfType<AnomalyTumor>().Length);
+        Assert.True(SR.threatManager.ActiveInDarkness);
+        Assert.True(SR.threatManager.ThreatActive);
+
+        // Earlier lines stay listed on the console, one item each.
+        var listed = DC.previousCommandParent.GetComponentsInChildren<PreviousConsoleCommandBehviour>(true).Select(p => p.previousCommandText.text);
+        Assert.Equal(DC.previousCommands, listed);
+        Play.Type("key BackQuote");
+        Assert.False(DC.uiCanvas.activeSelf);
+
+        // Photo mode: F10 swaps the game camera for the free camera; its menu's controls set speed, field of view, drift and depth of field.
+        var photo = SR.photoModeController;
+        Play.Type("key F10");
+        Assert.True(SR.menuController.menuControllerPhotoMode.photoModeMenu.activeSelf);
+        Assert.True(photo.photoModeCamera.activeSelf);
+        Assert.False(photo.gameCamera.activeSelf);
+        Assert.False(SR.menuController.HUDCanvas.activeSelf);
+        Assert.Equal(photo.gameCamera.transform.position, photo.photoModeCamera.transform.position);
+        var start = photo.photoModeCamera.transform.position;
+        Play.Type("set MenuControllerPhotoMode.CameraSpeed 1", "hold W 1");
+        float slow = Vector3.Distance(start, photo.photoModeCamera.transform.position);
+        Play.Type("set MenuControllerPhotoMode.CameraSpeed 4", "hold W 1");
+        Assert.InRange(Vector3.Distance(start, photo.photoModeCamera.transform.position) - slow, slow * 3.5f, slow * 4.5f);
+        Play.Type("set MenuControllerPhotoMode.Fov 35");
+        Assert.Equal(35f, photo.photoModeCamera.GetComponent<CinemachineVirtualCamera>().m_Lens.FieldOfView);
+        var before = photo.photoModeCamera.transform.position;
+        Play.Type("set MenuControllerPhotoMode.YPanSpeed 2", "wait 1");
+        Assert.InRange(photo.photoModeCamera.transform.position.y - before.y, 1.5f, 2.5f);
+        var dof = photo.globalVolume.profile.components.OfType<DepthOfField>().Single();
+        Play.Type("call MenuControllerPhotoMode.ToggleGameUI");
+        Assert.True(dof.active);
+        Play.Type("call MenuControllerPhotoMode.ToggleGameUI");
+        Assert.False(dof.active);
+        Play.Type("key F10");
+        Assert.False(SR.menuController.menuControllerPhotoMode.photoModeMenu.activeSelf);
+        Assert.True(photo.gameCamera.activeSelf);
+        Assert.False(photo.photoModeCamera.activeSelf);
+        Assert.True(SR.menuController.HUDCanvas.activeSelf);
+
+        // F1 hides the game's UI and shows it again.
+        Play.Type("key F1");
+        Assert.False(SR.menuController.mainGameplayCanvas.activeSelf);
+        Play.Type("key F1");
+        Assert.True(SR.menuController.mainGameplayCanvas.activeSelf);
+    }
+
+    [Fact]
+    public void DeveloperFlagsSkipTheIntroUnlockTheTechTreeAndKeepTheCrewFed()
+    {
+        Play.Start();
+        Play.Type("wait 3", "set DeveloperMode.skipIntro true", "call PersistantController.NewGame");
+        while (Object.FindObjectOfType<TechTreeController>() == null) Play.Type("wait 0.02"); // the main scene is in; its game loop starts a frame later
+        Assert.False(SR.gameController.isGameLoopReady);
+        Play.Type("set TechTreeController.unlockAllBuildings true", "wait 9");
+        Assert.True(SR.gameController.isGameLoopReady);
+        Assert.True(SR.gameIntro.introOver); // no Space pressed: there was no intro
+        Assert.Equal(1f, Time.timeScale);
+        Assert.All(SR.techTreeController.allTechTreeItems, i => Assert.Equal(ItemState.Unlocked, i.itemState));
+
+        var stock = SR.resourceController.allResources.ToArray();
+        Play.Type("call MenuControllerResources.InfiniteResources");
+        Assert.All(Enumerable.Range(0, stock.Length), i => Assert.True(SR.resourceController.allResources[i] > stock[i]));
+
+        float Hunger() => SR.crewManager.allCrew.Sum(c => c.vitalValues[CrewManager.HUNGER].currentValue);
+        float hunger = Hunger();
+        Play.Type("set DeveloperMode.godMode true", "key 3", "wait 3");
+        Assert.Equal(hunger, Hunger());
+        Play.Type("set DeveloperMode.godMode false", "wait 3");
+        Assert.True(Hunger() < hunger);
     }
 }
