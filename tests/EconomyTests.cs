@@ -7,7 +7,7 @@ public class EconomyTests
     static SceneReferenceController SR => SceneReferenceController.SR;
 
     [Fact]
-    public void TheResourceMenuAndTheStockpileCapsAndEachLensOnAndOff()
+    public void TheResourceMenuTheStockpileCapEachLensAndAnOxygenDeficit()
     {
         Play.Start();
         Play.NewGame();
@@ -62,5 +62,23 @@ public class EconomyTests
         Play.Type("call MenuControllerLenses.ToggleFuelLens");
         Assert.False(lens.fuelLensActive);
         Assert.False(lenses.resourceLensKeyPanel.activeSelf);
+
+        // The hub makes the air its crew breathe; without its output the crew run short of oxygen, and recover when it is back.
+        var hub = SR.buildingManager.centralHubModule;
+        var oxygen = SR.oxygenManager;
+        Assert.Equal(OxygenManager.AirQualityThresholds.Safe, oxygen.CalculateAirQualityThreshold(hub.CurrentAirQuality));
+        Assert.Equal(OxygenManager.AirQualityThresholds.Unsafe, oxygen.CalculateAirQualityThreshold(50));
+        Assert.Equal(OxygenManager.AirQualityThresholds.Dangerous, oxygen.CalculateAirQualityThreshold(20));
+        Assert.Equal(hub.RequiredOxygen, hub.CurrentOxygen);
+        Assert.Equal(0, SR.criticalCrewController.NumberOfLowOxygenCrew);
+        Play.Type("set OxygenGeneratorModule.maxOxygenOutput 0", "wait 6");
+        Assert.Equal(0, oxygen.TotalOxygenOutput);
+        Assert.Equal(0, hub.CurrentOxygen);
+        Assert.Equal(SR.crewManager.allCrew.Count, SR.criticalCrewController.NumberOfLowOxygenCrew);
+        Play.Type("call MenuControllerLenses.ToggleO2Lens");
+        Assert.Equal("1", lenses.unoxygenatedBuildingsCount.text);
+        Play.Type("set OxygenGeneratorModule.maxOxygenOutput 30", "wait 6");
+        Assert.Equal(hub.RequiredOxygen, hub.CurrentOxygen);
+        Assert.Equal(0, SR.criticalCrewController.NumberOfLowOxygenCrew);
     }
 }
