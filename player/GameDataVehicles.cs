@@ -31,20 +31,17 @@ public static partial class GameData
         {
             Building(BuildingTypesEnum.VehicleManufacturing, BuildingCategoryEnum.Exploration, 24, b =>
             {
-                Workplaces(b, 2);
                 var v = b.GetComponent<VehicleManufacturingModule>();
                 v.droneSpawnPoint = Obj("DroneSpawnPoint", b.transform); v.droneSpawnPoint.transform.localPosition = new Vector3(0, 4, 16);
                 v.droneIdleRestingPoint = Obj("DroneRestingPoint", b.transform);
             }, typeof(VehicleManufacturingModule)),
             Building(BuildingTypesEnum.SubmarineCommand, BuildingCategoryEnum.Exploration, 16, b =>
             {
-                Workplaces(b, 1);
                 var c = b.GetComponent<SubmarineCommandModule>(); c.dockingPoint1 = Obj("DockingPoint", b.transform); c.repairCooldownTime = 30;
                 Area(b, 100);
             }, typeof(SubmarineCommandModule), typeof(AreaOfEffectModule)),
             Building(BuildingTypesEnum.SonarTower, BuildingCategoryEnum.Exploration, 16, b =>
             {
-                Workplaces(b, 1);
                 b.objectAreaOfEffect = Obj("AreaOfEffect", b.transform);
                 b.GetComponent<SonarTowerModule>().Set("sonarPingGO", Obj("SonarPing", b.transform, typeof(ParticleSystem)));
             }, typeof(SonarTowerModule)),
@@ -60,7 +57,6 @@ public static partial class GameData
             }, typeof(DemolitionBeaconModule), typeof(AreaOfEffectModule)),
             Building(BuildingTypesEnum.DefensiveTower, BuildingCategoryEnum.Exploration, 16, b =>
             {
-                Workplaces(b, 1);
                 b.objectAreaOfEffect = Obj("AreaOfEffect", b.transform);
                 var t = b.GetComponent<DefensiveTowerModule>();
                 List<Transform> Points(string name, int n) => Enumerable.Range(0, n).Select(i => { var p = Obj(name + i, b.transform); p.transform.localPosition = new Vector3(i * 2 - 3, 10, 0); return p.transform; }).ToList();
