@@ -41,6 +41,21 @@ public class ModTests
     }
 
     [Fact]
+    public void ClickingAnotherScenarioWithUnsavedEditsAsksBeforeSwitching()
+    {
+        Menu();
+        var manager = Object.FindObjectOfType<ScenarioManager>();
+        Play.Type("call ScenarioManager.ScenarioEditorToggle false", "call ScenarioManager.set_StartResourceAmount_steel 10");
+        Object.FindObjectOfType<DefaultScenariosInventory>().defaultInventoryBase.GetInventoryItem(2).inventoryItemSelectionButton.onClick.Invoke();
+        Assert.True(Object.FindObjectOfType<GlobalConfirmationPanel>().gameObject.activeSelf);
+        Assert.Equal("Standard", manager.selectedScenarioSettings.scenarioName);
+        Play.Type("key Return");
+        Assert.Equal("Scarcity", manager.selectedScenarioSettings.scenarioName);
+        Assert.Equal("Scarcity", manager.selectedScenarioNameText.text);
+        Assert.False(manager.hasScenarioBeenChanged);
+    }
+
+    [Fact]
     public void TutorialToggleStartsAGameWithTheIntroductionObjectives()
     {
         Menu();
@@ -62,11 +77,14 @@ public class ModTests
         Play.Type("call PersistantController.OpenModEditorScene", "wait 2");
         var viewer = Object.FindObjectOfType<ObjectModViewer>();
         Assert.True(viewer.mainCamera.gameObject.activeSelf);
-        // The base building: living quarters (the third listed); its values are listed, one row each.
-        Play.Type("call TextAssetGenerator.DropdownValueChanged 2");
+        // The base building: living quarters; its values are listed, one row each.
+        int quarters = GameData.Prefabs.buildings.FindIndex(b => b.buildingModule.buildingType == BuildingTypesEnum.LivingQuarters);
+        Play.Type($"call TextAssetGenerator.DropdownValueChanged {quarters}");
         Assert.Equal("requiredPower:", Play.Print<System.Collections.Generic.List<UnityEngine.UI.Text>>("ModSceneInventoryItem[7].textItems")[0].text);
         Play.Type("set ModSceneInventoryItem[6].boolToggle.isOn true", "set ModSceneInventoryItem[7].floatInputField.text 12.5");
-        // The exterior model, through the file picker.
+        // The exterior model, through the file picker: a path to no file loads nothing, the model file loads.
+        Play.Type("call ModelLoader.LoadModel 0", $"type {model}.missing", "key Return");
+        Assert.True(viewer.loadedModExteriorObj == null);
         Play.Type("call ModelLoader.LoadModel 0", $"type {model}", "key Return");
         Assert.Equal("Hut", viewer.loadedModExteriorObj.name);
         Play.Type("call ModEditorMenuController.ToggleBuildingFootprintMode true");
@@ -86,6 +104,7 @@ public class ModTests
         Menu(folder);
         var loader = Object.FindObjectOfType<ModLoader>();
         Assert.Equal(2, loader.modToggles.Count);
+        Assert.Single(loader.buildingMods); // a folder without BuildingData.json is a script-only mod
         var reef = loader.allMods.Single(m => m.modName.EndsWith("Reef"));
         Assert.Equal("Hut_Exterior.fbx", ((BuildingMod)reef).modMeshName);
         int index = loader.allMods.IndexOf(reef);
@@ -102,6 +121,7 @@ public class ModTests
         Assert.Equal(BuildingTypesEnum.LivingQuarters, hut.buildingType);
         Assert.True(hut.requiresPower);
         Assert.Equal(12.5f, hut.RequiredPower);
+        Assert.StartsWith("Hut_Exterior", hut.childBuildingPrefab.exteriorMeshes.Single().transform.parent.name); // the mod's model in place of the building's own
         // A building no mod touches keeps its own values.
         Play.Type("call ObjectPlacement.SpawnGameObject FoodStockpile");
         Assert.False(SR.objectPlacement.buildingModule.requiresPower);

@@ -2077,12 +2077,29 @@ public class BuildingModule : NonLivingObject, ISaveable, IModdable, IBuildingFu
 	}
 
 	public void BuildingExteriorMeshChange(string path) {
+		if(string.IsNullOrEmpty(path)) return;
+		exteriorMeshPath = path;
+		GameObject model = SceneReferenceController.SR.modLoader.LoadModel(path);
+		model.transform.SetParent(childBuildingPrefab.exteriorParent.transform, false);
+		for(int i = 0; i < childBuildingPrefab.exteriorMeshes.Length; i++) {
+			childBuildingPrefab.exteriorMeshes[i].gameObject.SetActive(false);
+		}
+		childBuildingPrefab.exteriorMeshes = model.GetComponentsInChildren<Renderer>();
 	}
 
 	public void BuildingInteriorMeshChange(string path) {
+		if(string.IsNullOrEmpty(path)) return;
+		interiorMeshPath = path;
+		GameObject model = SceneReferenceController.SR.modLoader.LoadModel(path);
+		model.transform.SetParent(childBuildingPrefab.buildingInterior.transform, false);
 	}
 
 	public void BuildingNavMeshChange(string path) {
+		if(string.IsNullOrEmpty(path)) return;
+		navMeshPath = path;
+		GameObject model = SceneReferenceController.SR.modLoader.LoadModel(path);
+		model.transform.SetParent(childBuildingPrefab.navParent.transform, false);
+		childBuildingPrefab.navMeshFilter = model.GetComponentInChildren<MeshFilter>();
 	}
 	
 	public void SyncModdableValues(object values) {
