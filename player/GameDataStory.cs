@@ -15,9 +15,9 @@ public static partial class GameData
 
     static void BuildStory()
     {
-        Asset<SpecialWordsManager>("SpecialWordsManager", w => { w.allKeyPhrases.Add("hub"); w.allResourceRelatedPhrases.Add("steel"); });
-        // A drifting supply pod: salvage it (steel and research data), trade steel for its survivors (needs more steel than
-        // a new colony has), or take its one survivor in and follow its beacon (a crew member, then an audio message).
+        Asset<SpecialWordsManager>("SpecialWordsManager", w => { w.allKeyPhrases.Add("hub"); w.allResourceRelatedPhrases.Add("concrete"); });
+        // A drifting supply pod: salvage it (concrete), trade concrete for its survivors (needs more than a new colony has),
+        // or tow it home (concrete, research data, its survivor, and its beacon follows as an audio message).
         MessageObject Choices(string key, params string[] choices) { var m = Message(key, Messagetype.DecisionMaking); m.messageHasChoices = true; m.choiceTextList = choices.Select(c => "_Choice" + c).ToList(); return m; }
         T Outcome<T>(string name, int amount, System.Action<T> fill = null) where T : EventOutcome => Asset<T>(name, o => { o.outcomeAmount = amount; o.outcomeDescription = "_Outcome" + name; fill?.Invoke(o); Events.eventOutcomes.Add(o); });
         EmergentEvent Emergent(string name, MessageObject message, params Decision[] decisions) => Asset<EmergentEvent>(name, e =>
@@ -31,10 +31,11 @@ public static partial class GameData
         var beacon = Asset<AudioEventTask>("PodBeaconAudio", t => { t.uniqueId = "PodBeaconAudio"; t.audioTextKey = "_AudioPodBeacon"; t.shortDescriptionKey = "_TaskPodBeacon"; t.audio = AudioClip.Create("PodBeacon", 44100 * 4, 1, 44100, false); Events.allEventTasks.Add(t); });
         var followUp = Emergent("PodBeacon", Message("PodBeacon", Messagetype.Information));
         followUp.isAudioEvent = true; followUp.allObjectiveTasks = new List<EventTaskBase> { beacon }; beacon.parentObjective = followUp;
-        var pod = Emergent("SupplyPod", Choices("SupplyPod", "Salvage", "Trade", "Rescue"),
-            Choice(Outcome<ResourceOutcome>("SalvageSteel", 25, o => o.resourceType = ResourceType.Steel), Outcome<ResearchDataOutcome>("SalvageResearch", 15)),
-            Choice(Outcome<ResourceOutcome>("TradeSteel", -5000, o => o.resourceType = ResourceType.Steel), Outcome<AddCrewOutcome>("TradeCrew", 3)),
-            Choice(Outcome<AddCrewOutcome>("RescueCrew", 1), Outcome<ActivateEventOutcome>("FollowBeacon", 0, o => o.eventToActivate = followUp)));
+        var pod = Emergent("SupplyPod", Choices("SupplyPod", "Salvage", "Trade", "Tow"),
+            Choice(Outcome<ResourceOutcome>("SalvageConcrete", 40, o => o.resourceType = ResourceType.Concrete)),
+            Choice(Outcome<ResourceOutcome>("TradeConcrete", -5000, o => o.resourceType = ResourceType.Concrete), Outcome<AddCrewOutcome>("TradeCrew", 3)),
+            Choice(Outcome<ResourceOutcome>("TowConcrete", 25, o => o.resourceType = ResourceType.Concrete), Outcome<ResearchDataOutcome>("TowResearch", 15),
+                Outcome<AddCrewOutcome>("TowCrew", 1), Outcome<ActivateEventOutcome>("FollowBeacon", 0, o => o.eventToActivate = followUp)));
         EmergentEvents = new List<EmergentEvent> { pod };
 
         // The first strand's last step: the colony stands, and the game is won.
@@ -56,6 +57,7 @@ public static partial class GameData
         });
         Tutorials = new List<Tutorial> { Prompt("Basics", 2), Prompt("LivingQuarters", 3) };
         for (int i = 0; i < Tutorials.Count; i++) Tutorials[i].tutorialPromptInformation.id = i; // the editor's "Update Tutorial Id's"
+        Prefabs.buildings.First(b => b.buildingModule.buildingType == BuildingTypesEnum.LivingQuarters).buildingModule.tutorialId = 1;
         TutorialSelectionPrefab = Prefab("TutorialSelection", go =>
         {
             var item = go.GetComponent<TutorialSelectionItem>();
@@ -88,5 +90,10 @@ public static partial class GameData
         var tutorialPrompt = menu.menuControllerTutorialPrompt.Items(3, "tutorialStepUIObjects");
         foreach (var step in tutorialPrompt.tutorialStepUIObjects) step.Items(3, "images", "videoClipRawImages");
         tutorialPrompt.TutorialSelectionButtonPrefab = TutorialSelectionPrefab;
+        // The ending: its video on the ending canvas (off until the ending), a clip of a few seconds.
+        var ending = menu.menuControllerGameEnding;
+        ending.videoPlayer.transform.SetParent(ending.endingCanvas.transform, false);
+        ending.videoPlayer.clip = new UnityEngine.Video.VideoClip { name = "Ending", length = 8 };
+        ending.endingCanvas.SetActive(false);
     }
 }

@@ -111,9 +111,4 @@ public class SceneReferenceController : MonoBehaviour
     {
         SR = this;
     }
-
-    private void OnDestroy()
-    {
-        if (SR == this) SR = null;
-    }
 }

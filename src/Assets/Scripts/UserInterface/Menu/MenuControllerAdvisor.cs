@@ -143,7 +143,7 @@ public class MenuControllerAdvisor : MonoBehaviour
 
     public void ToggleBuildingSelectionHighlight(BuildingTypesEnum buildingTypesEnum, bool active)
     {
-        SceneReferenceController.SR.menuController.menuGenerator.generatedBuildingSelectionBehaviourList[(int)buildingTypesEnum].ActivateAdvisorImage(active);
+        SceneReferenceController.SR.menuController.menuGenerator.generatedBuildingSelectionBehaviourList.Find(x => x.buildingType == buildingTypesEnum).ActivateAdvisorImage(active);
     }
 
     public void TogglePowerGeneratorConnectionHighlights(bool active)
