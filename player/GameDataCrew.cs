@@ -40,4 +40,11 @@ public static partial class GameData
         crew.crewIncapacitatedHealthThreshold = 30;
         crew.crewSicknessManager.Set("crewHealthSicknessChanceCurve", new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.8f, 0)));
     }
+
+    /// <summary>The building panel's brig part: a slot per cell, and the sentence outcome's colours (none, poor, fair, good).</summary>
+    public static void BrigPanel(MenuControllerClickableObject panel)
+    {
+        panel.Items(2, "PrisonerUISlots");
+        panel.Set("brigIndicatorColours", new Color32[] { new(128, 128, 128, 255), new(220, 60, 60, 255), new(230, 190, 60, 255), new(80, 200, 90, 255) });
+    }
 }

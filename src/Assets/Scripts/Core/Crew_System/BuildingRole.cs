@@ -73,6 +73,7 @@ public class BuildingRole
             case RoleType.Patient:
                 crew.crewPatientRole = this;
                 crew.SetHospitalBuildingModule(buildingModule);
+                if (buildingModule?.medicalBayModule != null && !buildingModule.medicalBayModule.patientsInHospital.Contains(crew)) buildingModule.medicalBayModule.patientsInHospital.Add(crew);
                 break;
             case RoleType.Recreation:
                 crew.crewRecreationRole = this;
@@ -115,6 +116,7 @@ public class BuildingRole
                 break;
             case RoleType.Patient:
                 if (crew.crewPatientRole == this) { crew.crewPatientRole = null; crew.SetHospitalBuildingModule(null); }
+                buildingModule?.medicalBayModule?.patientsInHospital.Remove(crew);
                 break;
             case RoleType.Recreation:
                 if (crew.crewRecreationRole == this) { crew.crewRecreationRole = null; crew.SetRecreationBuildingModule(null); }
