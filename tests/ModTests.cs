@@ -64,6 +64,7 @@ public class ModTests
         Assert.Equal("Introduction", Game.current.scenarioSettings.scenarioName);
         Assert.True(Game.current.scenarioSettings.isIntroductionObjectivesActive);
         Assert.True(Game.current.scenarioSettings.hasBeenActivated);
+        Assert.IsType<TutorialWASDMovementStep>(SR.advisorController.currentStateInterface); // the advisor's first step
     }
 
     // The mod editor writes a building mod; with a Lua script beside it and a second, disabled mod, the next boot lists
