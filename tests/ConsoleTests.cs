@@ -41,6 +41,9 @@ public class ConsoleTests
         Assert.Equal(anomalies + 1, Object.FindObjectsOfType<AnomalyTumor>().Length);
         Assert.True(SR.threatManager.ActiveInDarkness);
         Assert.True(SR.threatManager.ThreatActive);
+        var spawned = Object.FindObjectsOfType<AnomalyTumor>();
+        Play.Type("type anomalyspawn 90", "key Return"); // turned about the vertical by the angle given
+        Assert.Equal(90f, Object.FindObjectsOfType<AnomalyTumor>().Except(spawned).Single().transform.eulerAngles.y, 1);
 
         // Earlier lines stay listed on the console, one item each.
         var listed = DC.previousCommandParent.GetComponentsInChildren<PreviousConsoleCommandBehviour>(true).Select(p => p.previousCommandText.text);
