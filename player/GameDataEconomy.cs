@@ -22,6 +22,13 @@ public static partial class GameData
                 { id = 0, inputResources = new List<ResourceType>(), inputResourcesAmounts = new List<float>(), outputResource = ResourceType.LowQualityFood, outputResourcesAmounts = 2, baseProductionTime = 10 }),
         };
 
+        // The resource list holds every resource the UI shows an icon for; the farm's food has no deposit in the world.
+        var foodPrefab = WorldObject("LowQualityFood", typeof(Resource), 8, ExpeditionDestinationObjectType.SmallResourceDeposit, go =>
+        {
+            var r = go.GetComponent<Resource>(); r.resourceType = ResourceType.LowQualityFood; r.resourceCategory = ResourceCategory.Resource; r.objectName = "LowQualityFood";
+        });
+        ResourcePrefabs.Add(new ResourcePrefab { gameObject = foodPrefab, resourceScript = foodPrefab.GetComponent<Resource>(), localizationKey = "_ResourceLowQualityFood", resourceSprite = Sprite("LowQualityFoodSprite"), resourceClickedSprite = Sprite("LowQualityFoodClickedSprite") });
+
         var hub = B(BuildingTypesEnum.CentralHub);
         var hubStockpile = hub.GetComponent<StockpileModule>(); hubStockpile.stockpileType = StockpileTypeEnum.AllResources; hubStockpile.maxStockpileIncreaseAmount = 500; // what a loaded game's caps start from (ResourceController.SetStockpileMaxStorage), as a new game's startingStockpileLimit
         var foodStockpile = B(BuildingTypesEnum.FoodStockpile).GetComponent<StockpileModule>(); foodStockpile.stockpileType = StockpileTypeEnum.Food; foodStockpile.maxStockpileIncreaseAmount = 300;

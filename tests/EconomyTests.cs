@@ -81,4 +81,59 @@ public class EconomyTests
         Assert.Equal(hub.RequiredOxygen, hub.CurrentOxygen);
         Assert.Equal(0, SR.criticalCrewController.NumberOfLowOxygenCrew);
     }
+
+    // Placing a building and staffing it stand in for the placement and crew issues' clicks, as ResearchTests does.
+    static BuildingModule Build(BuildingTypesEnum type, Vector3 offset) => SR.objectPlacement.SpawnBuildingAndPlaceAtLocation(
+        SR.prefabManager.prefabManagerScriptableObject.GetBuildingListIndex(type), SR.buildingManager.centralHubModule.transform.position + offset, true);
+    static void Staff(BuildingModule building)
+    {
+        foreach (var role in building.buildingRoles.Where(r => r.roleType == RoleType.Workplace))
+            SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
+    }
+
+    [Fact]
+    public void AStockpileRaisesItsCapsAFarmProducesUntilStoppedAndAGeneratorBurnsItsFuel()
+    {
+        Play.Start();
+        Play.NewGame();
+        var stock = SR.resourceController;
+        int food = (int)ResourceType.LowQualityFood, coal = (int)ResourceType.Coal, steel = (int)ResourceType.Steel;
+        Assert.Equal(500, stock.allResourcesMaxStorage[food]);
+        Build(BuildingTypesEnum.FoodStockpile, new Vector3(0, 0, -48));
+        Assert.Equal(800, stock.allResourcesMaxStorage[food]);
+        Assert.Equal(800, stock.allResourcesMaxStorage[(int)ResourceType.HighQualityFood]);
+        Assert.Equal(500, stock.allResourcesMaxStorage[steel]);
+
+        var farm = Build(BuildingTypesEnum.LowQualityFarm, new Vector3(48, 0, 0));
+        var generator = Build(BuildingTypesEnum.FuelBurningGenerator, new Vector3(-48, 0, 0));
+        Staff(farm);
+        Staff(generator);
+        float coal0 = stock.allResources[coal];
+        Play.Type("key 3", "wait 8");
+        var production = farm.productionModule;
+        Assert.True(farm.FullyFunctional);
+        Assert.Equal(ProductionModuleState.Producing, production.currentState);
+        Assert.True(production.currentResourceProducedAmount >= 2);
+
+        // The manufacturing panel's buttons for the selected farm (the click on the farm selects it).
+        SR.clickController.ClickedBuildingModule = farm;
+        Play.Type("call MenuControllerManufacturing.OnClickStopProduction", "wait 5");
+        Assert.Equal(ProductionModuleState.Paused, production.currentState);
+        float stopped = production.currentResourceProducedAmount;
+        Play.Type("wait 5");
+        Assert.Equal(stopped, production.currentResourceProducedAmount);
+        Play.Type("call MenuControllerManufacturing.OnClickStartProduction", "wait 5");
+        Assert.True(production.currentResourceProducedAmount > stopped);
+
+        // The generator burns a coal at a time for its output; low on fuel the colony goes into emergency, and without fuel it stops.
+        var power = generator.powerGeneratorModule;
+        Assert.Equal(BuildingProductionState.Active, power.GeneratorState);
+        Assert.True(stock.allResources[coal] < coal0);
+        Assert.False(stock.IsEmergencyMode);
+        Play.Type($"call ResourceController.AddResource {coal} {-(int)stock.allResources[coal] + 5}", "wait 2");
+        Assert.True(stock.IsEmergencyMode);
+        Play.Type($"call ResourceController.AddResource {coal} {-(int)stock.allResources[coal]}", "wait 9");
+        Assert.Equal(0, stock.allResources[coal]);
+        Assert.Equal(BuildingProductionState.Inactive, power.GeneratorState);
+    }
 }
