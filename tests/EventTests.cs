@@ -62,10 +62,65 @@ public class EventTests
     }
 
     [Fact]
+    public void ObjectivesArePinnedAndCancelledTheNextFollowsAndTheStrandsLastTaskWins()
+    {
+        Play.Start();
+        Play.NewGame();
+        Play.Type("set EventManager.objectiveEventCoolDownTimeThreshold 10", "key 3", "wait 8"); // objectives follow each other quicker
+        var quarters = Queued("BuildLivingQuarters");
+        ClickTag(quarters);
+        Assert.Equal("Build living quarters", SR.menuController.menuControllerCrewRelations.promptHeaderText.text);
+        Assert.Equal("Acknowledge", SR.menuController.menuControllerCrewRelations.uIPromptSelections[0].selectionText.text);
+        Play.Type("call MenuControllerCrewRelations.OnClickDecision 0", "wait 0.5");
+        Assert.Contains(SR.messageManager.recievedMessages, m => m.eventUID == quarters.uniqueID); // in the messaging panel
+        var side = SR.menuController.menuControllerObjective.sideObjectivesUI[0];
+        Assert.True(side.gameObject.activeSelf);
+        Assert.Equal("Build living quarters", side.objectiveHeaderText.text);
+        Assert.Equal("Build living quarters", side.UIObjectiveTasks[0].stepText.text);
+
+        // The pinned objective opens its message; unpinned it leaves the HUD; the message's pin button brings it back.
+        Play.Type("call UIObjective[sideObjectivesUI0].OnClickObjective", "wait 0.5");
+        Assert.True(SR.menuController.menuControllerMessagingSystem.messagingSystemCanvasGameObject.activeSelf);
+        Play.Type("call UIObjective[sideObjectivesUI0].OnClickPin", "wait 0.5");
+        Assert.False(side.gameObject.activeSelf);
+        Assert.False(quarters.pinnedToHUD);
+        Play.Type("call MenuControllerMessagingSystem.PinMessage", "call MenuControllerFullscreenMenus.CloseFullScreenPanels", "wait 0.5");
+        Assert.True(quarters.pinnedToHUD);
+        Assert.True(side.gameObject.activeSelf);
+
+        // Cancelled, it ends unrewarded and the next objective follows.
+        float research = SR.techTreeController.TotalResearchData;
+        Play.Type("call UIObjective[sideObjectivesUI0].OnClickCancel", "wait 0.5");
+        Assert.Contains(quarters, SR.eventManager.completedEvents);
+        Assert.False(side.gameObject.activeSelf);
+        Assert.Equal(research, SR.techTreeController.TotalResearchData);
+        Play.Type("key 3", "wait 8");
+        var housing = Queued("HouseCrew");
+        ClickTag(housing);
+        Play.Type("call MenuControllerCrewRelations.OnClickDecision 0", "call UIObjective[sideObjectivesUI0].OnClickCancel", "key 3", "wait 8");
+
+        // The strand's last step wins the game; the end screen continues the game.
+        ClickTag(Queued("ColonyEstablished"));
+        Play.Type("wait 0.5");
+        var objective = SR.menuController.menuControllerObjective;
+        Assert.True(SR.objectiveController.isCompletedObjective);
+        Assert.True(objective.winScreenBackgroundPanel.activeSelf);
+        Assert.Equal("Colony established", objective.objectiveHeaderText.text);
+        Play.Type("call MenuControllerCrewRelations.OnClickDecision 0", "call MenuControllerObjective.OnClickContinue", "wait 0.5");
+        Assert.False(SR.objectiveController.isEndScreen);
+        Assert.False(objective.objectiveCanvas.activeSelf);
+        Assert.Equal(1f, Time.timeScale);
+        Play.Type("call MenuControllerObjective.OnClickLoadGame", "wait 0.5");
+        Assert.True(SR.menuControllerGameStart.sharedMenu.activeSelf);
+        Play.Type("call MenuControllerObjective.OnClickReturnToMainMenu", "wait 5");
+        Assert.NotNull(Object.FindObjectOfType<MainMenuSceneController>());
+    }
+
+    [Fact]
     public void TheAdvisorStepsThroughTheIntroductionASectionCanBeSkippedAndTutorialsOpen()
     {
         Play.Start();
-        Play.Type("wait 3", "call ScenarioManager.CycleThroughScenarios 1", "call PersistantController.NewGame", "wait 10", "key Space", "wait 2");
+        Play.Type("wait 3", "call PersistantController.ToggleTutorial true", "wait 10", "key Space", "wait 2");
         var advisor = SR.advisorController;
         var panel = SR.menuController.menuControllerAdvisor;
         Assert.Equal(TutorialSectionEnum.BaseGameplayIntroduction, advisor.currentTutorialSection.section);
