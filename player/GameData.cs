@@ -74,7 +74,7 @@ public static partial class GameData
         BuildStory();
         BuildingSelectionPrefab = Engine.Asset(() => { var go = Obj("BuildingSelection", null, typeof(RectTransform), typeof(BuildingSelectionBehaviour)); Scenes.FinishPrefab(go); return go; });
         ScenarioButtonPrefab = Engine.Asset(() => new GameObject("ScenarioButton", typeof(ScenarioButton)).GetComponent<ScenarioButton>());
-        BuildMods();
+        BuildMods(); // last: the building prefabs' moddable values are read from them as the lines above leave them
     }
 
     public static Sprite Sprite(string name) { var s = UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f)); s.name = name; return s; }
