@@ -35,6 +35,7 @@ public static partial class GameData
     public static void Build()
     {
         All.Clear(); PrefabCache.Clear();
+        Layers();
         InventoryItemPrefab = Engine.Asset(() => UIItem<InventoryItem>("InventoryItem"));
         ModInventoryItemPrefab = Engine.Asset(() => UIItem<ModSceneInventoryItem>("ModSceneInventoryItem"));
         Style = Asset<UIStyle>("UIStyle", s => s.Set("Colours", Enumerable.Range(0, Enum.GetNames(typeof(UIColours)).Length).Select(i => Color.HSVToRGB(i / 33f, 0.6f, 0.9f)).ToList())
@@ -67,6 +68,7 @@ public static partial class GameData
         BuildWorldPrefabs();
         BuildUIPrefabs();
         BuildPrefabs();
+        BuildingList();
         BuildTechTree();
         BuildResearch();
         BuildEvents();

@@ -18,6 +18,7 @@ public static partial class GameData
         body.objectName = "_Crew";
         go.GetComponent<ObjectToPool>().crewClickableObject = body;
         go.GetComponent<BoxCollider>().size = new Vector3(1, 2, 1);
+        go.layer = LayerMask.NameToLayer("Crew");
     }, typeof(ObjectToPool), typeof(CrewClickableObject), typeof(UnityEngine.AI.NavMeshAgent), typeof(Animator), typeof(BoxCollider), typeof(SavableEntity)).GetComponent<ObjectToPool>()).ToArray();
 
     static void BuildWildlife()

@@ -44,8 +44,10 @@ public static partial class GameData
         footprint.GetComponent<MeshCollider>().sharedMesh = Square(size);
         module.buildingFootprintCollider = footprint.GetComponent<MeshCollider>();
         module.buildingFootprintMeshRenderer = footprint.GetComponent<MeshRenderer>();
+        BuildingFootprint(module, size);
         var volume = Obj("Volume", go.transform, typeof(BoxCollider));
         volume.GetComponent<BoxCollider>().size = new Vector3(size, 10, size);
+        volume.layer = BuildingVolumeLayer;
         module.buildingVolumeCollider = volume.GetComponent<BoxCollider>();
         var assets = Obj("BuildingAssets", go.transform, typeof(ChildBuildingPrefab));
         module.buildingAssets = assets;
@@ -71,6 +73,7 @@ public static partial class GameData
             u.meshRenderer = Renderer(unit.transform, "Hull");
             u.visualMeshGameObject = u.visableObject = u.meshRenderer.gameObject;
             unit.GetComponent<BoxCollider>().size = new Vector3(4, 2, 6);
+            unit.layer = LayerMask.NameToLayer("ClickableObject");
             Scenes.FinishPrefab(unit);
             return unit;
         });
@@ -100,7 +103,7 @@ public static partial class GameData
                     dock.transform.localPosition = Quaternion.Euler(0, 90 * i, 0) * new Vector3(0, 8, 20);
                     return new DockingPoint { isFree = true, pos = dock.transform };
                 }).ToList();
-            }, typeof(HabitationModule), typeof(StockpileModule), typeof(LightModule), typeof(DockModule)),
+            }, typeof(HabitationModule), typeof(StockpileModule), typeof(LightModule), typeof(DockModule), typeof(PowerGeneratorModule), typeof(OxygenGeneratorModule)),
             Building(BuildingTypesEnum.DestroyedCentralHub, BuildingCategoryEnum.Research, 32, b =>
             {
                 b.playerCanDestroyInMenu = false; // built on the spot (SpawnBuildingAndPlaceAtLocation), so it joins the buildings list as a loaded one does

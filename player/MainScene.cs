@@ -60,6 +60,7 @@ public static partial class Scenes
         Finish(roots, t => persistentTypes.Contains(t) || MenuType(t) || typeof(SceneReferenceController).GetFields().Any(f => copiedAtRuntime.Contains(f.Name) && f.FieldType == t));
         SetupManagers(roots);
         GameData.SetupVehicles(roots);
+        GameData.BuildingMasks(roots);
         Savables(roots);
         WireCameras(roots, cam, intro);
         GameData.PhotoModeRig(roots, rig, cam);

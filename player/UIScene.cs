@@ -55,6 +55,7 @@ public static partial class Scenes
         // What the editor generates and saves in the scene: the build menu's buttons, one per building.
         menu.menuGenerator.ResetBuildingSelectionOrder();
         menu.menuGenerator.GenerateBuildingSelectionList();
+        BuildingPanelUI(menu);
     }
 
     // The tech tree screen: a tier group per tier, each with 7 rows × 3 columns of slots; a header per category.

@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using static Kit;
+
+// What the scene and the building prefabs hold for selecting, placing, connecting and lighting buildings: the project's
+// layers and the layer masks that pick them, the building panel's lists, the placement menu's cost items.
+public static partial class GameData
+{
+    // The project's tag manager: user layers 8 and up, in order (ClickableObject hard-codes 10, 13, 19-28 by number).
+    static readonly string[] UserLayers =
+    {
+        "Terrain", "Resource", "BuildingVolume", "ClickableObject", "Tunnel", "Crew", "NavMesh", "BuildingFootprint", "Environment", "HydrothermalVent", "SnapPoint",
+        "HighlightOnBuildings", "HighlightOnNavMesh", "PowerLine", "Light", "TunnelSelection", "BuildingVisibleMesh", "TunnelVisibleMesh", "HighlightOnTunnel", "HighlightOnDefault", "NavMeshTunnel",
+    };
+    public static void Layers() { foreach (var n in UserLayers) LayerMask.NameToLayer(n); }
+    public static int BuildingVolumeLayer => LayerMask.NameToLayer("BuildingVolume");
+    static LayerMask Mask(params string[] names) => LayerMask.GetMask(names);
+
+    /// <summary>A building's footprint: every 8 m grid square under its footprint plane (the grid checks read the squares it marks).</summary>
+    static void BuildingFootprint(BuildingModule module, float size)
+    {
+        var footprint = module.footprint = module.gameObject.AddComponent<Footprint>();
+        footprint.footprintPlaneMeshCollider = module.buildingFootprintCollider;
+        int squares = Math.Max(1, (int)(size / 8));
+        footprint.Set("footprintRows", Enumerable.Repeat(new string('1', squares), squares).ToArray());
+    }
+
+    /// <summary>The prefab manager's building list as its asset holds it: the hub and its ruin are no building to choose.</summary>
+    static void BuildingList()
+    {
+        foreach (var b in Prefabs.buildings.Where(b => b.buildingModule.buildingType is BuildingTypesEnum.CentralHub or BuildingTypesEnum.DestroyedCentralHub)) b.excludeFromBuildingList = true;
+        // Steel is made, never mined, yet buildings cost it: its entry gives the cost panels its icon and name (it is no deposit the world spawns).
+        var steel = WorldObject("Steel", typeof(Resource), 8, ExpeditionDestinationObjectType.SmallResourceDeposit, go => go.GetComponent<Resource>().resourceType = ResourceType.Steel);
+        Prefabs.resourcePrefabs.Add(new ResourcePrefab { gameObject = steel, resourceScript = steel.GetComponent<Resource>(), localizationKey = "_ResourceSteel", resourceSprite = Sprite("SteelSprite"), resourceClickedSprite = Sprite("SteelClickedSprite") });
+    }
+
+    /// <summary>The main scene's layer masks, as the scene file holds them on the controllers that cast rays.</summary>
+    public static void BuildingMasks(List<GameObject> roots)
+    {
+        T Find<T>() where T : Component => roots.Select(r => r.GetComponentInChildren<T>(true)).First(c => c != null);
+        var click = Find<ClickController>();
+        click.terrainBuildingClickableLayerMask = Mask("Terrain", "BuildingVolume", "ClickableObject", "Resource", "Crew");
+        click.terrainLayerMask = Mask("Terrain");
+        click.buildingVolumeAndClickableObjectLayerMask = Mask("BuildingVolume", "ClickableObject", "Resource", "Crew");
+        click.terrainBuildingLayerMask = Mask("Terrain", "BuildingVolume");
+        click.crewLayerMask = Mask("Crew");
+        click.buildingVolumeAndTerrainLayerMask = Mask("BuildingVolume", "Terrain");
+        click.buildingVolumeLayerMask = Mask("BuildingVolume");
+        var place = Find<ObjectPlacement>();
+        place.terrainLayerMask = Mask("Terrain");
+        place.buildingVolumeLayerMask = Mask("BuildingVolume");
+        place.buildingVolumeAndPowerlineMask = Mask("BuildingVolume", "PowerLine");
+        place.buildingVolumeAndTunnelLayerMask = Mask("BuildingVolume", "Tunnel");
+        place.buildingVolumeAndTerrainLayerMask = Mask("BuildingVolume", "Terrain");
+        place.hydroThermalVentSnapLayerMask = Mask("HydrothermalVent");
+        place.snapToLayerMask = Mask("Resource", "ClickableObject");
+        place.blockingObjectsLayerMask = Mask("BuildingVolume", "Resource");
+        var path = Find<PathController>();
+        path.buildingVolumeLayerMask = Mask("BuildingVolume");
+        path.buildingVolumeAndTunnelLayerMask = Mask("BuildingVolume", "Tunnel");
+        var tunnel = Find<TunnelBuilder>();
+        tunnel.buildingVolumeLayerMask = Mask("BuildingVolume");
+        tunnel.terrainLayer = Mask("Terrain");
+        Find<BuildingManager>().tunnelConnectionBlockingLayer = Mask("BuildingVolume");
+        var light = Find<AreaLightManager>();
+        light.buildingLayer = Mask("BuildingVolume");
+        light.environmentLayer = Mask("Environment");
+        light.terrainLayer = Mask("Terrain");
+    }
+}
+
+public static partial class Scenes
+{
+    /// <summary>The building panel's lists, as the UI scene holds them: a panel per SelectedObjBuildingPanels, a tab button per
+    /// SelectedObjPanels, a crew slot per role a building can have (each slot's images, buttons and objects as it indexes them).</summary>
+    static void BuildingPanelUI(MenuController menu)
+    {
+        var panel = menu.menuControllerClickableObject;
+        panel.buildingPanels = Enum.GetNames(typeof(GameController).Assembly.GetType("SelectedObjBuildingPanels")).Select(n => Obj(n + "Panel", panel.transform)).ToList();
+        panel.Items(Enum.GetNames(typeof(GameController).Assembly.GetType("SelectedObjPanels")).Length, "buildingTabButtons").Items(8, "internalCrewSlots");
+        menu.menuControllerBuildingPlacement.Items(4, "buildingPlacementMaterialItems"); // one per resource a building costs
+        foreach (var button in menu.menuGenerator.generatedBuildingSelectionBehaviourList) // each build menu button spawns its building's prefab
+            button.objectToSpawn = GameData.Prefabs.buildings.First(b => b.buildingModule.buildingType == button.buildingType).gameObject;
+        foreach (var slot in (List<InternalCrewAssignment>)panel.Get("internalCrewSlots"))
+            slot.Items(7, "images").Items(2, "buttons").Items(3, "gameObjects").Set("menuControllerClickableObject", panel);
+    }
+}
