@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using static Kit;
 
@@ -32,19 +33,27 @@ public static partial class GameData
     };
 
     /// <summary>The crew managers' tuning: one death allowed a minute (three at most in hand), starvation taking 5 health
-    /// a food tick, incapacitated below 30 health, sickness likelier the lower the health.</summary>
+    /// a food tick, incapacitated below 30 health, sickness likelier the lower the health; a style per crew trait.</summary>
     public static void CrewSurvival(CrewManager crew)
     {
         crew.crewDeathManager.maxTime = 60; crew.crewDeathManager.maxAllowedDeaths = 3; crew.crewDeathManager.crewDeathAvailable = true;
         crew.noFoodHealthDecrease = 5; crew.lowQualityFoodHealthDecrease = 1; crew.lowQualityFoodHealthIncrease = 1;
         crew.crewIncapacitatedHealthThreshold = 30;
         crew.crewSicknessManager.Set("crewHealthSicknessChanceCurve", new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.8f, 0)));
+        crew.crewTraitManager.traitUIStyles = System.Enum.GetNames(typeof(ECATrait)).Select(t => new TraitUIStyle { displayText = "_Trait" + t, tooltip = "_Trait" + t + "Tooltip", icon = Sprite("Trait" + t) }).ToArray();
     }
 
-    /// <summary>The building panel's brig part: a slot per cell, and the sentence outcome's colours (none, poor, fair, good).</summary>
-    public static void BrigPanel(MenuControllerClickableObject panel)
+    /// <summary>The crew panels: the building panel's brig part (a slot per cell, the sentence outcome's colours: none, poor,
+    /// fair, good) and the crew management list, whose list base sits on the list's own object.</summary>
+    public static void CrewPanels(MenuController menu)
     {
+        var panel = menu.menuControllerClickableObject;
         panel.Items(2, "PrisonerUISlots");
         panel.Set("brigIndicatorColours", new Color32[] { new(128, 128, 128, 255), new(220, 60, 60, 255), new(230, 190, 60, 255), new(80, 200, 90, 255) });
+        var list = Obj("CrewManagementInventory", menu.menuControllerCrewManagement.transform, typeof(CrewManagementInventory), typeof(InventoryBase));
+        menu.menuControllerCrewManagement.crewManagementInventory = list.GetComponent<CrewManagementInventory>();
+        list.GetComponent<CrewManagementInventory>().inventoryBase = list.GetComponent<InventoryBase>();
+        list.GetComponent<InventoryBase>().specificInventoryObject = Prefab("CrewManagementItem", go => go.GetComponent<InventoryItem>()
+            .Items(9, "textItemsTMP").Items(8, "imagesItems").Items(4, "textItems", "buttons", "gameObjects"), typeof(RectTransform), typeof(InventoryItem)); // name, specialism, vitals, ailments, role
     }
 }

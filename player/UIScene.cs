@@ -37,7 +37,7 @@ public static partial class Scenes
         menu.menuControllerTechTree.Items(Enum.GetNames(typeof(TechTreeCategory)).Length, "allCategoryHighlightImages");
         menu.menuGenerator.buildingSelectionPrefab = GameData.BuildingSelectionPrefab;
         menu.menuGenerator.Items(9, "buildingSelectionMenuStartTransform");
-        GameData.BrigPanel(menu.menuControllerClickableObject);
+        GameData.CrewPanels(menu);
         GameData.EconomyUI(menu);
         Finish(roots, t => persistentTypes.Contains(t) || mainTypes.Contains(t) || HubType(t));
         GameData.WireStoryUI(menu);
