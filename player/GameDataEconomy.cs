@@ -59,8 +59,8 @@ public static partial class GameData
         }, typeof(MiningRelayModule), typeof(AreaOfEffectModule)));
 
         // The hub makes its own air (OxygenGeneratorModule.CalculateOxygenOutputFromScore gives the hub its full output).
-        var hubOxygen = hub.gameObject.AddComponent<OxygenGeneratorModule>();
-        hub.oxygenGeneratorModule = hubOxygen; hubOxygen.buildingModule = hub; hubOxygen.MaxOxygenOutput = 30;
+        hub.GetComponent<OxygenGeneratorModule>().MaxOxygenOutput = 30;
+        hub.GetComponent<PowerGeneratorModule>().Set("maxPowerOutput", 20f).Set("moddableValues", new PowerGeneratorModule.ModdableValues { maxPowerOutput = 20 }); // a little power of its own, burning no fuel
         hub.requiresOxygen = true; hub.RequiredOxygen = 10;
     }
 
