@@ -1,9 +1,11 @@
+using System;
 using System.Linq;
 using Cinemachine;
 using Scripts.Developer.DeveloperConsole;
 using UnityEngine;
 using UnityEngine.Rendering.HighDefinition;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class ConsoleTests
 {
@@ -15,6 +17,9 @@ public class ConsoleTests
     {
         Play.Start();
         Play.NewGame();
+        var hub = Camera.main.WorldToScreenPoint(SR.buildingManager.centralHubModule.transform.position);
+        Play.Type(FormattableString.Invariant($"mouse {hub.x} {hub.y}"), "key Mouse0"); // the hub selected: a building without a mining relay
+        Assert.Equal(SR.buildingManager.centralHubModule, SR.menuController.menuControllerClickableObject.CurrentBuildingModule);
         Play.Type("key BackQuote");
         Assert.False(DeveloperConsoleBehaviour.DC.uiCanvas.activeSelf); // only in developer mode
         Play.Type("set DeveloperMode.isDevMode true");
@@ -28,10 +33,10 @@ public class ConsoleTests
         Play.Type("type nosuchcommand", "key Return");
         Assert.Equal("nosuchcommand (failed)", DeveloperConsoleBehaviour.DC.previousCommands[^1]);
 
-        // The event's name as its asset is written; an event that does not exist, and a number that is not one, are refused.
-        Play.Type("type Event DistressBeacon", "key Return", "type event nosuchevent", "key Return", "type setresourcestonumber many", "key Return");
+        // The event's name as its asset is written; an event that does not exist, a number that is not one, and a building without a mining relay are refused.
+        Play.Type("type Event DistressBeacon", "key Return", "type event nosuchevent", "key Return", "type setresourcestonumber many", "key Return", "type setresourcestonumber 5", "key Return");
         Assert.Equal(queued + 2, Events());
-        Assert.Equal(new[] { "Event DistressBeacon", "event nosuchevent (failed)", "setresourcestonumber many (failed)" }, DC.previousCommands.TakeLast(3));
+        Assert.Equal(new[] { "Event DistressBeacon", "event nosuchevent (failed)", "setresourcestonumber many (failed)", "setresourcestonumber 5 (failed)" }, DC.previousCommands.TakeLast(4));
 
         int anomalies = Object.FindObjectsOfType<AnomalyTumor>().Length;
         Assert.False(SR.threatManager.ActiveInDarkness);
