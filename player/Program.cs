@@ -62,7 +62,7 @@ public static class Program
         Engine.RunFrames(Math.Max(Engine.Frames(seconds), 2));
     }
 
-    /// <summary>call Type[Pick].Method [args]: the public method of the live component of that type (or a static one) whose arguments parse
+    /// <summary>call Type[Pick][.member…].Method [args]: the public method of the live component of that type (or a static one) whose arguments parse
     /// (a number goes to a number before an enum, a word to an enum before a string).</summary>
     public static object Call(string text)
     {
@@ -70,13 +70,15 @@ public static class Program
         var (type, pick, names) = Parse(head);
         var name = names[^1];
         var args = argText.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        object owner = names.Length > 1 ? Print(head.Substring(0, head.Length - name.Length - 1)) : null; // e.g. Button[Name].onClick.Invoke
+        if (owner != null) type = owner.GetType();
         foreach (var method in type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
             .Where(m => m.Name == name && m.GetParameters().Length == args.Length).OrderBy(m => m.GetParameters().Sum(p => p.ParameterType == typeof(string) ? 2 : p.ParameterType.IsEnum ? 1 : 0)))
         {
             object[] values;
             try { values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray(); }
             catch (Exception e) when (e is FormatException or InvalidCastException or ArgumentException or OverflowException) { continue; }
-            return method.Invoke(method.IsStatic ? null : Live(type, pick), values);
+            return method.Invoke(method.IsStatic ? null : owner ?? Live(type, pick), values);
         }
         throw new MissingMethodException(type.Name, name + " with " + args.Length + " argument(s) that parse");
     }
