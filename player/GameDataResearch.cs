@@ -9,6 +9,7 @@ using static Kit;
 public static partial class GameData
 {
     public static TechTreeUIObject TechTreeItemPrefab;
+    public static GameObject GenomeItemPrefab;
 
     // The genetics buildings, with their modules as their prefabs hold them.
     static IEnumerable<BuildingPrefab> ResearchBuildings()
@@ -49,6 +50,11 @@ public static partial class GameData
     // After the tech tree's building unlocks: the lab's output, an upgrade, and the items whose unlocks do the work.
     static void BuildResearch()
     {
+        // The alert for a newly caught species shows its genome: the notification's fauna panel is a genome list item.
+        Serialized(((InventoryItem[])NotificationPrefab.GetComponent<NotificationUIItem>().Get("outcomePanelInventories"))[0].gameObject.AddComponent<FaunaInventoryItem>());
+        // The ruined hub's lab: three scientists repair it and research the samples assigned to it.
+        var ruin = Prefabs.buildings.First(b => b.buildingModule.buildingType == BuildingTypesEnum.DestroyedCentralHub).buildingModule;
+        for (int i = 0; i < 3; i++) ruin.buildingRoles.Add(new BuildingRole { roleType = RoleType.Workplace, specialistTypeRequired = CrewSpecialistType.Scientist, buildingModule = ruin });
         foreach (var c in HabitatPrefab.GetComponentsInChildren<Collider>(true)) c.gameObject.layer = LayerMask.NameToLayer("Habitat");
         Prefabs.buildings.First(b => b.buildingModule.buildingType == BuildingTypesEnum.BasicResearchLab).gameObject.GetComponent<ResearchModule>().Set("baseSciencePerDay", 10f);
         var items = TechTree.techTreeItems;
@@ -75,6 +81,15 @@ public static partial class GameData
         Item<TechTreeItem>("LongRangeScan", TechTreeItemType.Default, TechTreeCategory.Exploration, 0, 20, Asset<LongRangeScanUnlock>("LongRangeScanUnlock"));
         foreach (var p in Prefabs.buildings.Where(p => p.techTreeItem == null))
             p.techTreeItem = items.OfType<TechTreeUnlockItem>().FirstOrDefault(i => i.buildingType == p.buildingModule.buildingType);
+        // A genome in the cloning lists: a list item with every indicator, button, image and text it indexes, and its genome view.
+        GenomeItemPrefab = Engine.Asset(() =>
+        {
+            var go = UIItem<InventoryItem>("GenomeItem");
+            go.GetComponent<InventoryItem>().Items(Enum.GetNames(typeof(InventoryImageData)).Length, "imagesItems").Items(Enum.GetNames(typeof(InventoryButtonData)).Length, "buttons")
+                .Items(Enum.GetNames(typeof(InventoryTextData)).Length, "textItems", "textItemsTMP");
+            Serialized(go.AddComponent<FaunaInventoryItem>());
+            return go;
+        });
         TechTreeItemPrefab = Engine.Asset(() =>
         {
             var go = Obj("TechTreeItem", null, typeof(RectTransform), typeof(TechTreeUIObject));
@@ -83,10 +98,29 @@ public static partial class GameData
         });
     }
 
+    /// <summary>What the main scene holds for genetics: a clone's time (in cloning ticks), how each crew trait shows.</summary>
+    public static void SetupResearch(IList<GameObject> roots)
+    {
+        roots.Select(r => r.GetComponentInChildren<CloningManager>(true)).First(c => c != null).Set("defaultTimeToClone", 30f);
+        roots.Select(r => r.GetComponentInChildren<CrewTraitManager>(true)).First(c => c != null).traitUIStyles = Enum.GetNames(typeof(ECATrait))
+            .Select(t => new TraitUIStyle { displayText = "_Trait" + t, tooltip = "_Trait" + t + "Tooltip", icon = Sprite("Trait" + t) }).ToArray();
+    }
+
     // The tech tree panel's description lists, as many as a building shows: its costs, crew slots (each with its panels,
     // images and two buttons) and functions. Made after the scene's parts are completed, so that its buttons stay its own.
-    public static void TechTreePanel(MenuControllerTechTree tree)
+    // The cloning screen is one panel, closed until it is opened.
+    public static void ResearchUI(MenuController menu)
     {
+        var cloning = menu.menuControllerCloning;
+        cloning.cloningLabPanel = cloning.cloningPanel; cloning.cloningPanel.SetActive(false);
+        foreach (var genomes in menu.transform.root.GetComponentsInChildren<FishInventory>(true)) genomes.inventoryBase.specificInventoryObject = GenomeItemPrefab;
+        foreach (var genomes in menu.transform.root.GetComponentsInChildren<SortedAnimalListInventory>(true)) genomes.inventoryBase.specificInventoryObject = GenomeItemPrefab;
+        foreach (var outcomes in menu.transform.root.GetComponentsInChildren<CrewOutcomeInventroy>(true)) // an icon per specialist type
+        {
+            outcomes.Items(Enum.GetNames(typeof(CrewSpecialistType)).Length, "crewIcons", "crewIconTooltips");
+            foreach (var icon in outcomes.GetComponentsInChildren<CrewIcon>(true)) icon.Set("text", Obj("Text", icon.transform, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>());
+        }
+        var tree = menu.menuControllerTechTree;
         tree.Items(Enum.GetNames(typeof(ResourceType)).Length, "buildingCostBehaviours").Items(8, "internalCrewSlots", "buildingFunctionUIItems");
         foreach (var slot in tree.GetComponentsInChildren<InternalCrewAssignment>(true)) slot.Items(3, "images", "gameObjects").Items(2, "buttons");
         // A tech tree slot holds no item until the tree spawns one into it (not a blank part of its own).

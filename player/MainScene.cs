@@ -61,6 +61,7 @@ public static partial class Scenes
         SetupManagers(roots);
         GameData.SetupVehicles(roots);
         GameData.BuildingMasks(roots);
+        GameData.SetupResearch(roots);
         Savables(roots);
         WireCameras(roots, cam, intro);
         GameData.PhotoModeRig(roots, rig, cam);

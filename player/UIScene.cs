@@ -42,7 +42,7 @@ public static partial class Scenes
         Finish(roots, t => persistentTypes.Contains(t) || mainTypes.Contains(t) || HubType(t));
         GameData.WireStoryUI(menu);
         GameData.VehicleUI(menu);
-        GameData.TechTreePanel(menu.menuControllerTechTree);
+        GameData.ResearchUI(menu);
         foreach (var n in new[] { menu.menuControllerGeneral, menu.menuControllerAlerts })
             GameData.Pools(n.notificationPool, 4, ("Notification", GameData.NotificationPrefab), ("ThreatInformation", GameData.NotificationPrefab));
         GameData.Pools(menu.menuControllerMissionRewards.notificationPool, 4, ("MissionReward", GameData.MissionRewardPrefab));
