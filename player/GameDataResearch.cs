@@ -51,7 +51,10 @@ public static partial class GameData
     static void BuildResearch()
     {
         // The alert for a newly caught species shows its genome: the notification's fauna panel is a genome list item.
-        Serialized(((InventoryItem[])NotificationPrefab.GetComponent<NotificationUIItem>().Get("outcomePanelInventories"))[0].gameObject.AddComponent<FaunaInventoryItem>());
+        // A finished clone's alert shows the new crew member's colours and trait on its cloning panel (images up to 8).
+        var alerts = (InventoryItem[])NotificationPrefab.GetComponent<NotificationUIItem>().Get("outcomePanelInventories");
+        Serialized(alerts[0].gameObject.AddComponent<FaunaInventoryItem>());
+        Engine.Asset(() => alerts[2].Items(9, "imagesItems"));
         // The ruined hub's lab: three scientists repair it and research the samples assigned to it.
         var ruin = Prefabs.buildings.First(b => b.buildingModule.buildingType == BuildingTypesEnum.DestroyedCentralHub).buildingModule;
         for (int i = 0; i < 3; i++) ruin.buildingRoles.Add(new BuildingRole { roleType = RoleType.Workplace, specialistTypeRequired = CrewSpecialistType.Scientist, buildingModule = ruin });
