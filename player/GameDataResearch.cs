@@ -24,11 +24,11 @@ public static partial class GameData
             Workers(b, 2, CrewSpecialistType.Scientist);
             var lab = b.GetComponent<CloningLabModule>(); lab.numOfGenomeSlots = 4; lab.chanceOfSuccess = 80; lab.tempTimeToClone = 10;
         }, typeof(CloningLabModule));
-        // The trap snaps onto a habitat and catches from the one it stands on (habitats' colliders sit on the Habitat layer).
+        // The trap snaps onto a habitat and catches from the one it stands on (habitats are clickable objects, on that layer).
         yield return Building(BuildingTypesEnum.GenomeHunter, BuildingCategoryEnum.Genetics, 8, b =>
         {
             b.snapToResource = true; b.snapToType = SnapToType.Habitat;
-            var trap = b.GetComponent<GenomeHuntingModule>(); trap.habitatRadius = 8; trap.habitatLayer = LayerMask.GetMask("Habitat");
+            var trap = b.GetComponent<GenomeHuntingModule>(); trap.habitatRadius = 8; trap.habitatLayer = LayerMask.GetMask("ClickableObject");
             trap.Set("capturableRarities", AnimalRarityMask.Abundant | AnimalRarityMask.Common | AnimalRarityMask.Uncommon);
         }, typeof(GenomeHuntingModule));
         yield return Building(BuildingTypesEnum.ObservationTower, BuildingCategoryEnum.Genetics, 8, b =>
@@ -58,7 +58,7 @@ public static partial class GameData
         // The ruined hub's lab: three scientists repair it and research the samples assigned to it.
         var ruin = Prefabs.buildings.First(b => b.buildingModule.buildingType == BuildingTypesEnum.DestroyedCentralHub).buildingModule;
         for (int i = 0; i < 3; i++) ruin.buildingRoles.Add(new BuildingRole { roleType = RoleType.Workplace, specialistTypeRequired = CrewSpecialistType.Scientist, buildingModule = ruin });
-        foreach (var c in HabitatPrefab.GetComponentsInChildren<Collider>(true)) c.gameObject.layer = LayerMask.NameToLayer("Habitat");
+        foreach (var c in HabitatPrefab.GetComponentsInChildren<Collider>(true)) c.gameObject.layer = LayerMask.NameToLayer("ClickableObject");
         Prefabs.buildings.First(b => b.buildingModule.buildingType == BuildingTypesEnum.BasicResearchLab).gameObject.GetComponent<ResearchModule>().Set("baseSciencePerDay", 10f);
         var items = TechTree.techTreeItems;
         T Item<T>(string name, TechTreeItemType type, TechTreeCategory category, int tier, float cost, params TechTreeUnlock[] unlocks) where T : TechTreeItem => Asset<T>("TechTree" + name, i =>
@@ -101,12 +101,10 @@ public static partial class GameData
         });
     }
 
-    /// <summary>What the main scene holds for genetics: a clone's time (in cloning ticks), how each crew trait shows.</summary>
+    /// <summary>What the main scene holds for genetics: a clone's time (in cloning ticks).</summary>
     public static void SetupResearch(IList<GameObject> roots)
     {
         roots.Select(r => r.GetComponentInChildren<CloningManager>(true)).First(c => c != null).Set("defaultTimeToClone", 30f);
-        roots.Select(r => r.GetComponentInChildren<CrewTraitManager>(true)).First(c => c != null).traitUIStyles = Enum.GetNames(typeof(ECATrait))
-            .Select(t => new TraitUIStyle { displayText = "_Trait" + t, tooltip = "_Trait" + t + "Tooltip", icon = Sprite("Trait" + t) }).ToArray();
     }
 
     // The tech tree panel's description lists, as many as a building shows: its costs, crew slots (each with its panels,
