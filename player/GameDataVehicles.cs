@@ -11,6 +11,7 @@ public static partial class GameData
     public static List<ThreatTier> ThreatTiers;
     public static ThreatSingleTimeEffect TentacleAttack;
     public static List<POIEvent> PoiEvents;
+    public static GameObject BiomeInfoItemPrefab;
 
     static void Workplaces(BuildingModule b, int n)
     {
@@ -71,9 +72,18 @@ public static partial class GameData
         // The list item's selection button and its highlight (the exploration map's and the expedition lists' items press and light them).
         var item = InventoryItemPrefab.GetComponent<InventoryItem>();
         item.inventoryItemSelectionButtonBehavior = item.inventoryItemSelectionButton.gameObject.AddComponent<SharedButtonBehaviour>();
+        // The expedition's biome lists: a fifth image, and the population slider on the first object.
+        BiomeInfoItemPrefab = Engine.Asset(() =>
+        {
+            var go = UIItem<InventoryItem>("BiomeInfoItem");
+            var info = go.GetComponent<InventoryItem>();
+            info.imagesItems.Add(Obj("Image4", go.transform, typeof(RectTransform), typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>());
+            info.gameObjects[0].AddComponent<UnityEngine.UI.Slider>();
+            return go;
+        });
         item.groupedUIItems = Enumerable.Range(0, 3).Select(g => new InventoryItem.GroupedUIImages { groupedImages = item.imagesItems.Take(2).ToList() }).ToList();
 
-        // The anomaly: the first tier acts in the dark and flickers lights out; the second, once the volcanic vents are found, sends tentacles.
+        // The anomaly: the first tier acts in the dark and flickers lights out; the second, once a coral reef is found, sends tentacles.
         var creep = Prefab("AnomalyCreep", null, typeof(Anomaly_Creep_Controller));
         var tentacle = Prefab("TentacleAttack", go => Obj("Tentacle", go.transform, typeof(Animator)), typeof(TentacleEventHandler));
         TentacleAttack = Asset<ThreatTentcleAttack>("ThreatTentacleAttack", a =>
@@ -92,7 +102,7 @@ public static partial class GameData
             },
             new()
             {
-                threatTierRequirement = new ThreatTierRequirement { Condition = Asset<BiomeTierRequirement>("BiomeTierRequirement"), RequiredBiome = BiomeTypes.Volcanic },
+                threatTierRequirement = new ThreatTierRequirement { Condition = Asset<BiomeTierRequirement>("BiomeTierRequirement"), RequiredBiome = BiomeTypes.CoralReef },
                 ThreatEffects = new List<ThreatConstantEffect>(),
                 ThreatAttacks = new List<ThreatPrimaryAttack> { (ThreatPrimaryAttack)TentacleAttack, Asset<ThreatAnomalyCreep>("ThreatAnomalyCreep", s => s.Set("ThreatCreepPrefab", creep)) },
                 ThreatAmbients = new List<ThreatAmbientEffect>(),
@@ -156,12 +166,18 @@ public static partial class GameData
             button.Set("associatedSubFactory", go.GetComponent<SubFactoryConstruction>());
             return go.GetComponent<SubFactoryConstruction>();
         }).ToList();
+        // The sonar tower's beacon buttons, one per scan type in the order of SonarScanType.
+        var beacons = (GameObject)panel.Get("sonarTowerBeaconSelectionPanel");
+        for (int i = 0; i < 8; i++) Obj(((SonarScanType)i).ToString(), beacons.transform, typeof(RectTransform), typeof(UnityEngine.UI.Button));
         // Added after the scene is finished: more shared button behaviours would leave the panels' single ones unwired.
         var setup = menu.menuControllerExploration.expeditionSetup;
+        ((AquaticLifeResourceInventory)setup.Get("biomeAquaticLifeInventory")).inventoryBase.specificInventoryObject = BiomeInfoItemPrefab;
+        ((BiomeResourceInventory)setup.Get("biomeResourceInventory")).inventoryBase.specificInventoryObject = BiomeInfoItemPrefab;
         foreach (var slot in (List<InternalCrewAssignment>)setup.Items(4, "internalCrewSlots").Get("internalCrewSlots"))
         {
             slot.Items(8, "images", "gameObjects").Items(2, "buttons");
-            slot.Set("menuControllerExpeditionSetup", setup).Set("menuControllerClickableObject", panel);
+            foreach (var b in slot.buttons) b.button.image = b.button.gameObject.AddComponent<UnityEngine.UI.Image>();
+            slot.Set("menuControllerExpeditionSetup", setup);
         }
     }
 }
