@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using static Kit;
+using Object = UnityEngine.Object;
 
 // Vehicles, exploration, sonar and the anomaly: the vehicle bay, command building, sonar tower and both beacons, the
 // defensive tower; the threat tiers and wave tuning; a decision event per point-of-interest type; the UV mode research.
@@ -78,7 +79,7 @@ public static partial class GameData
             var go = UIItem<InventoryItem>("BiomeInfoItem");
             var info = go.GetComponent<InventoryItem>();
             info.imagesItems.Add(Obj("Image4", go.transform, typeof(RectTransform), typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>());
-            info.gameObjects[0].AddComponent<UnityEngine.UI.Slider>();
+            info.gameObjects[0] = Obj("Population", go.transform, typeof(RectTransform), typeof(UnityEngine.UI.Slider));
             return go;
         });
         item.groupedUIItems = Enumerable.Range(0, 3).Select(g => new InventoryItem.GroupedUIImages { groupedImages = item.imagesItems.Take(2).ToList() }).ToList();
@@ -171,8 +172,22 @@ public static partial class GameData
         for (int i = 0; i < 8; i++) Obj(((SonarScanType)i).ToString(), beacons.transform, typeof(RectTransform), typeof(UnityEngine.UI.Button));
         // Added after the scene is finished: more shared button behaviours would leave the panels' single ones unwired.
         var setup = menu.menuControllerExploration.expeditionSetup;
-        ((AquaticLifeResourceInventory)setup.Get("biomeAquaticLifeInventory")).inventoryBase.specificInventoryObject = BiomeInfoItemPrefab;
-        ((BiomeResourceInventory)setup.Get("biomeResourceInventory")).inventoryBase.specificInventoryObject = BiomeInfoItemPrefab;
+        // The expedition panel's lists, each with its own list base on its object and the item it fills; a list base pools its item when it wakes.
+        void List(Component inventory, GameObject item)
+        {
+            var list = inventory.GetComponent<InventoryBase>() ?? inventory.gameObject.AddComponent<InventoryBase>();
+            list.specificInventoryObject = item;
+            if (list.GetComponent<SimpleObjectPooler>() is SimpleObjectPooler pooled) Object.DestroyImmediate(pooled);
+            list.Set("pooler", null);
+            list.Awake();
+            inventory.Set("inventoryBase", list);
+        }
+        List((Component)setup.Get("biomeAquaticLifeInventory"), BiomeInfoItemPrefab);
+        List((Component)setup.Get("biomeResourceInventory"), BiomeInfoItemPrefab);
+        // The crew to choose from: an item with the images and texts the crew list fills (by InventoryImageData and InventoryTextData).
+        ((Component)setup.Get("externalCrewListingInventory")).Set("submarineAssignment", true);
+        List((Component)setup.Get("externalCrewListingInventory"), Prefab("ExpeditionCrewItem", go => go.GetComponent<InventoryItem>()
+            .Items(Enum.GetNames(typeof(InventoryImageData)).Length, "imagesItems").Items(Enum.GetNames(typeof(InventoryTextData)).Length, "textItems", "textItemsTMP").Items(4, "buttons", "gameObjects"), typeof(RectTransform), typeof(InventoryItem)));
         foreach (var slot in (List<InternalCrewAssignment>)setup.Items(4, "internalCrewSlots").Get("internalCrewSlots"))
         {
             slot.Items(8, "images", "gameObjects").Items(2, "buttons");
