@@ -31,6 +31,7 @@ public static partial class GameData
     static void BuildingList()
     {
         foreach (var b in Prefabs.buildings.Where(b => b.buildingModule.buildingType is BuildingTypesEnum.CentralHub or BuildingTypesEnum.DestroyedCentralHub)) b.excludeFromBuildingList = true;
+        foreach (var g in Prefabs.buildings.Select(b => b.gameObject.GetComponent<PowerGeneratorModule>()).Where(g => g != null)) g.allPowerlines.Clear(); // lines join when built
         // Steel is made, never mined, yet buildings cost it: its entry gives the cost panels its icon and name (it is no deposit the world spawns).
         var steel = WorldObject("Steel", typeof(Resource), 8, ExpeditionDestinationObjectType.SmallResourceDeposit, go => go.GetComponent<Resource>().resourceType = ResourceType.Steel);
         Prefabs.resourcePrefabs.Add(new ResourcePrefab { gameObject = steel, resourceScript = steel.GetComponent<Resource>(), localizationKey = "_ResourceSteel", resourceSprite = Sprite("SteelSprite"), resourceClickedSprite = Sprite("SteelClickedSprite") });
