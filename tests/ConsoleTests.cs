@@ -93,7 +93,7 @@ public class ConsoleTests
     }
 
     [Fact]
-    public void DeveloperFlagsSkipTheIntroUnlockTheTechTreeAndKeepTheCrewFed()
+    public void DeveloperFlagsSkipTheIntroUnlockTheTechTreeBuildAtOnceAndKeepTheCrewFed()
     {
         Play.Start();
         Play.Type("wait 3", "set DeveloperMode.skipIntro true", "call PersistantController.NewGame");
@@ -108,6 +108,14 @@ public class ConsoleTests
         var stock = SR.resourceController.allResources.ToArray();
         Play.Type("call MenuControllerResources.InfiniteResources");
         Assert.All(Enumerable.Range(0, stock.Length), i => Assert.True(SR.resourceController.allResources[i] > stock[i]));
+
+        // Instant build: a building placed is complete at once.
+        int buildings = SR.buildingManager.buildingModules.Count;
+        var spot = Camera.main.WorldToScreenPoint(SR.buildingManager.centralHubModule.transform.position + new Vector3(40, 0, 0));
+        Play.Type("set DeveloperMode.instantBuildMode true", "call ObjectPlacement.SpawnGameObject MiningRelay", FormattableString.Invariant($"mouse {spot.x} {spot.y} 0.2"), "wait 0.2", "key Mouse0", "wait 0.5");
+        Assert.Equal(buildings + 1, SR.buildingManager.buildingModules.Count);
+        Assert.Equal(BuildingTypesEnum.MiningRelay, SR.buildingManager.buildingModules[^1].buildingType);
+        Assert.Equal(BuildingModule.BuildingConstructionStage.ConstructionComplete, SR.buildingManager.buildingModules[^1].BuildingStage);
 
         float Hunger() => SR.crewManager.allCrew.Sum(c => c.vitalValues[CrewManager.HUNGER].currentValue);
         float hunger = Hunger();
