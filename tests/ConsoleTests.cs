@@ -109,13 +109,16 @@ public class ConsoleTests
         Play.Type("call MenuControllerResources.InfiniteResources");
         Assert.All(Enumerable.Range(0, stock.Length), i => Assert.True(SR.resourceController.allResources[i] > stock[i]));
 
-        // Instant build: a building placed is complete at once.
+        // Instant build: a building placed is complete at once; without it, it waits for its construction.
         int buildings = SR.buildingManager.buildingModules.Count;
-        var spot = Camera.main.WorldToScreenPoint(SR.buildingManager.centralHubModule.transform.position + new Vector3(40, 0, 0));
-        Play.Type("set DeveloperMode.instantBuildMode true", "call ObjectPlacement.SpawnGameObject MiningRelay", FormattableString.Invariant($"mouse {spot.x} {spot.y} 0.2"), "wait 0.2", "key Mouse0", "wait 0.5");
-        Assert.Equal(buildings + 1, SR.buildingManager.buildingModules.Count);
-        Assert.Equal(BuildingTypesEnum.MiningRelay, SR.buildingManager.buildingModules[^1].buildingType);
-        Assert.Equal(BuildingModule.BuildingConstructionStage.ConstructionComplete, SR.buildingManager.buildingModules[^1].BuildingStage);
+        foreach (var (instant, x) in new[] { (false, -40), (true, 40) })
+        {
+            var spot = Camera.main.WorldToScreenPoint(SR.buildingManager.centralHubModule.transform.position + new Vector3(x, 0, 0));
+            Play.Type($"set DeveloperMode.instantBuildMode {instant}", "call ObjectPlacement.SpawnGameObject MiningRelay", FormattableString.Invariant($"mouse {spot.x} {spot.y} 0.2"), "wait 0.2", "key Mouse0", "wait 0.5");
+            Assert.Equal(++buildings, SR.buildingManager.buildingModules.Count);
+            Assert.Equal(BuildingTypesEnum.MiningRelay, SR.buildingManager.buildingModules[^1].buildingType);
+            Assert.Equal(instant, SR.buildingManager.buildingModules[^1].BuildingStage == BuildingModule.BuildingConstructionStage.ConstructionComplete);
+        }
 
         float Hunger() => SR.crewManager.allCrew.Sum(c => c.vitalValues[CrewManager.HUNGER].currentValue);
         float hunger = Hunger();
