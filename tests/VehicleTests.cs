@@ -72,4 +72,27 @@ public class VehicleTests
         Play.Type("key M", "key 3", "wait 10");
         Assert.True(Vector3.Distance(sub.transform.position, sub.destinationPosition) < before); // on its way to the reef
     }
+
+    [Fact]
+    public void UVModeIsRefusedUntilItsResearchIsDone()
+    {
+        Play.Start();
+        Play.NewGame();
+        var threat = SR.threatManager;
+        Assert.Equal(0, threat.CurrentThreatTier);
+        var buttons = SR.menuController.menuControllerThreat.ultraVioletButtons;
+        Assert.All(buttons, b => Assert.False(b.interactable));
+        Play.Type("call MenuControllerThreat.SetUVMode");
+        Assert.False(threat.UVMode);
+        Assert.False(SR.menuController.menuControllerThreat.isUVActive);
+
+        int uv = GameData.TechTree.techTreeItems.OfType<UVModeUnlockUpgrade>().Single().itemID;
+        Play.Type($"call TechTreeController.ResearchTechnology {uv}");
+        Assert.All(buttons, b => Assert.True(b.interactable));
+        Play.Type("call MenuControllerThreat.SetUVMode");
+        Assert.True(threat.UVMode);
+        Assert.True(SR.menuController.menuControllerThreat.isUVActive);
+        Play.Type("wait 3", "call MenuControllerThreat.SetUVMode");
+        Assert.False(threat.UVMode);
+    }
 }
