@@ -51,6 +51,14 @@ public static partial class GameData
         oxygen.GetComponent<OxygenGeneratorModule>().MaxOxygenOutput = 40;
         oxygen.requiresPower = true; oxygen.RequiredPower = 10; oxygen.airQualityModifier = 20;
 
+        // A deposit's clickable body sits on the ClickableObject layer, where an area of effect (a mining relay's range) finds it.
+        foreach (var deposit in ResourcePrefabs.Where(p => p.gameObject.transform.Find("ResourceCollider") != null))
+        {
+            var body = Obj("ClickableCollider", deposit.gameObject.transform, typeof(BoxCollider));
+            body.layer = LayerMask.NameToLayer("ClickableObject");
+            body.GetComponent<BoxCollider>().size = deposit.gameObject.transform.Find("ResourceCollider").GetComponent<BoxCollider>().size;
+        }
+
         // A mining relay: its range finds the lit deposits the mining submarines are sent to.
         buildings.Add(Building(BuildingTypesEnum.MiningRelay, BuildingCategoryEnum.Resources, 8, b =>
         {

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -80,6 +81,21 @@ public class EconomyTests
         Play.Type("set OxygenGeneratorModule.maxOxygenOutput 30", "wait 6");
         Assert.Equal(hub.RequiredOxygen, hub.CurrentOxygen);
         Assert.Equal(0, SR.criticalCrewController.NumberOfLowOxygenCrew);
+
+        // A light beside the nearest small deposit lights it; a mining relay chosen in the build menu and held by the pointer near it lists the lit deposits in its range.
+        var deposit = SR.resourceManager.resourceList.Where(r => !r.isLargeResourceDeposit).OrderBy(r => Vector3.Distance(r.transform.position, hub.transform.position)).First();
+        Assert.False(deposit.Lit);
+        Build(BuildingTypesEnum.IncandescentLight, deposit.transform.position - hub.transform.position + new Vector3(16, 0, 0));
+        Play.Type("wait 2");
+        Assert.True(deposit.Lit);
+        var button = SR.menuController.menuGenerator.generatedBuildingSelectionBehaviourList.First(b => b.buildingType == BuildingTypesEnum.MiningRelay);
+        int live = Array.IndexOf(UnityEngine.Object.FindObjectsOfType(typeof(BuildingSelectionBehaviour), true), button);
+        var spot = Camera.main.WorldToScreenPoint(deposit.transform.position + new Vector3(30, 0, 0));
+        Play.Type(FormattableString.Invariant($"mouse {spot.x} {spot.y}"), $"call BuildingSelectionBehaviour[{live}].SetSpawnBuilding", "wait 3");
+        var relay = UnityEngine.Object.FindObjectsOfType<MiningRelayModule>().Single();
+        Assert.Contains(deposit, relay.inRangeResources);
+        Assert.All(relay.inRangeResources, r => Assert.True(r.Lit || r.IsTaggedBySonar));
+        Assert.All(relay.inRangeResources, r => Assert.True(Vector3.Distance(r.transform.position, relay.transform.position) <= 120 + 8));
     }
 
     // Placing a building and staffing it stand in for the placement and crew issues' clicks, as ResearchTests does.
