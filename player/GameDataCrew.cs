@@ -43,17 +43,27 @@ public static partial class GameData
         crew.crewTraitManager.traitUIStyles = System.Enum.GetNames(typeof(ECATrait)).Select(t => new TraitUIStyle { displayText = "_Trait" + t, tooltip = "_Trait" + t + "Tooltip", icon = Sprite("Trait" + t) }).ToArray();
     }
 
-    /// <summary>The crew panels: the building panel's brig part (a slot per cell, the sentence outcome's colours: none, poor,
-    /// fair, good) and the crew management list, whose list base sits on the list's own object.</summary>
+    /// <summary>The crew panels (after the UI scene's parts are made): the building panel's brig part (a slot per cell, the
+    /// sentence outcome's colours: none, poor, fair, good), the item of its crew lists and of the crew management list.</summary>
     public static void CrewPanels(MenuController menu)
     {
         var panel = menu.menuControllerClickableObject;
         panel.Items(2, "PrisonerUISlots");
         panel.Set("brigIndicatorColours", new Color32[] { new(128, 128, 128, 255), new(220, 60, 60, 255), new(230, 190, 60, 255), new(80, 200, 90, 255) });
-        var list = Obj("CrewManagementInventory", menu.menuControllerCrewManagement.transform, typeof(CrewManagementInventory), typeof(InventoryBase));
-        menu.menuControllerCrewManagement.crewManagementInventory = list.GetComponent<CrewManagementInventory>();
-        list.GetComponent<CrewManagementInventory>().inventoryBase = list.GetComponent<InventoryBase>();
-        list.GetComponent<InventoryBase>().specificInventoryObject = Prefab("CrewManagementItem", go => go.GetComponent<InventoryItem>()
-            .Items(9, "textItemsTMP").Items(8, "imagesItems").Items(4, "textItems", "buttons", "gameObjects"), typeof(RectTransform), typeof(InventoryItem)); // name, specialism, vitals, ailments, role
+        GameObject Item(string name, int tmp, int images, int texts) => Prefab(name, i => i.GetComponent<InventoryItem>().Items(tmp, "textItemsTMP").Items(images, "imagesItems").Items(texts, "textItems")
+            .Items(System.Enum.GetNames(typeof(InventoryButtonData)).Length, "buttons").Items(System.Enum.GetNames(typeof(InventoryGameObjectData)).Length, "gameObjects"), typeof(RectTransform), typeof(InventoryItem));
+        // Each crew slot's buttons colour their own image.
+        foreach (var slot in (List<InternalCrewAssignment>)panel.Get("internalCrewSlots"))
+            foreach (var b in slot.buttons) { b.button = b.gameObject.AddComponent<UnityEngine.UI.Button>(); b.button.image = b.gameObject.AddComponent<UnityEngine.UI.Image>(); }
+        // The crew lists' lines, their parts indexed by the inventory data enums.
+        int images = System.Enum.GetNames(typeof(InventoryImageData)).Length, texts = System.Enum.GetNames(typeof(InventoryTextData)).Length;
+        var line = Item("CrewListItem", images, images, texts);
+        ((InternalCrewListingInventory)panel.Get("internalCrewListingInventory")).inventoryBase.specificInventoryObject = line;
+        ((ExternalCrewListingInventory)panel.Get("externalCrewListingInventory")).inventoryBase.specificInventoryObject = line;
+        // The crew management list sits on its list base's object (the base finds its list there); a line shows name, specialism, vitals, ailments, role.
+        var list = menu.menuControllerCrewManagement.crewManagementInventory.inventoryBase;
+        menu.menuControllerCrewManagement.crewManagementInventory = list.gameObject.AddComponent<CrewManagementInventory>();
+        menu.menuControllerCrewManagement.crewManagementInventory.inventoryBase = list;
+        list.specificInventoryObject = Item("CrewManagementItem", 9, 8, 4);
     }
 }

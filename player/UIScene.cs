@@ -37,7 +37,6 @@ public static partial class Scenes
         menu.menuControllerTechTree.Items(Enum.GetNames(typeof(TechTreeCategory)).Length, "allCategoryHighlightImages");
         menu.menuGenerator.buildingSelectionPrefab = GameData.BuildingSelectionPrefab;
         menu.menuGenerator.Items(9, "buildingSelectionMenuStartTransform");
-        GameData.CrewPanels(menu);
         GameData.EconomyUI(menu);
         Finish(roots, t => persistentTypes.Contains(t) || mainTypes.Contains(t) || HubType(t));
         GameData.WireStoryUI(menu);
@@ -56,6 +55,7 @@ public static partial class Scenes
         menu.menuGenerator.ResetBuildingSelectionOrder();
         menu.menuGenerator.GenerateBuildingSelectionList();
         BuildingPanelUI(menu);
+        GameData.CrewPanels(menu);
     }
 
     // The tech tree screen: a tier group per tier, each with 7 rows × 3 columns of slots; a header per category.

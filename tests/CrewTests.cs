@@ -1,0 +1,136 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class CrewTests
+{
+    static SceneReferenceController SR => SceneReferenceController.SR;
+
+    // A building put down beside the hub, built at once (as the developer console's spawn does).
+    static BuildingModule Place(BuildingTypesEnum type, float dx, float dz)
+        => SR.objectPlacement.SpawnBuildingAndPlaceAtLocation(SR.prefabManager.prefabManagerScriptableObject.GetBuildingListIndex(type), SR.buildingManager.centralHubModule.transform.position + new Vector3(dx, 0, dz));
+
+    [Fact]
+    public void TheSickAreTreatedInHospitalTheStarvingDieAsTheDeathManagerAllowsAndNoCrewLosesTheGame()
+    {
+        Play.Start();
+        Play.NewGame();
+        var crew = SR.crewManager;
+        var hospital = Place(BuildingTypesEnum.Hospital, 48, 0);
+        var doctor = crew.allCrew.Last();
+        crew.crewAssignmentManager.AssignCrewToBuilding(doctor, hospital.buildingRoles[0]); // the building panel's add-crew button
+        Play.Type("wait 2");
+        Assert.True(hospital.FullyFunctional);
+        Assert.Contains(hospital, SR.hospitalManager.hospitalBuildings);
+
+        // A sick crew member takes a patient's bed and is treated there.
+        Play.Type("call CrewManager.MakeCrewSick 1", "wait 6");
+        var patient = crew.allCrew.Single(c => c.IsCrewMemberIncapacitated);
+        Assert.True(patient.isPatient);
+        Assert.Same(hospital, patient.crewPatientRole.buildingModule);
+        Assert.Contains(patient.crewPatientRole, hospital.secondaryBuildingRoles);
+        Assert.True(patient.InjuryHealthAffector < patient.sicknessHealthAffectorMax);
+
+        // Without food the starving lose health; the critical-crew panel counts them and its tag goes to them.
+        Play.Type("call ResourceController.DeductFood 1000000");
+        foreach (var c in crew.allCrew) c.vitalValues[CrewManager.HUNGER].currentValue = 0; // as after ten minutes without food
+        Play.Type("key 3", "wait 6");
+        Assert.Equal(crew.allCrew.Count, SR.criticalCrewController.NumberOfStarvingCrew);
+        Assert.All(crew.allCrew.Where(c => c != patient), c => Assert.InRange(c.vitalValues[CrewManager.HEALTH].currentValue, 1, 90));
+        Assert.True(SR.menuController.menuControllerCriticalCrew.starvingCrewUIItem.gameObject.activeSelf);
+        SR.clickController.raycastHitBuildingModule = null;
+        Play.Type("call MenuControllerCriticalCrew.OnClickCriticalTagCrew 3"); // the homeless crew's tag
+        Assert.Same(crew.allCrew.First(c => c.crewResidentialRole == null).currentBuildingModule, SR.clickController.raycastHitBuildingModule);
+        Play.Type("key Mouse1"); // its panel closed
+
+        // They die of starvation only as fast as the death manager allows: one at the start, one more a minute.
+        Play.Type("wait 15");
+        Assert.InRange(crew.allDeadCrew.Count, 1, 2);
+        Assert.All(crew.allDeadCrew, c => Assert.Equal("_AlertHasDiedFoodText", c.crewDeathTypeLocalizationKey));
+        Assert.Contains(crew.allCrew, c => c.vitalValues[CrewManager.HEALTH].currentValue <= 0); // starved, waiting their turn
+        Assert.False(SR.objectiveController.isFailedObjctive);
+
+        // With no crew left the game is lost.
+        Play.Type("call CrewDeathManager.KillAllCrew", "wait 1");
+        Assert.Empty(crew.allCrew);
+        Assert.True(SR.objectiveController.isFailedObjctive);
+    }
+
+    [Fact]
+    public void RelationsFallForTheUnhousedAndAnAggressiveCrewMemberIsSentencedInTheBrig()
+    {
+        Play.Start();
+        Play.NewGame();
+        var crew = SR.crewManager;
+        var relations = SR.crewRelationsManager;
+        float before = relations.currentCrewRelationValue;
+        Play.Type("key 3", "wait 5");
+        Assert.True(relations.currentCrewRelationValue < before); // every crew member is unhoused and unemployed
+
+        // An aggressive crew member is picked in the brig's cell and sentenced.
+        var brig = Place(BuildingTypesEnum.Brig, 48, 0);
+        Play.Type("key 1", "call CrewManager.MakeCrewAggressive 1", "wait 1");
+        var aggressive = crew.allCrew.Single(c => c.IsCrewAggressive);
+        Assert.Equal(1, SR.criticalCrewController.numberOfAggressiveCrew);
+        var panel = SR.menuController.menuControllerClickableObject;
+        Click(brig);
+        Play.Type("call MenuControllerClickableObject.OnClickAssignPrisoner 0");
+        var item = Object.FindObjectsOfType<InventoryItem>().Single(i => i.crew == aggressive && i.GetComponentInParent<ExternalCrewListingInventory>() != null);
+        item.buttons[(int)InventoryButtonData.Submit].onClick.Invoke(); // its line in the crew list clicked
+        Assert.Same(aggressive, brig.brigmodule.CurrentSelectedCrew);
+        Play.Type("call MenuControllerClickableObject.OnClickSentanceButton 0", "wait 1");
+        Assert.Same(brig, aggressive.crewPrisonRole.buildingModule);
+        Assert.Contains(aggressive, crew.allPrisonedCrew);
+        Assert.True(brig.brigmodule.CrewInBrig[0].IsActive);
+    }
+
+    // A building clicked, as the critical-crew tags select one.
+    static void Click(BuildingModule building)
+    {
+        SR.clickController.raycastHitBuildingModule = building;
+        SR.clickController.LeftClickClickableObject(building);
+        Play.Type("wait 0.5");
+    }
+
+    [Fact]
+    public void CrewAreAddedRemovedAndLockedAtABuildingThroughItsPanelAndListedInTheCrewPanels()
+    {
+        Play.Start();
+        Play.NewGame();
+        var crew = SR.crewManager;
+        var mgmt = SR.menuController.menuControllerCrewManagement;
+        Play.Type("call MenuControllerCrewManagement.ToggleCrewManagementPanel");
+        Assert.True(mgmt.crewManagementCanvasGO.activeSelf);
+        Assert.Equal(crew.allCrew.Count, mgmt.crewManagementInventory.inventoryBase.inventorySlots.Count);
+
+        var hospital = Place(BuildingTypesEnum.Hospital, 48, 0);
+        Click(hospital);
+        var panel = SR.menuController.menuControllerClickableObject;
+        Assert.Same(hospital, panel.CurrentBuildingModule);
+        // The first job slot's button opens the list of all crew; picking one sends them to work there.
+        var slots = (System.Collections.Generic.List<InternalCrewAssignment>)typeof(MenuControllerClickableObject).GetField("internalCrewSlots", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(panel);
+        slots[0].buttons[0].OnPointerLeftClickEvent.Invoke();
+        Assert.True(panel.allAvailableCrewGameObject.activeSelf);
+        var items = Object.FindObjectsOfType<InventoryItem>().Where(i => i.crew != null && i.GetComponentInParent<ExternalCrewListingInventory>() != null).ToList();
+        Assert.Equal(crew.allCrew.Count, items.Count);
+        var worker = items[0].crew;
+        items[0].buttons[(int)InventoryButtonData.Submit].onClick.Invoke();
+        Play.Type("wait 1");
+        Assert.Same(hospital.buildingRoles[0], worker.crewWorkplaceRole);
+        Assert.Contains(worker, hospital.allWorkplaceCrew);
+        Assert.Same(hospital, worker.workplaceBuildingModule);
+        Assert.Same(hospital, worker.destinationBuildingModule); // on their way
+        Assert.True(hospital.buildingEfficiencyScore > 0);
+
+        // Removed from the slot, and the slot locked against automatic assignment; the lock toggles on the next click.
+        Play.Type("call MenuControllerClickableObject.OnClickRemoveCrewFromBuilding 0");
+        Assert.Null(worker.crewWorkplaceRole);
+        Assert.DoesNotContain(worker, hospital.allWorkplaceCrew);
+        Assert.True(hospital.buildingRoles[0].autoAssignmentLocked);
+        panel.allAvailableCrewGameObject.SetActive(false);
+        Play.Type("call MenuControllerClickableObject.OnClickLockCrewSlot 0");
+        Assert.False(hospital.buildingRoles[0].autoAssignmentLocked);
+        Play.Type("call MenuControllerClickableObject.OnClickLockCrewSlot 0");
+        Assert.True(hospital.buildingRoles[0].autoAssignmentLocked);
+    }
+}
