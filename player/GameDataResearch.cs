@@ -101,6 +101,17 @@ public static partial class GameData
         });
     }
 
+    // A genome list's own list base, on its object (the base finds the list beside it when it wakes), making genome items.
+    static InventoryBase GenomeList(Component list)
+    {
+        var go = list.gameObject; bool active = go.activeSelf;
+        go.SetActive(false);
+        var b = Serialized(go.AddComponent<InventoryBase>());
+        b.specificInventoryObject = GenomeItemPrefab; b.inventoryParent = go;
+        go.SetActive(active);
+        return b;
+    }
+
     /// <summary>What the main scene holds for genetics: a clone's time (in cloning ticks).</summary>
     public static void SetupResearch(IList<GameObject> roots)
     {
@@ -114,8 +125,8 @@ public static partial class GameData
     {
         var cloning = menu.menuControllerCloning;
         cloning.cloningLabPanel = cloning.cloningPanel; cloning.cloningPanel.SetActive(false);
-        foreach (var genomes in menu.transform.root.GetComponentsInChildren<FishInventory>(true)) genomes.inventoryBase.specificInventoryObject = GenomeItemPrefab;
-        foreach (var genomes in menu.transform.root.GetComponentsInChildren<SortedAnimalListInventory>(true)) genomes.inventoryBase.specificInventoryObject = GenomeItemPrefab;
+        foreach (var genomes in menu.transform.root.GetComponentsInChildren<FishInventory>(true)) genomes.inventoryBase = GenomeList(genomes);
+        foreach (var genomes in menu.transform.root.GetComponentsInChildren<SortedAnimalListInventory>(true)) genomes.inventoryBase = GenomeList(genomes);
         foreach (var outcomes in menu.transform.root.GetComponentsInChildren<CrewOutcomeInventroy>(true)) // an icon per specialist type
         {
             outcomes.Items(Enum.GetNames(typeof(CrewSpecialistType)).Length, "crewIcons", "crewIconTooltips");

@@ -75,4 +75,41 @@ public class ResearchTests
         Assert.Equal(ItemState.Unlocked, Item("LabEfficiency").itemState);
         Assert.Equal(2 * max, lab.researchModule.maxSciencePerDay);
     }
+
+    [Fact]
+    public void ACloningLabClonesACrewMemberFromGenomesAndTheRuinedLabResearchesASample()
+    {
+        Play.Start();
+        Play.NewGame();
+        var lab = Build(BuildingTypesEnum.CloningLab, SR.buildingManager.centralHubModule.transform.position + new Vector3(48, 0, 0));
+        var ruin = SR.buildingManager.buildingModules.First(b => b.buildingType == BuildingTypesEnum.DestroyedCentralHub);
+        foreach (var role in lab.buildingRoles.Concat(ruin.buildingRoles))
+            SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
+        Play.Type("key 3", "call WildlifeAcquisitionManager.DebugAddSpecialistSamples 1", "wait 1");
+        var genomes = SR.wildlifeAcquisitionManager.capturedAnimalList;
+        Assert.True(genomes.Count > 0);
+        Play.Type("call MenuControllerFullscreenMenus.OpenFullScreenPanels 0", "wait 0.5");
+        Assert.Equal(lab, SR.cloningManager.selectedCloningLabModule);
+        SR.menuController.menuControllerCloning.AddGenomeToList(genomes[0]); // a genome's add button
+        Assert.Single(lab.cloningLabModule.animalsInBatch);
+        int crew = SR.crewManager.allCrew.Count;
+        Play.Type("call MenuControllerCloning.ToggleCloneBatching"); // one clone, not a batch
+        Assert.False(lab.cloningLabModule.repeatCloning);
+        Play.Type("call CloningManager.MakeNextCloneSucceed", "call MenuControllerCloning.OnClickStartCloning", "wait 0.5"); // as the first-clone objective does
+        Assert.True(lab.cloningLabModule.creatingClone);
+        Play.Type("wait 35");
+        var c = lab.cloningLabModule;
+        Assert.True(crew + 1 == SR.crewManager.allCrew.Count, $"clone {c.currentCloneTime}/{c.tempTimeToClone} {c.cloneToCreate?.cloneState} {c.previousClone?.cloneState}");
+        var clone = SR.crewManager.allCrew.Last();
+        Assert.Equal(CloneStates.Complete, c.previousClone.cloneState);
+        Assert.False(c.creatingClone);
+        Assert.Equal((c.previousClone.firstName, c.previousClone.trait), (clone.crewFirstName, clone.trait));
+        Assert.True(c.managedClones.Contains(clone) || clone.crewLifespan < 0);
+
+        // Meanwhile its three scientists repaired the ruined hub's lab: a sample assigned to it is researched.
+        Assert.True(ruin.destroyedLab.IsRepaired);
+        ruin.destroyedLab.AssignSample(genomes[1]); // the sample list's button
+        Play.Type("wait 2");
+        Assert.True(ruin.destroyedLab.HasSample && ruin.destroyedLab.ResearchProgress > 0);
+    }
 }
