@@ -93,7 +93,7 @@ public class ConsoleTests
     }
 
     [Fact]
-    public void DeveloperFlagsSkipTheIntroUnlockTheTechTreeBuildAtOnceAndKeepTheCrewFed()
+    public void DeveloperFlagsSkipTheIntroUnlockTheTechTreeBuildAtOnceOrInDarknessAndKeepTheCrewFed()
     {
         Play.Start();
         Play.Type("wait 3", "set DeveloperMode.skipIntro true", "call PersistantController.NewGame");
@@ -119,6 +119,16 @@ public class ConsoleTests
             Assert.Equal(BuildingTypesEnum.MiningRelay, SR.buildingManager.buildingModules[^1].buildingType);
             Assert.Equal(instant, SR.buildingManager.buildingModules[^1].BuildingStage == BuildingModule.BuildingConstructionStage.ConstructionComplete);
         }
+
+        // Out of the lights' reach a building can't be placed, unless placing in darkness is on (the lights-on toggle).
+        var dark = Camera.main.WorldToScreenPoint(SR.buildingManager.centralHubModule.transform.position + new Vector3(100, 0, 0));
+        Play.Type("call ObjectPlacement.SpawnGameObject MiningRelay", FormattableString.Invariant($"mouse {dark.x} {dark.y} 0.2"), "wait 0.2");
+        Assert.False(SR.objectPlacement.isBuildingPlacementValid);
+        Play.Type("call AreaLightManager.ToggleLightsOnMode", "wait 0.2");
+        Assert.True(DeveloperMode.DM.placeInDarkness);
+        Assert.True(SR.objectPlacement.isBuildingPlacementValid);
+        Play.Type("key Mouse0", "wait 0.5");
+        Assert.Equal(++buildings, SR.buildingManager.buildingModules.Count);
 
         float Hunger() => SR.crewManager.allCrew.Sum(c => c.vitalValues[CrewManager.HUNGER].currentValue);
         float hunger = Hunger();
