@@ -86,5 +86,6 @@ public static partial class Scenes
             button.objectToSpawn = GameData.Prefabs.buildings.First(b => b.buildingModule.buildingType == button.buildingType).gameObject;
         foreach (var slot in (List<InternalCrewAssignment>)panel.Get("internalCrewSlots"))
             slot.Items(7, "images").Items(2, "buttons").Items(3, "gameObjects").Set("menuControllerClickableObject", panel);
+        foreach (var b in ((List<InternalCrewAssignment>)panel.Get("internalCrewSlots")).SelectMany(slot => slot.buttons)) b.button.image = b.gameObject.AddComponent<UnityEngine.UI.Image>(); // each slot button's own image
     }
 }

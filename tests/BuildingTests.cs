@@ -17,7 +17,7 @@ public class BuildingTests
     }
 
     [Fact]
-    public void AClickSelectsABuildingAChosenOneIsPlacedAndBuiltAndADemolishedOneRefundsItsCost()
+    public void AClickSelectsABuildingAChosenOneIsPlacedAndBuiltAndPoweredOffAndOnAndDemolishedWithARefund()
     {
         Play.Start();
         Play.NewGame();
@@ -60,6 +60,12 @@ public class BuildingTests
         PointAt(quarters.transform.position);
         Play.Type("key Mouse0", "wait 0.5");
         Assert.Equal(quarters, Panel.CurrentBuildingModule);
+        Play.Type("call MenuControllerClickableObject.OnClickPowerToggle false");
+        Assert.True(quarters.buildingManuallyPoweredDown);
+        Assert.False(quarters.BuildingActivityToggle);
+        Play.Type("call MenuControllerClickableObject.OnClickPowerToggle true");
+        Assert.False(quarters.buildingManuallyPoweredDown);
+        Assert.True(quarters.BuildingActivityToggle);
         Play.Type("call MenuControllerClickableObject.OnClickDestroyBuilding", "key 3", "wait 5");
         Assert.True(quarters == null);
         Assert.Equal(concrete, Stock(ResourceType.Concrete));
