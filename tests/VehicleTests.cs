@@ -17,7 +17,7 @@ public class VehicleTests
     static int Steel => (int)SR.resourceController.allResources[(int)ResourceType.Steel];
 
     [Fact]
-    public void ASubmarineIsBuiltAtTheVehicleBayAndTheSonarTowersScanUnlocksTheReefs()
+    public void ASubmarineIsBuiltAtTheVehicleBayAndSentOnAnExpeditionToAScannedBiome()
     {
         Play.Start();
         Play.NewGame();
@@ -47,7 +47,30 @@ public class VehicleTests
         Assert.False(bay.vehicleManufacturingModule.isProducing);
         Assert.Equal(35, Steel);
 
-        Assert.Contains(SR.biomeController.generatedBiomes, b => b.biomeType == BiomeTypes.CoralReef && b.BiomeUnlocked);
+        Play.Type("key 1", "key M", "wait 0.5");
+        var exploration = SR.menuController.menuControllerExploration;
+        var reef = exploration.expeditionsItemInventory.inventoryBase.inventorySlots.First(s => s.expeditionObjectReferance.destinationBiomeScriptableObject?.biomeType == BiomeTypes.CoralReef);
+        reef.inventoryItemSelectionButton.onClick.Invoke();
+        Play.Type("wait 0.5");
+        var setup = exploration.expeditionSetup;
+        Assert.Equal(reef.expeditionObjectReferance, setup.selectedExpeditionObject);
+        Assert.Equal(sub, setup.selectedSubmarine);
+        var slots = (List<InternalCrewAssignment>)setup.Get("internalCrewSlots");
+        var roles = sub.explorationSubmarineModule.submarineRoles;
+        for (int i = 0; i < roles.Count; i++)
+        {
+            slots[i].buttons[0].OnPointerLeftClickEvent.Invoke();
+            var crewList = ((ExternalCrewListingInventory)setup.Get("externalCrewListingInventory")).inventoryBase.inventorySlots;
+            crewList.First(c => c.crew.crewSubmarineRole == null).buttons[(int)InventoryButtonData.Submit].onClick.Invoke();
+        }
+        Assert.All(roles, r => Assert.NotNull(r.crewMemberInRole));
+        ((SharedButtonBehaviour)setup.Get("startExpeditionButtonBehaviour")).OnSelectEvent.Invoke();
+        Assert.True(sub.explorationSubmarineModule.expeditionActive);
+        Assert.Equal(reef.expeditionObjectReferance, sub.explorationSubmarineModule.expeditionObjectReferance);
+        Assert.All(roles, r => Assert.Equal(r, r.crewMemberInRole.crewSubmarineRole));
+        float before = Vector3.Distance(sub.transform.position, sub.destinationPosition);
+        Play.Type("key M", "key 3", "wait 10");
+        Assert.True(Vector3.Distance(sub.transform.position, sub.destinationPosition) < before); // on its way to the reef
     }
 
     [Fact]
