@@ -7,16 +7,13 @@ public class CrewTests
     static SceneReferenceController SR => SceneReferenceController.SR;
 
     // A building put down beside the hub, built at once (as the developer console's spawn does).
-    static BuildingModule Place(BuildingTypesEnum type, float dx, float dz)
-        => SR.objectPlacement.SpawnBuildingAndPlaceAtLocation(SR.prefabManager.prefabManagerScriptableObject.GetBuildingListIndex(type), SR.buildingManager.centralHubModule.transform.position + new Vector3(dx, 0, dz));
-
     [Fact]
     public void TheSickAreTreatedInHospitalTheStarvingDieAsTheDeathManagerAllowsAndNoCrewLosesTheGame()
     {
         Play.Start();
         Play.NewGame();
         var crew = SR.crewManager;
-        var hospital = Place(BuildingTypesEnum.Hospital, 48, 0);
+        var hospital = Play.PlaceNearHub(BuildingTypesEnum.Hospital, new Vector3(48, 0, 0));
         var doctor = crew.allCrew.Last();
         crew.crewAssignmentManager.AssignCrewToBuilding(doctor, hospital.buildingRoles[0]); // the building panel's add-crew button
         Play.Type("wait 2");
@@ -68,7 +65,7 @@ public class CrewTests
         Assert.True(relations.currentCrewRelationValue < before); // every crew member is unhoused and unemployed
 
         // An aggressive crew member is picked in the brig's cell and sentenced.
-        var brig = Place(BuildingTypesEnum.Brig, 48, 0);
+        var brig = Play.PlaceNearHub(BuildingTypesEnum.Brig, new Vector3(48, 0, 0));
         Play.Type("key 1", "call CrewManager.MakeCrewAggressive 1", "wait 1");
         var aggressive = crew.allCrew.Single(c => c.IsCrewAggressive);
         Assert.Equal(1, SR.criticalCrewController.numberOfAggressiveCrew);
@@ -103,7 +100,7 @@ public class CrewTests
         Assert.True(mgmt.crewManagementCanvasGO.activeSelf);
         Assert.Equal(crew.allCrew.Count, mgmt.crewManagementInventory.inventoryBase.inventorySlots.Count);
 
-        var hospital = Place(BuildingTypesEnum.Hospital, 48, 0);
+        var hospital = Play.PlaceNearHub(BuildingTypesEnum.Hospital, new Vector3(48, 0, 0));
         Click(hospital);
         var panel = SR.menuController.menuControllerClickableObject;
         Assert.Same(hospital, panel.CurrentBuildingModule);

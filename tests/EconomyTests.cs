@@ -85,7 +85,7 @@ public class EconomyTests
         // A light beside the nearest small deposit lights it; a mining relay chosen in the build menu and held by the pointer near it lists the lit deposits in its range.
         var deposit = SR.resourceManager.resourceList.Where(r => !r.isLargeResourceDeposit).OrderBy(r => Vector3.Distance(r.transform.position, hub.transform.position)).First();
         Assert.False(deposit.Lit);
-        Build(BuildingTypesEnum.IncandescentLight, deposit.transform.position - hub.transform.position + new Vector3(16, 0, 0));
+        Play.PlaceNearHub(BuildingTypesEnum.IncandescentLight, deposit.transform.position - hub.transform.position + new Vector3(16, 0, 0));
         Play.Type("wait 2");
         Assert.True(deposit.Lit);
         var button = SR.menuController.menuGenerator.generatedBuildingSelectionBehaviourList.First(b => b.buildingType == BuildingTypesEnum.MiningRelay);
@@ -98,9 +98,7 @@ public class EconomyTests
         Assert.All(relay.inRangeResources, r => Assert.True(Vector3.Distance(r.transform.position, relay.transform.position) <= 120 + 8));
     }
 
-    // Placing a building and staffing it stand in for the placement and crew issues' clicks, as ResearchTests does.
-    static BuildingModule Build(BuildingTypesEnum type, Vector3 offset) => SR.objectPlacement.SpawnBuildingAndPlaceAtLocation(
-        SR.prefabManager.prefabManagerScriptableObject.GetBuildingListIndex(type), SR.buildingManager.centralHubModule.transform.position + offset, true);
+    // Placing a building (Play.PlaceNearHub) and staffing it stand in for the placement and crew issues' clicks, as ResearchTests does.
     static void Staff(BuildingModule building)
     {
         foreach (var role in building.buildingRoles.Where(r => r.roleType == RoleType.Workplace))
@@ -115,13 +113,13 @@ public class EconomyTests
         var stock = SR.resourceController;
         int food = (int)ResourceType.LowQualityFood, coal = (int)ResourceType.Coal, steel = (int)ResourceType.Steel;
         Assert.Equal(500, stock.allResourcesMaxStorage[food]);
-        Build(BuildingTypesEnum.FoodStockpile, new Vector3(0, 0, -48));
+        Play.PlaceNearHub(BuildingTypesEnum.FoodStockpile, new Vector3(0, 0, -48));
         Assert.Equal(800, stock.allResourcesMaxStorage[food]);
         Assert.Equal(800, stock.allResourcesMaxStorage[(int)ResourceType.HighQualityFood]);
         Assert.Equal(500, stock.allResourcesMaxStorage[steel]);
 
-        var farm = Build(BuildingTypesEnum.LowQualityFarm, new Vector3(48, 0, 0));
-        var generator = Build(BuildingTypesEnum.FuelBurningGenerator, new Vector3(-48, 0, 0));
+        var farm = Play.PlaceNearHub(BuildingTypesEnum.LowQualityFarm, new Vector3(48, 0, 0));
+        var generator = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, new Vector3(-48, 0, 0));
         Staff(farm);
         Staff(generator);
         float coal0 = stock.allResources[coal];

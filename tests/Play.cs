@@ -20,6 +20,10 @@ public static class Play
 
     public static T Print<T>(string path) => (T)Program.Print(path);
 
+    /// <summary>A building of that type placed at that offset from the hub and built at once, where a test stands in for the placement clicks.</summary>
+    public static BuildingModule PlaceNearHub(BuildingTypesEnum type, Vector3 offset) => SceneReferenceController.SR.objectPlacement.SpawnBuildingAndPlaceAtLocation(
+        SceneReferenceController.SR.prefabManager.prefabManagerScriptableObject.GetBuildingListIndex(type), SceneReferenceController.SR.buildingManager.centralHubModule.transform.position + offset);
+
     /// <summary>From the main menu into a new game, run until the game loop is ready, and skip the intro.</summary>
     public static void NewGame() => Type("wait 3", "call PersistantController.NewGame", "wait 10", "key Space", "wait 1");
 }

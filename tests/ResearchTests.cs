@@ -50,14 +50,12 @@ public class ResearchTests
         Assert.True(SR.menuController.menuControllerTechTree.tierGroupInfos[1].TierUnlocked);
     }
 
-    static BuildingModule Build(BuildingTypesEnum type, Vector3 at) => SR.objectPlacement.SpawnBuildingAndPlaceAtLocation(SR.prefabManager.prefabManagerScriptableObject.GetBuildingListIndex(type), at);
-
     [Fact]
     public void AStaffedLabAddsScienceEachDayAndItsUpgradeRaisesItsOutput()
     {
         Play.Start();
         Play.NewGame();
-        var lab = Build(BuildingTypesEnum.BasicResearchLab, SR.buildingManager.centralHubModule.transform.position + new Vector3(48, 0, 0));
+        var lab = Play.PlaceNearHub(BuildingTypesEnum.BasicResearchLab, new Vector3(48, 0, 0));
         foreach (var role in lab.buildingRoles) // what the crew list's assign button does for each of its slots
             SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
         Play.Type("key 3", "wait 5");
@@ -81,7 +79,7 @@ public class ResearchTests
     {
         Play.Start();
         Play.NewGame();
-        var lab = Build(BuildingTypesEnum.CloningLab, SR.buildingManager.centralHubModule.transform.position + new Vector3(48, 0, 0));
+        var lab = Play.PlaceNearHub(BuildingTypesEnum.CloningLab, new Vector3(48, 0, 0));
         var ruin = SR.buildingManager.buildingModules.First(b => b.buildingType == BuildingTypesEnum.DestroyedCentralHub);
         foreach (var role in lab.buildingRoles.Concat(ruin.buildingRoles))
             SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);

@@ -7,13 +7,6 @@ public class VehicleTests
 {
     static SceneReferenceController SR => SceneReferenceController.SR;
 
-    static BuildingModule Place(BuildingTypesEnum type, Vector3 offset)
-    {
-        var hub = SR.buildingManager.centralHubModule.transform.position;
-        int index = SR.prefabManager.prefabManagerScriptableObject.GetBuildingListIndex(type);
-        return SR.objectPlacement.SpawnBuildingAndPlaceAtLocation(index, hub + offset, true);
-    }
-
     static int Steel => (int)SR.resourceController.allResources[(int)ResourceType.Steel];
 
     [Fact]
@@ -22,8 +15,8 @@ public class VehicleTests
         Play.Start();
         Play.NewGame();
         var units = SR.controllableUnitManager;
-        var bay = Place(BuildingTypesEnum.VehicleManufacturing, new Vector3(60, 0, 0));
-        var tower = Place(BuildingTypesEnum.SonarTower, new Vector3(-60, 0, 0));
+        var bay = Play.PlaceNearHub(BuildingTypesEnum.VehicleManufacturing, new Vector3(60, 0, 0));
+        var tower = Play.PlaceNearHub(BuildingTypesEnum.SonarTower, new Vector3(-60, 0, 0));
         Play.Type("wait 1");
         SR.menuController.menuControllerClickableObject.currentVehicleManufacturingBuilding = bay; // until the click lands
 

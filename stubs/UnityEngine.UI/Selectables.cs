@@ -25,9 +25,8 @@ namespace UnityEngine.UI
         internal virtual string typedText { get => null; set { } }
         internal static bool TypeIntoFocused(string typed)
         {
-            var field = s_Focused != null && s_Focused.isActiveAndEnabled ? s_Focused : null;
-            if (field == null) return false;
-            field.typedText = s_SelectAll ? typed : field.typedText + typed;
+            if (s_Focused == null || !s_Focused.isActiveAndEnabled) return false;
+            s_Focused.typedText = s_SelectAll ? typed : s_Focused.typedText + typed;
             s_SelectAll = false;
             return true;
         }
