@@ -30,7 +30,9 @@ public static partial class GameData
         ResourcePrefabs.Add(new ResourcePrefab { gameObject = foodPrefab, resourceScript = foodPrefab.GetComponent<Resource>(), localizationKey = "_ResourceLowQualityFood", resourceSprite = Sprite("LowQualityFoodSprite"), resourceClickedSprite = Sprite("LowQualityFoodClickedSprite") });
 
         var hub = B(BuildingTypesEnum.CentralHub);
-        var hubStockpile = hub.GetComponent<StockpileModule>(); hubStockpile.stockpileType = StockpileTypeEnum.AllResources; hubStockpile.maxStockpileIncreaseAmount = 500; // what a loaded game's caps start from (ResourceController.SetStockpileMaxStorage), as a new game's startingStockpileLimit
+        // The hub's stockpile sits on a child object: the hub counts as a stockpile (mining subs deliver to it), while its
+        // construction raises no cap (a new game's caps are startingStockpileLimit, set after the hub is built).
+        var hubStockpile = hub.stockpileModule = Obj("Stockpile", hub.transform, typeof(StockpileModule)).GetComponent<StockpileModule>(); hubStockpile.buildingModule = hub; hubStockpile.stockpileType = StockpileTypeEnum.AllResources; hubStockpile.maxStockpileIncreaseAmount = 500; // what a loaded game's caps start from (ResourceController.SetStockpileMaxStorage), as a new game's startingStockpileLimit
         var foodStockpile = B(BuildingTypesEnum.FoodStockpile).GetComponent<StockpileModule>(); foodStockpile.stockpileType = StockpileTypeEnum.Food; foodStockpile.maxStockpileIncreaseAmount = 300;
 
         var farm = B(BuildingTypesEnum.LowQualityFarm);
@@ -85,6 +87,7 @@ public static partial class GameData
     {
         var resources = menu.menuControllerResources;
         resources.resourceMenu.SetActive(false);
+        menu.menuGenerator.Items(Enum.GetNames(typeof(ResourceType)).Length, "generatedResoureMenuListingBehaviourList"); // a row per resource, in the order of ResourceType
         var lenses = menu.menuControllerLenses.Items(LensResources.Length, "resourceLensInfos").Items(Enum.GetNames(typeof(BiomeTypes)).Length, "biomeHabitatListingItems");
         lenses.resourceTypes = LensResources.ToList();
         lenses.fuelTypes = new List<ResourceType> { ResourceType.Coal, ResourceType.Oil };

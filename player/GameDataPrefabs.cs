@@ -103,7 +103,7 @@ public static partial class GameData
                     dock.transform.localPosition = Quaternion.Euler(0, 90 * i, 0) * new Vector3(0, 8, 20);
                     return new DockingPoint { isFree = true, pos = dock.transform };
                 }).ToList();
-            }, typeof(HabitationModule), typeof(StockpileModule), typeof(LightModule), typeof(DockModule), typeof(PowerGeneratorModule), typeof(OxygenGeneratorModule)),
+            }, typeof(HabitationModule), typeof(LightModule), typeof(DockModule), typeof(PowerGeneratorModule), typeof(OxygenGeneratorModule)),
             Building(BuildingTypesEnum.DestroyedCentralHub, BuildingCategoryEnum.Research, 32, b =>
             {
                 b.playerCanDestroyInMenu = false; // built on the spot (SpawnBuildingAndPlaceAtLocation), so it joins the buildings list as a loaded one does

@@ -17,6 +17,13 @@ public class EconomyTests
         Play.Type("call MenuControllerResources.OpenCloseResourceMenu 0", "call MenuControllerResources.SwitchResourceCategory 1");
         Assert.True(resources.resourceMenu.activeSelf);
         Assert.Equal(new[] { 1 }, Enumerable.Range(0, resources.resourceCategories.Count).Where(i => resources.resourceCategories[i].activeSelf));
+        // A row per resource shows the stockpile's amount (the hub, built before the stockpile is set up, raises no cap of its own).
+        int steelIndex = (int)ResourceType.Steel;
+        var rows = SR.menuController.menuGenerator.generatedResoureMenuListingBehaviourList;
+        Assert.True(SR.resourceController.allResources[steelIndex] > 0);
+        Assert.Equal(((int)SR.resourceController.allResources[steelIndex]).ToString(), rows[steelIndex].resourceAmountText.text);
+        Play.Type($"call ResourceController.AddResource {steelIndex} 7");
+        Assert.Equal(((int)SR.resourceController.allResources[steelIndex]).ToString(), rows[steelIndex].resourceAmountText.text);
         Play.Type("call MenuControllerResources.OpenCloseResourceMenu 0");
         Assert.False(resources.resourceMenu.activeSelf);
 
