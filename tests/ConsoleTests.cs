@@ -130,6 +130,27 @@ public class ConsoleTests
         Play.Type("key Mouse0", "wait 0.5");
         Assert.Equal(++buildings, SR.buildingManager.buildingModules.Count);
 
+        // Buildings need their crew and power only while the flag says so: a crewless vehicle bay refuses to build, then builds.
+        var bay = Camera.main.WorldToScreenPoint(Play.PlaceNearHub(BuildingTypesEnum.VehicleManufacturing, new Vector3(0, 0, 60)).transform.position);
+        Play.Type("key Mouse1", FormattableString.Invariant($"mouse {bay.x} {bay.y}"), "wait 0.5", "key Mouse0");
+        Play.Type("set DeveloperMode.buildingsRequireCrewPowerOxygen true", "call VehicleSelectionBehaviour[Exploration].SetSpawnVehicle", "wait 0.5");
+        Assert.False(SR.menuController.menuControllerClickableObject.currentVehicleManufacturingBuilding.vehicleManufacturingModule.isProducing);
+        Play.Type("set DeveloperMode.buildingsRequireCrewPowerOxygen false", "call VehicleSelectionBehaviour[Exploration].SetSpawnVehicle", "wait 0.5");
+        Assert.True(SR.menuController.menuControllerClickableObject.currentVehicleManufacturingBuilding.vehicleManufacturingModule.isProducing);
+
+        // A mining relay placed by a lit deposit and selected: the console sets its deposits' amounts.
+        var hubAt = SR.buildingManager.centralHubModule.transform.position;
+        var deposit = SR.resourceManager.resourceList.Where(r => !r.isLargeResourceDeposit).OrderBy(r => Vector3.Distance(r.transform.position, hubAt)).First();
+        Play.PlaceNearHub(BuildingTypesEnum.IncandescentLight, deposit.transform.position - hubAt + new Vector3(16, 0, 0));
+        var near = Camera.main.WorldToScreenPoint(deposit.transform.position + new Vector3(30, 0, 0));
+        Play.Type("set DeveloperMode.isDevMode true", "call ObjectPlacement.SpawnGameObject MiningRelay", FormattableString.Invariant($"mouse {near.x} {near.y} 0.2"), "wait 2", "key Mouse0", "wait 0.5", "key Mouse1", "wait 0.5");
+        var relay = Camera.main.WorldToScreenPoint(SR.buildingManager.buildingModules[^1].transform.position);
+        Play.Type(FormattableString.Invariant($"mouse {relay.x} {relay.y}"), "key Mouse0", "wait 0.5");
+        Assert.NotNull(SR.menuController.menuControllerClickableObject.CurrentBuildingModule.miningRelayModule);
+        Play.Type("key BackQuote", "type setresourcestonumber 7", "key Return", "key BackQuote");
+        Assert.Equal("setresourcestonumber 7", DC.previousCommands[^1]);
+        Assert.Equal(7, deposit.ResourceAmount);
+
         float Hunger() => SR.crewManager.allCrew.Sum(c => c.vitalValues[CrewManager.HUNGER].currentValue);
         float hunger = Hunger();
         Play.Type("set DeveloperMode.godMode true", "key 3", "wait 3");
