@@ -41,8 +41,10 @@ public class ConsoleTests
         int anomalies = Object.FindObjectsOfType<AnomalyTumor>().Length;
         Assert.False(SR.threatManager.ActiveInDarkness);
         Assert.False(SR.threatManager.ThreatActive);
-        Play.Type("type anomalyspawn", "key Return", "type darknessattack", "key Return", "type threatattack", "key Return");
-        Assert.Equal(new[] { "anomalyspawn", "darknessattack", "threatattack" }, DC.previousCommands.TakeLast(3));
+        Play.Type("type anomalyspawn", "key Return", "type darknessattack", "key Return", "type threatattack 30", "key Return");
+        Assert.InRange(SR.threatManager.ThreatWave.timeUntilWaveStarts, 25, 30); // the wave starts in the seconds given
+        Play.Type("type threatattack", "key Return");
+        Assert.Equal(new[] { "anomalyspawn", "darknessattack", "threatattack 30", "threatattack" }, DC.previousCommands.TakeLast(4));
         Assert.Equal(anomalies + 1, Object.FindObjectsOfType<AnomalyTumor>().Length);
         Assert.True(SR.threatManager.ActiveInDarkness);
         Assert.True(SR.threatManager.ThreatActive);
