@@ -125,6 +125,7 @@ public static partial class GameData
         EconomyPrefabs(buildings);
         buildings.AddRange(CrewBuildings());
         buildings.AddRange(ResearchBuildings());
+        TunnelPrefabs(buildings);
         var units = new List<ControllableUnitPrefab>
         {
             Unit(SubmarineType.ConstructionDrone, typeof(ConstructionSubmarineModule)),

@@ -27,14 +27,6 @@ public static partial class GameData
         MissionRewardPrefab = Prefab("MissionReward", go => RewardPanels(go.GetComponent<MissionRewardUiItem>().Items(4, "outcomesGameObjects", "outcomeInventoryItem")), typeof(RectTransform), typeof(MissionRewardUiItem));
         TunnelConnectionMarkerPrefab = Prefab("TCMarker", go => Renderer(go.transform, "Marker"));
         ToggleButtonPrefab = Prefab("ToggleButton", null, typeof(RectTransform), typeof(Toggle), typeof(SharedButtonBehaviour));
-        TunnelSegmentPrefabs = TunnelSegments.Select(n => Prefab(n, go =>
-        {
-            var segment = go.GetComponent<TunnelConnectionPrefab>();
-            segment.tunnelConnectionMeshFilter = go.GetComponent<MeshFilter>();
-            segment.tunnelConnectionMeshFilter.sharedMesh = Square(8, 4);
-            segment.Set("tunnelConnectionMeshRenderer", go.GetComponent<MeshRenderer>());
-            go.GetComponent<BoxCollider>().size = new Vector3(8, 6, 8);
-        }, typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(TunnelConnectionPrefab))).ToArray();
     }
 
     /// <summary>Sets up a pooler with one pool per (tag, prefab), as its scene object lists them.</summary>

@@ -61,6 +61,7 @@ public static partial class Scenes
         SetupManagers(roots);
         GameData.SetupVehicles(roots);
         GameData.BuildingMasks(roots);
+        GameData.SetupTunnels(roots);
         GameData.SetupResearch(roots);
         Savables(roots);
         WireCameras(roots, cam, intro);

@@ -1,0 +1,55 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static System.FormattableString;
+
+public class TunnelTests
+{
+    static SceneReferenceController SR => SceneReferenceController.SR;
+
+    /// <summary>Moves the mouse over a world position, as the user does.</summary>
+    static void PointAt(Vector3 world)
+    {
+        var p = Camera.main.WorldToScreenPoint(world);
+        Play.Type(Invariant($"mouse {p.x} {p.y} 0.5"), "wait 0.5");
+    }
+
+    /// <summary>Key T, a click on the first building's side (its connection there), a click on the second's: a tunnel between them.</summary>
+    static void DrawTunnel(Vector3 fromSide, Vector3 toSide)
+    {
+        Play.Type("key T", "wait 0.5");
+        PointAt(fromSide);
+        Play.Type("key Mouse0", "wait 0.5");
+        PointAt(toSide);
+        Play.Type("key Mouse0", "wait 1");
+    }
+
+    [Fact]
+    public void ATunnelDrawnFromTheHubToLivingQuartersJoinsTheirOxygenGridsAndCrewAreHousedThereAndWalkToThem()
+    {
+        Play.Start();
+        Play.NewGame();
+        var hub = SR.buildingManager.centralHubModule;
+        var quarters = Play.PlaceNearHub(BuildingTypesEnum.LivingQuarters, new Vector3(0, 0, -56)); // in front of the hub, on its level
+        Play.Type("key 3", "wait 6");
+        Assert.Empty(quarters.allResidentialCrew); // not joined to the colony: nobody moves in
+        Assert.NotSame(hub.oxygenGridRef, quarters.oxygenGridRef);
+
+        // T, then the hub's front face (its connection there), then the quarters' back (theirs): a tunnel joins them.
+        DrawTunnel(hub.transform.position + new Vector3(-4, 2, -16), quarters.transform.position + new Vector3(-4, 5, 7.5f));
+        Assert.False(SR.pathController.isDrawingPath);
+        var tunnel = Assert.Single(SR.buildingManager.tunnels);
+        Assert.Equal(new[] { hub, quarters }, tunnel.connectedBuildingModules);
+        Assert.Contains(hub.tunnelConnections, c => c.occupied);
+        Assert.Contains(quarters.tunnelConnections, c => c.occupied);
+        Assert.NotNull(hub.oxygenGridRef);
+        Assert.Same(hub.oxygenGridRef, quarters.oxygenGridRef); // one grid over hub, tunnel and quarters
+        Assert.Same(hub.oxygenGridRef, tunnel.buildingModule.oxygenGridRef);
+
+        // Crew move in and walk there from the hub.
+        Play.Type("key 3", "wait 10");
+        var resident = Assert.IsType<Crew>(quarters.allResidentialCrew.FirstOrDefault()).crewObject;
+        Play.Type("wait 20");
+        Assert.True(Vector3.Distance(resident.transform.position, quarters.transform.position) < 12, "the resident stands at " + resident.transform.position);
+    }
+}
