@@ -80,6 +80,11 @@ public static partial class GameData
         var oxygen = (OxygenManager)find(typeof(OxygenManager));
         oxygen.SafeThreshold1 = 70; oxygen.UnsafeLowerThreshold1 = 40; // air quality out of 100: safe from 70, unsafe from 40, dangerous below
         ((ProductionManager)find(typeof(ProductionManager))).allProductionResources = ProductionResources.ToList();
+        var units = (ControllableUnitManager)find(typeof(ControllableUnitManager));
+        units.mineableResources = new List<ResourceType> { ResourceType.Concrete, ResourceType.Iron, ResourceType.Copper, ResourceType.QuartzGlass, ResourceType.Coal }; // what a mining sub's drill bit takes
+        units.subUpgradeResources = new List<ResourceType> { ResourceType.Aluminium, ResourceType.Lead, ResourceType.Uranium }; // and what reinforced drill bits add
+        foreach (var sub in Prefabs.controllableUnitPrefabs.Where(u => u.controllableUnitScript.submarineType is SubmarineType.MiningDrone or SubmarineType.Transportation))
+            sub.gameObject.GetComponent<MovingObjectPathfinding>().maxSpeed = 8; // a working sub's cruising speed, m/s
     }
 
     /// <summary>The UI scene's lens key rows; the resource menu starts closed.</summary>
@@ -89,8 +94,24 @@ public static partial class GameData
         resources.resourceMenu.SetActive(false);
         menu.menuGenerator.Items(Enum.GetNames(typeof(ResourceType)).Length, "generatedResoureMenuListingBehaviourList"); // a row per resource, in the order of ResourceType
         var lenses = menu.menuControllerLenses.Items(LensResources.Length, "resourceLensInfos").Items(Enum.GetNames(typeof(BiomeTypes)).Length, "biomeHabitatListingItems");
+        menu.menuControllerBuildingPlacement.resources = LensResources.Select(r => new ResourceCapacity { resourceType = r }).ToList(); // the mining relay's in-range totals, a row per deposit type
         lenses.resourceTypes = LensResources.ToList();
         lenses.fuelTypes = new List<ResourceType> { ResourceType.Coal, ResourceType.Oil };
         lenses.Set("habitatsInUseItem", Obj("HabitatsInUse", lenses.transform, typeof(ResourceLensInfo)).GetComponent<ResourceLensInfo>());
+    }
+
+    /// <summary>The UI scene's lists added after it is finished: the mining relay's deposit rows, each with its four assign buttons.</summary>
+    public static void EconomyListsUI(MenuController menu)
+    {
+        var list = menu.menuControllerClickableObject.miningRelayResourceListing.inventoryBase;
+        list.specificInventoryObject = Engine.Asset(() =>
+        {
+            var go = UIItem<InventoryItem>("MiningRelayListingItem");
+            go.GetComponent<InventoryItem>().Items(4, "buttons");
+            return go;
+        });
+        UnityEngine.Object.DestroyImmediate(list.GetComponent<SimpleObjectPooler>()); // the list pooled the generic item when it woke
+        list.Set("pooler", null);
+        list.Awake();
     }
 }

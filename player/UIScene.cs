@@ -41,6 +41,7 @@ public static partial class Scenes
         Finish(roots, t => persistentTypes.Contains(t) || mainTypes.Contains(t) || HubType(t));
         GameData.WireStoryUI(menu);
         GameData.VehicleUI(menu);
+        GameData.EconomyListsUI(menu);
         GameData.ResearchUI(menu);
         foreach (var n in new[] { menu.menuControllerGeneral, menu.menuControllerAlerts })
             GameData.Pools(n.notificationPool, 4, ("Notification", GameData.NotificationPrefab), ("ThreatInformation", GameData.NotificationPrefab));

@@ -8,7 +8,7 @@ public class EconomyTests
     static SceneReferenceController SR => SceneReferenceController.SR;
 
     [Fact]
-    public void TheResourceMenuTheStockpileCapEachLensAndAnOxygenDeficit()
+    public void TheResourceMenuTheStockpileCapEachLensAnOxygenDeficitAndAMiningSubAssignedAtARelay()
     {
         Play.Start();
         Play.NewGame();
@@ -103,6 +103,30 @@ public class EconomyTests
         Assert.Contains(deposit, relay.inRangeResources);
         Assert.All(relay.inRangeResources, r => Assert.True(r.Lit || r.IsTaggedBySonar));
         Assert.All(relay.inRangeResources, r => Assert.True(Vector3.Distance(r.transform.position, relay.transform.position) <= 120 + 8));
+
+        // Placed with a click and selected with another, the relay lists the deposit; the mining sub assigned to it mines it
+        // and delivers to the hub's stockpile, and the deposit runs down. Unassigned it stops; "assign all" sends it again.
+        Play.Type("key Mouse0", "wait 0.5", "key Mouse1", "wait 0.5");
+        var placed = SR.buildingManager.buildingModules.Single(b => b.buildingType == BuildingTypesEnum.MiningRelay);
+        var over = Camera.main.WorldToScreenPoint(placed.transform.position);
+        Play.Type(FormattableString.Invariant($"mouse {over.x} {over.y}"), "key Mouse0", "wait 0.5");
+        var panel = SR.menuController.menuControllerClickableObject;
+        Assert.Equal(placed, panel.CurrentBuildingModule);
+        int row = placed.miningRelayModule.miningRelayListings.ToList().FindIndex(l => l.resource == deposit);
+        int left = deposit.ResourceAmount, kind = (int)deposit.resourceType;
+        float stocked = SR.resourceController.allResources[kind];
+        var sub = SR.controllableUnitManager.controllableUnits.Single(u => u.submarineType == SubmarineType.MiningDrone);
+        Play.Type($"call MenuControllerClickableObject.IncreaseRelayMiningSubmarines {row}");
+        Assert.Equal(deposit, sub.miningSubmarineModule.targetResourceToMine);
+        Assert.Equal("1", panel.miningRelayResourceListing.inventoryBase.inventorySlots[row].textItems[2].text);
+        Play.Type("key 3", "wait 40", "key 1");
+        Assert.True(deposit.ResourceAmount < left);
+        Assert.True(SR.resourceController.allResources[kind] > stocked);
+        Play.Type($"call MenuControllerClickableObject.DecreaseRelayMiningSubmarines {row}");
+        Assert.Null(sub.miningSubmarineModule.targetResourceToMine);
+        Assert.Empty(placed.miningRelayModule.assignedMiningSubmarines);
+        Play.Type($"call MenuControllerClickableObject.AssignAllAvailableSubsToResource {row}");
+        Assert.Equal(deposit, sub.miningSubmarineModule.targetResourceToMine);
     }
 
     // Placing a building (Play.PlaceNearHub) and staffing it stand in for the placement and crew issues' clicks, as ResearchTests does.

@@ -93,23 +93,25 @@ namespace Pathfinding
             if (path != null) for (int i = interpolator.segmentIndex + 1; i < path.vectorPath.Count; i++) buffer.Add(path.vectorPath[i]);
         }
 
-        // Straight along the path's points at maxSpeed; within endReachedDistance of the end it is reached (and stops, unless told to go on to the exact point).
+        // Straight along the path's points at maxSpeed in the movement plane (XZ; the height follows the path's points, and
+        // another script may hold it); within endReachedDistance of the end it is reached (and stops, unless told to go on to the exact point).
         public void MovementUpdate(float deltaTime, out Vector3 nextPosition, out Quaternion nextRotation)
         {
             var pos = position; nextRotation = rotation;
             if (path == null || reachedEndOfPath && (whenCloseToDestination == CloseToDestinationMode.Stop || interpolator.segmentIndex >= path.vectorPath.Count - 1)) { nextPosition = pos; return; }
             var pts = path.vectorPath; float step = maxSpeed * deltaTime;
+            static float Planar(Vector3 a, Vector3 b) => new Vector2(a.x - b.x, a.z - b.z).magnitude;
             while (interpolator.segmentIndex < pts.Count - 1 && step > 0f)
             {
-                var target = pts[interpolator.segmentIndex + 1]; float d = Vector3.Distance(pos, target);
+                var target = pts[interpolator.segmentIndex + 1]; float d = Planar(pos, target);
                 if (d <= step) { pos = target; step -= d; interpolator.segmentIndex++; }
-                else { pos = Vector3.MoveTowards(pos, target, step); step = 0f; }
+                else { pos = Vector3.Lerp(pos, target, step / d); step = 0f; }
             }
             nextPosition = pos;
             steeringTarget = interpolator.segmentIndex + 1 < pts.Count ? pts[interpolator.segmentIndex + 1] : endOfPath;
             var dir = steeringTarget - pos; dir.y = 0f;
             if (enableRotation && dir.sqrMagnitude > 1e-6f) nextRotation = Quaternion.RotateTowards(nextRotation, Quaternion.LookRotation(dir), rotationSpeed * deltaTime);
-            if (!reachedEndOfPath && (interpolator.segmentIndex >= pts.Count - 1 || Vector3.Distance(pos, endOfPath) <= endReachedDistance)) { reachedEndOfPath = true; OnTargetReached(); }
+            if (!reachedEndOfPath && (interpolator.segmentIndex >= pts.Count - 1 || Planar(pos, endOfPath) <= endReachedDistance)) { reachedEndOfPath = true; OnTargetReached(); }
         }
         public virtual void FinalizeMovement(Vector3 nextPosition, Quaternion nextRotation)
         {
