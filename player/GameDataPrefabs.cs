@@ -74,6 +74,7 @@ public static partial class GameData
             u.visualMeshGameObject = u.visableObject = u.meshRenderer.gameObject;
             unit.GetComponent<BoxCollider>().size = new Vector3(4, 2, 6);
             unit.layer = LayerMask.NameToLayer("ClickableObject");
+            unit.GetComponent<MovingObjectPathfinding>().maxSpeed = 10;
             Scenes.FinishPrefab(unit);
             return unit;
         });

@@ -148,6 +148,7 @@ public static partial class GameData
         threat.buildingsToIgnore = new[] { BuildingTypesEnum.ConnectingTunnel, BuildingTypesEnum.PowerLine };
         threat.uvModeColour = new Color(0.5f, 0.2f, 1f);
         Find<EventTriggerManager>().Set("allPOIEvents", PoiEvents);
+        Find<ControllableUnitManager>().yPositionMovementSpeed = 5; // a unit rises and sinks to its travel height and its dock at 5 m/s
         var sonar = Find<SonarTowerManager>();
         sonar.scanIntervalInSeconds = 30; sonar.MaxNumberOfScannedResources = 10;
     }
@@ -169,7 +170,8 @@ public static partial class GameData
         }).ToList();
         // The sonar tower's beacon buttons, one per scan type in the order of SonarScanType.
         var beacons = (GameObject)panel.Get("sonarTowerBeaconSelectionPanel");
-        for (int i = 0; i < 8; i++) Obj(((SonarScanType)i).ToString(), beacons.transform, typeof(RectTransform), typeof(UnityEngine.UI.Button));
+        panel.sonarBeaconDensityKeys = Enumerable.Range(0, 8).Select(i => "_SonarBeacon" + (SonarScanType)i + "Density").ToList();
+        for (int i = 0; i < 8; i++) Obj(((SonarScanType)i).ToString(), beacons.transform, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button), typeof(SharedButtonBehaviour));
         // Added after the scene is finished: more shared button behaviours would leave the panels' single ones unwired.
         var setup = menu.menuControllerExploration.expeditionSetup;
         // The expedition panel's lists, each with its own list base on its object and the item it fills; a list base pools its item when it wakes.

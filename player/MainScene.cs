@@ -60,6 +60,8 @@ public static partial class Scenes
         Finish(roots, t => persistentTypes.Contains(t) || MenuType(t) || typeof(SceneReferenceController).GetFields().Any(f => copiedAtRuntime.Contains(f.Name) && f.FieldType == t));
         SetupManagers(roots);
         GameData.SetupVehicles(roots);
+        // The scene's one A* object: the blanks made for the hub's and the grid handler's references go (the last awake would be the active graph).
+        foreach (var holder in new Component[] { roots[0].GetComponent<SceneReferenceController>(), roots.Select(r => r.GetComponentInChildren<TerrainGridHandler>(true)).First(c => c != null) }) UnityEngine.Object.DestroyImmediate(holder.transform.Find("astarPath").gameObject);
         GameData.BuildingMasks(roots);
         GameData.SetupTunnels(roots);
         GameData.SetupResearch(roots);
