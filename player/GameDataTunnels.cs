@@ -8,7 +8,7 @@ using static Kit;
 // snaps to them, the tunnel segments it lays (each a small building with its own connection points) and the spline between them.
 public static partial class GameData
 {
-    static readonly BuildingTypesEnum[] TunnelledBuildings = { BuildingTypesEnum.CentralHub, BuildingTypesEnum.LivingQuarters, BuildingTypesEnum.OxygenGenerator };
+    static readonly BuildingTypesEnum[] TunnelledBuildings = { BuildingTypesEnum.CentralHub, BuildingTypesEnum.LivingQuarters, BuildingTypesEnum.OxygenGenerator, BuildingTypesEnum.FuelBurningGenerator };
 
     /// <summary>The connection points as TunnelConnectionsBuilder lays them out: one per 8 m grid square along each side (dir 0
     /// left, 2 front, 4 right, 6 back), at the centre of the first 8 m tunnel segment outside it, facing out.</summary>

@@ -14,14 +14,14 @@ public class TunnelTests
         Play.Type(Invariant($"mouse {p.x} {p.y} 0.5"), "wait 0.5");
     }
 
-    /// <summary>Key T, a click on the first building's side (its connection there), a click on the second's: a tunnel between them.</summary>
+    /// <summary>Key T, a click on the first building's side (its connection there), a click on the second's: a tunnel between them; a right click ends.</summary>
     static void DrawTunnel(Vector3 fromSide, Vector3 toSide)
     {
         Play.Type("key T", "wait 0.5");
         PointAt(fromSide);
         Play.Type("key Mouse0", "wait 0.5");
         PointAt(toSide);
-        Play.Type("key Mouse0", "wait 1");
+        Play.Type("key Mouse0", "wait 1", "key Mouse1", "wait 0.5"); // a right click ends drawing tunnels
     }
 
     [Fact]
@@ -51,5 +51,20 @@ public class TunnelTests
         var resident = Assert.IsType<Crew>(quarters.allResidentialCrew.FirstOrDefault()).crewObject;
         Play.Type("wait 20");
         Assert.True(Vector3.Distance(resident.transform.position, quarters.transform.position) < 12, "the resident stands at " + resident.transform.position);
+
+        // A generator beside the quarters breathes nothing and gets no workers until a second tunnel, from the quarters'
+        // side to its own, joins it: then the hub's air reaches it through both tunnels, and crew walk to work there.
+        var generator = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, new Vector3(-56, 0, -56));
+        Play.Type("wait 6");
+        Assert.Equal(0, generator.CurrentOxygen);
+        Assert.Empty(generator.allWorkplaceCrew);
+        DrawTunnel(quarters.transform.position + new Vector3(-7.5f, 5, 4), generator.transform.position + new Vector3(8, 0, 4));
+        Assert.Equal(2, SR.buildingManager.tunnels.Count);
+        Assert.Same(hub.oxygenGridRef, generator.oxygenGridRef);
+        Play.Type("key 3", "wait 10");
+        Assert.Equal(generator.RequiredOxygen, generator.CurrentOxygen);
+        var worker = Assert.IsType<Crew>(generator.allWorkplaceCrew.FirstOrDefault()).crewObject;
+        Play.Type("wait 20");
+        Assert.True(Vector3.Distance(worker.transform.position, generator.transform.position) < 12, "the worker stands at " + worker.transform.position);
     }
 }
