@@ -31,7 +31,7 @@ public class TunnelTests
         Play.NewGame();
         var hub = SR.buildingManager.centralHubModule;
         var quarters = Play.PlaceNearHub(BuildingTypesEnum.LivingQuarters, new Vector3(0, 0, -56)); // in front of the hub, on its level
-        Play.Type("key 3", "wait 6");
+        Play.Type("key 3", "wait 2");
         Assert.Empty(quarters.allResidentialCrew); // not joined to the colony: nobody moves in
         Assert.NotSame(hub.oxygenGridRef, quarters.oxygenGridRef);
 
@@ -47,24 +47,24 @@ public class TunnelTests
         Assert.Same(hub.oxygenGridRef, tunnel.buildingModule.oxygenGridRef);
 
         // Crew move in and walk there from the hub.
-        Play.Type("key 3", "wait 10");
+        Play.Type("key 3", "wait 5");
         var resident = Assert.IsType<Crew>(quarters.allResidentialCrew.FirstOrDefault()).crewObject;
-        Play.Type("wait 20");
+        Play.Type("wait 10");
         Assert.True(Vector3.Distance(resident.transform.position, quarters.transform.position) < 12, "the resident stands at " + resident.transform.position);
 
         // A generator beside the quarters breathes nothing and gets no workers until a second tunnel, from the quarters'
         // side to its own, joins it: then the hub's air reaches it through both tunnels, and crew walk to work there.
         var generator = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, new Vector3(-56, 0, -56));
-        Play.Type("wait 6");
+        Play.Type("wait 2");
         Assert.Equal(0, generator.CurrentOxygen);
         Assert.Empty(generator.allWorkplaceCrew);
         DrawTunnel(quarters.transform.position + new Vector3(-7.5f, 5, 4), generator.transform.position + new Vector3(8, 0, 4));
         Assert.Equal(2, SR.buildingManager.tunnels.Count);
         Assert.Same(hub.oxygenGridRef, generator.oxygenGridRef);
-        Play.Type("key 3", "wait 10");
+        Play.Type("key 3", "wait 5");
         Assert.Equal(generator.RequiredOxygen, generator.CurrentOxygen);
         var worker = Assert.IsType<Crew>(generator.allWorkplaceCrew.FirstOrDefault()).crewObject;
-        Play.Type("wait 20");
+        Play.Type("wait 10");
         Assert.True(Vector3.Distance(worker.transform.position, generator.transform.position) < 12, "the worker stands at " + worker.transform.position);
     }
 }
