@@ -37,6 +37,14 @@ public static partial class GameData
         Prefabs.resourcePrefabs.Add(new ResourcePrefab { gameObject = steel, resourceScript = steel.GetComponent<Resource>(), localizationKey = "_ResourceSteel", resourceSprite = Sprite("SteelSprite"), resourceClickedSprite = Sprite("SteelClickedSprite") });
     }
 
+    /// <summary>The persistent controller's one event system: the blanks made for the fields that name it (wired to it since)
+    /// would each count as an event system and be taken for the current one.</summary>
+    public static void OneEventSystem(GameObject root)
+    {
+        var events = root.GetComponentsInChildren<UnityEngine.EventSystems.EventSystem>(true).First(e => e.currentInputModule != null);
+        foreach (var blank in root.GetComponentsInChildren<UnityEngine.EventSystems.EventSystem>(true).Where(e => e != events)) UnityEngine.Object.DestroyImmediate(blank.gameObject);
+    }
+
     /// <summary>The main scene's layer masks, as the scene file holds them on the controllers that cast rays.</summary>
     public static void BuildingMasks(List<GameObject> roots)
     {

@@ -115,7 +115,7 @@ public static partial class GameData
             Building(BuildingTypesEnum.LivingQuarters, BuildingCategoryEnum.Population, 16, b => Roles(b, RoleType.Residential, 8), typeof(HabitationModule)),
             Building(BuildingTypesEnum.ConnectingTunnel, BuildingCategoryEnum.Infrastructure, 8, null, typeof(TunnelModule)),
             Building(BuildingTypesEnum.PowerLine, BuildingCategoryEnum.Power, 4, null, typeof(PowerLineModule)),
-            Building(BuildingTypesEnum.IncandescentLight, BuildingCategoryEnum.Infrastructure, 8, b => Light(b, smallLight), typeof(LightModule)),
+            Building(BuildingTypesEnum.IncandescentLight, BuildingCategoryEnum.Infrastructure, 8, b => { Light(b, smallLight); b.canBePlacedInDarkness = true; }, typeof(LightModule)), // placed where its light reaches another's
             Building(BuildingTypesEnum.FuelBurningGenerator, BuildingCategoryEnum.Power, 16, b => Roles(b, RoleType.Workplace, 2, CrewSpecialistType.Generalist), typeof(PowerGeneratorModule)),
             Building(BuildingTypesEnum.OxygenGenerator, BuildingCategoryEnum.LifeSupport, 16, b => Roles(b, RoleType.Workplace, 2, CrewSpecialistType.Generalist), typeof(OxygenGeneratorModule)),
             Building(BuildingTypesEnum.LowQualityFarm, BuildingCategoryEnum.Agriculture, 16, b => Roles(b, RoleType.Workplace, 3, CrewSpecialistType.Generalist), typeof(ProductionModule)),

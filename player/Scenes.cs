@@ -87,6 +87,7 @@ public static partial class Scenes
         save.isAutoSave = true; save.numberOfAutoSavesAllowed = 3; save.latestSaveVersion = GameData.SaveVersion;
         GameData.WireMods(root);
         Finish(new[] { root }, t => HubType(t) || MenuType(t));
+        GameData.OneEventSystem(root);
         return root;
     }
 

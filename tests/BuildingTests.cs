@@ -71,4 +71,88 @@ public class BuildingTests
         Assert.Equal(concrete, Stock(ResourceType.Concrete));
         Assert.Equal(steel, Stock(ResourceType.Steel));
     }
+
+    static Vector3 Flat(Vector3 v) => new Vector3(v.x, 0, v.z).normalized;
+
+    [Fact]
+    public void ACrewMemberAndALitDepositOpenTheirPanelsALightLightsItsAreaForBuildingsAndLightsAreDuplicatedAndCycled()
+    {
+        Play.Start();
+        Play.NewGame();
+        var hub = SR.buildingManager.centralHubModule;
+
+        // A crew member walking out to a farm (placed and staffed as the crew issue does it) is clicked: their panel shows them.
+        var farm = Play.PlaceNearHub(BuildingTypesEnum.LowQualityFarm, new Vector3(80, 0, 0));
+        var worker = SR.crewManager.allCrew[0];
+        SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(worker, farm.buildingRoles[0], true);
+        while (worker.crewObject.transform.position.x < hub.transform.position.x + 24) Play.Type("wait 0.5");
+        PointAt(worker.crewObject.transform.position + Vector3.up);
+        Play.Type("key Mouse0", "wait 0.5");
+        Assert.Same(worker, Kit.Get(Panel, "currentCrewModule"));
+        Assert.StartsWith(worker.crewFirstName, ((TMPro.TextMeshProUGUI)Kit.Get(Panel, "generalNameText")).text);
+
+        // A power line costs copper, which the colony has none of: choosing it places nothing.
+        Assert.Equal(0, Stock(ResourceType.Copper));
+        Play.Type("call BuildingSelectionBehaviour[Construct Building Button: PowerLine].SetSpawnBuilding", "wait 0.5");
+        Assert.Equal(ObjectToPlaceState.NoPlacement, SR.objectPlacement.ObjectToPlaceState);
+        Assert.Null(SR.objectPlacement.instantiatedObject);
+
+        // The camera moves right; a deposit in view out of the hub's light can't be opened.
+        Play.Type("hold D 2");
+        var deposit = SR.resourceManager.resourceList.Where(r => !r.isLargeResourceDeposit && Vector3.Distance(r.transform.position, hub.transform.position) < 200).First(r =>
+        {
+            var ray = Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(r.transform.position));
+            return Physics.Raycast(ray, out var hit, 2000, SR.clickController.terrainBuildingClickableLayerMask) && hit.collider.GetComponentInParent<Resource>() == r;
+        });
+        PointAt(deposit.transform.position);
+        Play.Type("key Mouse0", "wait 0.5");
+        Assert.False(deposit.Lit);
+        Assert.Null(Panel.currentPanelUpdate);
+
+        // A light is placed where its light reaches the hub's, not beyond; built, it lights the deposit, which then opens its panel.
+        var dir = Flat(deposit.transform.position - hub.transform.position);
+        Play.Type("call BuildingSelectionBehaviour[Construct Building Button: IncandescentLight].SetSpawnBuilding", "wait 0.5");
+        PointAt(hub.transform.position + dir * 170, 0.5f);
+        Play.Type("wait 0.5");
+        Assert.False(SR.objectPlacement.isBuildingPlacementValid);
+        PointAt(hub.transform.position + dir * 140, 0.5f);
+        Play.Type("wait 0.5");
+        Assert.True(SR.objectPlacement.isBuildingPlacementValid);
+        Play.Type("set DeveloperMode.instantBuildMode true", "key Mouse0", "wait 0.5", "key Mouse1", "set DeveloperMode.instantBuildMode false", "wait 3"); // built at once: the drones' building is the placing job's
+        var light = SR.buildingManager.buildingModules.Single(b => b.buildingType == BuildingTypesEnum.IncandescentLight);
+        Assert.True(deposit.Lit);
+        PointAt(deposit.transform.position);
+        Play.Type("key Mouse0", "wait 0.5");
+        Assert.Same(deposit, SR.clickController.clickedResource);
+        Assert.Equal(Panel.UpdateResourceUI, Panel.currentPanelUpdate);
+        Assert.Equal(deposit.objectName, ((SelectedObjectUI)Kit.Get(Panel, "selectedObjectUI")).objectName.text);
+
+        // Living quarters need light: beside the new light they can be placed, out in the dark not.
+        var side = Vector3.Cross(Vector3.up, dir);
+        Play.Type("call BuildingSelectionBehaviour[Construct Building Button: LivingQuarters].SetSpawnBuilding", "wait 0.5");
+        PointAt(light.transform.position + side * 24, 0.5f);
+        Play.Type("wait 0.5");
+        Assert.True(SR.objectPlacement.isBuildingPlacementValid);
+        PointAt(hub.transform.position + side * 150, 0.5f);
+        Play.Type("wait 0.5");
+        Assert.False(SR.objectPlacement.isBuildingPlacementValid);
+        Play.Type("key Mouse1", "wait 0.5");
+
+        // LeftControl and a click on the light: another one to place, put down beside it.
+        PointAt(light.transform.position + Vector3.up * 4);
+        Play.Type("key LeftControl Mouse0", "wait 0.5");
+        Assert.Equal(ObjectToPlaceState.ObjectToPlace, SR.objectPlacement.ObjectToPlaceState);
+        Assert.Equal(BuildingTypesEnum.IncandescentLight, SR.objectPlacement.buildingModule.buildingType);
+        PointAt(light.transform.position - side * 40, 0.5f);
+        Play.Type("wait 0.5", "key Mouse0", "wait 0.5", "key Mouse1", "wait 0.5");
+        var second = SR.buildingManager.buildingModules.Single(b => b.buildingType == BuildingTypesEnum.IncandescentLight && b != light);
+
+        // With the first light selected, cycling selects the other one.
+        PointAt(light.transform.position + Vector3.up * 4);
+        Play.Type("key Mouse0", "wait 0.5");
+        Assert.Same(light, SR.clickController.ClickedBuildingModule);
+        Play.Type("call MenuControllerClickableObject.CycleBuildingsOfType true", "wait 0.5");
+        Assert.Same(second, SR.clickController.ClickedBuildingModule);
+        Assert.Same(second, Panel.CurrentBuildingModule);
+    }
 }

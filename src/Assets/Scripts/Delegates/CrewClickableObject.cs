@@ -37,6 +37,14 @@ public class CrewClickableObject : LivingObject
         UpdateRenderer();
     }
 
+    /// <summary>Clicked: the crew member's panel shows them (the click controller runs the panel update after the click).</summary>
+    public override void Select()
+    {
+        base.Select();
+        SceneReferenceController.SR.clickController.clickedCrew = crew;
+        SceneReferenceController.SR.menuController.menuControllerClickableObject.currentPanelUpdate = SceneReferenceController.SR.menuController.menuControllerClickableObject.UpdateClickedCrewUI;
+    }
+
     public void UpdateRenderer()
     {
         if (skinnedMeshRenderer == null) return;
