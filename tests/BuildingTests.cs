@@ -50,9 +50,7 @@ public class BuildingTests
 
         // Refused on top of another building.
         Play.Type("key 1", "call BuildingSelectionBehaviour[Construct Building Button: LivingQuarters].SetSpawnBuilding", "wait 0.5");
-        PointAt(quarters.transform.position, 0.5f);
-        Play.Type("wait 0.5");
-        Assert.False(SR.objectPlacement.isBuildingPlacementValid);
+        Assert.False(PlaceableAt(quarters.transform.position));
         Play.Type("key Mouse0", "wait 0.5", "key Mouse1", "wait 0.5");
         Assert.Single(SR.buildingManager.buildingModules, b => b.buildingType == BuildingTypesEnum.LivingQuarters);
 
@@ -70,6 +68,14 @@ public class BuildingTests
         Assert.True(quarters == null);
         Assert.Equal(concrete, Stock(ResourceType.Concrete));
         Assert.Equal(steel, Stock(ResourceType.Steel));
+    }
+
+    /// <summary>Whether the building being placed can go where the pointer glides to.</summary>
+    static bool PlaceableAt(Vector3 world)
+    {
+        PointAt(world, 0.5f);
+        Play.Type("wait 0.5");
+        return SR.objectPlacement.isBuildingPlacementValid;
     }
 
     static Vector3 Flat(Vector3 v) => new Vector3(v.x, 0, v.z).normalized;
@@ -112,12 +118,8 @@ public class BuildingTests
         // A light is placed where its light reaches the hub's, not beyond; built, it lights the deposit, which then opens its panel.
         var dir = Flat(deposit.transform.position - hub.transform.position);
         Play.Type("call BuildingSelectionBehaviour[Construct Building Button: IncandescentLight].SetSpawnBuilding", "wait 0.5");
-        PointAt(hub.transform.position + dir * 170, 0.5f);
-        Play.Type("wait 0.5");
-        Assert.False(SR.objectPlacement.isBuildingPlacementValid);
-        PointAt(hub.transform.position + dir * 140, 0.5f);
-        Play.Type("wait 0.5");
-        Assert.True(SR.objectPlacement.isBuildingPlacementValid);
+        Assert.False(PlaceableAt(hub.transform.position + dir * 170));
+        Assert.True(PlaceableAt(hub.transform.position + dir * 140));
         Play.Type("set DeveloperMode.instantBuildMode true", "key Mouse0", "wait 0.5", "key Mouse1", "set DeveloperMode.instantBuildMode false", "wait 3"); // built at once: the drones' building is the placing job's
         var light = SR.buildingManager.buildingModules.Single(b => b.buildingType == BuildingTypesEnum.IncandescentLight);
         Assert.True(deposit.Lit);
@@ -130,12 +132,8 @@ public class BuildingTests
         // Living quarters need light: beside the new light they can be placed, out in the dark not.
         var side = Vector3.Cross(Vector3.up, dir);
         Play.Type("call BuildingSelectionBehaviour[Construct Building Button: LivingQuarters].SetSpawnBuilding", "wait 0.5");
-        PointAt(light.transform.position + side * 24, 0.5f);
-        Play.Type("wait 0.5");
-        Assert.True(SR.objectPlacement.isBuildingPlacementValid);
-        PointAt(hub.transform.position + side * 150, 0.5f);
-        Play.Type("wait 0.5");
-        Assert.False(SR.objectPlacement.isBuildingPlacementValid);
+        Assert.True(PlaceableAt(light.transform.position + side * 24));
+        Assert.False(PlaceableAt(hub.transform.position + side * 150));
         Play.Type("key Mouse1", "wait 0.5");
 
         // LeftControl and a click on the light: another one to place, put down beside it.
