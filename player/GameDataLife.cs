@@ -27,7 +27,7 @@ public static partial class GameData
         {
             a.animalID = id; a.animalNameLocalisationKey = "_Animal" + name.Replace(" ", ""); a.animalDescriptionLocalisationKey = a.animalNameLocalisationKey + "Description";
             a.animalNameLatin = name; a.animalRarity = rarity; a.preferredBiome = biome; a.objectPoolableType = swim; a.animalSprite = Sprite(name);
-            a.populationMin = 3; a.populationMax = 8; a.weightedDistribution = 2; a.hasArtAsset = false;
+            a.populationMin = 3; a.populationMax = 8; a.weightedDistribution = 2; a.hasArtAsset = false; a.captureTime = 3;
             a.genomeData = new GenomeData { genomeSpecialistType = specialist, lifespan = 10, MutationChance = 5 };
             a.genomeData.GenomePotency = 10;
         });

@@ -59,6 +59,9 @@ public static partial class GameData
         var ruin = Prefabs.buildings.First(b => b.buildingModule.buildingType == BuildingTypesEnum.DestroyedCentralHub).buildingModule;
         for (int i = 0; i < 3; i++) ruin.buildingRoles.Add(new BuildingRole { roleType = RoleType.Workplace, specialistTypeRequired = CrewSpecialistType.Scientist, buildingModule = ruin });
         foreach (var c in HabitatPrefab.GetComponentsInChildren<Collider>(true)) c.gameObject.layer = LayerMask.NameToLayer("ClickableObject");
+        // What the lights find a habitat by (as a deposit's collider): tagged Habitat, on the resource layer.
+        var lightHit = Obj("HabitatCollider", HabitatPrefab.transform, typeof(BoxCollider));
+        lightHit.tag = "Habitat"; lightHit.layer = ResourceLayer; lightHit.GetComponent<BoxCollider>().size = new Vector3(12, 100, 12); // as tall as the box a habitat is placed by
         Prefabs.buildings.First(b => b.buildingModule.buildingType == BuildingTypesEnum.BasicResearchLab).gameObject.GetComponent<ResearchModule>().Set("baseSciencePerDay", 10f);
         var items = TechTree.techTreeItems;
         T Item<T>(string name, TechTreeItemType type, TechTreeCategory category, int tier, float cost, params TechTreeUnlock[] unlocks) where T : TechTreeItem => Asset<T>("TechTree" + name, i =>
@@ -90,7 +93,9 @@ public static partial class GameData
             var go = UIItem<InventoryItem>("GenomeItem");
             go.GetComponent<InventoryItem>().Items(Enum.GetNames(typeof(InventoryImageData)).Length, "imagesItems").Items(Enum.GetNames(typeof(InventoryButtonData)).Length, "buttons")
                 .Items(Enum.GetNames(typeof(InventoryTextData)).Length, "textItems", "textItemsTMP");
-            Serialized(go.AddComponent<FaunaInventoryItem>());
+            var genome = Serialized(go.AddComponent<FaunaInventoryItem>());
+            Parts(genome, genome); // its texts, images and flags (the count of a species' genomes among them)
+            go.GetComponent<InventoryItem>().inventoryItemSelectionButtonBehavior = Serialized(go.AddComponent<SharedButtonBehaviour>()); // a click on the line picks it (a trap's bait)
             return go;
         });
         TechTreeItemPrefab = Engine.Asset(() =>
@@ -99,6 +104,18 @@ public static partial class GameData
             Scenes.FinishPrefab(go);
             return go.GetComponent<TechTreeUIObject>();
         });
+    }
+
+    // A panel's parts held in a plain serializable class: each image, text and object a blank child of the panel.
+    static void Parts(Component panel, object part)
+    {
+        foreach (var f in part.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+        {
+            var t = f.FieldType;
+            if (f.GetValue(part) != null || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.Assembly == typeof(GameController).Assembly)) continue;
+            var go = Obj(f.Name, panel.transform, typeof(RectTransform));
+            f.SetValue(part, t == typeof(GameObject) ? go : go.AddComponent(t == typeof(TMPro.TMP_Text) ? typeof(TMPro.TextMeshProUGUI) : t));
+        }
     }
 
     // A genome list's own list base, on its object (the base finds the list beside it when it wakes), making genome items.
@@ -127,10 +144,19 @@ public static partial class GameData
         cloning.cloningLabPanel = cloning.cloningPanel; cloning.cloningPanel.SetActive(false);
         foreach (var genomes in menu.transform.root.GetComponentsInChildren<FishInventory>(true)) genomes.inventoryBase = GenomeList(genomes);
         foreach (var genomes in menu.transform.root.GetComponentsInChildren<SortedAnimalListInventory>(true)) genomes.inventoryBase = GenomeList(genomes);
+        foreach (var genomes in menu.transform.root.GetComponentsInChildren<FaunaTrapInventory>(true)) genomes.inventoryBase = GenomeList(genomes); // a trap's bait
         foreach (var outcomes in menu.transform.root.GetComponentsInChildren<CrewOutcomeInventroy>(true)) // an icon per specialist type
         {
             outcomes.Items(Enum.GetNames(typeof(CrewSpecialistType)).Length, "crewIcons", "crewIconTooltips");
             foreach (var icon in outcomes.GetComponentsInChildren<CrewIcon>(true)) icon.Set("text", Obj("Text", icon.transform, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>());
+        }
+        // A trap's panel shows the caught species' card (a bait card of its own).
+        foreach (var fish in menu.transform.root.GetComponentsInChildren<CapturingFishUI>(true))
+        {
+            var card = Obj("FishBasicInfo", fish.transform, typeof(RectTransform), typeof(SelectedBaitUI));
+            Scenes.FinishPrefab(card);
+            fish.fishInformation.Set("fishBasicInfo", card.GetComponent<SelectedBaitUI>());
+            foreach (var part in new object[] { fish.fishInformation, fish.capturing, fish.habitatHealth }) Parts(fish, part);
         }
         var tree = menu.menuControllerTechTree;
         tree.Items(Enum.GetNames(typeof(ResourceType)).Length, "buildingCostBehaviours").Items(8, "internalCrewSlots", "buildingFunctionUIItems");

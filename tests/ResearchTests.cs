@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static System.FormattableString;
 
 public class ResearchTests
 {
@@ -109,5 +110,79 @@ public class ResearchTests
         ruin.destroyedLab.AssignSample(genomes[1]); // the sample list's button
         Play.Type("wait 2");
         Assert.True(ruin.destroyedLab.HasSample && ruin.destroyedLab.ResearchProgress > 0);
+    }
+
+    // The pointer put where the sea floor under it is nearest a place (as a user aims at a habitat on screen).
+    static void AimAt(Vector3 at)
+    {
+        var best = Vector3.zero; float dist = float.MaxValue;
+        for (int dx = -24; dx <= 24; dx += 4)
+            for (int dz = -48; dz <= 48; dz += 4)
+            {
+                var p = Camera.main.WorldToScreenPoint(at + new Vector3(dx, 0, dz));
+                if (!Physics.Raycast(Camera.main.ScreenPointToRay(p), out var hit, 1000, SR.objectPlacement.terrainLayerMask)) continue;
+                float d = Vector2.Distance(new Vector2(hit.point.x, hit.point.z), new Vector2(at.x, at.z));
+                if (d < dist) { dist = d; best = p; }
+            }
+        Play.Type(Invariant($"mouse {best.x} {best.y} 0.5"));
+    }
+
+    // Chosen in the build menu, put down where aimed with a click; a right click ends placing.
+    static BuildingModule Place(BuildingTypesEnum type, Vector3 at)
+    {
+        Play.Type($"call BuildingSelectionBehaviour[Construct Building Button: {type}].SetSpawnBuilding", "wait 0.5");
+        AimAt(at);
+        Play.Type("wait 0.5", "key Mouse0", "wait 0.5", "key Mouse1", "wait 0.5");
+        return SR.buildingManager.buildingModules.LastOrDefault(b => b.buildingType == type);
+    }
+
+    [Fact]
+    public void TrapsOnHabitatsCatchGenomesABaitedOneDepletesItsHabitatAndAStaffedTowerObservesHabitats()
+    {
+        Play.Start();
+        Play.NewGame();
+        var hub = SR.buildingManager.centralHubModule;
+        var acquired = SR.wildlifeAcquisitionManager.capturedAnimalList;
+        var habitats = SR.wildlifeAcquisitionManager.allHabitats.OrderBy(h => Vector3.Distance(h.transform.position, hub.transform.position)).ToList();
+        var shrimp = habitats.First(h => h.habitant.AnimalDefinition.animalRarity == AnimalRarity.Abundant);
+        var eel = habitats.First(h => h.habitant.AnimalDefinition.animalRarity == AnimalRarity.Common);
+        foreach (var h in new[] { shrimp, eel }) Play.PlaceNearHub(BuildingTypesEnum.IncandescentLight, h.transform.position - hub.transform.position + new Vector3(16, 0, 0));
+        Play.Type("call MenuControllerFullscreenMenus.OpenFullScreenPanels 1", "wait 0.5", "call MenuControllerTechTree.OnClickCategory 1", "wait 0.5");
+        foreach (var i in new[] { Trap, Trap + 1 }) Play.Type($"call TechTreeUIObject[{i}].ActivateSelected true", "call MenuControllerTechTree.StartResearch", "wait 0.5"); // the trap, the tower
+        Play.Type("key Escape", "wait 0.5", "set DeveloperMode.instantBuildMode true");
+
+        // A trap on an abundant species' habitat needs no bait: it catches a genome at once.
+        var shrimpTrap = Place(BuildingTypesEnum.GenomeHunter, shrimp.transform.position);
+        Assert.Same(shrimp, shrimpTrap.genomeHuntingModule.targetHabitat);
+        var shrimpGenome = Assert.Single(acquired);
+        Assert.Same(shrimp.habitant.AnimalDefinition, shrimpGenome.animalDefinition);
+
+        // A common species' trap catches nothing until baited with an abundant genome, picked from its panel's bait list.
+        Play.Type("hold W 3.5", "hold A 3"); // the camera over the ridge in front of the habitat
+        var eelTrap = Place(BuildingTypesEnum.GenomeHunter, eel.transform.position);
+        Assert.Same(eel, eelTrap.genomeHuntingModule.targetHabitat);
+        Assert.Single(acquired);
+        SR.clickController.raycastHitBuildingModule = eelTrap; // selected (the habitat under it takes a click on the spot)
+        SR.clickController.LeftClickClickableObject(eelTrap);
+        Play.Type("call MenuControllerClickableObject.OnClickToggleBaitPanel", "wait 1.5");
+        var bait = Object.FindObjectsOfType<InventoryItem>().Single(i => i.GetComponentInParent<FaunaTrapInventory>() != null);
+        bait.inventoryItemSelectionButtonBehavior.OnPointerLeftClickEvent.Invoke();
+        Assert.Same(shrimpGenome, eelTrap.genomeHuntingModule.bait);
+        Assert.Same(eelTrap, shrimpGenome.assignedTo);
+        var eelGenome = Assert.Single(acquired, a => a.animalDefinition == eel.habitant.AnimalDefinition);
+        Play.Type("key Mouse1", "wait 0.5");
+
+        // A tower staffed by a scientist observes the habitats in its range one by one.
+        var tower = Place(BuildingTypesEnum.ObservationTower, eel.transform.position + new Vector3(16, 0, 16));
+        SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), tower.buildingRoles[0], true);
+        // The eel genome put to use (a sample for the ruined lab): the trap harvests its habitat, which depletes.
+        SR.buildingManager.buildingModules.First(b => b.buildingType == BuildingTypesEnum.DestroyedCentralHub).destroyedLab.AssignSample(eelGenome);
+        Assert.Equal(Habitat.Habitant.PopulationStatus.Idle, eel.habitant.CurrentPopulationStatus);
+        Play.Type("key 3", "wait 8");
+        Assert.Equal(Habitat.Habitant.PopulationStatus.Depleting, eel.habitant.CurrentPopulationStatus);
+        Assert.InRange(eel.habitant.Population, 1, eel.habitant.maxPopulation - 1);
+        Assert.Equal(shrimp.habitant.maxPopulation, shrimp.habitant.Population); // an abundant species never depletes
+        Assert.True(tower.FullyFunctional);
+        Assert.NotEmpty(tower.GetComponent<ObservationModule>().observedHabitats);
     }
 }
