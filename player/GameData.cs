@@ -74,6 +74,7 @@ public static partial class GameData
         BuildEvents();
         BuildVehicleData();
         BuildStory();
+        BuildCrewEvents();
         BuildingSelectionPrefab = Engine.Asset(() => { var go = Obj("BuildingSelection", null, typeof(RectTransform), typeof(BuildingSelectionBehaviour)); Scenes.FinishPrefab(go); return go; });
         ScenarioButtonPrefab = Engine.Asset(() => new GameObject("ScenarioButton", typeof(ScenarioButton)).GetComponent<ScenarioButton>());
         BuildMods(); // last: the building prefabs' moddable values are read from them as the lines above leave them

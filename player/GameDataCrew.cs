@@ -66,4 +66,23 @@ public static partial class GameData
         menu.menuControllerCrewManagement.crewManagementInventory.inventoryBase = list;
         list.specificInventoryObject = Item("CrewManagementItem", 9, 8, 4);
     }
+
+    /// <summary>A crew member's birthday (once the colony has 13 crew): throw a party with some food (relations rise for ten
+    /// minutes) or refuse (they fall).</summary>
+    static void BuildCrewEvents()
+    {
+        CrewRelationsOutcome Relations(string name, float amount) => Asset<CrewRelationsOutcome>(name, o => { o.crewRelationsAmount = amount; o.crewRelationsModifierDuration = 600; o.outcomeDescription = "_Outcome" + name; Events.eventOutcomes.Add(o); });
+        var food = Asset<ResourceOutcome>("BirthdayFood", o => { o.resourceType = ResourceType.LowQualityFood; o.outcomeAmount = -10; o.outcomeDescription = "_OutcomeBirthdayFood"; Events.eventOutcomes.Add(o); });
+        var message = Message("Birthday", Messagetype.DecisionMaking); message.messageHasChoices = true; message.choiceTextList = new List<string> { "_ChoiceParty", "_ChoiceNoParty" };
+        Decision Choice(params EventOutcome[] outcomes) => new(chanceOfSuccess: 100, decisionRequirements: new List<DecisionRequirements>(), outcomes: outcomes.ToList(), tasks: new List<EventTaskBase>());
+        var birthday = Asset<BirthdayDecisionEvent>("Birthday", e =>
+        {
+            e.eventBaseName = "_EventBirthday"; e.eventIndex = Events.allEvents.Count; e.eventID = "Birthday"; e.eventActivateMessage = message;
+            e.decisions = new List<Decision> { Choice(food, Relations("BirthdayParty", 10)), Choice(Relations("BirthdayRefused", -5)) };
+            e.successEventOutcomes = new List<EventOutcome>(); e.failureEventOutcomes = new List<EventOutcome>(); e.isSingleTimeEvent = true;
+            e.Set("requestedNumberOfFood", 10).Set("minNumberOfCrewForEvent", 13);
+            Events.allEvents.Add(e);
+        });
+        EmergentEvents.Add(birthday);
+    }
 }

@@ -66,7 +66,7 @@ public static partial class GameData
         UnemployedAffector = Make("Unemployed", AffectorType.Cumulative, -0.25f);
         HungryAffector = Make("Hungry", AffectorType.Cumulative, -1);
         StarvingAffector = Make("Starving", AffectorType.Cumulative, -2);
-        EventAffector = Make("Event", AffectorType.Persistent, 5, false);
+        EventAffector = Make("Event", AffectorType.Timed, 5, false);
         RecreationAffector = Make("Recreation", AffectorType.Persistent, 2, false);
     }
 }

@@ -1,6 +1,8 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class CrewTests
 {
@@ -129,5 +131,51 @@ public class CrewTests
         Assert.False(hospital.buildingRoles[0].autoAssignmentLocked);
         Play.Type("call MenuControllerClickableObject.OnClickLockCrewSlot 0");
         Assert.True(hospital.buildingRoles[0].autoAssignmentLocked);
+    }
+
+    [Fact]
+    public void ABirthdayDecisionAppliesItsOutcomeAndAGardenDomeGivesNearbyWorkersRecreationWhichRaisesRelations()
+    {
+        Play.Start();
+        Play.NewGame();
+        var relations = SR.crewRelationsManager;
+        Affector Active(string name) => relations.allActiveAffectors.FirstOrDefault(a => a.name == name);
+
+        // A thirteenth crew member: the next emergent event is a birthday; throwing the party costs food and lifts relations for a while.
+        Play.Type("call CrewManager.AddCrew 1 Generalist", "set EventManager.emergentEventCoolDownTime 239", "wait 1.5");
+        var birthday = SR.eventManager.currentQueuedEvents.Single(e => e.eventID == "Birthday");
+        var tags = Object.FindObjectsOfType(typeof(ObjectTag), true);
+        Play.Type($"call ObjectTag[{System.Array.FindIndex(tags, t => ((ObjectTag)t).associatedEventUID.Contains(birthday.uniqueID))}].OnClickCrewTag", "wait 0.5");
+        Assert.True(SR.menuController.menuControllerCrewRelations.promptTextCanvas.activeSelf);
+        float food = SR.resourceController.allResources[(int)ResourceType.LowQualityFood];
+        Play.Type("call MenuControllerCrewRelations.OnClickDecision 0", "wait 0.5");
+        Assert.Equal(food - 10, SR.resourceController.allResources[(int)ResourceType.LowQualityFood]);
+        var party = Assert.Single(relations.allActiveAffectors, a => a.isTimed);
+        Assert.Equal(10, party.totalAffectAmount);
+        Play.Type("key 3", "wait 6"); // the party outlasts the relation ticks that renew the per-crew affectors
+        Assert.Contains(party, relations.allActiveAffectors);
+        Assert.Equal(relations.baseCrewRelationValue + relations.allActiveAffectors.Sum(a => a.totalAffectAmount), relations.currentCrewRelationValue, 3);
+
+        // Once the threat is revealed (its story stood in for), the share of crew with recreation counts: none have any.
+        Play.Type("set ThreatManager.threatRevealed true", "wait 6");
+        Assert.Equal(-15, Active("_AffectorRecreation").totalAffectAmount);
+        // A garden dome chosen in the build menu and placed beside the hub; workplaces built in its reach give their workers recreation there.
+        var hub = SR.buildingManager.centralHubModule;
+        var spot = Camera.main.WorldToScreenPoint(hub.transform.position + new Vector3(48, 0, 32));
+        Play.Type("key 1", "set DeveloperMode.instantBuildMode true", "call BuildingSelectionBehaviour[Construct Building Button: GardenDome].SetSpawnBuilding", "wait 0.5");
+        Play.Type(FormattableString.Invariant($"mouse {spot.x} {spot.y} 0.5"), "wait 0.5", "key Mouse0", "wait 0.5", "key Mouse1", "wait 0.5");
+        var dome = SR.buildingManager.buildingModules.Single(b => b.buildingType == BuildingTypesEnum.GardenDome);
+        Assert.Contains(dome, SR.recreationManager.recreationBuildings);
+        foreach (var (type, x) in new[] { (BuildingTypesEnum.Hospital, 0), (BuildingTypesEnum.BasicResearchLab, 40), (BuildingTypesEnum.CloningLab, -40) })
+        {
+            var work = Play.PlaceNearHub(type, new Vector3(48 + x, 0, 64));
+            foreach (var role in work.buildingRoles)
+                SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
+            Play.Type("wait 0.5");
+        }
+        Play.Type("key 3", "wait 6");
+        Assert.Equal(5, dome.allRecreationCrew.Count);
+        Assert.Equal(5 * 100 / 13, SR.crewManager.GetPercentageRecreationCrew());
+        Assert.Equal(-10, Active("_AffectorRecreation").totalAffectAmount);
     }
 }

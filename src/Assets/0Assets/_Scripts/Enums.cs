@@ -1201,7 +1201,7 @@ public enum UnityPlayerPrefKeys{
 }
 
 // Enums and constant sets the scripts use that were declared nowhere (numbers follow what the callers rely on).
-public enum AffectorType { Cumulative, Persistent }
+public enum AffectorType { Cumulative, Persistent, Timed } // Timed: an event's, kept until its time runs out (CrewRelationsManager.UpdateCrewAffectors)
 public enum AnimalRarity { Bait, Abundant, Common, Uncommon, Rare, Vanilla } // bait for a rarity is rarity - 1; habitats draw rarities from 1
 [Flags] public enum AnimalRarityMask { Bait = 1 << (int)AnimalRarity.Bait, Abundant = 1 << (int)AnimalRarity.Abundant, Common = 1 << (int)AnimalRarity.Common, Uncommon = 1 << (int)AnimalRarity.Uncommon, Rare = 1 << (int)AnimalRarity.Rare, Vanilla = 1 << (int)AnimalRarity.Vanilla }
 public enum AnimalTypes { }
