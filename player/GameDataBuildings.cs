@@ -73,6 +73,7 @@ public static partial class GameData
         tunnel.buildingVolumeLayerMask = Mask("BuildingVolume");
         tunnel.terrainLayer = Mask("Terrain");
         Find<BuildingManager>().tunnelConnectionBlockingLayer = Mask("BuildingVolume");
+        Find<BuildingManager>().resourceReturnDivision = Find<BuildingManager>().resourceRepairDivision = 2; // a built building refunds, and a repair costs, half its cost
         var light = Find<AreaLightManager>();
         light.buildingLayer = Mask("BuildingVolume");
         light.environmentLayer = Mask("Environment");

@@ -153,4 +153,70 @@ public class BuildingTests
         Assert.Same(second, SR.clickController.ClickedBuildingModule);
         Assert.Same(second, Panel.CurrentBuildingModule);
     }
+
+    static void Click(BuildingModule building)
+    {
+        PointAt(building.transform.position + Vector3.up * 4);
+        Play.Type("key Mouse0", "wait 0.5");
+    }
+
+    [Fact]
+    public void DamagedBuildingsAreRepairedByHandOrAutomaticallyAndTagsShowWhatABuildingLacks()
+    {
+        Play.Start();
+        Play.NewGame();
+        var quarters = Play.PlaceNearHub(BuildingTypesEnum.LivingQuarters, new Vector3(48, 0, 0)); // placed as the placing job does
+        var hubAt = SR.buildingManager.centralHubModule.transform.position;
+        bool InView(Vector3 p) // no hill between the camera and it
+        {
+            var ray = Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(p));
+            return !Physics.Raycast(ray, out var hill, 2000, SR.clickController.terrainLayerMask) || hill.distance > Vector3.Distance(ray.origin, p);
+        }
+        var farm = Play.PlaceNearHub(BuildingTypesEnum.LowQualityFarm, new[] { new Vector3(0, 0, -48), new Vector3(-48, 0, 0), new Vector3(80, 0, 0), new Vector3(-40, 0, -40), new Vector3(96, 0, -32) }
+            .First(o => InView(hubAt + o + Vector3.up * 4)));
+        var oxygen = Play.PlaceNearHub(BuildingTypesEnum.OxygenGenerator, new Vector3(0, 0, 48));
+        Play.Type("wait 2");
+
+        // The farm has no crew, the oxygen generator no power line: each shows its tag.
+        var tags = SR.statusTagController.tagDictionary;
+        TagGroup Tags(BuildingModule b) => tags[System.Tuple.Create((object)b, TagType.Building)];
+        Assert.Contains(Tags(farm).statusTagList, t => t.tagStatus == SubTagTypes.RequiresCrew);
+        Assert.Contains(Tags(oxygen).statusTagList, t => t.tagStatus == SubTagTypes.PowerlineRequired);
+        Assert.IsType<BuildingStatusTag>(Tags(farm).uiTag);
+
+        // The farm's priority set high from its panel's list.
+        Click(farm);
+        Assert.Same(farm, Panel.CurrentBuildingModule);
+        Play.Type("call BuildingPriorityUI.dropdown.onValueChanged.Invoke 0");
+        Assert.Equal(2, farm.userPriority);
+
+        // In a submarine command's reach (one placed, built at once) damaged quarters are marked for repair by themselves, and a drone repairs them.
+        Play.Type("set DeveloperMode.instantBuildMode true", "call BuildingSelectionBehaviour[Construct Building Button: SubmarineCommand].SetSpawnBuilding", "wait 0.5");
+        PointAt(quarters.transform.position + new Vector3(0, 0, 40), 0.5f);
+        Play.Type("wait 0.5", "key Mouse0", "wait 0.5", "key Mouse1", "set DeveloperMode.instantBuildMode false");
+        Assert.Single(SR.buildingManager.buildingModules, b => b.buildingType == BuildingTypesEnum.SubmarineCommand);
+        Play.Type("set BuildingModule[LivingQuarters].BuildingIntegrity 30", "wait 6");
+        Assert.Equal(BuildingModule.BuildingIntegrityState.MarkedForRepair, quarters.currentBuildingIntegrityState);
+        void Repaired()
+        {
+            Play.Type("key 3");
+            for (int i = 0; i < 40 && quarters.BuildingIntegrity < 100; i++) Play.Type("wait 2");
+            Play.Type("key 1");
+            Assert.Equal(100, quarters.BuildingIntegrity);
+            Assert.Equal(BuildingModule.BuildingIntegrityState.Normal, quarters.currentBuildingIntegrityState);
+        }
+        Repaired();
+
+        // With automatic repairs off they stay damaged, until marked for repair by hand from their panel.
+        Play.Type("call MenuControllerExploration.ToggleAutoRepair");
+        Assert.False(SR.buildingRepairManager.automaticRepairs);
+        Play.Type("set BuildingModule[LivingQuarters].BuildingIntegrity 30", "wait 6");
+        Assert.Equal(BuildingModule.BuildingIntegrityState.Damaged, quarters.currentBuildingIntegrityState);
+        Click(quarters);
+        Assert.Same(quarters, Panel.CurrentBuildingModule);
+        Play.Type("call MenuControllerClickableObject.OnClickRepairBuilding");
+        Assert.Equal(BuildingModule.BuildingIntegrityState.MarkedForRepair, quarters.currentBuildingIntegrityState);
+        Repaired();
+
+    }
 }
