@@ -13,11 +13,11 @@ public class EventTests
     readonly ITestOutputHelper output;
     public EventTests(ITestOutputHelper output) => this.output = output;
 
-    static EventBase Queued(string id) => SR.eventManager.currentQueuedEvents.FirstOrDefault(e => e.eventID == id);
+    internal static EventBase Queued(string id) => SR.eventManager.currentQueuedEvents.FirstOrDefault(e => e.eventID == id);
     static EventBase Active(string id) => SR.eventManager.currentActiveEvents.FirstOrDefault(e => e.eventID == id);
 
     /// <summary>What a click on an event's tag over its building does: the tag, picked by its index among the live tags.</summary>
-    static void ClickTag(EventBase e)
+    internal static void ClickTag(EventBase e)
     {
         Assert.NotNull(e);
         var tags = Object.FindObjectsOfType(typeof(ObjectTag), true);

@@ -25,13 +25,18 @@ public class TunnelTests
     }
 
     [Fact]
-    public void ATunnelDrawnFromTheHubToLivingQuartersJoinsTheirOxygenGridsAndCrewAreHousedThereAndWalkToThem()
+    public void TunnelsDrawnFromTheHubJoinBuildingsIntoOneOxygenGridCrewLiveAndWorkThereTheFirstObjectivesComplete()
     {
         Play.Start();
         Play.NewGame();
+        Play.Type("set EventManager.objectiveEventCoolDownTimeThreshold 10", "key 3", "wait 8"); // objectives follow each other quicker
+        var build = EventTests.Queued("BuildLivingQuarters");
+        EventTests.ClickTag(build);
+        Play.Type("call MenuControllerCrewRelations.OnClickDecision 0", "wait 0.5");
         var hub = SR.buildingManager.centralHubModule;
         var quarters = Play.PlaceNearHub(BuildingTypesEnum.LivingQuarters, new Vector3(0, 0, -56)); // in front of the hub, on its level
-        Play.Type("key 3", "wait 2");
+        Play.Type("key 3", "wait 3.5"); // its outcome comes three seconds after its task
+        Assert.Contains(build, SR.eventManager.completedEvents); // living quarters built: the first objective is done
         Assert.Empty(quarters.allResidentialCrew); // not joined to the colony: nobody moves in
         Assert.NotSame(hub.oxygenGridRef, quarters.oxygenGridRef);
 
@@ -66,5 +71,19 @@ public class TunnelTests
         var worker = Assert.IsType<Crew>(generator.allWorkplaceCrew.FirstOrDefault()).crewObject;
         Play.Type("wait 10");
         Assert.True(Vector3.Distance(worker.transform.position, generator.transform.position) < 12, "the worker stands at " + worker.transform.position);
+
+        // The next objective, house every crew member: eight beds are too few for twelve until more quarters, beside the
+        // first and joined to the hub by a tunnel, take the rest; then the strand's last objective follows.
+        var housing = EventTests.Queued("HouseCrew");
+        EventTests.ClickTag(housing);
+        Play.Type("call MenuControllerCrewRelations.OnClickDecision 0", "wait 0.5");
+        Assert.Contains(SR.crewManager.allCrew, c => c.crewResidentialRole == null);
+        var more = Play.PlaceNearHub(BuildingTypesEnum.LivingQuarters, new Vector3(16, 0, -56));
+        DrawTunnel(hub.transform.position + new Vector3(12, 2, -16), more.transform.position + new Vector3(-4, 5, 7.5f));
+        Play.Type("key 3", "wait 5");
+        Assert.All(SR.crewManager.allCrew, c => Assert.NotNull(c.crewResidentialRole));
+        Assert.Contains(housing, SR.eventManager.completedEvents);
+        Play.Type("wait 8");
+        Assert.NotNull(EventTests.Queued("ColonyEstablished"));
     }
 }

@@ -1315,7 +1315,7 @@ public class CrewManager : MonoBehaviour, ISaveable, IInitialise
         int functional = 0;
         foreach (var crew in allCrew)
         {
-            if (crew.crewRecreationRole != null && crew.crewRecreationRole.buildingModule.FullyFunctional)
+            if (crew.crewResidentialRole != null && crew.crewResidentialRole.buildingModule.FullyFunctional)
             {
                 functional += 1;
             }
