@@ -25,7 +25,7 @@ public class TunnelTests
     }
 
     [Fact]
-    public void TunnelsDrawnFromTheHubJoinBuildingsIntoOneOxygenGridCrewLiveAndWorkThereTheFirstObjectivesComplete()
+    public void TunnelsDrawnFromTheHubJoinBuildingsIntoOneOxygenGridCrewLiveAndWorkThereTheFirstObjectivesCompleteAndARelayIsMoved()
     {
         Play.Start();
         Play.NewGame();
@@ -85,5 +85,19 @@ public class TunnelTests
         Assert.Contains(housing, SR.eventManager.completedEvents);
         Play.Type("wait 8");
         Assert.NotNull(EventTests.Queued("ColonyEstablished"));
+
+        // Move a mining relay: select it, move, point at the new place and click; it stands there.
+        var relay = Play.PlaceNearHub(BuildingTypesEnum.MiningRelay, new Vector3(-40, 0, -16));
+        PointAt(relay.transform.position + new Vector3(0, 5, 0));
+        Play.Type("key Mouse0", "wait 0.5");
+        Assert.Equal(relay, SR.menuController.menuControllerClickableObject.CurrentBuildingModule);
+        Play.Type("call MenuControllerClickableObject.OnClickMoveBuilding", "wait 0.5");
+        Assert.Equal(ObjectToPlaceState.Preview, SR.objectPlacement.ObjectToPlaceState);
+        var site = hub.transform.position + new Vector3(-56, 0, 40);
+        site.y = SR.terrainUtilities.SampleTerrainHeight(site); // the ground the pointer is over
+        PointAt(site);
+        Play.Type("key Mouse0", "wait 0.5");
+        Assert.True(Vector2.Distance(new Vector2(relay.transform.position.x, relay.transform.position.z), new Vector2(site.x, site.z)) < 8, "the relay stands at " + relay.transform.position);
+        Assert.Equal(ObjectToPlaceState.NoPlacement, SR.objectPlacement.ObjectToPlaceState);
     }
 }

@@ -254,7 +254,7 @@ public class InputController : MonoBehaviour, InputManager.IPlayerControlsAction
 
     public void SetMousePressedTrue()
     {
-        if (objectPlacement.ObjectToPlaceState == ObjectToPlaceState.ObjectToPlace)
+        if (objectPlacement.ObjectToPlaceState == ObjectToPlaceState.ObjectToPlace || objectPlacement.ObjectToPlaceState == ObjectToPlaceState.Preview)
         {
             objectPlacement.mouseButtonPressed = true;
         }
