@@ -35,6 +35,24 @@ public static partial class GameData
         // Steel is made, never mined, yet buildings cost it: its entry gives the cost panels its icon and name (it is no deposit the world spawns).
         var steel = WorldObject("Steel", typeof(Resource), 8, ExpeditionDestinationObjectType.SmallResourceDeposit, go => go.GetComponent<Resource>().resourceType = ResourceType.Steel);
         Prefabs.resourcePrefabs.Add(new ResourcePrefab { gameObject = steel, resourceScript = steel.GetComponent<Resource>(), localizationKey = "_ResourceSteel", resourceSprite = Sprite("SteelSprite"), resourceClickedSprite = Sprite("SteelClickedSprite") });
+        PrefabCache[(typeof(MenuControllerStatusTags), "buildingStatusTagPrefab")] = Engine.Asset(BuildingStatusTagPrefab);
+    }
+
+    /// <summary>A building's status tag: one icon per status (the tag shows one at a time), each with the tooltip its hover shows.</summary>
+    static GameObject BuildingStatusTagPrefab()
+    {
+        var go = Obj("buildingStatusTagPrefab", null, typeof(RectTransform), typeof(BuildingStatusTag));
+        Scenes.FinishPrefab(go);
+        var tag = go.GetComponent<BuildingStatusTag>();
+        var icons = new[] { "waitingForResources", "underConstructionTag", "noPower", "noPowerline", "noOxygen", "noCrew", "unpoweredTag", "buildingDamagedTag", "buildingDestroyedTag",
+            "noBaitTag", "noMiningRelaysTag", "underAttackTag", "heatDamage", "lightOff", "positiveAirQuality", "negativeAirQuality" }.Select(n => (n, icon: (GameObject)tag.Get(n))).ToArray();
+        tag.Set("allTags", icons.Select(i => i.icon).ToArray());
+        foreach (var (name, icon) in icons)
+        {
+            var tip = icon.AddComponent<ToolTipModule>();
+            tip.tooltipStyle = ToolTipStyle.Simple; tip.tooltipHeader = "_StatusTag" + char.ToUpperInvariant(name[0]) + name.Substring(1);
+        }
+        return go;
     }
 
     /// <summary>The persistent controller's one event system: the blanks made for the fields that name it (wired to it since)

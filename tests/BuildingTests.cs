@@ -161,7 +161,7 @@ public class BuildingTests
     }
 
     [Fact]
-    public void DamagedBuildingsAreRepairedByHandOrAutomaticallyAndTagsShowWhatABuildingLacks()
+    public void TagsShowWhatABuildingLacksWithTheirTooltipPriorityIsSetAndDamagedBuildingsAreRepairedAutomaticallyOrByHand()
     {
         Play.Start();
         Play.NewGame();
@@ -182,7 +182,13 @@ public class BuildingTests
         TagGroup Tags(BuildingModule b) => tags[System.Tuple.Create((object)b, TagType.Building)];
         Assert.Contains(Tags(farm).statusTagList, t => t.tagStatus == SubTagTypes.RequiresCrew);
         Assert.Contains(Tags(oxygen).statusTagList, t => t.tagStatus == SubTagTypes.PowerlineRequired);
-        Assert.IsType<BuildingStatusTag>(Tags(farm).uiTag);
+        // Hovering the farm's tag shows its tooltip.
+        var tip = Assert.Single(Tags(farm).uiTag.GetComponentsInChildren<ToolTipModule>(), m => m.gameObject.activeSelf);
+        Play.Type($"call ToolTipModule[{System.Array.IndexOf(Object.FindObjectsOfType(typeof(ToolTipModule), true), tip)}].GetToolTipModule");
+        var tips = SR.persistantController.toolTipManager;
+        Assert.Same(tip, tips.currentToolTipModule);
+        Assert.True(tips.toolTipParent.gameObject.activeSelf);
+        Assert.Equal(Assets.SimpleLocalization.LocalizationManager.Localize(tip.tooltipHeader), tips.toolTipHeaderTMP.text);
 
         // The farm's priority set high from its panel's list.
         Click(farm);
