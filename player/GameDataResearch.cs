@@ -36,7 +36,12 @@ public static partial class GameData
             Workers(b, 1, CrewSpecialistType.Scientist);
             b.GetComponent<ObservationModule>().radius = 300; b.GetComponent<ObservationModule>().Set("minWaitTime", 5).Set("maxWaitTime", 10);
         }, typeof(ObservationModule));
-        yield return Building(BuildingTypesEnum.MarineStabiliser, BuildingCategoryEnum.Genetics, 8, null, typeof(StabiliserModule), typeof(AreaOfEffectModule));
+        // The stabiliser keeps the habitats within 40 m populated: its area of effect hands them to it (a listener the prefab holds).
+        yield return Building(BuildingTypesEnum.MarineStabiliser, BuildingCategoryEnum.Genetics, 8, b =>
+        {
+            b.objectAreaOfEffect = Obj("AreaOfEffect", b.transform);
+            Area(b, 40).AOEHabitatEvent.AddPersistentListener(b.GetComponent<StabiliserModule>(), nameof(StabiliserModule.GetAllAOEHabitats));
+        }, typeof(StabiliserModule), typeof(AreaOfEffectModule));
     }
 
     static readonly Dictionary<string, (ResourceType, int)[]> ResearchBuildingCosts = new()

@@ -148,7 +148,7 @@ public class ResearchTests
         var eel = habitats.First(h => h.habitant.AnimalDefinition.animalRarity == AnimalRarity.Common);
         foreach (var h in new[] { shrimp, eel }) Play.PlaceNearHub(BuildingTypesEnum.IncandescentLight, h.transform.position - hub.transform.position + new Vector3(16, 0, 0));
         Play.Type("call MenuControllerFullscreenMenus.OpenFullScreenPanels 1", "wait 0.5", "call MenuControllerTechTree.OnClickCategory 1", "wait 0.5");
-        foreach (var i in new[] { Trap, Trap + 1 }) Play.Type($"call TechTreeUIObject[{i}].ActivateSelected true", "call MenuControllerTechTree.StartResearch", "wait 0.5"); // the trap, the tower
+        foreach (var i in new[] { Trap, Trap + 1, Trap + 2 }) Play.Type($"call TechTreeUIObject[{i}].ActivateSelected true", "call MenuControllerTechTree.StartResearch", "wait 0.5"); // the trap, the tower, the stabiliser
         Play.Type("key Escape", "wait 0.5", "set DeveloperMode.instantBuildMode true");
 
         // A trap on an abundant species' habitat needs no bait: it catches a genome at once.
@@ -184,5 +184,11 @@ public class ResearchTests
         Assert.Equal(shrimp.habitant.maxPopulation, shrimp.habitant.Population); // an abundant species never depletes
         Assert.True(tower.FullyFunctional);
         Assert.NotEmpty(tower.GetComponent<ObservationModule>().observedHabitats);
+
+        // A marine stabiliser placed beside the habitat takes the habitats in its reach into its care (abundant species need none).
+        var stabiliser = Place(BuildingTypesEnum.MarineStabiliser, eel.transform.position + new Vector3(16, 0, -16));
+        Assert.Contains(stabiliser.stabiliserModule, SR.stabiliserManager.stabilisers);
+        Assert.Contains(eel, stabiliser.stabiliserModule.aoeHabitats);
+        Assert.DoesNotContain(shrimp, stabiliser.stabiliserModule.aoeHabitats);
     }
 }

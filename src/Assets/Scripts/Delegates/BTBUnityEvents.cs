@@ -4,13 +4,13 @@ using UnityEngine.Events;
 
 namespace BTBUnityEvents
 {
-    /// <summary>A UnityEvent that also counts the listeners added through BTBAddListener, so senders can skip work nobody listens for.</summary>
+    /// <summary>A UnityEvent that also counts the listeners added through BTBAddListener (and those the prefab holds), so senders can skip work nobody listens for.</summary>
     [Serializable]
     public class BTBUnityEvent<T> : UnityEvent<T>
     {
         [NonSerialized] private List<UnityAction<T>> btbListeners;
 
-        public int ListenerCount => btbListeners?.Count ?? 0;
+        public int ListenerCount => (btbListeners?.Count ?? 0) + GetPersistentEventCount(); // with the ones a prefab holds
 
         public void BTBAddListener(UnityAction<T> call)
         {
