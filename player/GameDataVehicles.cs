@@ -29,8 +29,20 @@ public static partial class GameData
     {
         var flashBang = Effect("FlashBang", typeof(FlashBang));
         var torpedo = Effect("DemolitionTorpedo", typeof(AudioSource), typeof(DemolitionBeaconBomb));
+        var outpostLight = Asset<LightSettingsSC>("OutpostLightSettings", l => l.lightSettings = new LightSettings { placeableRange = 64, innerAngle = 60, outerAngle = 90, maxIntensity = 800, distance = 100 });
         return new[]
         {
+            // The outpost an expedition founds at a biome: its light discovers the biome, its dock takes the submarine.
+            Building(BuildingTypesEnum.MiniHub, BuildingCategoryEnum.Infrastructure, 16, b =>
+            {
+                var l = b.GetComponent<LightModule>(); l.lightSettingsSC = l.LimitedRangeLightSettingsSC = outpostLight;
+                var dock = Obj("DockingPoint0", b.transform); dock.transform.localPosition = new Vector3(0, 8, 14);
+                b.GetComponent<DockModule>().dockingPoints = new List<DockingPoint> { new() { isFree = true, pos = dock.transform } };
+            }, typeof(LightModule), typeof(DockModule)),
+            // The flare an expedition drops where it arrives, gone after its minute.
+            Building(BuildingTypesEnum.Beacon, BuildingCategoryEnum.Exploration, 4, b => b.buildingRequiresConstruction = false, typeof(TimedBuildingModule)),
+            // The icon an attack leaves where it struck, as long as it says.
+            Building(BuildingTypesEnum.TimedIcon, BuildingCategoryEnum.Exploration, 4, b => b.buildingRequiresConstruction = false, typeof(TimedBuildingModule)),
             Building(BuildingTypesEnum.VehicleManufacturing, BuildingCategoryEnum.Exploration, 24, b =>
             {
                 var v = b.GetComponent<VehicleManufacturingModule>();
@@ -84,6 +96,8 @@ public static partial class GameData
         });
         item.groupedUIItems = Enumerable.Range(0, 3).Select(g => new InventoryItem.GroupedUIImages { groupedImages = item.imagesItems.Take(2).ToList() }).ToList();
 
+        // The anomaly attacks buildings that are no lights (a light becomes attackable once lit: LightModule.setAttackableOnLight).
+        foreach (var b in Prefabs.buildings.Where(b => b.buildingModule.lightModule == null)) b.buildingModule.attackable = true;
         // The anomaly: the first tier acts in the dark and flickers lights out; the second, once a coral reef is found, sends tentacles.
         var creep = Prefab("AnomalyCreep", null, typeof(Anomaly_Creep_Controller));
         var tentacle = Prefab("TentacleAttack", go => Obj("Tentacle", go.transform, typeof(Animator)), typeof(TentacleEventHandler));
@@ -133,6 +147,16 @@ public static partial class GameData
             i.techTreeUnlock = new TechTreeUnlock[] { Asset<UVModeUnlock>("UVModeUnlock", u => u.isUVModeUnlocked = true) };
         });
         TechTree.techTreeItems.Add(uv);
+        // Flash-bangs: the defensive tower's ambush launch, an upgrade in the same column.
+        TechTree.techTreeItems.Add(Asset<TechTreeUpgradeItem>("TechTreeFlashBangs", i =>
+        {
+            i.techTreeItemType = TechTreeItemType.Upgrade; i.techTreeCategory = TechTreeCategory.Exploration; i.techTreeTierNum = 1;
+            i.itemID = TechTree.techTreeItems.Count; i.sciencePointCostToUnlock = 40; i.itemState = ItemState.Available;
+            i.techTreeRowNumber = 1; i.techTreeColumnNumber = 0;
+            i.itemName = "_TechTreeFlashBangsName"; i.itemShortDescription = "_TechTreeFlashBangsShort"; i.itemDetailedDescription = "_TechTreeFlashBangsDescription";
+            i.prerequisiteTechTreeItems = new List<TechTreeItem>();
+            i.techTreeUnlock = new TechTreeUnlock[] { Asset<FlashBangUnlock>("FlashBangUnlock") };
+        }));
     }
 
     /// <summary>What the main scene's managers hold for these: wave tuning, the tiers, the POI events, the sonar interval.</summary>
@@ -185,6 +209,8 @@ public static partial class GameData
             inventory.Set("inventoryBase", list);
         }
         List((Component)setup.Get("biomeAquaticLifeInventory"), BiomeInfoItemPrefab);
+        List((Component)menu.menuControllerLocationDisplayPanel.Get("biomeResourceInventory"), BiomeInfoItemPrefab);
+        List((Component)menu.menuControllerLocationDisplayPanel.Get("aquaticLifeResourceInventory"), BiomeInfoItemPrefab);
         List((Component)setup.Get("biomeResourceInventory"), BiomeInfoItemPrefab);
         // The crew to choose from: an item with the images and texts the crew list fills (by InventoryImageData and InventoryTextData).
         ((Component)setup.Get("externalCrewListingInventory")).Set("submarineAssignment", true);

@@ -2,21 +2,34 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static System.FormattableString;
 
 public class VehicleTests
 {
     static SceneReferenceController SR => SceneReferenceController.SR;
 
     static int Steel => (int)SR.resourceController.allResources[(int)ResourceType.Steel];
+    static int Ammo => (int)SR.resourceController.allResources[(int)ResourceType.Ammo];
+
+    /// <summary>Moves the mouse over a world position, as the user does.</summary>
+    static void PointAt(Vector3 world)
+    {
+        var p = Camera.main.WorldToScreenPoint(world);
+        Play.Type(Invariant($"mouse {p.x} {p.y}"));
+    }
 
     [Fact]
-    public void ASubmarineIsBuiltAtTheVehicleBayAndSentOnAnExpeditionToAScannedBiome()
+    public void ASubmarineIsBuiltAndSentToAScannedBiomeWhichItDiscoversWhileTheScanWakesTheAnomalysWave()
     {
         Play.Start();
         Play.NewGame();
         var units = SR.controllableUnitManager;
         var bay = Play.PlaceNearHub(BuildingTypesEnum.VehicleManufacturing, new Vector3(60, 0, 0));
         var tower = Play.PlaceNearHub(BuildingTypesEnum.SonarTower, new Vector3(-60, 0, 0));
+        // Quarters far out, lit only by a lamp: what the anomaly's first tier can reach.
+        Play.PlaceNearHub(BuildingTypesEnum.IncandescentLight, new Vector3(0, 0, 250));
+        var outlying = Play.PlaceNearHub(BuildingTypesEnum.LivingQuarters, new Vector3(0, 0, 270));
+        var threat = SR.threatManager;
         Play.Type("wait 1");
         SR.menuController.menuControllerClickableObject.currentVehicleManufacturingBuilding = bay; // until the click lands
 
@@ -31,14 +44,20 @@ public class VehicleTests
 
         // The sonar tower's biome scan unlocks the reefs around the shallows for expeditions.
         SR.clickController.clickedScanningModule = tower; // until the click lands
+        Assert.IsType<ThreatInactiveState>(threat.CurrentThreatState);
         Play.Type($"call MenuControllerClickableObject.OnClickLaunchSonarBeacon {(int)SonarScanType.Biome}", "key 3", "wait 25");
+        // The scan wakes the anomaly: its first wave came and attacked, and the outlying quarters are gone.
+        Assert.True(threat.ThreatActive);
+        Assert.IsNotType<ThreatInactiveState>(threat.CurrentThreatState);
+        Assert.True(outlying == null);
         Assert.False(bay.vehicleManufacturingModule.isProducing);
         var sub = units.controllableUnits.Single(u => u.submarineType == SubmarineType.Exploration);
         Assert.Equal(4, units.controllableUnits.Count);
         // The hub's four docks are full: a fifth is refused.
+        int steel = Steel;
         Play.Type("call VehicleSelectionBehaviour[MiningDrone].SetSpawnVehicle", "wait 0.5");
         Assert.False(bay.vehicleManufacturingModule.isProducing);
-        Assert.Equal(35, Steel);
+        Assert.Equal(steel, Steel);
 
         Play.Type("key 1", "key M", "wait 0.5");
         var exploration = SR.menuController.menuControllerExploration;
@@ -64,13 +83,51 @@ public class VehicleTests
         float before = Vector3.Distance(sub.transform.position, sub.destinationPosition);
         Play.Type("key M", "key 3", "wait 10");
         Assert.True(Vector3.Distance(sub.transform.position, sub.destinationPosition) < before); // on its way to the reef
+
+        // There it founds an outpost whose light discovers the reef, and reveals deposits and habitats around it; the reef wakes the second tier.
+        int deposits = SR.sonarTowerManager.scannedResources.Count, habitats = SR.sonarTowerManager.scannedHabitats.Count;
+        var biome = reef.expeditionObjectReferance.destinationBiomeScriptableObject;
+        Assert.Equal(0, threat.CurrentThreatTier);
+        Play.Type("wait 70");
+        Assert.Equal(1, biome.biomeUnlockAmount);
+        Assert.True(biome.BiomeDiscovered);
+        Assert.True(SR.sonarTowerManager.scannedResources.Count > deposits);
+        Assert.True(SR.sonarTowerManager.scannedHabitats.Count > habitats);
+        Assert.Equal(1, threat.CurrentThreatTier);
     }
 
     [Fact]
-    public void UVModeIsRefusedUntilItsResearchIsDone()
+    public void DronesAreClickedSentRepairedAndScrappedUVModeAndFlashBangsWaitForTheirResearch()
     {
         Play.Start();
         Play.NewGame();
+        // A click selects a drone; a right click on the ground sends it there.
+        var units = SR.controllableUnitManager;
+        var hub = SR.buildingManager.centralHubModule.transform.position;
+        var drone = units.controllableUnits.First(u => u.submarineType == SubmarineType.ConstructionDrone);
+        PointAt(drone.transform.position);
+        Play.Type("key Mouse0", "wait 0.5");
+        Assert.Equal(drone, SR.clickController.clickedControllableUnit);
+        var spot = hub + new Vector3(-40, 0, 40);
+        spot.y = SR.terrainUtilities.SampleTerrainHeight(spot); // on the ground, where the pointer's ray meets it
+        PointAt(spot);
+        Play.Type("key Mouse1", "wait 0.5");
+        var target = drone.destinationPosition; // the ground under the pointer, on the hill's near slope
+        Assert.True(new Vector2(target.x - spot.x, target.z - spot.z).magnitude < 20, $"{target} {spot}");
+        float Away() => new Vector2(drone.transform.position.x - target.x, drone.transform.position.z - target.z).magnitude;
+        float away = Away();
+        Play.Type("wait 3");
+        Assert.True(Away() < away - 10);
+
+        // A damaged drone goes to the command building, which takes it in and repairs it.
+        var command = Play.PlaceNearHub(BuildingTypesEnum.SubmarineCommand, new Vector3(0, 0, -60));
+        var miner = units.controllableUnits.Single(u => u.submarineType == SubmarineType.MiningDrone);
+        Play.Type("set ControllableUnit[MiningDroneUnit(Clone)].integrity 40", "wait 3");
+        Assert.Equal(miner, command.submarineCommandModule.currentControllableUnit);
+        Play.Type("key 3", "wait 20", "key 1");
+        Assert.Equal(100, miner.Integrity);
+        Assert.Null(command.submarineCommandModule.currentControllableUnit);
+
         var threat = SR.threatManager;
         Assert.Equal(0, threat.CurrentThreatTier);
         var buttons = SR.menuController.menuControllerThreat.ultraVioletButtons;
@@ -87,5 +144,29 @@ public class VehicleTests
         Assert.True(SR.menuController.menuControllerThreat.isUVActive);
         Play.Type("wait 3", "call MenuControllerThreat.SetUVMode");
         Assert.False(threat.UVMode);
+
+        // Scrapped, the drone is gone and its steel comes back.
+        int steel = Steel, count = units.controllableUnits.Count;
+        PointAt(drone.transform.position);
+        Play.Type("key Mouse0", "wait 0.5", "call MenuControllerClickableObject.OnClickDestroySubmarine", "wait 0.5");
+        Assert.True(drone == null);
+        Assert.Equal(count - 1, units.controllableUnits.Count);
+        Assert.True(Steel > steel);
+
+        // A defensive tower launches flash-bangs for one ammo, once they are researched.
+        var tower = Play.PlaceNearHub(BuildingTypesEnum.DefensiveTower, new Vector3(60, 0, 60));
+        Play.Type($"call ResourceController.AddResource {(int)ResourceType.Ammo} 5", "wait 1");
+        int ammo = Ammo;
+        PointAt(tower.transform.position);
+        Play.Type("key Mouse0", "wait 0.5");
+        Assert.Equal(tower, SR.clickController.clickedScanningModule);
+        Play.Type($"call MenuControllerClickableObject.OnClickLaunchSonarBeacon {(int)SonarScanType.Ambush}", "wait 6");
+        Assert.Equal(ammo, Ammo);
+        Assert.Empty(Object.FindObjectsOfType<FlashBang>());
+        int flashBangs = GameData.TechTree.techTreeItems.Single(i => i.name == "TechTreeFlashBangs").itemID;
+        Play.Type($"call TechTreeController.ResearchTechnology {flashBangs}");
+        Play.Type($"call MenuControllerClickableObject.OnClickLaunchSonarBeacon {(int)SonarScanType.Ambush}", "wait 6");
+        Assert.Equal(ammo - 1, Ammo);
+        Assert.NotEmpty(Object.FindObjectsOfType<FlashBang>());
     }
 }
