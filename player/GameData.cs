@@ -123,6 +123,7 @@ public static partial class GameData
         ["BasicResearchLab"] = new[] { (ResourceType.Steel, 10), (ResourceType.QuartzGlass, 10) },
         ["PowerLine"] = new[] { (ResourceType.Copper, 1) },
         ["FoodStockpile"] = new[] { (ResourceType.Concrete, 6) },
+        ["RatePerDayAttachmentModule"] = new[] { (ResourceType.Steel, 4) },
     };
 
     static readonly Dictionary<string, (ResourceType, int)[]> SubmarineCosts = new()

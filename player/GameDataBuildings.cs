@@ -63,6 +63,21 @@ public static partial class GameData
         foreach (var blank in root.GetComponentsInChildren<UnityEngine.EventSystems.EventSystem>(true).Where(e => e != events)) UnityEngine.Object.DestroyImmediate(blank.gameObject);
     }
 
+    /// <summary>A research attachment: snaps onto a lab's free attachment slot and adds its science a day to the lab's.</summary>
+    static BuildingPrefab ResearchAttachment(List<BuildingPrefab> buildings)
+    {
+        var lab = buildings.First(b => b.buildingModule.buildingType == BuildingTypesEnum.BasicResearchLab).gameObject;
+        lab.GetComponent<ResearchModule>().attachmentSlots = new List<ResearchModule.AttachmentSlot> { new() { snapPoint = Obj("AttachmentSnapPoint", lab.transform) } };
+        lab.GetComponent<ResearchModule>().attachmentSlots[0].snapPoint.transform.localPosition = new Vector3(12, 0, 0);
+        return Building(BuildingTypesEnum.RatePerDayAttachmentModule, BuildingCategoryEnum.Research, 8, b =>
+        {
+            b.snapToBuilding = true;
+            var attachment = b.GetComponent<ResearchAttachmentModule>();
+            b.attachmentModuleBuilding = attachment; attachment.attachmentBuildingModule = b;
+            attachment.type = ResearchModuleType.RatePerDay; attachment.flatRate = 5;
+        }, typeof(ResearchAttachmentModule));
+    }
+
     /// <summary>The main scene's layer masks, as the scene file holds them on the controllers that cast rays.</summary>
     public static void BuildingMasks(List<GameObject> roots)
     {
@@ -84,6 +99,7 @@ public static partial class GameData
         place.hydroThermalVentSnapLayerMask = Mask("HydrothermalVent");
         place.snapToLayerMask = Mask("Resource", "ClickableObject");
         place.blockingObjectsLayerMask = Mask("BuildingVolume", "Resource");
+        place.researchModuleTypes.Add(BuildingTypesEnum.RatePerDayAttachmentModule);
         var path = Find<PathController>();
         path.buildingVolumeLayerMask = Mask("BuildingVolume");
         path.buildingVolumeAndTunnelLayerMask = Mask("BuildingVolume", "Tunnel");

@@ -126,6 +126,7 @@ public static partial class GameData
         EconomyPrefabs(buildings);
         buildings.AddRange(CrewBuildings());
         buildings.AddRange(ResearchBuildings());
+        buildings.Add(ResearchAttachment(buildings));
         TunnelPrefabs(buildings);
         var units = new List<ControllableUnitPrefab>
         {

@@ -36,6 +36,7 @@ public static partial class GameData
         Unlock(BuildingTypesEnum.LowQualityFarm, TechTreeCategory.LifeSupport, 0, 20);
         Unlock(BuildingTypesEnum.FoodStockpile, TechTreeCategory.Resources, 0, 15);
         Unlock(BuildingTypesEnum.BasicResearchLab, TechTreeCategory.ResearchGenetics, 1, 30, generator);
+        Unlock(BuildingTypesEnum.RatePerDayAttachmentModule, TechTreeCategory.ResearchGenetics, 0, 0);
         TechTree = Asset<TechTreeSCManager>("TechTreeSCManager", m => m.techTreeItems = items);
         foreach (var p in Prefabs.buildings) p.techTreeItem = items.FirstOrDefault(i => ((TechTreeUnlockItem)i).buildingType == p.buildingModule.buildingType);
     }

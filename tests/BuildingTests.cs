@@ -68,6 +68,15 @@ public class BuildingTests
         Assert.True(quarters == null);
         Assert.Equal(concrete, Stock(ResourceType.Concrete));
         Assert.Equal(steel, Stock(ResourceType.Steel));
+
+        // An attachment chosen in the build menu and clicked onto a lab snaps to its slot and adds its science a day to the lab's.
+        var lab = Play.PlaceNearHub(BuildingTypesEnum.BasicResearchLab, new Vector3(56, 0, 0));
+        Play.Type("set DeveloperMode.instantBuildMode true", "call BuildingSelectionBehaviour[Construct Building Button: RatePerDayAttachmentModule].SetSpawnBuilding", "wait 0.5");
+        PointAt(lab.transform.position, 0.5f);
+        Play.Type("wait 0.5", "key Mouse0", "wait 0.5", "key Mouse1", "wait 0.5");
+        var attachment = Assert.IsType<ResearchAttachmentModule>(Assert.Single(lab.attachmentModules));
+        Assert.Equal(lab.researchModule.attachmentSlots[0].snapPoint.transform.position, attachment.transform.position);
+        Assert.Equal(5, lab.researchModule.attachmentFlatRate);
     }
 
     /// <summary>Whether the building being placed can go where the pointer glides to.</summary>
