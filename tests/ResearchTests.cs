@@ -8,7 +8,7 @@ public class ResearchTests
     static SceneReferenceController SR => SceneReferenceController.SR;
 
     // The research and genetics column of the tech tree, in the order it shows them.
-    const int Lab = 0, Trap = 1, Genetics = 4, LabUpgrade = 5;
+    const int Lab = 0, Trap = 2, Genetics = 5, LabUpgrade = 6; // the research attachment is 1
 
     static TechTreeItem Item(string name) => SR.techTreeController.allTechTreeItems.First(i => i.name.StartsWith("TechTree" + name));
 
