@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static System.FormattableString;
 
 public class BuildingTests
 {
@@ -9,20 +8,13 @@ public class BuildingTests
     static MenuControllerClickableObject Panel => SR.menuController.menuControllerClickableObject;
     static float Stock(ResourceType type) => SR.resourceController.allResources[(int)type];
 
-    /// <summary>Moves the mouse over a world position (over the given seconds), as the user does.</summary>
-    static void PointAt(Vector3 world, float seconds = 0)
-    {
-        var p = Camera.main.WorldToScreenPoint(world);
-        Play.Type(Invariant($"mouse {p.x} {p.y} {seconds}"));
-    }
-
     [Fact]
     public void AClickSelectsABuildingAChosenOneIsPlacedAndBuiltAndPoweredOffAndOnAndDemolishedWithARefund()
     {
         Play.Start();
         Play.NewGame();
         var hub = SR.buildingManager.centralHubModule;
-        PointAt(hub.transform.position);
+        Play.PointAt(hub.transform.position);
         Play.Type("key Mouse0", "wait 0.5");
         Assert.Equal(hub, SR.clickController.ClickedBuildingModule);
         Assert.True(Panel.buildingPanels[19].activeSelf); // the hub's panel, with its grids
@@ -33,7 +25,7 @@ public class BuildingTests
         var site = hub.transform.position + new Vector3(56, 0, 0);
         Play.Type("call BuildingSelectionBehaviour[Construct Building Button: LivingQuarters].SetSpawnBuilding", "wait 0.5");
         Assert.Equal(ObjectToPlaceState.ObjectToPlace, SR.objectPlacement.ObjectToPlaceState);
-        PointAt(site, 0.5f);
+        Play.PointAt(site, 0.5f);
         Play.Type("key R", "wait 0.5");
         Assert.Equal(270, SR.objectPlacement.buildingModule.buildingAssets.transform.eulerAngles.y, 1);
         Assert.True(SR.objectPlacement.isBuildingPlacementValid);
@@ -55,7 +47,7 @@ public class BuildingTests
         Assert.Single(SR.buildingManager.buildingModules, b => b.buildingType == BuildingTypesEnum.LivingQuarters);
 
         // Select it and demolish it: its cost comes back.
-        PointAt(quarters.transform.position);
+        Play.PointAt(quarters.transform.position);
         Play.Type("key Mouse0", "wait 0.5");
         Assert.Equal(quarters, Panel.CurrentBuildingModule);
         Play.Type("call MenuControllerClickableObject.OnClickPowerToggle false");
@@ -72,7 +64,7 @@ public class BuildingTests
         // An attachment chosen in the build menu and clicked onto a lab snaps to its slot and adds its science a day to the lab's.
         var lab = Play.PlaceNearHub(BuildingTypesEnum.BasicResearchLab, new Vector3(56, 0, 0));
         Play.Type("set DeveloperMode.instantBuildMode true", "call BuildingSelectionBehaviour[Construct Building Button: RatePerDayAttachmentModule].SetSpawnBuilding", "wait 0.5");
-        PointAt(lab.transform.position, 0.5f);
+        Play.PointAt(lab.transform.position, 0.5f);
         Play.Type("wait 0.5", "key Mouse0", "wait 0.5", "key Mouse1", "wait 0.5");
         var attachment = Assert.IsType<ResearchAttachmentModule>(Assert.Single(lab.attachmentModules));
         Assert.Equal(lab.researchModule.attachmentSlots[0].snapPoint.transform.position, attachment.transform.position);
@@ -82,7 +74,7 @@ public class BuildingTests
     /// <summary>Whether the building being placed can go where the pointer glides to.</summary>
     static bool PlaceableAt(Vector3 world)
     {
-        PointAt(world, 0.5f);
+        Play.PointAt(world, 0.5f);
         Play.Type("wait 0.5");
         return SR.objectPlacement.isBuildingPlacementValid;
     }
@@ -101,7 +93,7 @@ public class BuildingTests
         var worker = SR.crewManager.allCrew[0];
         SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(worker, farm.buildingRoles[0], true);
         while (worker.crewObject.transform.position.x < hub.transform.position.x + 24) Play.Type("wait 0.5");
-        PointAt(worker.crewObject.transform.position + Vector3.up);
+        Play.PointAt(worker.crewObject.transform.position + Vector3.up);
         Play.Type("key Mouse0", "wait 0.5");
         Assert.Same(worker, Kit.Get(Panel, "currentCrewModule"));
         Assert.StartsWith(worker.crewFirstName, ((TMPro.TextMeshProUGUI)Kit.Get(Panel, "generalNameText")).text);
@@ -119,7 +111,7 @@ public class BuildingTests
             var ray = Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(r.transform.position));
             return Physics.Raycast(ray, out var hit, 2000, SR.clickController.terrainBuildingClickableLayerMask) && hit.collider.GetComponentInParent<Resource>() == r;
         });
-        PointAt(deposit.transform.position);
+        Play.PointAt(deposit.transform.position);
         Play.Type("key Mouse0", "wait 0.5");
         Assert.False(deposit.Lit);
         Assert.Null(Panel.currentPanelUpdate);
@@ -132,7 +124,7 @@ public class BuildingTests
         Play.Type("set DeveloperMode.instantBuildMode true", "key Mouse0", "wait 0.5", "key Mouse1", "set DeveloperMode.instantBuildMode false", "wait 3"); // built at once: the drones' building is the placing job's
         var light = SR.buildingManager.buildingModules.Single(b => b.buildingType == BuildingTypesEnum.IncandescentLight);
         Assert.True(deposit.Lit);
-        PointAt(deposit.transform.position);
+        Play.PointAt(deposit.transform.position);
         Play.Type("key Mouse0", "wait 0.5");
         Assert.Same(deposit, SR.clickController.clickedResource);
         Assert.Equal(Panel.UpdateResourceUI, Panel.currentPanelUpdate);
@@ -146,16 +138,16 @@ public class BuildingTests
         Play.Type("key Mouse1", "wait 0.5");
 
         // LeftControl and a click on the light: another one to place, put down beside it.
-        PointAt(light.transform.position + Vector3.up * 4);
+        Play.PointAt(light.transform.position + Vector3.up * 4);
         Play.Type("key LeftControl Mouse0", "wait 0.5");
         Assert.Equal(ObjectToPlaceState.ObjectToPlace, SR.objectPlacement.ObjectToPlaceState);
         Assert.Equal(BuildingTypesEnum.IncandescentLight, SR.objectPlacement.buildingModule.buildingType);
-        PointAt(light.transform.position - side * 40, 0.5f);
+        Play.PointAt(light.transform.position - side * 40, 0.5f);
         Play.Type("wait 0.5", "key Mouse0", "wait 0.5", "key Mouse1", "wait 0.5");
         var second = SR.buildingManager.buildingModules.Single(b => b.buildingType == BuildingTypesEnum.IncandescentLight && b != light);
 
         // With the first light selected, cycling selects the other one.
-        PointAt(light.transform.position + Vector3.up * 4);
+        Play.PointAt(light.transform.position + Vector3.up * 4);
         Play.Type("key Mouse0", "wait 0.5");
         Assert.Same(light, SR.clickController.ClickedBuildingModule);
         Play.Type("call MenuControllerClickableObject.CycleBuildingsOfType true", "wait 0.5");
@@ -165,7 +157,7 @@ public class BuildingTests
 
     static void Click(BuildingModule building)
     {
-        PointAt(building.transform.position + Vector3.up * 4);
+        Play.PointAt(building.transform.position + Vector3.up * 4);
         Play.Type("key Mouse0", "wait 0.5");
     }
 
@@ -207,7 +199,7 @@ public class BuildingTests
 
         // In a submarine command's reach (one placed, built at once) damaged quarters are marked for repair by themselves, and a drone repairs them.
         Play.Type("set DeveloperMode.instantBuildMode true", "call BuildingSelectionBehaviour[Construct Building Button: SubmarineCommand].SetSpawnBuilding", "wait 0.5");
-        PointAt(quarters.transform.position + new Vector3(0, 0, 40), 0.5f);
+        Play.PointAt(quarters.transform.position + new Vector3(0, 0, 40), 0.5f);
         Play.Type("wait 0.5", "key Mouse0", "wait 0.5", "key Mouse1", "set DeveloperMode.instantBuildMode false");
         Assert.Single(SR.buildingManager.buildingModules, b => b.buildingType == BuildingTypesEnum.SubmarineCommand);
         Play.Type("set BuildingModule[LivingQuarters].BuildingIntegrity 30", "wait 6");

@@ -24,6 +24,13 @@ public static class Play
     public static BuildingModule PlaceNearHub(BuildingTypesEnum type, Vector3 offset) => SceneReferenceController.SR.objectPlacement.SpawnBuildingAndPlaceAtLocation(
         SceneReferenceController.SR.prefabManager.prefabManagerScriptableObject.GetBuildingListIndex(type), SceneReferenceController.SR.buildingManager.centralHubModule.transform.position + offset);
 
+    /// <summary>Moves the mouse over a world position (over the given seconds), as the user does.</summary>
+    public static void PointAt(Vector3 world, float seconds = 0)
+    {
+        var p = Camera.main.WorldToScreenPoint(world);
+        Type(FormattableString.Invariant($"mouse {p.x} {p.y} {seconds}"));
+    }
+
     /// <summary>From the main menu into a new game, run until the game loop is ready, and skip the intro.</summary>
     public static void NewGame() => Type("wait 3", "call PersistantController.NewGame", "wait 10", "key Space", "wait 1");
 }

@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static System.FormattableString;
 
 public class TunnelTests
 {
@@ -10,8 +9,8 @@ public class TunnelTests
     /// <summary>Moves the mouse over a world position, as the user does.</summary>
     static void PointAt(Vector3 world)
     {
-        var p = Camera.main.WorldToScreenPoint(world);
-        Play.Type(Invariant($"mouse {p.x} {p.y} 0.5"), "wait 0.5");
+        Play.PointAt(world, 0.5f);
+        Play.Type("wait 0.5");
     }
 
     /// <summary>Key T, a click on the first building's side (its connection there), a click on the second's: a tunnel between them; a right click ends.</summary>

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static System.FormattableString;
 
 public class VehicleTests
 {
@@ -10,13 +9,6 @@ public class VehicleTests
 
     static int Steel => (int)SR.resourceController.allResources[(int)ResourceType.Steel];
     static int Ammo => (int)SR.resourceController.allResources[(int)ResourceType.Ammo];
-
-    /// <summary>Moves the mouse over a world position, as the user does.</summary>
-    static void PointAt(Vector3 world)
-    {
-        var p = Camera.main.WorldToScreenPoint(world);
-        Play.Type(Invariant($"mouse {p.x} {p.y}"));
-    }
 
     [Fact]
     public void ASubmarineIsBuiltAndSentToAScannedBiomeWhichItDiscoversWhileTheScanWakesTheAnomalysWave()
@@ -105,12 +97,12 @@ public class VehicleTests
         var units = SR.controllableUnitManager;
         var hub = SR.buildingManager.centralHubModule.transform.position;
         var drone = units.controllableUnits.First(u => u.submarineType == SubmarineType.ConstructionDrone);
-        PointAt(drone.transform.position);
+        Play.PointAt(drone.transform.position);
         Play.Type("key Mouse0", "wait 0.5");
         Assert.Equal(drone, SR.clickController.clickedControllableUnit);
         var spot = hub + new Vector3(-40, 0, 40);
         spot.y = SR.terrainUtilities.SampleTerrainHeight(spot); // on the ground, where the pointer's ray meets it
-        PointAt(spot);
+        Play.PointAt(spot);
         Play.Type("key Mouse1", "wait 0.5");
         var target = drone.destinationPosition; // the ground under the pointer, on the hill's near slope
         Assert.True(new Vector2(target.x - spot.x, target.z - spot.z).magnitude < 20, $"{target} {spot}");
@@ -147,7 +139,7 @@ public class VehicleTests
 
         // Scrapped, the drone is gone and its steel comes back.
         int steel = Steel, count = units.controllableUnits.Count;
-        PointAt(drone.transform.position);
+        Play.PointAt(drone.transform.position);
         Play.Type("key Mouse0", "wait 0.5", "call MenuControllerClickableObject.OnClickDestroySubmarine", "wait 0.5");
         Assert.True(drone == null);
         Assert.Equal(count - 1, units.controllableUnits.Count);
@@ -157,7 +149,7 @@ public class VehicleTests
         var tower = Play.PlaceNearHub(BuildingTypesEnum.DefensiveTower, new Vector3(60, 0, 60));
         Play.Type($"call ResourceController.AddResource {(int)ResourceType.Ammo} 5", "wait 1");
         int ammo = Ammo;
-        PointAt(tower.transform.position);
+        Play.PointAt(tower.transform.position);
         Play.Type("key Mouse0", "wait 0.5");
         Assert.Equal(tower, SR.clickController.clickedScanningModule);
         Play.Type($"call MenuControllerClickableObject.OnClickLaunchSonarBeacon {(int)SonarScanType.Ambush}", "wait 6");
