@@ -36,9 +36,11 @@ public static partial class GameData
             Workers(b, 1, CrewSpecialistType.Scientist);
             b.GetComponent<ObservationModule>().radius = 300; b.GetComponent<ObservationModule>().Set("minWaitTime", 5).Set("maxWaitTime", 10);
         }, typeof(ObservationModule));
-        // The stabiliser keeps the habitats within 40 m populated: its area of effect hands them to it (a listener the prefab holds).
+        // The stabiliser keeps the habitats within 40 m populated: its area of effect hands them to it (a listener the prefab holds),
+        // and it holds them once a scientist works it (it listens for working from the end of its construction on).
         yield return Building(BuildingTypesEnum.MarineStabiliser, BuildingCategoryEnum.Genetics, 8, b =>
         {
+            Workers(b, 1, CrewSpecialistType.Scientist);
             b.objectAreaOfEffect = Obj("AreaOfEffect", b.transform);
             Area(b, 40).AOEHabitatEvent.AddPersistentListener(b.GetComponent<StabiliserModule>(), nameof(StabiliserModule.GetAllAOEHabitats));
         }, typeof(StabiliserModule), typeof(AreaOfEffectModule));

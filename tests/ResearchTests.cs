@@ -137,7 +137,7 @@ public class ResearchTests
     }
 
     [Fact]
-    public void TrapsOnHabitatsCatchGenomesABaitedOneDepletesItsHabitatAndAStaffedTowerObservesHabitats()
+    public void TrapsOnHabitatsCatchGenomesABaitedOneDepletesItsHabitatWhichAStaffedStabiliserHoldsAndAStaffedTowerObservesHabitats()
     {
         Play.Start();
         Play.NewGame();
@@ -190,5 +190,12 @@ public class ResearchTests
         Assert.Contains(stabiliser.stabiliserModule, SR.stabiliserManager.stabilisers);
         Assert.Contains(eel, stabiliser.stabiliserModule.aoeHabitats);
         Assert.DoesNotContain(shrimp, stabiliser.stabiliserModule.aoeHabitats);
+        // Once a scientist works it, it holds them: the eel's habitat, still harvested, stops depleting.
+        Assert.False(eel.habitant.IsStabilised);
+        SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), stabiliser.buildingRoles[0], true);
+        int population = eel.habitant.Population;
+        Play.Type("wait 10");
+        Assert.Equal(Habitat.Habitant.PopulationStatus.Stabilized, eel.habitant.CurrentPopulationStatus);
+        Assert.Equal(population, eel.habitant.Population);
     }
 }
