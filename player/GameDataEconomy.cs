@@ -51,7 +51,7 @@ public static partial class GameData
 
         var oxygen = B(BuildingTypesEnum.OxygenGenerator);
         oxygen.GetComponent<OxygenGeneratorModule>().MaxOxygenOutput = 40;
-        oxygen.requiresPower = true; oxygen.RequiredPower = 10; oxygen.airQualityModifier = 20;
+        oxygen.requiresPower = true; oxygen.RequiredPower = 30; oxygen.airQualityModifier = 20;
 
         // A deposit's clickable body sits on the ClickableObject layer, where an area of effect (a mining relay's range) finds it.
         foreach (var deposit in ResourcePrefabs.Where(p => p.gameObject.transform.Find("ResourceCollider") != null))

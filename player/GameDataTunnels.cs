@@ -66,13 +66,19 @@ public static partial class GameData
         var place = Find<ObjectPlacement>();
         place.tunnelOctagonConnection = Find<LensController>().tunnelOctagonConnectionType = OctagonConnectionTypes.Tunnel;
         place.buildingModuleOctagonConnection = OctagonConnectionTypes.BuildingModule;
-        var builder = Find<TunnelBuilder>();
-        builder.tunnelSplinePrefab = Engine.Asset(() =>
+        GameObject Spline(string name, SplineType type) => Engine.Asset(() =>
         {
-            var go = Obj("TunnelSpline", null, typeof(Dreamteck.Splines.SplineComputer), typeof(Dreamteck.Splines.SplineMesh), typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider), typeof(SavableEntity), typeof(TunnelSplineModule));
-            go.GetComponent<TunnelSplineModule>().splineType = SplineType.Tunnel;
+            var go = Obj(name, null, typeof(Dreamteck.Splines.SplineComputer), typeof(Dreamteck.Splines.SplineMesh), typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider), typeof(SavableEntity), typeof(TunnelSplineModule));
+            go.GetComponent<TunnelSplineModule>().splineType = type;
             Scenes.FinishPrefab(go);
             return go;
         });
+        Find<TunnelBuilder>().tunnelSplinePrefab = Spline("TunnelSpline", SplineType.Tunnel);
+        // A power line's spline piece; the line finds the buildings within its detection range on their volume's layer.
+        var power = Find<PowerlineBuilder>();
+        power.powerSplinePrefab = Spline("PowerSpline", SplineType.Powerline);
+        power.powerSplinePrefab.GetComponent<MeshRenderer>().sharedMaterials = new[] { new Material(Shader.Find("HDRP/Lit")) { name = "Cable" }, new Material(Shader.Find("HDRP/Lit")) { name = "CableGlow" } }; // the cable's two materials, which the builder colours
+        power.powerLineDetectionRange = new Vector3(12, 10, 12);
+        power.Set("powerLineBuildingModuleLayerMask", (LayerMask)LayerMask.GetMask("BuildingVolume"));
     }
 }

@@ -201,7 +201,7 @@ public static partial class Scenes
         grid.invalidMainGridColours = new[] { grid.invalidMainGridColour, grid.resourceColour };
         grid.invalidDirectGridColours = new[] { grid.invalidMainGridColour };
         grid.validPowerlineGridColours = new[] { grid.validPowerlineGridColour };
-        grid.invalidPowerlineGridColours = new[] { grid.invalidPowerlineGridColour };
+        grid.invalidPowerlineGridColours = new Color[0]; // no grid colour forbids a power line's path
         grid.SetPixelOutOfBounds();
         grid.ResetTexture();
         var tutorials = Find<TutorialManager>();

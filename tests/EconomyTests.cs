@@ -181,4 +181,39 @@ public class EconomyTests
         Assert.Equal(0, stock.allResources[coal]);
         Assert.Equal(BuildingProductionState.Inactive, power.GeneratorState);
     }
+
+    [Fact]
+    public void APowerLineJoinsTwoGridsAndWhenDemandExceedsSupplyTheLastBuiltBuildingGoesUnpowered()
+    {
+        Play.Start();
+        Play.NewGame();
+        // A generator (50 power) and two oxygen generators (30 each) in front of the hub: the oxygen generators on no grid.
+        var generator = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, new Vector3(-40, 0, -72));
+        var first = Play.PlaceNearHub(BuildingTypesEnum.OxygenGenerator, new Vector3(40, 0, -72));
+        var second = Play.PlaceNearHub(BuildingTypesEnum.OxygenGenerator, new Vector3(0, 0, -92));
+        Staff(generator);
+        Play.Type($"call ResourceController.AddResource {(int)ResourceType.Copper} 50", "key 3", "wait 5");
+        Assert.NotNull(generator.powerGridRef);
+        Assert.Null(first.powerGridRef);
+        Assert.Equal(0, first.CurrentPower);
+
+        // Key P, a click at the generator, a click at the first oxygen generator: a line joins the buildings along it into one grid; a right click ends.
+        Play.Type("key P", "wait 0.5");
+        Play.PointAt(generator.transform.position, 0.5f);
+        Play.Type("wait 0.5", "key Mouse0", "wait 0.5");
+        Play.PointAt(first.transform.position, 0.5f);
+        Play.Type("wait 0.5", "key Mouse0", "wait 1", "key Mouse1", "wait 5");
+        var line = SR.buildingManager.buildingModules.First(b => b.buildingType == BuildingTypesEnum.PowerLine); // the line drawn (the next one, begun at its end, is cancelled)
+        Assert.All(new[] { line, first, second }, b => Assert.Same(generator.powerGridRef, b.powerGridRef));
+        // Demand (60) exceeds supply (50): the buildings get power in the order they were built, and the last goes without.
+        Assert.True(first.builtOrderID < second.builtOrderID);
+        Assert.Equal(30, first.CurrentPower);
+        Assert.Equal(0, second.CurrentPower);
+
+        // The first one, clicked and switched off from its panel, leaves its power to the second.
+        Play.PointAt(first.transform.position);
+        Play.Type("key Mouse0", "wait 0.5", "call MenuControllerClickableObject.OnClickPowerToggle false", "wait 3");
+        Assert.Equal(0, first.CurrentPower);
+        Assert.Equal(30, second.CurrentPower);
+    }
 }
