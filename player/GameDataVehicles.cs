@@ -61,7 +61,7 @@ public static partial class GameData
             }, typeof(SonarTowerModule)),
             Building(BuildingTypesEnum.SonarBeacon, BuildingCategoryEnum.Exploration, 4, b =>
             {
-                b.buildingRequiresConstruction = false;
+                b.buildingRequiresConstruction = false; b.canBePlacedInDarkness = true; // it goes out into the dark, within the tower's launch range
                 Area(b, 100);
             }, typeof(SonarModule), typeof(AreaOfEffectModule)),
             Building(BuildingTypesEnum.DemolitionBeacon, BuildingCategoryEnum.Exploration, 4, b =>

@@ -36,6 +36,7 @@ public static partial class GameData
                 var poi = go.GetComponent<PointOfInterest>();
                 poi.pointOfInterestType = t; poi.objectName = t.ToString();
                 go.GetComponent<ExpeditionObject>().destinationPointOfInterest = poi;
+                go.transform.Find("FootprintPlane").gameObject.layer = LayerMask.NameToLayer("ClickableObject"); // where an area of effect (a sonar beacon's) finds it
             })).ToArray();
 
         // Deposits the biomes spawn: small ones of every building material, large ones of coal and oil.

@@ -161,4 +161,40 @@ public class VehicleTests
         Assert.Equal(ammo - 1, Ammo);
         Assert.NotEmpty(Object.FindObjectsOfType<FlashBang>());
     }
+
+    [Fact]
+    public void BeaconsLaunchedFromASonarTowerRevealADepositAHabitatAndAPointOfInterestOnTheTowersInterval()
+    {
+        Play.Start();
+        Play.NewGame();
+        var sonar = SR.sonarTowerManager;
+        var hub = SR.buildingManager.centralHubModule.transform.position;
+        var tower = Play.PlaceNearHub(BuildingTypesEnum.SonarTower, new Vector3(-40, 0, -60));
+        Play.Type("wait 1");
+        Play.PointAt(tower.transform.position + Vector3.up * 4);
+        Play.Type("key Mouse0", "wait 0.5");
+        Assert.Equal(tower, SR.clickController.clickedScanningModule);
+
+        // A beacon of each kind chosen in the tower's panel and put down with a click, out in the dark within the tower's range.
+        int deposits = sonar.scannedResources.Count;
+        var kinds = new[] { (SonarScanType.Ore, new Vector3(-104, 0, 56)), (SonarScanType.Habitat, new Vector3(-144, 0, 40)), (SonarScanType.PointOfInterest, new Vector3(-240, 0, -48)) };
+        foreach (var (kind, offset) in kinds)
+        {
+            var spot = hub + offset;
+            spot.y = SR.terrainUtilities.SampleTerrainHeight(spot);
+            Play.Type($"call MenuControllerClickableObject.OnClickLaunchSonarBeacon {(int)kind}", "wait 0.5");
+            Play.PointAt(spot, 0.5f);
+            Play.Type("wait 0.5", "key Mouse0", "wait 0.5");
+        }
+        Assert.Equal(kinds.Select(k => k.Item1), sonar.sonarBeacons.Select(b => b.sonarModule.sonarScanType));
+        Assert.Equal(deposits, sonar.scannedResources.Count);
+        Assert.Empty(sonar.scannedHabitats);
+        Assert.Empty(sonar.scannedPointsOfInterest);
+
+        // At the tower's interval (30 s) each beacon reveals one thing of its kind in its reach.
+        Play.Type("key 3", "wait 12");
+        Assert.Equal(deposits + 1, sonar.scannedResources.Count);
+        Assert.True(Assert.Single(sonar.scannedHabitats).IsTaggedBySonar);
+        Assert.True(Assert.Single(sonar.scannedPointsOfInterest).IsTaggedBySonar);
+    }
 }
