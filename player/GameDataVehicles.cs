@@ -66,7 +66,7 @@ public static partial class GameData
             }, typeof(SonarModule), typeof(AreaOfEffectModule)),
             Building(BuildingTypesEnum.DemolitionBeacon, BuildingCategoryEnum.Exploration, 4, b =>
             {
-                b.buildingRequiresConstruction = false;
+                b.buildingRequiresConstruction = false; b.canBePlacedInDarkness = true; // it marks tumours in the dark, within the tower's launch range
                 Area(b, 60);
             }, typeof(DemolitionBeaconModule), typeof(AreaOfEffectModule)),
             Building(BuildingTypesEnum.DefensiveTower, BuildingCategoryEnum.Exploration, 16, b =>
@@ -216,7 +216,7 @@ public static partial class GameData
         ((Component)setup.Get("externalCrewListingInventory")).Set("submarineAssignment", true);
         List((Component)setup.Get("externalCrewListingInventory"), Prefab("ExpeditionCrewItem", go => go.GetComponent<InventoryItem>()
             .Items(Enum.GetNames(typeof(InventoryImageData)).Length, "imagesItems").Items(Enum.GetNames(typeof(InventoryTextData)).Length, "textItems", "textItemsTMP").Items(4, "buttons", "gameObjects"), typeof(RectTransform), typeof(InventoryItem)));
-        foreach (var slot in (List<InternalCrewAssignment>)setup.Items(4, "internalCrewSlots").Get("internalCrewSlots"))
+        foreach (var slot in (List<InternalCrewAssignment>)setup.Items(5, "internalCrewSlots").Get("internalCrewSlots")) // as many as the hardest expedition asks (ExpeditionObject.maxDifficulty)
         {
             slot.Items(8, "images", "gameObjects").Items(2, "buttons");
             foreach (var b in slot.buttons) b.button.image = b.button.gameObject.AddComponent<UnityEngine.UI.Image>();

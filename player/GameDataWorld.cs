@@ -36,7 +36,19 @@ public static partial class GameData
                 var poi = go.GetComponent<PointOfInterest>();
                 poi.pointOfInterestType = t; poi.objectName = t.ToString();
                 go.GetComponent<ExpeditionObject>().destinationPointOfInterest = poi;
+                go.GetComponent<ExpeditionObject>().showConfirmationDialogue = t == PointOfInterestTypes.CreatureHabitat; // the final destination asks first
                 go.transform.Find("FootprintPlane").gameObject.layer = LayerMask.NameToLayer("ClickableObject"); // where an area of effect (a sonar beacon's) finds it
+                // The trench's four snap points along its length (generators snap to them; an expedition drops flares at the second and fourth).
+                if (t == PointOfInterestTypes.Trench) poi.snapPointsObjects = Enumerable.Range(0, 4).Select(i =>
+                {
+                    var snap = Obj("SnapPoint" + i, go.transform, typeof(SnapPoint), typeof(Footprint)).GetComponent<SnapPoint>();
+                    snap.transform.localPosition = new Vector3(i * 12 - 18, 0, 0);
+                    snap.footprint = snap.GetComponent<Footprint>();
+                    snap.footprint.footprintPlaneMeshCollider = Obj("FootprintPlane", snap.transform, typeof(MeshCollider)).GetComponent<MeshCollider>();
+                    snap.footprint.footprintPlaneMeshCollider.sharedMesh = Square(8);
+                    snap.visibleMesh = Renderer(snap.transform, "SnapPointVisual");
+                    return snap;
+                }).ToArray();
             })).ToArray();
 
         // Deposits the biomes spawn: small ones of every building material, large ones of coal and oil.
@@ -73,6 +85,7 @@ public static partial class GameData
             tumor.visualsMesh = Obj("Visuals", go.transform, typeof(MeshFilter), typeof(MeshRenderer)).GetComponent<MeshFilter>();
             tumor.lensMesh = Obj("Lens", go.transform, typeof(MeshFilter), typeof(MeshRenderer)).GetComponent<MeshFilter>();
             tumor.decalPrefab = decal;
+            go.transform.Find("FootprintPlane").gameObject.layer = LayerMask.NameToLayer("ClickableObject"); // where a demolition beacon's area of effect finds it
         });
         HabitatPrefab = WorldObject("Habitat", typeof(Habitat), 12, ExpeditionDestinationObjectType.Habitat, go => go.GetComponent<ExpeditionObject>().destinationHabitat = go.GetComponent<Habitat>());
     }

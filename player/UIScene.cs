@@ -32,6 +32,7 @@ public static partial class Scenes
         menu.menuControllerCrewManagement.crewFilter.options = new[] { "LastName", "HealthLowToHigh", "HealthHighToLow", "Oxygen", "Food", "Age", "Ailments", "Employment" }
             .Select(k => new TMPro.TMP_Dropdown.OptionData("_CrewSort" + k)).ToList();
         menu.menuControllerPhotoMode.photoModeMenu.SetActive(false); // shown by photo mode
+        menu.menuControllerMessagingSystem.messagingSystemCanvasGameObject.SetActive(false); // shown by the messages button (a full-screen panel: open, key M would close it before the map)
         menu.menuControllerPause.Items(4, "buttonSelectedList", "buttonExplorationSelectedList"); // time speeds 0-3
         menu.menuControllerResources.Items(Enum.GetNames(typeof(ResourceType)).Length, "resourceHUDStatItem"); // one per resource type
         menu.menuControllerTechTree.Items(Enum.GetNames(typeof(TechTreeCategory)).Length, "allCategoryHighlightImages");

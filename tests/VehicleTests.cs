@@ -10,6 +10,28 @@ public class VehicleTests
     static int Steel => (int)SR.resourceController.allResources[(int)ResourceType.Steel];
     static int Ammo => (int)SR.resourceController.allResources[(int)ResourceType.Ammo];
 
+    /// <summary>On the open map: chooses the destination, fills each of the submarine's crew slots from the crew list and presses start; the submarine chosen.</summary>
+    static ControllableUnit Send(ExpeditionObject destination)
+    {
+        var exploration = SR.menuController.menuControllerExploration;
+        exploration.expeditionsItemInventory.inventoryBase.inventorySlots.First(s => s.expeditionObjectReferance == destination).inventoryItemSelectionButton.onClick.Invoke();
+        Play.Type("wait 0.5");
+        var setup = exploration.expeditionSetup;
+        Assert.Equal(destination, setup.selectedExpeditionObject);
+        var sub = setup.selectedSubmarine;
+        var slots = (List<InternalCrewAssignment>)setup.Get("internalCrewSlots");
+        var roles = sub.explorationSubmarineModule.submarineRoles;
+        for (int i = 0; i < roles.Count; i++)
+        {
+            slots[i].buttons[0].OnPointerLeftClickEvent.Invoke();
+            var crewList = ((ExternalCrewListingInventory)setup.Get("externalCrewListingInventory")).inventoryBase.inventorySlots;
+            crewList.First(c => c.crew.crewSubmarineRole == null).buttons[(int)InventoryButtonData.Submit].onClick.Invoke();
+        }
+        Assert.All(roles, r => Assert.NotNull(r.crewMemberInRole));
+        ((SharedButtonBehaviour)setup.Get("startExpeditionButtonBehaviour")).OnSelectEvent.Invoke();
+        return sub;
+    }
+
     [Fact]
     public void ASubmarineIsBuiltAndSentToAScannedBiomeWhichItDiscoversWhileTheScanWakesTheAnomalysWave()
     {
@@ -54,21 +76,8 @@ public class VehicleTests
         Play.Type("key 1", "key M", "wait 0.5");
         var exploration = SR.menuController.menuControllerExploration;
         var reef = exploration.expeditionsItemInventory.inventoryBase.inventorySlots.First(s => s.expeditionObjectReferance.destinationBiomeScriptableObject?.biomeType == BiomeTypes.CoralReef);
-        reef.inventoryItemSelectionButton.onClick.Invoke();
-        Play.Type("wait 0.5");
-        var setup = exploration.expeditionSetup;
-        Assert.Equal(reef.expeditionObjectReferance, setup.selectedExpeditionObject);
-        Assert.Equal(sub, setup.selectedSubmarine);
-        var slots = (List<InternalCrewAssignment>)setup.Get("internalCrewSlots");
+        Assert.Equal(sub, Send(reef.expeditionObjectReferance));
         var roles = sub.explorationSubmarineModule.submarineRoles;
-        for (int i = 0; i < roles.Count; i++)
-        {
-            slots[i].buttons[0].OnPointerLeftClickEvent.Invoke();
-            var crewList = ((ExternalCrewListingInventory)setup.Get("externalCrewListingInventory")).inventoryBase.inventorySlots;
-            crewList.First(c => c.crew.crewSubmarineRole == null).buttons[(int)InventoryButtonData.Submit].onClick.Invoke();
-        }
-        Assert.All(roles, r => Assert.NotNull(r.crewMemberInRole));
-        ((SharedButtonBehaviour)setup.Get("startExpeditionButtonBehaviour")).OnSelectEvent.Invoke();
         Assert.True(sub.explorationSubmarineModule.expeditionActive);
         Assert.Equal(reef.expeditionObjectReferance, sub.explorationSubmarineModule.expeditionObjectReferance);
         Assert.All(roles, r => Assert.Equal(r, r.crewMemberInRole.crewSubmarineRole));
@@ -196,5 +205,83 @@ public class VehicleTests
         Assert.Equal(deposits + 1, sonar.scannedResources.Count);
         Assert.True(Assert.Single(sonar.scannedHabitats).IsTaggedBySonar);
         Assert.True(Assert.Single(sonar.scannedPointsOfInterest).IsTaggedBySonar);
+    }
+
+    [Fact]
+    public void TheTrenchsExpeditionRaisesItsDecisionTheFinalDestinationAsksFirstAndADemolitionBeaconDestroysATumourWakingTheEndgameWave()
+    {
+        Play.Start();
+        Play.NewGame();
+        var units = SR.controllableUnitManager;
+        var bay = Play.PlaceNearHub(BuildingTypesEnum.VehicleManufacturing, new Vector3(60, 0, 0));
+        Play.Type("wait 1");
+        SR.menuController.menuControllerClickableObject.currentVehicleManufacturingBuilding = bay; // until the click lands
+        Play.Type($"call ResourceController.AddResource {(int)ResourceType.Steel} 100", $"call ResourceController.AddResource {(int)ResourceType.Aluminium} 40", $"call ResourceController.AddResource {(int)ResourceType.Ammo} 10", $"call ResourceController.AddResource {(int)ResourceType.LowQualityFood} 30");
+        // A drone scrapped leaves a second dock free at the hub: room for two submarines.
+        Play.PointAt(units.controllableUnits.First(u => u.submarineType == SubmarineType.MiningDrone).transform.position);
+        Play.Type("key Mouse0", "wait 0.5", "call MenuControllerClickableObject.OnClickDestroySubmarine", "wait 0.5");
+        Play.Type("call VehicleSelectionBehaviour[Exploration].SetSpawnVehicle", "key 3", "wait 26", "call VehicleSelectionBehaviour[Exploration].SetSpawnVehicle");
+
+        // The story's discovery tasks put the trench and the anomaly's creature habitat on the map; the first submarine goes to the trench.
+        Play.Type("call SonarTowerManager.SonarDiscoverSpecificPOI Trench", "call SonarTowerManager.SonarDiscoverSpecificPOI CreatureHabitat", "key M", "wait 0.5");
+        var trench = SR.pointOfInterestController.pointsOfInterest.Single(p => p.pointOfInterestType == PointOfInterestTypes.Trench);
+        var habitat = SR.pointOfInterestController.pointsOfInterest.Single(p => p.pointOfInterestType == PointOfInterestTypes.CreatureHabitat);
+        var first = Send(trench.GetComponent<ExpeditionObject>());
+        Assert.True(first.explorationSubmarineModule.expeditionActive);
+
+        // With the second built, the final destination asks first (time stops), and confirming sends it on the endgame mission.
+        Play.Type("wait 26");
+        var setup = SR.menuController.menuControllerExploration.expeditionSetup;
+        var dialogue = (GameObject)setup.Get("confirmationDialogue");
+        var second = Send(habitat.GetComponent<ExpeditionObject>());
+        Assert.NotEqual(first, second);
+        Assert.True(dialogue.activeSelf);
+        Assert.Equal(0, Time.timeScale);
+        Assert.False(second.explorationSubmarineModule.expeditionActive);
+        Play.Type("call MenuControllerExpeditionSetup.DialogueOnConfirm", "wait 0.5");
+        Assert.False(dialogue.activeSelf);
+        Assert.True(SR.gameEnding.EndgameMissionStarted);
+        Assert.True(SR.explorationManager.CreatureHabitatExpeditionSent);
+        Assert.True(second.explorationSubmarineModule.expeditionActive);
+        Assert.Equal(4, Time.timeScale);
+        Play.Type("key M", "wait 0.5");
+        Assert.False(SR.menuController.menuControllerExploration.isOpen);
+
+        // A defensive tower out by the anomaly's nearest tumour (built at once, where a test stands in for its placement) launches a demolition beacon placed with a click on the tumour.
+        var hub = SR.buildingManager.centralHubModule.transform.position;
+        var tumor = SR.tumorManager.allTumors.OrderBy(t => Vector3.Distance(t.transform.position, hub)).First();
+        int tumors = SR.tumorManager.allTumors.Count, ammo = Ammo;
+        var toHub = (hub - tumor.transform.position).normalized;
+        var tower = Play.PlaceNearHub(BuildingTypesEnum.DefensiveTower, tumor.transform.position + toHub * 120 - hub);
+        SR.cameraController.SendCameraToPosition(tower.transform);
+        Play.Type("wait 3");
+        SR.clickController.clickedScanningModule = tower; // until the click lands: the tower stands in a hollow of the rough ground, out of the camera's sight
+        var threat = SR.threatManager;
+        Assert.IsType<ThreatInactiveState>(threat.CurrentThreatState);
+        Play.Type($"call MenuControllerClickableObject.OnClickLaunchSonarBeacon {(int)SonarScanType.Demolition}", "wait 0.5");
+        Play.PointAt(tumor.transform.position, 0.5f);
+        Play.Type("wait 1", "key Mouse0", "wait 1");
+        Assert.Equal(ammo - DemolitionBeaconModule.AmmoCost, Ammo);
+        // The tower's torpedoes detonate there: the tumour is gone and the anomaly's endgame tier sends its wave.
+        Play.Type("wait 6");
+        Assert.True(tumor == null);
+        Assert.Equal(tumors - 1, SR.tumorManager.allTumors.Count);
+        Assert.Empty(Object.FindObjectsOfType<DemolitionBeaconModule>());
+        Assert.Equal(threat.ThreatTiers.Count - 1, threat.CurrentThreatTier);
+        Assert.True(threat.ThreatActive);
+        Play.Type("wait 6");
+        Assert.IsType<ThreatAttackState>(threat.CurrentThreatState);
+
+        // At the trench the first drops flares at its second and fourth snap points and raises the trench's decision; investigating pays research data and sends it home.
+        for (int i = 0; i < 40 && EventTests.Queued("POITrench") == null; i++) Play.Type("wait 1");
+        var decision = EventTests.Queued("POITrench");
+        var flares = Object.FindObjectsOfType<TimedBuildingModule>().Select(f => f.transform.position).ToList();
+        foreach (int i in new[] { 1, 3 }) Assert.Contains(flares, f => new Vector2(f.x - trench.snapPointsObjects[i].transform.position.x, f.z - trench.snapPointsObjects[i].transform.position.z).magnitude < 12); // on the 8 m grid
+        EventTests.ClickTag(decision);
+        float research = SR.techTreeController.TotalResearchData;
+        Play.Type("call MenuControllerCrewRelations.OnClickDecision 0", "wait 0.5");
+        Assert.Equal(research + 25, SR.techTreeController.TotalResearchData);
+        Assert.True(first.explorationSubmarineModule.expeditionCompleted);
+        Assert.True(trench.poiCompleted);
     }
 }
