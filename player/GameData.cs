@@ -124,6 +124,9 @@ public static partial class GameData
         ["PowerLine"] = new[] { (ResourceType.Copper, 1) },
         ["FoodStockpile"] = new[] { (ResourceType.Concrete, 6) },
         ["RatePerDayAttachmentModule"] = new[] { (ResourceType.Steel, 4) },
+        ["OilDrill"] = new[] { (ResourceType.Steel, 4) },
+        ["OilWell"] = new[] { (ResourceType.Steel, 6) },
+        ["OilRefinery"] = new[] { (ResourceType.Steel, 8) },
     };
 
     static readonly Dictionary<string, (ResourceType, int)[]> SubmarineCosts = new()

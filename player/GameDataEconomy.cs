@@ -68,6 +68,37 @@ public static partial class GameData
             b.GetComponent<AreaOfEffectModule>().Set("moddableValues", new AreaOfEffectModule.ModdableValues { radius = 120, tickRate = 2 });
         }, typeof(MiningRelayModule), typeof(AreaOfEffectModule)));
 
+        // Oil: a large oil deposit is an oil field; a drill placed in it finds the field, a well snapped onto the drill takes its
+        // place, and a refinery snapped onto the well pumps the field's oil into the stockpile. Oil fields lie in the volcanic
+        // biome: these buildings stand its heat.
+        var oil = ResourcePrefabs.First(p => p.resourceScript.resourceType == ResourceType.Oil).gameObject;
+        var field = oil.GetComponent<Resource>().oilField = oil.AddComponent<OilField>();
+        field.Set("resourceObject", oil.GetComponent<Resource>()).Set("areaOfEffectGameObject", Obj("OilFieldArea", oil.transform)).Set("minRadius", 100).Set("maxRadius", 101);
+        buildings.Add(Building(BuildingTypesEnum.OilDrill, BuildingCategoryEnum.Resources, 8, b =>
+        {
+            b.ImmuneToHeatDamage = true;
+            b.GetComponent<AreaOfEffectModule>().Set("moddableValues", new AreaOfEffectModule.ModdableValues { radius = 120, tickRate = 2 });
+            var drill = b.GetComponent<OilDrillModule>();
+            var arrow = Obj("OilDirection", b.transform, typeof(MeshFilter), typeof(MeshRenderer));
+            drill.Set("visualDirectionIndicatorGameobject", arrow).Set("visualDirectionIndicatorRenderer", arrow.GetComponent<MeshRenderer>()).Set("oilInfoLight", Obj("OilInfoLight", b.transform, typeof(Light)).GetComponent<Light>());
+            drill.oilWellSnapGameObjects = new List<GameObject> { Obj("OilWellSnapPoint", b.transform) };
+        }, typeof(OilDrillModule), typeof(AreaOfEffectModule)));
+        var well = Building(BuildingTypesEnum.OilWell, BuildingCategoryEnum.Resources, 8, b =>
+        {
+            b.snapToBuilding = b.ImmuneToHeatDamage = true;
+            var module = b.GetComponent<OilWellModule>(); b.attachmentModuleBuilding = module;
+            module.oilRefinerySnapGameObjects = new List<GameObject> { Obj("OilRefinerySnapPoint", b.transform) };
+            module.oilRefinerySnapGameObjects[0].transform.localPosition = new Vector3(12, 0, 0);
+        }, typeof(OilWellModule));
+        well.gameObject.GetComponent<OilWellModule>().attachmentBuildingModule = null; // the well outlives the drill it replaces (a building's destruction takes its attachments' buildings along)
+        buildings.Add(well);
+        buildings.Add(Building(BuildingTypesEnum.OilRefinery, BuildingCategoryEnum.Resources, 8, b =>
+        {
+            b.snapToBuilding = b.ImmuneToHeatDamage = true;
+            var refinery = b.GetComponent<OilRefineryModule>(); b.attachmentModuleBuilding = refinery; refinery.attachmentBuildingModule = b;
+            var p = b.GetComponent<ProductionModule>(); p.productionRate = 5; p.BaseProductionTime = 10; p.inputProductionResource = p.inputProductionResource2 = ResourceType.None;
+        }, typeof(OilRefineryModule), typeof(ProductionModule)));
+
         // The hub makes its own air (OxygenGeneratorModule.CalculateOxygenOutputFromScore gives the hub its full output).
         hub.GetComponent<OxygenGeneratorModule>().MaxOxygenOutput = 30;
         hub.GetComponent<PowerGeneratorModule>().Set("maxPowerOutput", 20f).Set("moddableValues", new PowerGeneratorModule.ModdableValues { maxPowerOutput = 20 }); // a little power of its own, burning no fuel

@@ -36,6 +36,7 @@ public static partial class GameData
             Building(BuildingTypesEnum.MiniHub, BuildingCategoryEnum.Infrastructure, 16, b =>
             {
                 var l = b.GetComponent<LightModule>(); l.lightSettingsSC = l.LimitedRangeLightSettingsSC = outpostLight;
+                b.ImmuneToHeatDamage = true; // as the hubs, which the heat's exclusion lists leave out
                 var dock = Obj("DockingPoint0", b.transform); dock.transform.localPosition = new Vector3(0, 8, 14);
                 b.GetComponent<DockModule>().dockingPoints = new List<DockingPoint> { new() { isFree = true, pos = dock.transform } };
             }, typeof(LightModule), typeof(DockModule)),

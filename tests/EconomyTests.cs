@@ -183,7 +183,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void APowerLineJoinsTwoGridsAndWhenDemandExceedsSupplyTheLastBuiltBuildingGoesUnpowered()
+    public void APowerLineJoinsTwoGridsWhenDemandExceedsSupplyTheLastBuiltBuildingGoesUnpoweredAndAnOilRefineryPumpsItsField()
     {
         Play.Start();
         Play.NewGame();
@@ -215,5 +215,34 @@ public class EconomyTests
         Play.Type("key Mouse0", "wait 0.5", "call MenuControllerClickableObject.OnClickPowerToggle false", "wait 3");
         Assert.Equal(0, first.CurrentPower);
         Assert.Equal(30, second.CurrentPower);
+
+        // An outpost beside the oil field lights it (where an expedition founds one); key H, twice, takes the camera from the hub
+        // to it. A drill placed in the field finds it; a well clicked onto the drill takes its place, and a refinery clicked onto
+        // the well pumps the field's oil into the stockpile.
+        var hub = SR.buildingManager.centralHubModule;
+        var field = SR.resourceManager.resourceList.First(r => r.resourceType == ResourceType.Oil);
+        Play.PlaceNearHub(BuildingTypesEnum.MiniHub, field.transform.position - hub.transform.position + new Vector3(0, 0, -40));
+        Play.Type("wait 1", "key H", "key H", "wait 3", $"call ResourceController.AddResource {(int)ResourceType.Steel} 50", "set DeveloperMode.instantBuildMode true");
+        var drill = Build(BuildingTypesEnum.OilDrill, field.transform.position + new Vector3(30, 0, -30));
+        Assert.Same(field, drill.oilThumperModule.targetOilFieldResource);
+        var well = Build(BuildingTypesEnum.OilWell, drill.transform.position + Vector3.up * 4);
+        Assert.True(drill == null);
+        Assert.True(well.oilWellModule.maxGatheringRate > 0);
+        var refinery = Build(BuildingTypesEnum.OilRefinery, well.transform.position + Vector3.up * 4);
+        Assert.Same(field, refinery.productionModule.resourceExtracting);
+        int oil = (int)ResourceType.Oil, left = field.ResourceAmount;
+        float stocked = SR.resourceController.allResources[oil];
+        Play.Type("wait 10");
+        Assert.True(SR.resourceController.allResources[oil] > stocked);
+        Assert.True(field.ResourceAmount < left);
+    }
+
+    /// <summary>Chosen in the build menu and clicked where the pointer glides to: the building placed there (a right click ends placing).</summary>
+    static BuildingModule Build(BuildingTypesEnum type, Vector3 at)
+    {
+        Play.Type($"call BuildingSelectionBehaviour[Construct Building Button: {type}].SetSpawnBuilding", "wait 0.5");
+        Play.PointAt(at, 0.5f);
+        Play.Type("wait 0.5", "key Mouse0", "wait 0.5", "key Mouse1", "wait 0.5");
+        return SR.buildingManager.buildingModules.Single(b => b != null && b.buildingType == type);
     }
 }
