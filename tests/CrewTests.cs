@@ -141,8 +141,9 @@ public class CrewTests
         var relations = SR.crewRelationsManager;
         Affector Active(string name) => relations.allActiveAffectors.FirstOrDefault(a => a.name == name);
 
-        // A thirteenth crew member: the next emergent event is a birthday; throwing the party costs food and lifts relations for a while.
-        Play.Type("call CrewManager.AddCrew 1 Generalist", "set EventManager.emergentEventCoolDownTime 239", "wait 1.5");
+        // A thirteenth crew member: the next emergent event is a birthday (the supply pod, the other one drawn at random, has come
+        // already); throwing the party costs food and lifts relations for a while.
+        Play.Type("call EventManager.ocurredEventIds.Add SupplyPod", "call CrewManager.AddCrew 1 Generalist", "set EventManager.emergentEventCoolDownTime 239", "wait 1.5");
         var birthday = SR.eventManager.currentQueuedEvents.Single(e => e.eventID == "Birthday");
         var tags = Object.FindObjectsOfType(typeof(ObjectTag), true);
         Play.Type($"call ObjectTag[{System.Array.FindIndex(tags, t => ((ObjectTag)t).associatedEventUID.Contains(birthday.uniqueID))}].OnClickCrewTag", "wait 0.5");
