@@ -135,6 +135,7 @@ public static partial class GameData
         ["MiningDrone"] = new[] { (ResourceType.Steel, 8), (ResourceType.Iron, 8) },
         ["Exploration"] = new[] { (ResourceType.Steel, 15), (ResourceType.Aluminium, 5) },
         ["Transportation"] = new[] { (ResourceType.Steel, 12) },
+        ["NULL"] = new[] { (ResourceType.Steel, 10) }, // the hunting submarine
     };
 
     // A flat 1024 m tile: heights 0.5 of 200 m, 13 ground layers (as TerrainGenerator3 paints them).

@@ -8,6 +8,7 @@ public static partial class GameData
 {
     public static WildlifeSCManager Wildlife;
     public static ObjectToPool[] CrewBodies;
+    public static ObjectToPool[] AnimalBodies;
 
     // The crew's bodies (three builds, Crew.crewBodyTypeIndex 0-2): a walking, clickable figure with a NavMesh agent.
     static void BuildCrewBodies() => CrewBodies = Enumerable.Range(0, 3).Select(i => Prefab("CrewBody" + i, go =>
@@ -21,13 +22,25 @@ public static partial class GameData
         go.layer = LayerMask.NameToLayer("Crew");
     }, typeof(ObjectToPool), typeof(CrewClickableObject), typeof(UnityEngine.AI.NavMeshAgent), typeof(Animator), typeof(BoxCollider), typeof(SavableEntity)).GetComponent<ObjectToPool>()).ToArray();
 
+    // A swimming animal's body (WildlifeObjectPoolManager.allPrefabs, by animal ID): a clickable fish that paths at its speed.
+    static ObjectToPool AnimalBody(AnimalDefinition animal) => Prefab(animal.name.Replace(" ", ""), go =>
+    {
+        var body = go.GetComponent<AnimalClickableObject>();
+        body.movingObjectPathfinding = go.GetComponent<MovingObjectPathfinding>(); body.aIPath = body.movingObjectPathfinding; body.movingObjectPathfinding.maxSpeed = animal.maxAnimalSpeed;
+        body.animator = go.GetComponent<Animator>(); body.animalVisualObject = Renderer(go.transform, "Body").gameObject;
+        body.objectName = animal.animalNameLocalisationKey;
+        go.GetComponent<ObjectToPool>().animalClickableObject = body;
+        go.GetComponent<BoxCollider>().size = new Vector3(1, 1, 2);
+        go.layer = LayerMask.NameToLayer("ClickableObject"); go.tag = "Fish";
+    }, typeof(ObjectToPool), typeof(AnimalClickableObject), typeof(Pathfinding.Seeker), typeof(MovingObjectPathfinding), typeof(Animator), typeof(BoxCollider)).GetComponent<ObjectToPool>();
+
     static void BuildWildlife()
     {
         AnimalDefinition Animal(int id, string name, AnimalRarity rarity, BiomeTypes biome, CrewSpecialistType specialist, ObjectPoolableType swim) => Asset<AnimalDefinition>(name, a =>
         {
             a.animalID = id; a.animalNameLocalisationKey = "_Animal" + name.Replace(" ", ""); a.animalDescriptionLocalisationKey = a.animalNameLocalisationKey + "Description";
             a.animalNameLatin = name; a.animalRarity = rarity; a.preferredBiome = biome; a.objectPoolableType = swim; a.animalSprite = Sprite(name);
-            a.populationMin = 3; a.populationMax = 8; a.weightedDistribution = 2; a.hasArtAsset = false; a.captureTime = 3;
+            a.populationMin = 3; a.populationMax = 8; a.weightedDistribution = 2; a.hasArtAsset = swim != ObjectPoolableType.OceanFloorType; a.captureTime = 3;
             a.genomeData = new GenomeData { genomeSpecialistType = specialist, lifespan = 10, MutationChance = 5 };
             a.genomeData.GenomePotency = 10;
         });
@@ -42,6 +55,7 @@ public static partial class GameData
         Asset<CloneBonusSettings>("CloneBonusSettings", c => c.Set("bonusSettings", System.Enum.GetValues(typeof(CloneBonusSettings.BonusType)).Cast<CloneBonusSettings.BonusType>()
             .Select(t => new CloneBonusSettings.BonusSettings { Type = t, Colour = Color.HSVToRGB((int)t / 7f, 0.5f, 0.9f), Icon = Sprite("Bonus" + t), IconSize = 28, TextFormat = "{0}%", Tooltip = "_CloneBonus" + t }).ToList()));
         BuildCrewBodies();
+        AnimalBodies = animals.Select(AnimalBody).ToArray();
         BuildAffectors();
         foreach (var b in Biomes) b.animalSpecies = animals.Where(a => a.preferredBiome == b.biomeType).ToList();
     }

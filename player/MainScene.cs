@@ -129,6 +129,12 @@ public static partial class Scenes
     {
         T Find<T>() where T : Component => roots.Select(r => r.GetComponentInChildren<T>(true)).First(c => c != null);
         Find<CrewObjectPoolManager>().allCrewOjectPrefabs = GameData.CrewBodies.ToList();
+        // The wildlife pool: its functionality beside the crew's, and an animal body per species (by animal ID).
+        var pool = Find<ObjectPoolController>();
+        var wildlifePool = Obj("wildlifeObjectPoolFunctionality", pool.transform, typeof(WildlifeObjectPoolFunctionality)).GetComponent<WildlifeObjectPoolFunctionality>();
+        wildlifePool.wildlifeManager = Find<WildlifeManager>();
+        pool.wildlifeObjectPoolFunctionality = wildlifePool;
+        Find<WildlifeObjectPoolManager>().allPrefabs = GameData.AnimalBodies.ToList();
         var crew = Find<CrewManager>(); // hunger out of 100: hungry below 50, one food restores 10
         crew.hungryThreshold = 50; crew.hungerDepleteBaseAmount = 1; crew.foodEatenHungerBaseAmount = 10;
         GameData.CrewSurvival(crew);

@@ -198,4 +198,34 @@ public class ResearchTests
         Assert.Equal(Habitat.Habitant.PopulationStatus.Stabilized, eel.habitant.CurrentPopulationStatus);
         Assert.Equal(population, eel.habitant.Population);
     }
+
+    [Fact]
+    public void AHuntingSubmarineSearchingNearTheHubCatchesASwimmingAnimalAndCarriesItToTheCloningLab()
+    {
+        Play.Start();
+        Play.NewGame();
+        void Until(System.Func<bool> done) { for (int i = 0; i < 80 && !done(); i++) Play.Type("wait 0.5"); }
+        var lab = Play.PlaceNearHub(BuildingTypesEnum.CloningLab, new Vector3(48, 0, 0));
+        var bay = Play.PlaceNearHub(BuildingTypesEnum.VehicleManufacturing, new Vector3(-60, 0, 0));
+        Play.Type($"call ResourceController.AddResource {(int)ResourceType.Steel} 20", "key 3", "wait 1");
+        Play.PointAt(bay.transform.position + Vector3.up * 4);
+        Play.Type("key Mouse0", "wait 0.5", "call VehicleSelectionBehaviour[NULL].SetSpawnVehicle");
+        Until(() => SR.controllableUnitManager.controllableUnits.Any(u => u.submarineType == SubmarineType.NULL));
+        // Fish swim around the hub; the new submarine searches its area for one in its capture radius and chases it.
+        Assert.NotEmpty(SR.wildlifeManager.allAnimals.Where(a => a.animalObject != null && a.animalObject.gameObject.activeSelf));
+        var sub = SR.controllableUnitManager.controllableUnits.Single(u => u.submarineType == SubmarineType.NULL);
+        var hunter = sub.huntingSubmarineModule;
+        Until(() => hunter.fishCaptured);
+        // Caught (at its chance of capture), the animal rides in the submarine to the cloning lab.
+        var caught = Assert.Single(hunter.animalsTransportedToCloningLab);
+        Assert.Same(hunter.targetAnimal, caught);
+        Assert.Equal(SR.wildlifeManager.animalCaughtState, caught.currentStateInterface);
+        Assert.Same(hunter.capturedFishPositionTransform, caught.animalObject.transform.parent);
+        Assert.Equal(lab, sub.targetBuildingModule);
+        float ToLab() => new Vector2(caught.animalObject.transform.position.x - lab.transform.position.x, caught.animalObject.transform.position.z - lab.transform.position.z).magnitude;
+        float nearest = ToLab();
+        Play.Type("key 1"); // it delivers and searches on at once: watched at normal speed
+        Until(() => (nearest = Mathf.Min(nearest, ToLab())) < 8);
+        Assert.True(nearest < 8, $"{nearest} {sub.CurrentState}");
+    }
 }

@@ -81,6 +81,6 @@ public class WildlifeObjectPoolManager : MonoBehaviour
 
     public ObjectToPool RetrieveActiveObject(AnimalInstance currentAnimal)
     {
-        return allOjectsToPool.Where(x => !x.gameObject.activeSelf).ToList().Where(x => x.animalClickableObject.animalInstanceID == currentAnimal.animalInstanceID).FirstOrDefault();
+        return allOjectsToPool.Where(x => x.gameObject.activeSelf).ToList().Where(x => x.animalClickableObject.animalInstanceID == currentAnimal.animalInstanceID).FirstOrDefault();
     }
 }
