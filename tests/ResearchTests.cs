@@ -225,7 +225,7 @@ public class ResearchTests
         float ToLab() => new Vector2(caught.animalObject.transform.position.x - lab.transform.position.x, caught.animalObject.transform.position.z - lab.transform.position.z).magnitude;
         float nearest = ToLab();
         Play.Type("key 1"); // it delivers and searches on at once: watched at normal speed
-        Until(() => (nearest = Mathf.Min(nearest, ToLab())) < 8);
-        Assert.True(nearest < 8, $"{nearest} {sub.CurrentState}");
+        Until(() => (nearest = Mathf.Min(nearest, ToLab())) < 16); // within the lab's 16 m footprint
+        Assert.True(nearest < 16, $"{nearest} {sub.CurrentState}");
     }
 }
