@@ -200,7 +200,7 @@ public class ResearchTests
     }
 
     [Fact]
-    public void AHuntingSubmarineSearchingNearTheHubCatchesASwimmingAnimalAndCarriesItToTheCloningLab()
+    public void AHuntingSubmarineSearchingNearTheHubCatchesASwimmingAnimalAndCarriesItToTheCloningLabAsAGenome()
     {
         Play.Start();
         Play.NewGame();
@@ -222,10 +222,10 @@ public class ResearchTests
         Assert.Equal(SR.wildlifeManager.animalCaughtState, caught.currentStateInterface);
         Assert.Same(hunter.capturedFishPositionTransform, caught.animalObject.transform.parent);
         Assert.Equal(lab, sub.targetBuildingModule);
-        float ToLab() => new Vector2(caught.animalObject.transform.position.x - lab.transform.position.x, caught.animalObject.transform.position.z - lab.transform.position.z).magnitude;
-        float nearest = ToLab();
-        Play.Type("key 1"); // it delivers and searches on at once: watched at normal speed
-        Until(() => (nearest = Mathf.Min(nearest, ToLab())) < 16); // within the lab's 16 m footprint
-        Assert.True(nearest < 16, $"{nearest} {sub.CurrentState}");
+        // Delivered there, it joins the genome inventory that the cloning panel draws on.
+        bool Delivered() => SR.wildlifeAcquisitionManager.capturedAnimalList.Any(a => a.animalDefinition == caught.animalDefinition && a.capturedFrom == lab);
+        Until(Delivered);
+        Assert.True(Delivered(), sub.CurrentState.StateDescription);
+        Assert.Empty(hunter.animalsTransportedToCloningLab);
     }
 }

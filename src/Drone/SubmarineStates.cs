@@ -209,6 +209,15 @@ public class ControllableUnitDeliverResourceState : IControllable
         controllableUnit.allHoldingResources.Clear();
         controllableUnit.allHoldingResources.AddRange(_overfillResources);
         _overfillResources.Clear();
+
+        if (controllableUnit.huntingSubmarineModule != null)
+        {
+            for (int i = 0; i < controllableUnit.huntingSubmarineModule.animalsTransportedToCloningLab.Count; i++)
+            {
+                SceneReferenceController.SR.wildlifeAcquisitionManager.AddAnimalResource(controllableUnit.huntingSubmarineModule.animalsTransportedToCloningLab[i].animalDefinition, controllableUnit.targetBuildingModule);
+            }
+            controllableUnit.huntingSubmarineModule.animalsTransportedToCloningLab.Clear();
+        }
     }
 
     public void OnExitState(ControllableUnit controllableUnit)
