@@ -76,7 +76,7 @@ public class ResearchTests
     }
 
     [Fact]
-    public void ACloningLabClonesACrewMemberFromGenomesAndTheRuinedLabResearchesASample()
+    public void ACloningLabClonesACrewMemberFromGenomesTheRuinedLabResearchesASampleAndASecondLabsCloningIsCancelled()
     {
         Play.Start();
         Play.NewGame();
@@ -110,6 +110,19 @@ public class ResearchTests
         ruin.destroyedLab.AssignSample(genomes[1]); // the sample list's button
         Play.Type("wait 2");
         Assert.True(ruin.destroyedLab.HasSample && ruin.destroyedLab.ResearchProgress > 0);
+
+        // A second staffed lab: the panel cycles to it, and cloning started there is cancelled, its batch emptied.
+        var second = Play.PlaceNearHub(BuildingTypesEnum.CloningLab, new Vector3(-48, 0, 0));
+        foreach (var role in second.buildingRoles)
+            SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
+        Play.Type("wait 1", "call MenuControllerCloning.CycleCloningLabs true", "wait 0.5");
+        Assert.Equal(second, SR.cloningManager.selectedCloningLabModule);
+        SR.menuController.menuControllerCloning.AddGenomeToList(genomes.First(g => !g.isAssigned));
+        Play.Type("call MenuControllerCloning.OnClickStartCloning", "wait 0.5");
+        Assert.True(second.cloningLabModule.creatingClone);
+        Play.Type("call MenuControllerCloning.CancelCloning", "wait 0.5");
+        Assert.False(second.cloningLabModule.creatingClone);
+        Assert.Empty(second.cloningLabModule.animalsInBatch);
     }
 
     // The pointer put where the sea floor under it is nearest a place (as a user aims at a habitat on screen).
