@@ -55,7 +55,8 @@ public static partial class GameData
         module.childBuildingPrefab.exteriorMeshes = new Renderer[] { Renderer(assets.transform, "Exterior") };
         module.childBuildingPrefab.buildingLODs = new List<GameObject>();
         var nav = Obj("NavMesh", assets.transform, typeof(MeshFilter));
-        nav.GetComponent<MeshFilter>().sharedMesh = Square(size * 0.6f);
+        nav.GetComponent<MeshFilter>().sharedMesh = Square(size); // the floor crew walk on, out to the building's sides (its tunnels' doors)
+        nav.layer = LayerMask.NameToLayer("NavMesh");
         module.childBuildingPrefab.navMeshFilter = nav.GetComponent<MeshFilter>();
         fill?.Invoke(module);
         Scenes.FinishPrefab(go);

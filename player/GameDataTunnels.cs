@@ -8,7 +8,8 @@ using static Kit;
 // snaps to them, the tunnel segments it lays (each a small building with its own connection points) and the spline between them.
 public static partial class GameData
 {
-    static readonly BuildingTypesEnum[] TunnelledBuildings = { BuildingTypesEnum.CentralHub, BuildingTypesEnum.LivingQuarters, BuildingTypesEnum.OxygenGenerator, BuildingTypesEnum.FuelBurningGenerator };
+    static readonly BuildingTypesEnum[] TunnelledBuildings = { BuildingTypesEnum.CentralHub, BuildingTypesEnum.LivingQuarters, BuildingTypesEnum.OxygenGenerator, BuildingTypesEnum.FuelBurningGenerator, BuildingTypesEnum.MiniHub,
+        BuildingTypesEnum.LowQualityFarm, BuildingTypesEnum.Hospital, BuildingTypesEnum.Brig, BuildingTypesEnum.BasicResearchLab, BuildingTypesEnum.CloningLab };
 
     /// <summary>The connection points as TunnelConnectionsBuilder lays them out: one per 8 m grid square along each side (dir 0
     /// left, 2 front, 4 right, 6 back), at the centre of the first 8 m tunnel segment outside it, facing out.</summary>
@@ -74,6 +75,7 @@ public static partial class GameData
             return go;
         });
         Find<TunnelBuilder>().tunnelSplinePrefab = Spline("TunnelSpline", SplineType.Tunnel);
+        Find<TunnelBuilder>().tunnelSplinePrefab.layer = LayerMask.NameToLayer("NavMeshTunnel"); // its mesh is the tunnel's floor crew walk on
         // A power line's spline piece; the line finds the buildings within its detection range on their volume's layer.
         var power = Find<PowerlineBuilder>();
         power.powerSplinePrefab = Spline("PowerSpline", SplineType.Powerline);

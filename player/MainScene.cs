@@ -41,7 +41,9 @@ public static partial class Scenes
         var astar = Root("AstarPath", typeof(AstarPath)).GetComponent<AstarPath>();
         astar.data.gridGraph.width = astar.data.gridGraph.depth = 512;
         astar.data.gridGraph.nodeSize = 8; astar.data.gridGraph.center = new Vector3(2048, 0, 2048);
-        Root("NavMeshSurface", typeof(NavMeshSurface));
+        // The NavMesh surface: the walkable floors of buildings and tunnels, and the data the scene's bake left in it.
+        var surface = Root("NavMeshSurface", typeof(NavMeshSurface)).GetComponent<NavMeshSurface>();
+        surface.layerMask = LayerMask.GetMask("NavMesh", "NavMeshTunnel"); surface.navMeshData = new NavMeshData { name = "NavMeshSurface" };
         roots.Add(BuildTerrain());
 
         var game = Root("GameController", typeof(GameController), typeof(ObjectPlacement), typeof(GameIntro));

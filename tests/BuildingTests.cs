@@ -88,11 +88,12 @@ public class BuildingTests
         Play.NewGame();
         var hub = SR.buildingManager.centralHubModule;
 
-        // A crew member walking out to a farm (placed and staffed as the crew issue does it) is clicked: their panel shows them.
-        var farm = Play.PlaceNearHub(BuildingTypesEnum.LowQualityFarm, new Vector3(80, 0, 0));
+        // A crew member walking out to a farm (placed, joined by a tunnel and staffed as the crew issue does it) is clicked: their panel shows them.
+        var farm = Play.PlaceNearHub(BuildingTypesEnum.LowQualityFarm, new Vector3(0, 0, -56));
+        Play.DrawTunnel(hub, farm);
         var worker = SR.crewManager.allCrew[0];
-        SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(worker, farm.buildingRoles[0], true);
-        while (worker.crewObject.transform.position.x < hub.transform.position.x + 24) Play.Type("wait 0.5");
+        Assert.True(SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(worker, farm.buildingRoles[0], true));
+        while (worker.crewObject.transform.position.z > hub.transform.position.z - 30) Play.Type("wait 0.5"); // in the tunnel, between its end pieces
         Play.PointAt(worker.crewObject.transform.position + Vector3.up);
         Play.Type("key Mouse0", "wait 0.5");
         Assert.Same(worker, Kit.Get(Panel, "currentCrewModule"));

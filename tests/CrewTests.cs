@@ -15,7 +15,8 @@ public class CrewTests
         Play.Start();
         Play.NewGame();
         var crew = SR.crewManager;
-        var hospital = Play.PlaceNearHub(BuildingTypesEnum.Hospital, new Vector3(48, 0, 0));
+        var hospital = Play.PlaceNearHub(BuildingTypesEnum.Hospital, new Vector3(0, 0, -56));
+        Play.DrawTunnel(SR.buildingManager.centralHubModule, hospital);
         var doctor = crew.allCrew.Last();
         crew.crewAssignmentManager.AssignCrewToBuilding(doctor, hospital.buildingRoles[0]); // the building panel's add-crew button
         Play.Type("wait 2");
@@ -67,7 +68,8 @@ public class CrewTests
         Assert.True(relations.currentCrewRelationValue < before); // every crew member is unhoused and unemployed
 
         // An aggressive crew member is picked in the brig's cell and sentenced.
-        var brig = Play.PlaceNearHub(BuildingTypesEnum.Brig, new Vector3(48, 0, 0));
+        var brig = Play.PlaceNearHub(BuildingTypesEnum.Brig, new Vector3(0, 0, -56));
+        Play.DrawTunnel(SR.buildingManager.centralHubModule, brig);
         Play.Type("key 1", "call CrewManager.MakeCrewAggressive 1", "wait 1");
         var aggressive = crew.allCrew.Single(c => c.IsCrewAggressive);
         Assert.Equal(1, SR.criticalCrewController.numberOfAggressiveCrew);
@@ -102,7 +104,8 @@ public class CrewTests
         Assert.True(mgmt.crewManagementCanvasGO.activeSelf);
         Assert.Equal(crew.allCrew.Count, mgmt.crewManagementInventory.inventoryBase.inventorySlots.Count);
 
-        var hospital = Play.PlaceNearHub(BuildingTypesEnum.Hospital, new Vector3(48, 0, 0));
+        var hospital = Play.PlaceNearHub(BuildingTypesEnum.Hospital, new Vector3(0, 0, -56));
+        Play.DrawTunnel(SR.buildingManager.centralHubModule, hospital);
         Click(hospital);
         var panel = SR.menuController.menuControllerClickableObject;
         Assert.Same(hospital, panel.CurrentBuildingModule);
@@ -167,9 +170,10 @@ public class CrewTests
         Play.Type(FormattableString.Invariant($"mouse {spot.x} {spot.y} 0.5"), "wait 0.5", "key Mouse0", "wait 0.5", "key Mouse1", "wait 0.5");
         var dome = SR.buildingManager.buildingModules.Single(b => b.buildingType == BuildingTypesEnum.GardenDome);
         Assert.Contains(dome, SR.recreationManager.recreationBuildings);
-        foreach (var (type, x) in new[] { (BuildingTypesEnum.Hospital, 0), (BuildingTypesEnum.BasicResearchLab, 40), (BuildingTypesEnum.CloningLab, -40) })
+        foreach (var (type, x, z) in new[] { (BuildingTypesEnum.Hospital, 0, 56), (BuildingTypesEnum.BasicResearchLab, 40, 56), (BuildingTypesEnum.CloningLab, 48, -16) })
         {
-            var work = Play.PlaceNearHub(type, new Vector3(48 + x, 0, 64));
+            var work = Play.PlaceNearHub(type, new Vector3(x, 0, z));
+            Play.DrawTunnel(hub, work);
             foreach (var role in work.buildingRoles)
                 SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
             Play.Type("wait 0.5");
@@ -178,5 +182,34 @@ public class CrewTests
         Assert.Equal(5, dome.allRecreationCrew.Count);
         Assert.Equal(5 * 100 / 13, SR.crewManager.GetPercentageRecreationCrew());
         Assert.Equal(-10, Active("_AffectorRecreation").totalAffectAmount);
+    }
+
+    [Fact]
+    public void ATransportSubmarineCarriesCrewFromTheHubsDockToAnOutpostsDockJoinedToTheirWorkplaceByATunnel()
+    {
+        Play.Start();
+        Play.NewGame();
+        void Until(Func<bool> done) { for (int i = 0; i < 80 && !done(); i++) Play.Type("wait 0.5"); }
+        var hub = SR.buildingManager.centralHubModule;
+        var bay = Play.PlaceNearHub(BuildingTypesEnum.VehicleManufacturing, new Vector3(-60, 0, 0));
+        var outpost = Play.PlaceNearHub(BuildingTypesEnum.MiniHub, new Vector3(0, 0, -56));
+        var generator = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, new Vector3(-56, 0, -56));
+        Play.DrawTunnel(outpost.transform.position + new Vector3(-7.5f, 5, 4), generator.transform.position + new Vector3(8, 0, 4));
+        Assert.Equal(new[] { outpost, generator }, Assert.Single(SR.buildingManager.tunnels).connectedBuildingModules);
+        Play.Type($"call ResourceController.AddResource {(int)ResourceType.Steel} 20", "key 3", "wait 1");
+        Play.PointAt(bay.transform.position + Vector3.up * 4);
+        Play.Type("key Mouse0", "wait 0.5", "call VehicleSelectionBehaviour[Transportation].SetSpawnVehicle");
+        Until(() => SR.controllableUnitManager.GetSubmarineCount(SubmarineType.Transportation) > 0);
+        var sub = SR.controllableUnitManager.controllableUnits.Single(u => u.submarineType == SubmarineType.Transportation);
+        var worker = SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null);
+        Assert.True(SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(worker, generator.buildingRoles[0], true));
+        var route = Assert.Single(hub.dockModule.pendingRoutes);
+        Assert.Same(outpost.dockModule, route.destinationDock);
+        Until(() => worker.onTransportSubmarine);
+        Assert.True(worker.onTransportSubmarine, $"{sub.CurrentState} {sub.transform.position}");
+        Until(() => !worker.onTransportSubmarine);
+        Play.Type("wait 10");
+        Assert.Same(generator, worker.currentBuildingModule);
+        Assert.True(Vector3.Distance(worker.crewObject.transform.position, generator.transform.position) < 12, "the worker stands at " + worker.crewObject.transform.position);
     }
 }

@@ -144,13 +144,16 @@ public class EconomyTests
         var stock = SR.resourceController;
         int food = (int)ResourceType.LowQualityFood, coal = (int)ResourceType.Coal, steel = (int)ResourceType.Steel;
         Assert.Equal(500, stock.allResourcesMaxStorage[food]);
-        Play.PlaceNearHub(BuildingTypesEnum.FoodStockpile, new Vector3(0, 0, -48));
+        Play.PlaceNearHub(BuildingTypesEnum.FoodStockpile, new Vector3(48, 0, 0));
         Assert.Equal(800, stock.allResourcesMaxStorage[food]);
         Assert.Equal(800, stock.allResourcesMaxStorage[(int)ResourceType.HighQualityFood]);
         Assert.Equal(500, stock.allResourcesMaxStorage[steel]);
 
-        var farm = Play.PlaceNearHub(BuildingTypesEnum.LowQualityFarm, new Vector3(48, 0, 0));
-        var generator = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, new Vector3(-48, 0, 0));
+        // A farm in front of the hub and a generator beside it, joined to the hub by tunnels, staffed.
+        var farm = Play.PlaceNearHub(BuildingTypesEnum.LowQualityFarm, new Vector3(0, 0, -56));
+        var generator = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, new Vector3(-56, 0, -56));
+        Play.DrawTunnel(SR.buildingManager.centralHubModule, farm);
+        Play.DrawTunnel(farm, generator);
         Staff(farm);
         Staff(generator);
         float coal0 = stock.allResources[coal];
@@ -191,6 +194,7 @@ public class EconomyTests
         var generator = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, new Vector3(-40, 0, -72));
         var first = Play.PlaceNearHub(BuildingTypesEnum.OxygenGenerator, new Vector3(40, 0, -72));
         var second = Play.PlaceNearHub(BuildingTypesEnum.OxygenGenerator, new Vector3(0, 0, -92));
+        Play.DrawTunnel(SR.buildingManager.centralHubModule, generator); // its workers' way there
         Staff(generator);
         Play.Type($"call ResourceController.AddResource {(int)ResourceType.Copper} 50", "key 3", "wait 5");
         Assert.NotNull(generator.powerGridRef);

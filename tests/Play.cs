@@ -31,6 +31,31 @@ public static class Play
         Type(FormattableString.Invariant($"mouse {p.x} {p.y} {seconds}"));
     }
 
+    /// <summary>Key T, a click on the first building's side (its connection there), a click on the second's: a tunnel between them; a right click ends.</summary>
+    public static void DrawTunnel(Vector3 fromSide, Vector3 toSide)
+    {
+        Type("key T", "wait 0.5");
+        PointAt(fromSide, 0.5f);
+        Type("wait 0.5", "key Mouse0", "wait 0.5");
+        PointAt(toSide, 0.5f);
+        Type("wait 0.5", "key Mouse0", "wait 1", "key Mouse1", "wait 0.5"); // a right click ends drawing tunnels
+    }
+
+    /// <summary>A tunnel drawn from a building's side to the facing side of another, each clicked on its top by the edge, over
+    /// its connection nearest the line between them.</summary>
+    public static void DrawTunnel(BuildingModule from, BuildingModule to)
+    {
+        var d = to.transform.position - from.transform.position;
+        var axis = Mathf.Abs(d.x) > Mathf.Abs(d.z) ? new Vector3(Mathf.Sign(d.x), 0, 0) : new Vector3(0, 0, Mathf.Sign(d.z));
+        var across = new Vector3(axis.z, 0, axis.x);
+        Vector3 Side(BuildingModule b, float towards)
+        {
+            float half = b.buildingFootprintCollider.sharedMesh.bounds.size.x / 2, lane = Mathf.Floor((towards * Vector3.Dot(d, across) + half - 4) / 8 + 0.5f) * 8 - half + 4; // connections lie 8 m apart, 4 m in from the corners
+            return b.transform.position + axis * towards * (half - 0.5f) + across * Mathf.Clamp(lane, 4 - half, half - 4) + Vector3.up * 5;
+        }
+        DrawTunnel(Side(from, 1), Side(to, -1));
+    }
+
     /// <summary>From the main menu into a new game, run until the game loop is ready, and skip the intro.</summary>
     public static void NewGame() => Type("wait 3", "call PersistantController.NewGame", "wait 10", "key Space", "wait 1");
 }

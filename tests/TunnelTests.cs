@@ -13,16 +13,6 @@ public class TunnelTests
         Play.Type("wait 0.5");
     }
 
-    /// <summary>Key T, a click on the first building's side (its connection there), a click on the second's: a tunnel between them; a right click ends.</summary>
-    static void DrawTunnel(Vector3 fromSide, Vector3 toSide)
-    {
-        Play.Type("key T", "wait 0.5");
-        PointAt(fromSide);
-        Play.Type("key Mouse0", "wait 0.5");
-        PointAt(toSide);
-        Play.Type("key Mouse0", "wait 1", "key Mouse1", "wait 0.5"); // a right click ends drawing tunnels
-    }
-
     [Fact]
     public void TunnelsDrawnFromTheHubJoinBuildingsIntoOneOxygenGridCrewLiveAndWorkThereTheFirstObjectivesCompleteAndARelayIsMoved()
     {
@@ -40,7 +30,7 @@ public class TunnelTests
         Assert.NotSame(hub.oxygenGridRef, quarters.oxygenGridRef);
 
         // T, then the hub's front face (its connection there), then the quarters' back (theirs): a tunnel joins them.
-        DrawTunnel(hub.transform.position + new Vector3(-4, 2, -16), quarters.transform.position + new Vector3(-4, 5, 7.5f));
+        Play.DrawTunnel(hub.transform.position + new Vector3(-4, 2, -16), quarters.transform.position + new Vector3(-4, 5, 7.5f));
         Assert.False(SR.pathController.isDrawingPath);
         var tunnel = Assert.Single(SR.buildingManager.tunnels);
         Assert.Equal(new[] { hub, quarters }, tunnel.connectedBuildingModules);
@@ -62,7 +52,7 @@ public class TunnelTests
         Play.Type("wait 2");
         Assert.Equal(0, generator.CurrentOxygen);
         Assert.Empty(generator.allWorkplaceCrew);
-        DrawTunnel(quarters.transform.position + new Vector3(-7.5f, 5, 4), generator.transform.position + new Vector3(8, 0, 4));
+        Play.DrawTunnel(quarters.transform.position + new Vector3(-7.5f, 5, 4), generator.transform.position + new Vector3(8, 0, 4));
         Assert.Equal(2, SR.buildingManager.tunnels.Count);
         Assert.Same(hub.oxygenGridRef, generator.oxygenGridRef);
         Play.Type("key 3", "wait 5");
@@ -78,7 +68,7 @@ public class TunnelTests
         Play.Type("call MenuControllerCrewRelations.OnClickDecision 0", "wait 0.5");
         Assert.Contains(SR.crewManager.allCrew, c => c.crewResidentialRole == null);
         var more = Play.PlaceNearHub(BuildingTypesEnum.LivingQuarters, new Vector3(16, 0, -56));
-        DrawTunnel(hub.transform.position + new Vector3(12, 2, -16), more.transform.position + new Vector3(-4, 5, 7.5f));
+        Play.DrawTunnel(hub.transform.position + new Vector3(12, 2, -16), more.transform.position + new Vector3(-4, 5, 7.5f));
         Play.Type("key 3", "wait 5");
         Assert.All(SR.crewManager.allCrew, c => Assert.NotNull(c.crewResidentialRole));
         Assert.Contains(housing, SR.eventManager.completedEvents);

@@ -1,6 +1,8 @@
-// Stand-in for Dreamteck Splines: SplineComputer (points, Catmull-Rom evaluation, Project), SplinePoint, SplineSample, SplineMesh with its channels.
+// Stand-in for Dreamteck Splines: SplineComputer (points, Catmull-Rom evaluation, Project), SplinePoint, SplineSample, SplineMesh with its
+// channels (its mesh is a line of vertices along the spline: the channels' pieces have no shape here).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Dreamteck.Splines
@@ -37,13 +39,14 @@ namespace Dreamteck.Splines
             if (space == Space.Local) p.position = transform.TransformPoint(p.position);
             return p;
         }
-        public void SetPoints(SplinePoint[] points, Space space = Space.World) => this.points = Array.ConvertAll(points ?? new SplinePoint[0], p => From(p, space));
+        internal int version; // counts changes of the points, for the users that rebuild on them
+        public void SetPoints(SplinePoint[] points, Space space = Space.World) { this.points = Array.ConvertAll(points ?? new SplinePoint[0], p => From(p, space)); version++; }
         public SplinePoint[] GetPoints(Space space = Space.World) => Array.ConvertAll(points, p => To(p, space));
         public SplinePoint GetPoint(int index, Space space = Space.World) => To(points[index], space);
         public void SetPoint(int index, SplinePoint point, Space space = Space.World)
         {
             if (index >= points.Length) Array.Resize(ref points, index + 1);
-            points[index] = From(point, space);
+            points[index] = From(point, space); version++;
         }
         public Vector3 GetPointPosition(int index, Space space = Space.World) => GetPoint(index, space).position;
         public void Rebuild(bool forceUpdateAll = false) { }
@@ -90,6 +93,15 @@ namespace Dreamteck.Splines
         public Vector2 uvScale = Vector2.one;
         [SerializeField] List<Channel> channels = new List<Channel>();
         public Channel GetChannel(int index) { while (channels.Count <= index) channels.Add(new Channel()); return channels[index]; }
-        public void RebuildImmediate() { }
+        int built = -1;
+        // The MeshFilter's mesh along the spline's curve, in the object's space.
+        public void RebuildImmediate()
+        {
+            var spline = GetComponent<SplineComputer>(); var filter = GetComponent<MeshFilter>();
+            if (spline == null || filter == null) return;
+            built = spline.version;
+            filter.sharedMesh = spline.pointCount == 0 ? null : new Mesh { name = name, vertices = Enumerable.Range(0, 17).Select(i => transform.InverseTransformPoint(spline.EvaluatePosition(i / 16.0))).ToArray() };
+        }
+        void LateUpdate() { if (autoUpdate && GetComponent<SplineComputer>() is { } spline && spline.version != built) RebuildImmediate(); }
     }
 }
