@@ -57,6 +57,7 @@ public class ResearchTests
         Play.Start();
         Play.NewGame();
         var lab = Play.PlaceNearHub(BuildingTypesEnum.BasicResearchLab, new Vector3(48, 0, 0));
+        Play.DrawTunnel(SR.buildingManager.centralHubModule, lab);
         foreach (var role in lab.buildingRoles) // what the crew list's assign button does for each of its slots
             SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
         Play.Type("key 3", "wait 5");
@@ -81,6 +82,13 @@ public class ResearchTests
         Play.Start();
         Play.NewGame();
         var lab = Play.PlaceNearHub(BuildingTypesEnum.CloningLab, new Vector3(48, 0, 0));
+        Play.DrawTunnel(SR.buildingManager.centralHubModule, lab);
+        // The ruined hub lies far off: its scientists ride a transport submarine from the hub's dock to the ruin's.
+        var bay = Play.PlaceNearHub(BuildingTypesEnum.VehicleManufacturing, new Vector3(-60, 0, 0));
+        Play.Type($"call ResourceController.AddResource {(int)ResourceType.Steel} 20", "key 3", "wait 1");
+        Play.PointAt(bay.transform.position + Vector3.up * 4);
+        Play.Type("key Mouse0", "wait 0.5", "call VehicleSelectionBehaviour[Transportation].SetSpawnVehicle");
+        for (int i = 0; i < 80 && SR.controllableUnitManager.GetSubmarineCount(SubmarineType.Transportation) == 0; i++) Play.Type("wait 0.5");
         var ruin = SR.buildingManager.buildingModules.First(b => b.buildingType == BuildingTypesEnum.DestroyedCentralHub);
         foreach (var role in lab.buildingRoles.Concat(ruin.buildingRoles))
             SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
@@ -111,11 +119,16 @@ public class ResearchTests
         Play.Type("wait 2");
         Assert.True(ruin.destroyedLab.HasSample && ruin.destroyedLab.ResearchProgress > 0);
 
-        // A second staffed lab: the panel cycles to it, and cloning started there is cancelled, its batch emptied.
-        var second = Play.PlaceNearHub(BuildingTypesEnum.CloningLab, new Vector3(-48, 0, 0));
+        // A second staffed lab (the panel closed to draw its tunnel): the panel cycles to it, and cloning started there is
+        // cancelled, its batch emptied.
+        Play.Type("key Escape", "wait 0.5");
+        var second = Play.PlaceNearHub(BuildingTypesEnum.CloningLab, new Vector3(0, 0, -56));
+        Play.DrawTunnel(SR.buildingManager.centralHubModule, second);
         foreach (var role in second.buildingRoles)
             SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
-        Play.Type("wait 1", "call MenuControllerCloning.CycleCloningLabs true", "wait 0.5");
+        Play.Type("wait 1");
+        Assert.True(second.FullyFunctional, $"DIAG tunnels {SR.buildingManager.tunnels.Count} crew {second.allWorkplaceCrew.Count}/{second.buildingRoles.Count} panel {SR.menuController.menuControllerCloning.cloningLabPanel.activeSelf} {Time.timeScale}");
+        Play.Type("call MenuControllerCloning.CycleCloningLabs true", "wait 0.5");
         Assert.Equal(second, SR.cloningManager.selectedCloningLabModule);
         SR.menuController.menuControllerCloning.AddGenomeToList(genomes.First(g => !g.isAssigned));
         Play.Type("call MenuControllerCloning.OnClickStartCloning", "wait 0.5");
