@@ -9,7 +9,7 @@ using static Kit;
 public static partial class GameData
 {
     static readonly BuildingTypesEnum[] TunnelledBuildings = { BuildingTypesEnum.CentralHub, BuildingTypesEnum.LivingQuarters, BuildingTypesEnum.OxygenGenerator, BuildingTypesEnum.FuelBurningGenerator, BuildingTypesEnum.MiniHub,
-        BuildingTypesEnum.LowQualityFarm, BuildingTypesEnum.Hospital, BuildingTypesEnum.Brig, BuildingTypesEnum.BasicResearchLab, BuildingTypesEnum.CloningLab };
+        BuildingTypesEnum.LowQualityFarm, BuildingTypesEnum.Hospital, BuildingTypesEnum.Brig, BuildingTypesEnum.BasicResearchLab, BuildingTypesEnum.CloningLab, BuildingTypesEnum.ObservationTower, BuildingTypesEnum.MarineStabiliser };
 
     /// <summary>The connection points as TunnelConnectionsBuilder lays them out: one per 8 m grid square along each side (dir 0
     /// left, 2 front, 4 right, 6 back), at the centre of the first 8 m tunnel segment outside it, facing out.</summary>
