@@ -152,6 +152,10 @@ public static partial class GameData
         foreach (var genomes in menu.transform.root.GetComponentsInChildren<FishInventory>(true)) genomes.inventoryBase = GenomeList(genomes);
         foreach (var genomes in menu.transform.root.GetComponentsInChildren<SortedAnimalListInventory>(true)) genomes.inventoryBase = GenomeList(genomes);
         foreach (var genomes in menu.transform.root.GetComponentsInChildren<FaunaTrapInventory>(true)) genomes.inventoryBase = GenomeList(genomes); // a trap's bait
+        // A lab's clones: the last clone's card and the batch list's cards, with the images CloneBatchInventory fills.
+        var cloneCard = Engine.Asset(() => UIItem<InventoryItem>("CloneItem").GetComponent<InventoryItem>().Items(9, "imagesItems").gameObject);
+        cloning.cloneBatchInventory.inventoryBase.specificInventoryObject = cloneCard;
+        cloning.Set("lastCloneItem", UnityEngine.Object.Instantiate(cloneCard, cloning.cloneBatchInventory.transform).GetComponent<InventoryItem>());
         foreach (var outcomes in menu.transform.root.GetComponentsInChildren<CrewOutcomeInventroy>(true)) // an icon per specialist type
         {
             outcomes.Items(Enum.GetNames(typeof(CrewSpecialistType)).Length, "crewIcons", "crewIconTooltips");

@@ -123,6 +123,10 @@ public class ResearchTests
         Play.Type("call MenuControllerCloning.CancelCloning", "wait 0.5");
         Assert.False(second.cloningLabModule.creatingClone);
         Assert.Empty(second.cloningLabModule.animalsInBatch);
+        // Cycled on, back at the first lab, the panel shows its last clone.
+        Play.Type("call MenuControllerCloning.CycleCloningLabs true", "wait 0.5");
+        Assert.Equal(lab, SR.cloningManager.selectedCloningLabModule);
+        Assert.Equal($"{clone.crewFirstName} {clone.crewLastName}", ((InventoryItem)SR.menuController.menuControllerCloning.Get("lastCloneItem")).textItems[0].text);
     }
 
     // The pointer put where the sea floor under it is nearest a place (as a user aims at a habitat on screen).
