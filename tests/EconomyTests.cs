@@ -129,13 +129,6 @@ public class EconomyTests
         Assert.Equal(deposit, sub.miningSubmarineModule.targetResourceToMine);
     }
 
-    // Placing a building (Play.PlaceNearHub) and staffing it stand in for the placement and crew issues' clicks, as ResearchTests does.
-    static void Staff(BuildingModule building)
-    {
-        foreach (var role in building.buildingRoles.Where(r => r.roleType == RoleType.Workplace))
-            SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
-    }
-
     [Fact]
     public void AStockpileRaisesItsCapsAFarmProducesUntilStoppedAndAGeneratorBurnsItsFuel()
     {
@@ -151,8 +144,8 @@ public class EconomyTests
 
         var farm = Play.PlaceNearHub(BuildingTypesEnum.LowQualityFarm, new Vector3(48, 0, 0));
         var generator = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, new Vector3(-48, 0, 0));
-        Staff(farm);
-        Staff(generator);
+        Play.Staff(farm);
+        Play.Staff(generator);
         float coal0 = stock.allResources[coal];
         Play.Type("key 3", "wait 8");
         var production = farm.productionModule;
@@ -191,7 +184,7 @@ public class EconomyTests
         var generator = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, new Vector3(-40, 0, -72));
         var first = Play.PlaceNearHub(BuildingTypesEnum.OxygenGenerator, new Vector3(40, 0, -72));
         var second = Play.PlaceNearHub(BuildingTypesEnum.OxygenGenerator, new Vector3(0, 0, -92));
-        Staff(generator);
+        Play.Staff(generator);
         Play.Type($"call ResourceController.AddResource {(int)ResourceType.Copper} 50", "key 3", "wait 5");
         Assert.NotNull(generator.powerGridRef);
         Assert.Null(first.powerGridRef);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -23,6 +24,14 @@ public static class Play
     /// <summary>A building of that type placed at that offset from the hub and built at once, where a test stands in for the placement clicks.</summary>
     public static BuildingModule PlaceNearHub(BuildingTypesEnum type, Vector3 offset) => SceneReferenceController.SR.objectPlacement.SpawnBuildingAndPlaceAtLocation(
         SceneReferenceController.SR.prefabManager.prefabManagerScriptableObject.GetBuildingListIndex(type), SceneReferenceController.SR.buildingManager.centralHubModule.transform.position + offset);
+
+    /// <summary>Each workplace slot of a building filled with a crew member who has no workplace (what the crew list's assign
+    /// button does for each slot), where a test stands in for the crew issue's clicks.</summary>
+    public static void Staff(BuildingModule building)
+    {
+        foreach (var role in building.buildingRoles.Where(r => r.roleType == RoleType.Workplace))
+            SceneReferenceController.SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SceneReferenceController.SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
+    }
 
     /// <summary>Moves the mouse over a world position (over the given seconds), as the user does.</summary>
     public static void PointAt(Vector3 world, float seconds = 0)

@@ -57,8 +57,7 @@ public class ResearchTests
         Play.Start();
         Play.NewGame();
         var lab = Play.PlaceNearHub(BuildingTypesEnum.BasicResearchLab, new Vector3(48, 0, 0));
-        foreach (var role in lab.buildingRoles) // what the crew list's assign button does for each of its slots
-            SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
+        Play.Staff(lab);
         Play.Type("key 3", "wait 5");
         var diag = $"crew {lab.allWorkplaceCrew.Count} functional {lab.FullyFunctional} score {lab.buildingEfficiencyScore} max {lab.researchModule.maxSciencePerDay}";
         Assert.True(lab.allWorkplaceCrew.Count == 2, diag);
@@ -82,8 +81,8 @@ public class ResearchTests
         Play.NewGame();
         var lab = Play.PlaceNearHub(BuildingTypesEnum.CloningLab, new Vector3(48, 0, 0));
         var ruin = SR.buildingManager.buildingModules.First(b => b.buildingType == BuildingTypesEnum.DestroyedCentralHub);
-        foreach (var role in lab.buildingRoles.Concat(ruin.buildingRoles))
-            SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
+        Play.Staff(lab);
+        Play.Staff(ruin);
         Play.Type("key 3", "call WildlifeAcquisitionManager.DebugAddSpecialistSamples 1", "wait 1");
         var genomes = SR.wildlifeAcquisitionManager.capturedAnimalList;
         Assert.True(genomes.Count > 0);
@@ -113,8 +112,7 @@ public class ResearchTests
 
         // A second staffed lab: the panel cycles to it, and cloning started there is cancelled, its batch emptied.
         var second = Play.PlaceNearHub(BuildingTypesEnum.CloningLab, new Vector3(-48, 0, 0));
-        foreach (var role in second.buildingRoles)
-            SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
+        Play.Staff(second);
         Play.Type("wait 1", "call MenuControllerCloning.CycleCloningLabs true", "wait 0.5");
         Assert.Equal(second, SR.cloningManager.selectedCloningLabModule);
         SR.menuController.menuControllerCloning.AddGenomeToList(genomes.First(g => !g.isAssigned));
