@@ -191,14 +191,11 @@ public class CrewTests
         Play.NewGame();
         void Until(Func<bool> done) { for (int i = 0; i < 80 && !done(); i++) Play.Type("wait 0.5"); }
         var hub = SR.buildingManager.centralHubModule;
-        var bay = Play.PlaceNearHub(BuildingTypesEnum.VehicleManufacturing, new Vector3(-60, 0, 0));
         var outpost = Play.PlaceNearHub(BuildingTypesEnum.MiniHub, new Vector3(0, 0, -56));
         var generator = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, new Vector3(-56, 0, -56));
         Play.DrawTunnel(outpost.transform.position + new Vector3(-7.5f, 5, 4), generator.transform.position + new Vector3(8, 0, 4));
         Assert.Equal(new[] { outpost, generator }, Assert.Single(SR.buildingManager.tunnels).connectedBuildingModules);
-        Play.Type($"call ResourceController.AddResource {(int)ResourceType.Steel} 20", "key 3", "wait 1");
-        Play.PointAt(bay.transform.position + Vector3.up * 4);
-        Play.Type("key Mouse0", "wait 0.5", "call VehicleSelectionBehaviour[Transportation].SetSpawnVehicle");
+        Play.OrderTransportSubmarine();
         Until(() => SR.controllableUnitManager.GetSubmarineCount(SubmarineType.Transportation) > 0);
         var sub = SR.controllableUnitManager.controllableUnits.Single(u => u.submarineType == SubmarineType.Transportation);
         var worker = SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null);

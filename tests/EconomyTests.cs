@@ -129,13 +129,6 @@ public class EconomyTests
         Assert.Equal(deposit, sub.miningSubmarineModule.targetResourceToMine);
     }
 
-    // Placing a building (Play.PlaceNearHub) and staffing it stand in for the placement and crew issues' clicks, as ResearchTests does.
-    static void Staff(BuildingModule building)
-    {
-        foreach (var role in building.buildingRoles.Where(r => r.roleType == RoleType.Workplace))
-            SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
-    }
-
     [Fact]
     public void AStockpileRaisesItsCapsAFarmProducesUntilStoppedAndAGeneratorBurnsItsFuel()
     {
@@ -154,8 +147,8 @@ public class EconomyTests
         var generator = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, new Vector3(-56, 0, -56));
         Play.DrawTunnel(SR.buildingManager.centralHubModule, farm);
         Play.DrawTunnel(farm, generator);
-        Staff(farm);
-        Staff(generator);
+        Play.Staff(farm);
+        Play.Staff(generator);
         float coal0 = stock.allResources[coal];
         Play.Type("key 3", "wait 8");
         var production = farm.productionModule;
@@ -195,7 +188,7 @@ public class EconomyTests
         var first = Play.PlaceNearHub(BuildingTypesEnum.OxygenGenerator, new Vector3(40, 0, -72));
         var second = Play.PlaceNearHub(BuildingTypesEnum.OxygenGenerator, new Vector3(0, 0, -92));
         Play.DrawTunnel(SR.buildingManager.centralHubModule, generator); // its workers' way there
-        Staff(generator);
+        Play.Staff(generator);
         Play.Type($"call ResourceController.AddResource {(int)ResourceType.Copper} 50", "key 3", "wait 5");
         Assert.NotNull(generator.powerGridRef);
         Assert.Null(first.powerGridRef);

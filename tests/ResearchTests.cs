@@ -58,8 +58,7 @@ public class ResearchTests
         Play.NewGame();
         var lab = Play.PlaceNearHub(BuildingTypesEnum.BasicResearchLab, new Vector3(48, 0, 0));
         Play.DrawTunnel(SR.buildingManager.centralHubModule, lab);
-        foreach (var role in lab.buildingRoles) // what the crew list's assign button does for each of its slots
-            SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
+        Play.Staff(lab);
         Play.Type("key 3", "wait 5");
         var diag = $"crew {lab.allWorkplaceCrew.Count} functional {lab.FullyFunctional} score {lab.buildingEfficiencyScore} max {lab.researchModule.maxSciencePerDay}";
         Assert.True(lab.allWorkplaceCrew.Count == 2, diag);
@@ -84,14 +83,11 @@ public class ResearchTests
         var lab = Play.PlaceNearHub(BuildingTypesEnum.CloningLab, new Vector3(48, 0, 0));
         Play.DrawTunnel(SR.buildingManager.centralHubModule, lab);
         // The ruined hub lies far off: its scientists ride a transport submarine from the hub's dock to the ruin's.
-        var bay = Play.PlaceNearHub(BuildingTypesEnum.VehicleManufacturing, new Vector3(-60, 0, 0));
-        Play.Type($"call ResourceController.AddResource {(int)ResourceType.Steel} 20", "key 3", "wait 1");
-        Play.PointAt(bay.transform.position + Vector3.up * 4);
-        Play.Type("key Mouse0", "wait 0.5", "call VehicleSelectionBehaviour[Transportation].SetSpawnVehicle");
+        Play.OrderTransportSubmarine();
         for (int i = 0; i < 80 && SR.controllableUnitManager.GetSubmarineCount(SubmarineType.Transportation) == 0; i++) Play.Type("wait 0.5");
         var ruin = SR.buildingManager.buildingModules.First(b => b.buildingType == BuildingTypesEnum.DestroyedCentralHub);
-        foreach (var role in lab.buildingRoles.Concat(ruin.buildingRoles))
-            SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
+        Play.Staff(lab);
+        Play.Staff(ruin);
         Play.Type("key 3", "call WildlifeAcquisitionManager.DebugAddSpecialistSamples 1", "wait 1");
         var genomes = SR.wildlifeAcquisitionManager.capturedAnimalList;
         Assert.True(genomes.Count > 0);
@@ -119,16 +115,13 @@ public class ResearchTests
         Play.Type("wait 2");
         Assert.True(ruin.destroyedLab.HasSample && ruin.destroyedLab.ResearchProgress > 0);
 
-        // A second staffed lab (the panel closed to draw its tunnel): the panel cycles to it, and cloning started there is
-        // cancelled, its batch emptied.
+        // A second staffed lab, joined to the first by a tunnel (the panel closed to draw it): the panel cycles to it, and
+        // cloning started there is cancelled, its batch emptied.
         Play.Type("key Escape", "wait 0.5");
-        var second = Play.PlaceNearHub(BuildingTypesEnum.CloningLab, new Vector3(0, 0, -56));
-        Play.DrawTunnel(SR.buildingManager.centralHubModule, second);
-        foreach (var role in second.buildingRoles)
-            SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
-        Play.Type("wait 1");
-        Assert.True(second.FullyFunctional, $"DIAG tunnels {SR.buildingManager.tunnels.Count} crew {second.allWorkplaceCrew.Count}/{second.buildingRoles.Count} panel {SR.menuController.menuControllerCloning.cloningLabPanel.activeSelf} {Time.timeScale}");
-        Play.Type("call MenuControllerCloning.CycleCloningLabs true", "wait 0.5");
+        var second = Play.PlaceNearHub(BuildingTypesEnum.CloningLab, new Vector3(48, 0, 56));
+        Play.DrawTunnel(lab, second);
+        Play.Staff(second);
+        Play.Type("wait 1", "call MenuControllerCloning.CycleCloningLabs true", "wait 0.5");
         Assert.Equal(second, SR.cloningManager.selectedCloningLabModule);
         SR.menuController.menuControllerCloning.AddGenomeToList(genomes.First(g => !g.isAssigned));
         Play.Type("call MenuControllerCloning.OnClickStartCloning", "wait 0.5");
@@ -136,6 +129,10 @@ public class ResearchTests
         Play.Type("call MenuControllerCloning.CancelCloning", "wait 0.5");
         Assert.False(second.cloningLabModule.creatingClone);
         Assert.Empty(second.cloningLabModule.animalsInBatch);
+        // Cycled on, back at the first lab, the panel shows its last clone.
+        Play.Type("call MenuControllerCloning.CycleCloningLabs true", "wait 0.5");
+        Assert.Equal(lab, SR.cloningManager.selectedCloningLabModule);
+        Assert.Equal($"{clone.crewFirstName} {clone.crewLastName}", ((InventoryItem)SR.menuController.menuControllerCloning.Get("lastCloneItem")).textItems[0].text);
     }
 
     // The pointer put where the sea floor under it is nearest a place (as a user aims at a habitat on screen).
@@ -176,6 +173,11 @@ public class ResearchTests
         Play.Type("call MenuControllerFullscreenMenus.OpenFullScreenPanels 1", "wait 0.5", "call MenuControllerTechTree.OnClickCategory 1", "wait 0.5");
         foreach (var i in new[] { Trap, Trap + 1, Trap + 2 }) Play.Type($"call TechTreeUIObject[{i}].ActivateSelected true", "call MenuControllerTechTree.StartResearch", "wait 0.5"); // the trap, the tower, the stabiliser
         Play.Type("key Escape", "wait 0.5", "set DeveloperMode.instantBuildMode true");
+        // The tower's scientist walks to it through a tunnel from the hub; the stabiliser's, by the eel's far habitat, will ride
+        // a transport submarine (ordered now: it takes a while) from the hub's dock to an outpost's.
+        var tower = Play.PlaceNearHub(BuildingTypesEnum.ObservationTower, new Vector3(0, 0, 56));
+        Play.DrawTunnel(hub.transform.position + new Vector3(4, 5, 23.5f), tower.transform.position + new Vector3(0, 1, -4)); // the small tower clicked on its face: its top's edge lies nearer its far side's connection
+        Play.OrderTransportSubmarine();
 
         // A trap on an abundant species' habitat needs no bait: it catches a genome at once.
         var shrimpTrap = Place(BuildingTypesEnum.GenomeHunter, shrimp.transform.position);
@@ -198,8 +200,7 @@ public class ResearchTests
         var eelGenome = Assert.Single(acquired, a => a.animalDefinition == eel.habitant.AnimalDefinition);
         Play.Type("key Mouse1", "wait 0.5");
 
-        // A tower staffed by a scientist observes the habitats in its range one by one.
-        var tower = Place(BuildingTypesEnum.ObservationTower, eel.transform.position + new Vector3(16, 0, 16));
+        // The tower, staffed by a scientist, observes the habitats in its range one by one.
         SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), tower.buildingRoles[0], true);
         // The eel genome put to use (a sample for the ruined lab): the trap harvests its habitat, which depletes.
         SR.buildingManager.buildingModules.First(b => b.buildingType == BuildingTypesEnum.DestroyedCentralHub).destroyedLab.AssignSample(eelGenome);
@@ -218,6 +219,10 @@ public class ResearchTests
         Assert.DoesNotContain(shrimp, stabiliser.stabiliserModule.aoeHabitats);
         // Once a scientist works it, it holds them: the eel's habitat, still harvested, stops depleting.
         Assert.False(eel.habitant.IsStabilised);
+        // An outpost to the south, level with it (the sea floor steps there), joined to it by a tunnel: its dock lands the scientist.
+        var outpost = Play.PlaceNearHub(BuildingTypesEnum.MiniHub, eel.transform.position - hub.transform.position + new Vector3(8, 0, -64));
+        Play.DrawTunnel(outpost.transform.position + new Vector3(4, 5, 7.5f), stabiliser.transform.position + new Vector3(0, 1, -4));
+        for (int i = 0; i < 80 && SR.controllableUnitManager.GetSubmarineCount(SubmarineType.Transportation) == 0; i++) Play.Type("wait 0.5");
         SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), stabiliser.buildingRoles[0], true);
         int population = eel.habitant.Population;
         Play.Type("wait 10");
