@@ -112,8 +112,7 @@ public static partial class GameData
                 b.childBuildingPrefab.exteriorMeshes = new[] { "Repaired", "Glass", "Destroyed", "GlassBroken" }.Select(n => (Renderer)Renderer(b.buildingAssets.transform, n)).ToArray();
                 var poi = b.GetComponent<PointOfInterest>(); poi.pointOfInterestType = PointOfInterestTypes.DestroyedCentralHub; poi.objectName = "_POIDestroyedCentralHub";
                 var target = b.GetComponent<ExpeditionObject>(); target.expeditionDestinationObjectType = ExpeditionDestinationObjectType.PointOfInterest; target.destinationPointOfInterest = poi;
-                var dock = Obj("DockingPoint0", b.transform); dock.transform.localPosition = new Vector3(0, 8, 20); // the old hub's dock, where crew land
-                b.GetComponent<DockModule>().dockingPoints = new List<DockingPoint> { new() { isFree = true, pos = dock.transform } };
+                b.GetComponent<DockModule>().dockingPoints = new List<DockingPoint>(); // the old hub's dock: transport submarines set crew down; no berth is left
             }, typeof(DestroyedLabModule), typeof(PointOfInterest), typeof(ExpeditionObject), typeof(DockModule)),
             Building(BuildingTypesEnum.LivingQuarters, BuildingCategoryEnum.Population, 16, b => Roles(b, RoleType.Residential, 8), typeof(HabitationModule)),
             Building(BuildingTypesEnum.ConnectingTunnel, BuildingCategoryEnum.Infrastructure, 8, null, typeof(TunnelModule)),
