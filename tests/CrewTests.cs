@@ -189,22 +189,21 @@ public class CrewTests
     {
         Play.Start();
         Play.NewGame();
-        void Until(Func<bool> done) { for (int i = 0; i < 80 && !done(); i++) Play.Type("wait 0.5"); }
         var hub = SR.buildingManager.centralHubModule;
         var outpost = Play.PlaceNearHub(BuildingTypesEnum.MiniHub, new Vector3(0, 0, -56));
         var generator = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, new Vector3(-56, 0, -56));
         Play.DrawTunnel(outpost.transform.position + new Vector3(-7.5f, 5, 4), generator.transform.position + new Vector3(8, 0, 4));
         Assert.Equal(new[] { outpost, generator }, Assert.Single(SR.buildingManager.tunnels).connectedBuildingModules);
         Play.OrderTransportSubmarine();
-        Until(() => SR.controllableUnitManager.GetSubmarineCount(SubmarineType.Transportation) > 0);
+        Play.Until(() => SR.controllableUnitManager.GetSubmarineCount(SubmarineType.Transportation) > 0);
         var sub = SR.controllableUnitManager.controllableUnits.Single(u => u.submarineType == SubmarineType.Transportation);
         var worker = SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null);
         Assert.True(SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(worker, generator.buildingRoles[0], true));
         var route = Assert.Single(hub.dockModule.pendingRoutes);
         Assert.Same(outpost.dockModule, route.destinationDock);
-        Until(() => worker.onTransportSubmarine);
+        Play.Until(() => worker.onTransportSubmarine);
         Assert.True(worker.onTransportSubmarine, $"{sub.CurrentState} {sub.transform.position}");
-        Until(() => !worker.onTransportSubmarine);
+        Play.Until(() => !worker.onTransportSubmarine);
         Play.Type("wait 10");
         Assert.Same(generator, worker.currentBuildingModule);
         Assert.True(Vector3.Distance(worker.crewObject.transform.position, generator.transform.position) < 12, "the worker stands at " + worker.crewObject.transform.position);

@@ -33,6 +33,9 @@ public static class Play
             SceneReferenceController.SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SceneReferenceController.SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
     }
 
+    /// <summary>Runs the game half a second at a time until the condition holds, for at most 40 seconds.</summary>
+    public static void Until(Func<bool> done) { for (int i = 0; i < 80 && !done(); i++) Type("wait 0.5"); }
+
     /// <summary>A vehicle bay beside the hub, clicked, builds a transport submarine (the steel it costs added); the game at top speed.</summary>
     public static void OrderTransportSubmarine()
     {

@@ -84,7 +84,7 @@ public class ResearchTests
         Play.DrawTunnel(SR.buildingManager.centralHubModule, lab);
         // The ruined hub lies far off: its scientists ride a transport submarine from the hub's dock to the ruin's.
         Play.OrderTransportSubmarine();
-        for (int i = 0; i < 80 && SR.controllableUnitManager.GetSubmarineCount(SubmarineType.Transportation) == 0; i++) Play.Type("wait 0.5");
+        Play.Until(() => SR.controllableUnitManager.GetSubmarineCount(SubmarineType.Transportation) > 0);
         var ruin = SR.buildingManager.buildingModules.First(b => b.buildingType == BuildingTypesEnum.DestroyedCentralHub);
         Play.Staff(lab);
         Play.Staff(ruin);
@@ -222,7 +222,7 @@ public class ResearchTests
         // An outpost to the south, level with it (the sea floor steps there), joined to it by a tunnel: its dock lands the scientist.
         var outpost = Play.PlaceNearHub(BuildingTypesEnum.MiniHub, eel.transform.position - hub.transform.position + new Vector3(8, 0, -64));
         Play.DrawTunnel(outpost.transform.position + new Vector3(4, 5, 7.5f), stabiliser.transform.position + new Vector3(0, 1, -4));
-        for (int i = 0; i < 80 && SR.controllableUnitManager.GetSubmarineCount(SubmarineType.Transportation) == 0; i++) Play.Type("wait 0.5");
+        Play.Until(() => SR.controllableUnitManager.GetSubmarineCount(SubmarineType.Transportation) > 0);
         SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), stabiliser.buildingRoles[0], true);
         int population = eel.habitant.Population;
         Play.Type("wait 10");
@@ -235,18 +235,17 @@ public class ResearchTests
     {
         Play.Start();
         Play.NewGame();
-        void Until(System.Func<bool> done) { for (int i = 0; i < 80 && !done(); i++) Play.Type("wait 0.5"); }
         var lab = Play.PlaceNearHub(BuildingTypesEnum.CloningLab, new Vector3(48, 0, 0));
         var bay = Play.PlaceNearHub(BuildingTypesEnum.VehicleManufacturing, new Vector3(-60, 0, 0));
         Play.Type($"call ResourceController.AddResource {(int)ResourceType.Steel} 20", "key 3", "wait 1");
         Play.PointAt(bay.transform.position + Vector3.up * 4);
         Play.Type("key Mouse0", "wait 0.5", "call VehicleSelectionBehaviour[NULL].SetSpawnVehicle");
-        Until(() => SR.controllableUnitManager.controllableUnits.Any(u => u.submarineType == SubmarineType.NULL));
+        Play.Until(() => SR.controllableUnitManager.controllableUnits.Any(u => u.submarineType == SubmarineType.NULL));
         // Fish swim around the hub; the new submarine searches its area for one in its capture radius and chases it.
         Assert.NotEmpty(SR.wildlifeManager.allAnimals.Where(a => a.animalObject != null && a.animalObject.gameObject.activeSelf));
         var sub = SR.controllableUnitManager.controllableUnits.Single(u => u.submarineType == SubmarineType.NULL);
         var hunter = sub.huntingSubmarineModule;
-        Until(() => hunter.fishCaptured);
+        Play.Until(() => hunter.fishCaptured);
         // Caught (at its chance of capture), the animal rides in the submarine to the cloning lab.
         var caught = Assert.Single(hunter.animalsTransportedToCloningLab);
         Assert.Same(hunter.targetAnimal, caught);
@@ -255,7 +254,7 @@ public class ResearchTests
         Assert.Equal(lab, sub.targetBuildingModule);
         // Delivered there, it joins the genome inventory that the cloning panel draws on.
         bool Delivered() => SR.wildlifeAcquisitionManager.capturedAnimalList.Any(a => a.animalDefinition == caught.animalDefinition && a.capturedFrom == lab);
-        Until(Delivered);
+        Play.Until(Delivered);
         Assert.True(Delivered(), sub.CurrentState.StateDescription);
         Assert.Empty(hunter.animalsTransportedToCloningLab);
     }
