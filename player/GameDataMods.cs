@@ -34,6 +34,7 @@ public static partial class GameData
             var toggle = go.GetComponent<ModToggle>();
             toggle.modNameText = Obj("Label", go.transform, typeof(Text)).GetComponent<Text>();
             toggle.toggle = Obj("Toggle", go.transform, typeof(Toggle)).GetComponent<Toggle>();
+            toggle.toggle.onValueChanged.AddPersistentListener(toggle, nameof(ModToggle.OnToggleChange));
             return go;
         });
     }
@@ -48,12 +49,15 @@ public static partial class GameData
         root.GetComponent<ModLoader>().Set("modToggleObject", ModTogglePrefab.GetComponent<ModToggle>());
     }
 
-    /// <summary>The mod editor's two views: the scene's main camera, and the top-down camera footprint mode switches to.</summary>
+    /// <summary>The mod editor's two views: the scene's main camera, and the top-down camera footprint mode switches to; the base
+    /// building's dropdown handing the choice to the asset generator.</summary>
     public static void WireModEditor(GameObject root)
     {
         var viewer = root.GetComponentInChildren<ObjectModViewer>(true);
         viewer.mainCamera = root.GetComponentsInChildren<Camera>(true).First(c => c.CompareTag("MainCamera"));
         viewer.topDownCamera = Obj("TopDownCamera", root.transform, typeof(Camera)).GetComponent<Camera>();
         viewer.topDownCamera.gameObject.SetActive(false);
+        var generator = root.GetComponentInChildren<TextAssetGenerator>(true);
+        ((Dropdown)generator.Get("buildingTypeDropdown")).onValueChanged.AddPersistentListener(generator, nameof(TextAssetGenerator.DropdownValueChanged));
     }
 }

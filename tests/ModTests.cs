@@ -80,7 +80,7 @@ public class ModTests
         Assert.True(viewer.mainCamera.gameObject.activeSelf);
         // The base building: living quarters; its values are listed, one row each.
         int quarters = GameData.Prefabs.buildings.FindIndex(b => b.buildingModule.buildingType == BuildingTypesEnum.LivingQuarters);
-        Play.Type($"call TextAssetGenerator.DropdownValueChanged {quarters}");
+        Play.Type($"set Dropdown[buildingTypeDropdown].value {quarters}");
         Assert.Equal("requiredPower:", Play.Print<System.Collections.Generic.List<UnityEngine.UI.Text>>("ModSceneInventoryItem[7].textItems")[0].text);
         Play.Type("set ModSceneInventoryItem[6].boolToggle.isOn true", "set ModSceneInventoryItem[7].floatInputField.text 12.5");
         // The exterior model, through the file picker: a path to no file loads nothing, the model file loads.
@@ -107,9 +107,10 @@ public class ModTests
         Assert.Equal(2, loader.modToggles.Count);
         Assert.Single(loader.buildingMods); // a folder without BuildingData.json is a script-only mod
         var reef = loader.allMods.Single(m => m.modName.EndsWith("Reef"));
-        Assert.Equal("Hut_Exterior.fbx", ((BuildingMod)reef).modMeshName);
+        Assert.Equal(("Hut_Exterior.fbx", quarters.ToString()), (((BuildingMod)reef).modMeshName, ((BuildingMod)reef).prefabID)); // saved with the base building's modID
         int index = loader.allMods.IndexOf(reef);
-        Play.Type($"call ModToggle[{index}].OnToggleChange true");
+        // Reef's toggle set on enables it; Kelp's set on and off again leaves it disabled.
+        Play.Type($"set ModToggle[{index}].toggle.isOn true", $"set ModToggle[{1 - index}].toggle.isOn true", $"set ModToggle[{1 - index}].toggle.isOn false");
         Assert.True(reef.active);
         Assert.False(loader.allMods[1 - index].active);
 

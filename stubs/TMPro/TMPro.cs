@@ -34,6 +34,6 @@ namespace TMPro
     public class TMP_Dropdown : DropdownBase<TMP_Text>
     {
         public TMP_Text captionText { get => m_CaptionText != null ? m_CaptionText : m_CaptionText = Part<TextMeshProUGUI>("Label"); set => m_CaptionText = value; }
-        protected override void SetCaption(TMP_Text caption, string text) => caption.text = text;
+        protected override void SetCaption(string text) => captionText.text = text;
     }
 }

@@ -113,10 +113,10 @@ namespace UnityEngine.UI
         public void RefreshShownValue()
         {
             var data = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value] : null;
-            if (m_CaptionText != null) SetCaption(m_CaptionText, data?.text ?? "");
+            SetCaption(data?.text ?? "");
             if (m_CaptionImage != null) m_CaptionImage.sprite = data?.image;
         }
-        protected abstract void SetCaption(TCaption caption, string text);
+        protected abstract void SetCaption(string text);
     }
 
     public class Dropdown : DropdownBase<Text>
@@ -126,7 +126,7 @@ namespace UnityEngine.UI
             public Text text; public Image image; public RectTransform rectTransform; public Toggle toggle;
         }
         public Text captionText { get => m_CaptionText != null ? m_CaptionText : m_CaptionText = Part<Text>("Label"); set => m_CaptionText = value; }
-        protected override void SetCaption(Text caption, string text) => caption.text = text;
+        protected override void SetCaption(string text) => captionText.text = text;
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
         protected virtual GameObject CreateDropdownList(GameObject template) => Instantiate(template);
         protected virtual void DestroyDropdownList(GameObject dropdownList) => Destroy(dropdownList);
