@@ -39,13 +39,26 @@ public static partial class GameData
         });
     }
 
-    /// <summary>The persistent controller's scenario and mod parts that its prefab holds: the selected scenario's name text and the mod toggle prefab.</summary>
+    /// <summary>The persistent controller's scenario and mod parts that its prefab holds: the selected scenario's name text, the
+    /// scenario editor's fields handing what is typed to the manager's setters, and the mod toggle prefab.</summary>
     public static void WireMods(GameObject root)
     {
         var scenarios = root.GetComponentInChildren<ScenarioManager>(true);
         var name = new GameObject("SelectedScenarioName", typeof(TMPro.TextMeshProUGUI)); // its own text, not one the scene's other text fields share
         name.transform.SetParent(scenarios.transform, false);
         scenarios.selectedScenarioNameText = name.GetComponent<TMPro.TMP_Text>();
+        foreach (var (field, setter) in new (TMPro.TMP_InputField, string)[]
+        {
+            (scenarios.scenarioNameInputField, nameof(scenarios.ScenarioName)), (scenarios.numberOfGeneralistsInputField, nameof(scenarios.NumberOfGeneralistCrew)),
+            (scenarios.numberOfScientistsInputField, nameof(scenarios.NumberOfScientistCrew)), (scenarios.numberOfEngineerInputField, nameof(scenarios.NumberOfEngineerCrew)),
+            (scenarios.lowQFoodInputField, nameof(scenarios.StartResourceAmount_lowQualityFood)), (scenarios.highQFoodInputField, nameof(scenarios.StartResourceAmount_highQualityFood)),
+            (scenarios.steelInputField, nameof(scenarios.StartResourceAmount_steel)), (scenarios.concreteInputField, nameof(scenarios.StartResourceAmount_concrete)),
+            (scenarios.quartzGlassInputField, nameof(scenarios.StartResourceAmount_quartzGlass)), (scenarios.ironInputField, nameof(scenarios.StartResourceAmount_iron)),
+            (scenarios.aluminiumInputField, nameof(scenarios.StartResourceAmount_aluminium)), (scenarios.copperInputField, nameof(scenarios.StartResourceAmount_copper)),
+            (scenarios.leadInputField, nameof(scenarios.StartResourceAmount_lead)), (scenarios.coalInputField, nameof(scenarios.StartResourceAmount_coal)),
+            (scenarios.oilInputField, nameof(scenarios.StartResourceAmount_oil)),
+        })
+            field.onValueChanged.AddPersistentListener(scenarios, "set_" + setter);
         root.GetComponent<ModLoader>().Set("modToggleObject", ModTogglePrefab.GetComponent<ModToggle>());
     }
 

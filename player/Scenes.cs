@@ -82,7 +82,8 @@ public static partial class Scenes
         scenarios.defaultIntroductionObjectivesScenarioSettings = GameData.TutorialScenario;
         scenarios.devCreatedScenarios = GameData.Scenarios.ToList();
         scenarios.scenarioButtonPrefab = GameData.ScenarioButtonPrefab;
-        root.AddComponent<PersistantController>();
+        var persistant = root.AddComponent<PersistantController>();
+        ((UnityEngine.UI.Toggle)persistant.Get("tutorialSelection")).onValueChanged.AddPersistentListener(persistant, nameof(PersistantController.ToggleTutorial));
         var save = root.GetComponent<SaveGameController>();
         save.isAutoSave = true; save.numberOfAutoSavesAllowed = 3; save.latestSaveVersion = GameData.SaveVersion;
         GameData.WireMods(root);

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Assets.SimpleLocalization;
 using UnityEngine;
 using Xunit;
@@ -15,13 +16,25 @@ public class MenuTests
         return folder;
     }
 
+    /// <summary>What a click on an input field and typing do: the field gets the focus and the text.</summary>
+    internal static string[] TypeInto(string field, string text) => new[] { $"call TMP_InputField[{field}].Select", $"type {text}" };
+
     [Fact]
-    public void ScenarioIsChosenEditedSavedAndDeletedThroughTheConfirmation()
+    public void ScenarioIsChosenEditedSavedDeletedThroughTheConfirmationAndStartsTheGameTypedIntoIt()
     {
         var folder = Menu();
         Play.Type("call ScenarioManager.CycleThroughScenarios 1");
         Assert.Equal("Introduction", Play.Print<string>("ScenarioManager.selectedScenarioSettings.scenarioName"));
-        Play.Type("call ScenarioManager.ScenarioEditorToggle false", "call ScenarioManager.set_ScenarioName Reef", "call ScenarioManager.set_StartResourceAmount_steel 420");
+        var panel = Object.FindObjectOfType<GlobalConfirmationPanel>();
+        // A name the code refuses opens the invalid-name panel and saves nothing.
+        Play.Type("call ScenarioManager.ScenarioEditorToggle false");
+        Play.Type(TypeInto("scenarioNameInputField", "Reef!"));
+        Play.Type("call ScenarioManager.OnClickSaveCustomScenario");
+        Assert.True(panel.gameObject.activeSelf);
+        Assert.Empty(Directory.GetFiles(Path.Combine(folder, "Scenarios")));
+        Play.Type("key Return");
+        Play.Type(TypeInto("scenarioNameInputField", "Reef"));
+        Play.Type(TypeInto("steelInputField", "420"));
         Assert.True(Play.Print<bool>("ScenarioManager.hasScenarioBeenChanged"));
         Play.Type("call ScenarioManager.OnClickSaveCustomScenario");
         var path = Path.Combine(folder, "Scenarios", "Reef.gd");
@@ -35,13 +48,20 @@ public class MenuTests
         // The saved scenario's list item: its delete button asks, the confirmation (Return) deletes.
         var item = Object.FindObjectOfType<CustomScenarioInventory>().customInventoryBase.GetInventoryItem(0);
         item.buttons[0].onClick.Invoke();
-        var panel = Object.FindObjectOfType<GlobalConfirmationPanel>();
         Assert.True(panel.gameObject.activeSelf);
         Assert.True(File.Exists(path));
         Play.Type("key Return");
         Assert.False(File.Exists(path));
         Assert.False(panel.gameObject.activeSelf);
         Assert.Equal("Standard", manager.selectedScenarioSettings.scenarioName);
+
+        // Another typed in, saved and started: the game has the crew and resources typed.
+        foreach (var (field, text) in new[] { ("scenarioNameInputField", "Lagoon"), ("steelInputField", "77"), ("numberOfEngineerInputField", "5") }) Play.Type(TypeInto(field, text));
+        Play.Type("call ScenarioManager.OnClickSaveCustomScenario", "call ScenarioManager.OnClickStartGameWithCustomScenario", "wait 10", "key Space", "wait 1");
+        var sr = SceneReferenceController.SR;
+        Assert.Equal("Lagoon", Game.current.scenarioSettings.scenarioName);
+        Assert.Equal(5, sr.crewManager.allCrew.Count(c => c.crewSpecialistType == CrewSpecialistType.Engineer));
+        Assert.Equal(77, sr.resourceController.allResources[(int)ResourceType.Steel], 0);
     }
 
     [Fact]

@@ -15,6 +15,7 @@ public class ModTests
     {
         Menu();
         var manager = Object.FindObjectOfType<ScenarioManager>();
+        Play.Type("call ScenarioManager.InitialiseNewGamePanel"); // what the main menu's new-game button opens
         // A click on the third listed scenario selects it and names it.
         var item = Object.FindObjectOfType<DefaultScenariosInventory>().defaultInventoryBase.GetInventoryItem(2);
         item.inventoryItemSelectionButton.onClick.Invoke();
@@ -45,7 +46,8 @@ public class ModTests
     {
         Menu();
         var manager = Object.FindObjectOfType<ScenarioManager>();
-        Play.Type("call ScenarioManager.ScenarioEditorToggle false", "call ScenarioManager.set_StartResourceAmount_steel 10");
+        Play.Type("call ScenarioManager.ScenarioEditorToggle false");
+        Play.Type(MenuTests.TypeInto("steelInputField", "10"));
         Object.FindObjectOfType<DefaultScenariosInventory>().defaultInventoryBase.GetInventoryItem(2).inventoryItemSelectionButton.onClick.Invoke();
         Assert.True(Object.FindObjectOfType<GlobalConfirmationPanel>().gameObject.activeSelf);
         Assert.Equal("Standard", manager.selectedScenarioSettings.scenarioName);
@@ -59,7 +61,7 @@ public class ModTests
     public void TutorialToggleStartsAGameWithTheIntroductionObjectives()
     {
         Menu();
-        Play.Type("call PersistantController.ToggleTutorial true", "wait 10", "key Space", "wait 1");
+        Play.Type("call ScenarioManager.InitialiseNewGamePanel", "set PersistantController.tutorialSelection.isOn true", "wait 10", "key Space", "wait 1");
         Assert.True(SR.gameController.isGameLoopReady);
         Assert.Equal("Introduction", Game.current.scenarioSettings.scenarioName);
         Assert.True(Game.current.scenarioSettings.isIntroductionObjectivesActive);
