@@ -40,25 +40,32 @@ public static partial class GameData
     }
 
     /// <summary>The persistent controller's scenario and mod parts that its prefab holds: the selected scenario's name text, the
-    /// scenario editor's fields handing what is typed to the manager's setters, and the mod toggle prefab.</summary>
+    /// scenario editor's fields, sliders and toggles handing what is typed or set to the manager's setters, and the mod toggle prefab.</summary>
     public static void WireMods(GameObject root)
     {
         var scenarios = root.GetComponentInChildren<ScenarioManager>(true);
         var name = new GameObject("SelectedScenarioName", typeof(TMPro.TextMeshProUGUI)); // its own text, not one the scene's other text fields share
         name.transform.SetParent(scenarios.transform, false);
         scenarios.selectedScenarioNameText = name.GetComponent<TMPro.TMP_Text>();
-        foreach (var (field, setter) in new (TMPro.TMP_InputField, string)[]
+        foreach (var (control, setter) in new (UnityEngine.Events.UnityEventBase, string)[]
         {
-            (scenarios.scenarioNameInputField, nameof(scenarios.ScenarioName)), (scenarios.numberOfGeneralistsInputField, nameof(scenarios.NumberOfGeneralistCrew)),
-            (scenarios.numberOfScientistsInputField, nameof(scenarios.NumberOfScientistCrew)), (scenarios.numberOfEngineerInputField, nameof(scenarios.NumberOfEngineerCrew)),
-            (scenarios.lowQFoodInputField, nameof(scenarios.StartResourceAmount_lowQualityFood)), (scenarios.highQFoodInputField, nameof(scenarios.StartResourceAmount_highQualityFood)),
-            (scenarios.steelInputField, nameof(scenarios.StartResourceAmount_steel)), (scenarios.concreteInputField, nameof(scenarios.StartResourceAmount_concrete)),
-            (scenarios.quartzGlassInputField, nameof(scenarios.StartResourceAmount_quartzGlass)), (scenarios.ironInputField, nameof(scenarios.StartResourceAmount_iron)),
-            (scenarios.aluminiumInputField, nameof(scenarios.StartResourceAmount_aluminium)), (scenarios.copperInputField, nameof(scenarios.StartResourceAmount_copper)),
-            (scenarios.leadInputField, nameof(scenarios.StartResourceAmount_lead)), (scenarios.coalInputField, nameof(scenarios.StartResourceAmount_coal)),
-            (scenarios.oilInputField, nameof(scenarios.StartResourceAmount_oil)),
+            (scenarios.scenarioNameInputField.onValueChanged, nameof(scenarios.ScenarioName)), (scenarios.numberOfGeneralistsInputField.onValueChanged, nameof(scenarios.NumberOfGeneralistCrew)),
+            (scenarios.numberOfScientistsInputField.onValueChanged, nameof(scenarios.NumberOfScientistCrew)), (scenarios.numberOfEngineerInputField.onValueChanged, nameof(scenarios.NumberOfEngineerCrew)),
+            (scenarios.lowQFoodInputField.onValueChanged, nameof(scenarios.StartResourceAmount_lowQualityFood)), (scenarios.highQFoodInputField.onValueChanged, nameof(scenarios.StartResourceAmount_highQualityFood)),
+            (scenarios.steelInputField.onValueChanged, nameof(scenarios.StartResourceAmount_steel)), (scenarios.concreteInputField.onValueChanged, nameof(scenarios.StartResourceAmount_concrete)),
+            (scenarios.quartzGlassInputField.onValueChanged, nameof(scenarios.StartResourceAmount_quartzGlass)), (scenarios.ironInputField.onValueChanged, nameof(scenarios.StartResourceAmount_iron)),
+            (scenarios.aluminiumInputField.onValueChanged, nameof(scenarios.StartResourceAmount_aluminium)), (scenarios.copperInputField.onValueChanged, nameof(scenarios.StartResourceAmount_copper)),
+            (scenarios.leadInputField.onValueChanged, nameof(scenarios.StartResourceAmount_lead)), (scenarios.coalInputField.onValueChanged, nameof(scenarios.StartResourceAmount_coal)),
+            (scenarios.oilInputField.onValueChanged, nameof(scenarios.StartResourceAmount_oil)), (scenarios.scenarioDescriptionInputField.onValueChanged, nameof(scenarios.ScenarioDescription)),
+            (scenarios.researchDataInputField.onValueChanged, nameof(scenarios.ResearchData)),
+            (scenarios.foodConsumptionRateSlider.onValueChanged, nameof(scenarios.FoodConsumptionRate)), (scenarios.powerOutputSlider.onValueChanged, nameof(scenarios.PowerOutputMultiplier)),
+            (scenarios.oxygenOutputSlider.onValueChanged, nameof(scenarios.OxygenOutputMultiplierb)), (scenarios.cloningMaxLifespanSlider.onValueChanged, nameof(scenarios.CloningMaxLifespan)),
+            (scenarios.resourceDensitySlider.onValueChanged, nameof(scenarios.ResourceSpawnDensity)), (scenarios.terrainVerticalitySlider.onValueChanged, nameof(scenarios.TerrainVerticality)),
+            (scenarios.anomolyAggressionSlider.onValueChanged, nameof(scenarios.AnomolyAggression)),
+            (scenarios.introductionObjectivesToggle.onValueChanged, nameof(scenarios.IsIntroObjectivesActive)), (scenarios.anomolyActiveToggle.onValueChanged, nameof(scenarios.IsAnomolyActive)),
+            (scenarios.objectivesActiveToggle.onValueChanged, nameof(scenarios.IsObjectiveActive)), (scenarios.timeAttackActiveToggle.onValueChanged, nameof(scenarios.IsTimeAttackAvailable)),
         })
-            field.onValueChanged.AddPersistentListener(scenarios, "set_" + setter);
+            control.AddPersistentListener(scenarios, "set_" + setter);
         root.GetComponent<ModLoader>().Set("modToggleObject", ModTogglePrefab.GetComponent<ModToggle>());
     }
 
