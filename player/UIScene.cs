@@ -36,6 +36,7 @@ public static partial class Scenes
         menu.menuControllerPause.Items(4, "buttonSelectedList", "buttonExplorationSelectedList"); // time speeds 0-3
         menu.menuControllerResources.Items(Enum.GetNames(typeof(ResourceType)).Length, "resourceHUDStatItem"); // one per resource type
         menu.menuControllerTechTree.Items(Enum.GetNames(typeof(TechTreeCategory)).Length, "allCategoryHighlightImages");
+        menu.menuControllerStatusTags.objectStatusTagSprites = Enumerable.Range(0, (int)SubTagTypes.Null + 1).Select(i => GameData.Sprite("StatusTag" + (SubTagTypes)i)).ToList(); // one per status, by its value
         menu.menuGenerator.buildingSelectionPrefab = GameData.BuildingSelectionPrefab;
         menu.menuGenerator.Items(9, "buildingSelectionMenuStartTransform");
         GameData.EconomyUI(menu);

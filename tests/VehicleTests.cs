@@ -32,6 +32,13 @@ public class VehicleTests
         return sub;
     }
 
+    /// <summary>A building clicked on its top: its panel opens.</summary>
+    static void Click(BuildingModule building)
+    {
+        Play.PointAt(building.transform.position + Vector3.up * 4);
+        Play.Type("key Mouse0", "wait 0.5");
+    }
+
     [Fact]
     public void ASubmarineIsBuiltAndSentToAScannedBiomeWhichItDiscoversWhileTheScanWakesTheAnomalysWave()
     {
@@ -45,7 +52,7 @@ public class VehicleTests
         var outlying = Play.PlaceNearHub(BuildingTypesEnum.LivingQuarters, new Vector3(0, 0, 270));
         var threat = SR.threatManager;
         Play.Type("wait 1");
-        SR.menuController.menuControllerClickableObject.currentVehicleManufacturingBuilding = bay; // until the click lands
+        Click(bay);
 
         // Without the steel it costs, the bay refuses; with it, it starts building and takes the cost.
         Play.Type($"call ResourceController.AddResource {(int)ResourceType.Steel} {10 - Steel}", "call VehicleSelectionBehaviour[Exploration].SetSpawnVehicle", "wait 0.5");
@@ -57,7 +64,7 @@ public class VehicleTests
         Assert.Equal(35, Steel);
 
         // The sonar tower's biome scan unlocks the reefs around the shallows for expeditions.
-        SR.clickController.clickedScanningModule = tower; // until the click lands
+        Click(tower);
         Assert.IsType<ThreatInactiveState>(threat.CurrentThreatState);
         Play.Type($"call MenuControllerClickableObject.OnClickLaunchSonarBeacon {(int)SonarScanType.Biome}", "key 3", "wait 25");
         // The scan wakes the anomaly: its first wave came and attacked, and the outlying quarters are gone.
@@ -69,6 +76,7 @@ public class VehicleTests
         Assert.Equal(4, units.controllableUnits.Count);
         // The hub's four docks are full: a fifth is refused.
         int steel = Steel;
+        Click(bay);
         Play.Type("call VehicleSelectionBehaviour[MiningDrone].SetSpawnVehicle", "wait 0.5");
         Assert.False(bay.vehicleManufacturingModule.isProducing);
         Assert.Equal(steel, Steel);
@@ -89,7 +97,13 @@ public class VehicleTests
         int deposits = SR.sonarTowerManager.scannedResources.Count, habitats = SR.sonarTowerManager.scannedHabitats.Count;
         var biome = reef.expeditionObjectReferance.destinationBiomeScriptableObject;
         Assert.Equal(0, threat.CurrentThreatTier);
-        Play.Type("wait 70");
+        Play.Until(() => biome.biomeUnlockAmount > 0);
+        // A flare marks the outpost, its tag showing a building, and burns out after its minute.
+        var flare = Assert.Single(Object.FindObjectsOfType<TimedBuildingModule>());
+        var tags = SR.menuController.menuControllerStatusTags;
+        Assert.Contains(tags.allTags.OfType<ObjectTag>(), t => t.objectTagImage.sprite == tags.objectStatusTagSprites[(int)SubTagTypes.Building]);
+        Play.Until(() => flare == null && threat.CurrentThreatTier == 1);
+        Assert.True(flare == null);
         Assert.Equal(1, biome.biomeUnlockAmount);
         Assert.True(biome.BiomeDiscovered);
         Assert.True(SR.sonarTowerManager.scannedResources.Count > deposits);
@@ -180,8 +194,7 @@ public class VehicleTests
         var hub = SR.buildingManager.centralHubModule.transform.position;
         var tower = Play.PlaceNearHub(BuildingTypesEnum.SonarTower, new Vector3(-40, 0, -60));
         Play.Type("wait 1");
-        Play.PointAt(tower.transform.position + Vector3.up * 4);
-        Play.Type("key Mouse0", "wait 0.5");
+        Click(tower);
         Assert.Equal(tower, SR.clickController.clickedScanningModule);
 
         // A beacon of each kind chosen in the tower's panel and put down with a click, out in the dark within the tower's range.
@@ -215,11 +228,11 @@ public class VehicleTests
         var units = SR.controllableUnitManager;
         var bay = Play.PlaceNearHub(BuildingTypesEnum.VehicleManufacturing, new Vector3(60, 0, 0));
         Play.Type("wait 1");
-        SR.menuController.menuControllerClickableObject.currentVehicleManufacturingBuilding = bay; // until the click lands
         Play.Type($"call ResourceController.AddResource {(int)ResourceType.Steel} 100", $"call ResourceController.AddResource {(int)ResourceType.Aluminium} 40", $"call ResourceController.AddResource {(int)ResourceType.Ammo} 10", $"call ResourceController.AddResource {(int)ResourceType.LowQualityFood} 30");
         // A drone scrapped leaves a second dock free at the hub: room for two submarines.
         Play.PointAt(units.controllableUnits.First(u => u.submarineType == SubmarineType.MiningDrone).transform.position);
         Play.Type("key Mouse0", "wait 0.5", "call MenuControllerClickableObject.OnClickDestroySubmarine", "wait 0.5");
+        Click(bay);
         Play.Type("call VehicleSelectionBehaviour[Exploration].SetSpawnVehicle", "key 3", "wait 26", "call VehicleSelectionBehaviour[Exploration].SetSpawnVehicle");
 
         // The story's discovery tasks put the trench and the anomaly's creature habitat on the map; the first submarine goes to the trench.
