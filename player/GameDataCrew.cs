@@ -44,7 +44,7 @@ public static partial class GameData
     }
 
     /// <summary>The crew panels (after the UI scene's parts are made): the building panel's brig part (a slot per cell, the
-    /// sentence outcome's colours: none, poor, fair, good), the item of its crew lists and of the crew management list.</summary>
+    /// sentence outcome's colours: none, poor, fair, good), the item of its crew lists (the hospital's patients' too) and of the crew management list.</summary>
     public static void CrewPanels(MenuController menu)
     {
         var panel = menu.menuControllerClickableObject;
@@ -60,6 +60,7 @@ public static partial class GameData
         var line = Item("CrewListItem", images, images, texts);
         ((InternalCrewListingInventory)panel.Get("internalCrewListingInventory")).inventoryBase.specificInventoryObject = line;
         ((ExternalCrewListingInventory)panel.Get("externalCrewListingInventory")).inventoryBase.specificInventoryObject = line;
+        panel.hospitalPatientInventory.inventoryBase.specificInventoryObject = line; // a patient's line: name, health, place in the queue, days to discharge
         // The crew management list sits on its list base's object (the base finds its list there); a line shows name, specialism, vitals, ailments, role.
         var list = menu.menuControllerCrewManagement.crewManagementInventory.inventoryBase;
         menu.menuControllerCrewManagement.crewManagementInventory = list.gameObject.AddComponent<CrewManagementInventory>();

@@ -15,7 +15,7 @@ public class CrewTests
         Play.Start();
         Play.NewGame();
         var crew = SR.crewManager;
-        var hospital = Play.PlaceNearHub(BuildingTypesEnum.Hospital, new Vector3(0, 0, -56));
+        var hospital = Play.PlaceNearHub(BuildingTypesEnum.Hospital, new Vector3(48, 0, 0));
         Play.DrawTunnel(SR.buildingManager.centralHubModule, hospital);
         var doctor = crew.allCrew.Last();
         crew.crewAssignmentManager.AssignCrewToBuilding(doctor, hospital.buildingRoles[0]); // the building panel's add-crew button
@@ -30,6 +30,13 @@ public class CrewTests
         Assert.Same(hospital, patient.crewPatientRole.buildingModule);
         Assert.Contains(patient.crewPatientRole, hospital.secondaryBuildingRoles);
         Assert.True(patient.InjuryHealthAffector < patient.sicknessHealthAffectorMax);
+        // The hospital clicked, its panel lists the patient with the days until discharge.
+        Play.PointAt(hospital.transform.position + Vector3.up * 4);
+        Play.Type("key Mouse0", "wait 0.5");
+        var line = Assert.Single(SR.menuController.menuControllerClickableObject.hospitalPatientInventory.inventoryBase.inventorySlots);
+        Assert.Equal($"{patient.crewFirstName} {patient.crewLastName}", line.textItems[(int)InventoryTextData.CrewNameText].text);
+        Assert.Matches(@"^(<1|\d+) days$", line.textItems[(int)InventoryTextData.TimeSpentInTheHospital].text);
+        Play.Type("key Mouse1");
 
         // Without food the starving lose health; the critical-crew panel counts them and its tag goes to them.
         Play.Type("call ResourceController.DeductFood 1000000");
