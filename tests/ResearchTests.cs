@@ -68,11 +68,20 @@ public class ResearchTests
         Play.Type("wait 50"); // a day and a bit
         Assert.True(SR.techTreeController.TotalResearchData > before && (SR.techTreeController.TotalResearchData - before) % output == 0, $"{before} -> {SR.techTreeController.TotalResearchData} by {output}");
 
-        var max = lab.researchModule.maxSciencePerDay;
+        // The lab upgrade doubles its science per day, and the next day's too; a lab built after it gets it as well.
         Play.Type("call MenuControllerFullscreenMenus.OpenFullScreenPanels 1", "wait 0.5", "call MenuControllerTechTree.OnClickCategory 1", "wait 0.5");
-        Play.Type($"call TechTreeUIObject[{LabUpgrade}].ActivateSelected true", "call MenuControllerTechTree.StartResearch", "wait 0.5");
+        Play.Type($"call TechTreeUIObject[{LabUpgrade}].ActivateSelected true", "call MenuControllerTechTree.StartResearch", "wait 0.5", "key Escape", "wait 0.5");
         Assert.Equal(ItemState.Unlocked, Item("LabEfficiency").itemState);
-        Assert.Equal(2 * max, lab.researchModule.maxSciencePerDay);
+        Assert.Equal(2 * output, lab.researchModule.CurrentScienceOutput);
+        before = SR.techTreeController.TotalResearchData;
+        Play.Type("wait 50");
+        Assert.True(SR.techTreeController.TotalResearchData > before && (SR.techTreeController.TotalResearchData - before) % (2 * output) == 0, $"{before} -> {SR.techTreeController.TotalResearchData} by {2 * output}");
+        Assert.Equal(2 * output, lab.researchModule.CurrentScienceOutput);
+        var second = Play.PlaceNearHub(BuildingTypesEnum.BasicResearchLab, new Vector3(48, 0, 56));
+        Play.DrawTunnel(lab, second);
+        Play.Staff(second);
+        Play.Type("wait 5");
+        Assert.Equal(2 * output, second.researchModule.CurrentScienceOutput);
     }
 
     [Fact]

@@ -131,7 +131,7 @@ public class ResearchModule : MonoBehaviour, ISaveable, IBuildingFunctions
             newMultiplier = (researchMultiplier * internalModuleMultiplier);
         }
 
-        maxSciencePerDay = (baseSciencePerDay * newMultiplier) + attachmentFlatRate;
+        maxSciencePerDay = SceneReferenceController.SR.upgradeController.CheckUpgradeUnlockedAndApply((baseSciencePerDay * newMultiplier) + attachmentFlatRate, (int)UpgradeableValuesType.LabPointCap);
     }
 
     /// <summary>
