@@ -43,6 +43,7 @@ public static partial class GameData
             a.populationMin = 3; a.populationMax = 8; a.weightedDistribution = 2; a.hasArtAsset = swim != ObjectPoolableType.OceanFloorType; a.captureTime = 3;
             a.genomeData = new GenomeData { genomeSpecialistType = specialist, lifespan = 10, MutationChance = 5 };
             a.genomeData.GenomePotency = 10;
+            a.genomeData = (GenomeData)((object)a.genomeData).Set("canBeUsedInRestoredLab", rarity != AnimalRarity.Abundant); // the ruined lab takes samples of the rarer species
         });
         var animals = new[]
         {

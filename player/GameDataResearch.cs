@@ -68,7 +68,8 @@ public static partial class GameData
         foreach (var c in HabitatPrefab.GetComponentsInChildren<Collider>(true)) c.gameObject.layer = LayerMask.NameToLayer("ClickableObject");
         // What the lights find a habitat by (as a deposit's collider): tagged Habitat, on the resource layer.
         var lightHit = Obj("HabitatCollider", HabitatPrefab.transform, typeof(BoxCollider));
-        lightHit.tag = "Habitat"; lightHit.layer = ResourceLayer; lightHit.GetComponent<BoxCollider>().size = new Vector3(12, 100, 12); // as tall as the box a habitat is placed by
+        lightHit.tag = "Habitat"; lightHit.layer = ResourceLayer; lightHit.GetComponent<BoxCollider>().size = new Vector3(12, 100, 12); // as tall as the box a habitat is placed by,
+        lightHit.GetComponent<BoxCollider>().center = new Vector3(0, -46, 0); // reaching 4 m up (as a deposit's): a trap standing on it (5 m up) takes a click
         Prefabs.buildings.First(b => b.buildingModule.buildingType == BuildingTypesEnum.BasicResearchLab).gameObject.GetComponent<ResearchModule>().Set("baseSciencePerDay", 10f);
         var items = TechTree.techTreeItems;
         T Item<T>(string name, TechTreeItemType type, TechTreeCategory category, int tier, float cost, params TechTreeUnlock[] unlocks) where T : TechTreeItem => Asset<T>("TechTree" + name, i =>
@@ -103,6 +104,10 @@ public static partial class GameData
             var genome = Serialized(go.AddComponent<FaunaInventoryItem>());
             Parts(genome, genome); // its texts, images and flags (the count of a species' genomes among them)
             go.GetComponent<InventoryItem>().inventoryItemSelectionButtonBehavior = Serialized(go.AddComponent<SharedButtonBehaviour>()); // a click on the line picks it (a trap's bait)
+            // In the cloning lists its buttons add the genome to the lab's batch (the genome list) or take it out (the batch list).
+            var hover = go.AddComponent<GenomeHoverInfo>().Set("inventoryItem", go.GetComponent<InventoryItem>());
+            go.GetComponent<InventoryItem>().buttons[(int)InventoryButtonData.Submit].onClick.AddPersistentListener(hover, nameof(GenomeHoverInfo.AddAnimal));
+            go.GetComponent<InventoryItem>().buttons[(int)InventoryButtonData.RemoveFromSelection].onClick.AddPersistentListener(hover, nameof(GenomeHoverInfo.RemoveAnimal));
             return go;
         });
         TechTreeItemPrefab = Engine.Asset(() =>
@@ -125,13 +130,13 @@ public static partial class GameData
         }
     }
 
-    // A genome list's own list base, on its object (the base finds the list beside it when it wakes), making genome items.
-    static InventoryBase GenomeList(Component list)
+    // A genome list's own list base, on its object (the base finds the list beside it when it wakes), making genome items (or the given ones).
+    static InventoryBase GenomeList(Component list, GameObject item = null)
     {
         var go = list.gameObject; bool active = go.activeSelf;
         go.SetActive(false);
         var b = Serialized(go.AddComponent<InventoryBase>());
-        b.specificInventoryObject = GenomeItemPrefab; b.inventoryParent = go;
+        b.specificInventoryObject = item ?? GenomeItemPrefab; b.inventoryParent = go;
         go.SetActive(active);
         return b;
     }
@@ -149,6 +154,21 @@ public static partial class GameData
     {
         var cloning = menu.menuControllerCloning;
         cloning.cloningLabPanel = cloning.cloningPanel; cloning.cloningPanel.SetActive(false);
+        cloning.selectedFishForBatchInventory.Set("isSelectedAnimalPanel", true); // the batch list: its lines' buttons take genomes out
+        // The sequence's bars (chance of success, mutation, lifespan): per value a coloured slider (0-100), its frame and a divider.
+        GameObject Bar(string name, params Type[] parts) => Engine.Asset(() =>
+        {
+            var go = Obj(name, null, new[] { typeof(RectTransform), typeof(UnityEngine.UI.Slider) }.Concat(parts).ToArray());
+            go.GetComponent<UnityEngine.UI.Slider>().maxValue = 100;
+            if (go.GetComponent<StackedBarSlider>() is { } bar)
+            {
+                bar.slider = go.GetComponent<UnityEngine.UI.Slider>(); bar.image = bar.slider.fillRect.GetComponent<UnityEngine.UI.Image>();
+                bar.bg = Obj("Background", go.transform, typeof(RectTransform), typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>(); bar.toolTipModule = go.GetComponent<ToolTipModule>();
+            }
+            return go;
+        });
+        var (slider, frame, divider) = (Bar("StackedBarSlider", typeof(StackedBarSlider), typeof(ToolTipModule)), Bar("StackedBarFrame"), Engine.Asset(() => Obj("StackedBarDivider", null, typeof(RectTransform))));
+        foreach (var bars in menu.transform.root.GetComponentsInChildren<StackedProgressBar>(true)) (bars.sliderPrefab, bars.framePrefab, bars.dividerPrefab) = (slider, frame, divider);
         foreach (var genomes in menu.transform.root.GetComponentsInChildren<FishInventory>(true)) genomes.inventoryBase = GenomeList(genomes);
         foreach (var genomes in menu.transform.root.GetComponentsInChildren<SortedAnimalListInventory>(true)) genomes.inventoryBase = GenomeList(genomes);
         foreach (var genomes in menu.transform.root.GetComponentsInChildren<FaunaTrapInventory>(true)) genomes.inventoryBase = GenomeList(genomes); // a trap's bait
@@ -161,6 +181,8 @@ public static partial class GameData
             outcomes.Items(Enum.GetNames(typeof(CrewSpecialistType)).Length, "crewIcons", "crewIconTooltips");
             foreach (var icon in outcomes.GetComponentsInChildren<CrewIcon>(true)) icon.Set("text", Obj("Text", icon.transform, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>());
         }
+        foreach (var population in menu.transform.root.GetComponentsInChildren<GeneticSequencePopulation>(true)) // the clones to expect, per specialist type
+            foreach (var icon in population.Items(Enum.GetNames(typeof(CrewSpecialistType)).Length, "crewPopulation").GetComponentsInChildren<CrewIcon>(true)) Parts(icon, icon);
         // A trap's panel shows the caught species' card (a bait card of its own).
         foreach (var fish in menu.transform.root.GetComponentsInChildren<CapturingFishUI>(true))
         {
@@ -169,6 +191,18 @@ public static partial class GameData
             fish.fishInformation.Set("fishBasicInfo", card.GetComponent<SelectedBaitUI>());
             foreach (var part in new object[] { fish.fishInformation, fish.capturing, fish.habitatHealth }) Parts(fish, part);
         }
+        // The ruined hub's lab panel: its three sample slots, its progress, and the species to take a sample of (a line's button picks one).
+        var sample = Engine.Asset(() => { var go = UIItem<InventoryItem>("SampleItem"); go.GetComponent<InventoryItem>().inventoryItemSelectionButton = go.GetComponent<InventoryItem>().buttons[0]; return go; });
+        var ruin = (DestroyedLabCanvas)menu.menuControllerClickableObject.Get("destroyedLabCanvas");
+        foreach (var slot in ruin.Items(3, "sampleItems").Items(1, "researchProgressFill").GetComponentsInChildren<DestroyedLabSampleItem>(true)) Parts(slot, slot);
+        var samples = (RestoredLabSampleInventory)ruin.Get("inventory");
+        UnityEngine.Object.DestroyImmediate(((Component)samples.Get("destroyedLabCanvas")).gameObject); // the list lies in the panel, not in a blank panel of its own
+        samples.Set("destroyedLabCanvas", ruin).inventoryBase = GenomeList(samples, sample);
+        // A clicked habitat's panel: its name, species and population, and its health.
+        foreach (var habitat in menu.transform.root.GetComponentsInChildren<SelectedHabitat>(true))
+            foreach (var part in new object[] { habitat.surroundingElements, habitat.topRowElements, habitat.bottomRowElements }) Parts(habitat, part);
+        foreach (var health in menu.transform.root.GetComponentsInChildren<HabitatHealth>(true))
+            foreach (var part in new object[] { health.healthStatus, health.healthSlider }) Parts(health, part);
         var tree = menu.menuControllerTechTree;
         tree.Items(Enum.GetNames(typeof(ResourceType)).Length, "buildingCostBehaviours").Items(8, "internalCrewSlots", "buildingFunctionUIItems");
         foreach (var slot in tree.GetComponentsInChildren<InternalCrewAssignment>(true)) slot.Items(3, "images", "gameObjects").Items(2, "buttons");

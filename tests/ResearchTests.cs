@@ -102,13 +102,20 @@ public class ResearchTests
         Assert.True(genomes.Count > 0);
         Play.Type("call MenuControllerFullscreenMenus.OpenFullScreenPanels 0", "wait 0.5");
         Assert.Equal(lab, SR.cloningManager.selectedCloningLabModule);
-        SR.menuController.menuControllerCloning.AddGenomeToList(genomes[0]); // a genome's add button
-        Assert.Single(lab.cloningLabModule.animalsInBatch);
+        // Two genomes added with their lines' buttons, one taken out again with its line's button in the batch.
+        var cloning = SR.menuController.menuControllerCloning;
+        Press(cloning.sortedAnimalListInventory, genomes[0], InventoryButtonData.Submit);
+        Press(cloning.sortedAnimalListInventory, genomes[1], InventoryButtonData.Submit);
+        Assert.Equal(new[] { genomes[0], genomes[1] }, lab.cloningLabModule.animalsInBatch);
+        Press(cloning.selectedFishForBatchInventory, genomes[1], InventoryButtonData.RemoveFromSelection);
+        Assert.Equal(genomes[0], Assert.Single(lab.cloningLabModule.animalsInBatch));
         int crew = SR.crewManager.allCrew.Count;
         Play.Type("call MenuControllerCloning.ToggleCloneBatching"); // one clone, not a batch
         Assert.False(lab.cloningLabModule.repeatCloning);
         Play.Type("call CloningManager.MakeNextCloneSucceed", "call MenuControllerCloning.OnClickStartCloning", "wait 0.5"); // as the first-clone objective does
         Assert.True(lab.cloningLabModule.creatingClone);
+        foreach (var bar in new[] { "chanceOfSuccessBar", "mutationBar", "lifespanBar" }) // the sequence's bars show its chances
+            Assert.Contains(((StackedProgressBar)cloning.geneticSequenceCanvas.Get(bar)).GetComponentsInChildren<StackedBarSlider>(), s => s.slider.value > 0);
         Play.Type("wait 35");
         var c = lab.cloningLabModule;
         Assert.True(crew + 1 == SR.crewManager.allCrew.Count, $"clone {c.currentCloneTime}/{c.tempTimeToClone} {c.cloneToCreate?.cloneState} {c.previousClone?.cloneState}");
@@ -118,12 +125,6 @@ public class ResearchTests
         Assert.Equal((c.previousClone.firstName, c.previousClone.trait), (clone.crewFirstName, clone.trait));
         Assert.True(c.managedClones.Contains(clone) || clone.crewLifespan < 0);
 
-        // Meanwhile its three scientists repaired the ruined hub's lab: a sample assigned to it is researched.
-        Assert.True(ruin.destroyedLab.IsRepaired);
-        ruin.destroyedLab.AssignSample(genomes[1]); // the sample list's button
-        Play.Type("wait 2");
-        Assert.True(ruin.destroyedLab.HasSample && ruin.destroyedLab.ResearchProgress > 0);
-
         // A second staffed lab, joined to the first by a tunnel (the panel closed to draw it): the panel cycles to it, and
         // cloning started there is cancelled, its batch emptied.
         Play.Type("key Escape", "wait 0.5");
@@ -132,7 +133,7 @@ public class ResearchTests
         Play.Staff(second);
         Play.Type("wait 1", "call MenuControllerCloning.CycleCloningLabs true", "wait 0.5");
         Assert.Equal(second, SR.cloningManager.selectedCloningLabModule);
-        SR.menuController.menuControllerCloning.AddGenomeToList(genomes.First(g => !g.isAssigned));
+        Press(cloning.sortedAnimalListInventory, genomes.First(g => !g.isAssigned), InventoryButtonData.Submit);
         Play.Type("call MenuControllerCloning.OnClickStartCloning", "wait 0.5");
         Assert.True(second.cloningLabModule.creatingClone);
         Play.Type("call MenuControllerCloning.CancelCloning", "wait 0.5");
@@ -141,8 +142,23 @@ public class ResearchTests
         // Cycled on, back at the first lab, the panel shows its last clone.
         Play.Type("call MenuControllerCloning.CycleCloningLabs true", "wait 0.5");
         Assert.Equal(lab, SR.cloningManager.selectedCloningLabModule);
-        Assert.Equal($"{clone.crewFirstName} {clone.crewLastName}", ((InventoryItem)SR.menuController.menuControllerCloning.Get("lastCloneItem")).textItems[0].text);
+        Assert.Equal($"{clone.crewFirstName} {clone.crewLastName}", ((InventoryItem)cloning.Get("lastCloneItem")).textItems[0].text);
+
+        // Meanwhile its three scientists repaired the ruined hub's lab: clicked (the camera sent there), its panel's sample list
+        // opened and a species' line chosen, the sample is researched.
+        Assert.True(ruin.destroyedLab.IsRepaired);
+        SR.cameraController.SendCameraToPosition(ruin.transform); // the exploration map's click
+        Play.Type("wait 2");
+        Play.PointAt(ruin.transform.position + Vector3.up * 4);
+        Play.Type("key Mouse0", "wait 0.5", "call DestroyedLabCanvas.AssignSample", "wait 0.5");
+        Object.FindObjectOfType<RestoredLabSampleInventory>().GetComponentsInChildren<InventoryItem>().First().inventoryItemSelectionButton.onClick.Invoke();
+        Play.Type("wait 2");
+        Assert.True(ruin.destroyedLab.HasSample && ruin.destroyedLab.ResearchProgress > 0);
     }
+
+    // A genome line's button in one of the cloning panel's lists (the genome list's lines hold their genome as animalInstance, the batch's as animal).
+    static void Press(Component list, AnimalInstance genome, InventoryButtonData button) =>
+        list.GetComponentsInChildren<InventoryItem>().First(i => (i.animalInstance ?? i.animal) == genome).buttons[(int)button].onClick.Invoke();
 
     // The pointer put where the sea floor under it is nearest a place (as a user aims at a habitat on screen).
     static void AimAt(Vector3 at)
@@ -188,6 +204,12 @@ public class ResearchTests
         Play.DrawTunnel(hub.transform.position + new Vector3(4, 5, 23.5f), tower.transform.position + new Vector3(0, 1, -4)); // the small tower clicked on its face: its top's edge lies nearer its far side's connection
         Play.OrderTransportSubmarine();
 
+        // A click on a habitat shows it in its panel (updated each frame while it is selected): the habitat, its species, its population.
+        Play.PointAt(shrimp.transform.position);
+        Play.Type("key Mouse0", "wait 0.5");
+        var panel = Object.FindObjectOfType<SelectedHabitat>();
+        Assert.Equal(("Habitat: Unknown", "Sand Shrimp", $"{shrimp.habitant.Population}"), (panel.surroundingElements.objectName.text, panel.topRowElements.fishName.text, panel.topRowElements.population.text));
+
         // A trap on an abundant species' habitat needs no bait: it catches a genome at once.
         var shrimpTrap = Place(BuildingTypesEnum.GenomeHunter, shrimp.transform.position);
         Assert.Same(shrimp, shrimpTrap.genomeHuntingModule.targetHabitat);
@@ -199,8 +221,9 @@ public class ResearchTests
         var eelTrap = Place(BuildingTypesEnum.GenomeHunter, eel.transform.position);
         Assert.Same(eel, eelTrap.genomeHuntingModule.targetHabitat);
         Assert.Single(acquired);
-        SR.clickController.raycastHitBuildingModule = eelTrap; // selected (the habitat under it takes a click on the spot)
-        SR.clickController.LeftClickClickableObject(eelTrap);
+        Play.PointAt(eelTrap.transform.position + Vector3.up * 4);
+        Play.Type("key Mouse0", "wait 0.5");
+        Assert.Same(eelTrap, SR.clickController.ClickedBuildingModule);
         Play.Type("call MenuControllerClickableObject.OnClickToggleBaitPanel", "wait 1.5");
         var bait = Object.FindObjectsOfType<InventoryItem>().Single(i => i.GetComponentInParent<FaunaTrapInventory>() != null);
         bait.inventoryItemSelectionButtonBehavior.OnPointerLeftClickEvent.Invoke();
