@@ -127,6 +127,8 @@ public static partial class GameData
         ["OilDrill"] = new[] { (ResourceType.Steel, 4) },
         ["OilWell"] = new[] { (ResourceType.Steel, 6) },
         ["OilRefinery"] = new[] { (ResourceType.Steel, 8) },
+        ["CoolingBuilding"] = new[] { (ResourceType.Steel, 8), (ResourceType.Copper, 4) },
+        ["Elevator"] = new[] { (ResourceType.Concrete, 4), (ResourceType.Steel, 2) },
     };
 
     static readonly Dictionary<string, (ResourceType, int)[]> SubmarineCosts = new()

@@ -123,6 +123,9 @@ public static partial class GameData
             Building(BuildingTypesEnum.LowQualityFarm, BuildingCategoryEnum.Agriculture, 16, b => Roles(b, RoleType.Workplace, 3, CrewSpecialistType.Generalist), typeof(ProductionModule)),
             Building(BuildingTypesEnum.BasicResearchLab, BuildingCategoryEnum.Research, 16, b => Roles(b, RoleType.Workplace, 2, CrewSpecialistType.Scientist), typeof(ResearchModule)),
             Building(BuildingTypesEnum.FoodStockpile, BuildingCategoryEnum.Resources, 16, null, typeof(StockpileModule)),
+            // Cools the buildings within 48 m, which the volcanic vents' heat otherwise damages and empties of crew; it stands the heat itself.
+            Building(BuildingTypesEnum.CoolingBuilding, BuildingCategoryEnum.LifeSupport, 16, b => { b.ImmuneToHeatDamage = true; b.objectAreaOfEffect = Obj("AreaOfEffect", b.transform); Area(b, 48); }, typeof(CoolingModule), typeof(AreaOfEffectModule)),
+            Building(BuildingTypesEnum.Elevator, BuildingCategoryEnum.Infrastructure, 8, Elevator),
         };
         buildings.AddRange(VehicleBuildings());
         EconomyPrefabs(buildings);

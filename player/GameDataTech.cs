@@ -37,6 +37,8 @@ public static partial class GameData
         Unlock(BuildingTypesEnum.FoodStockpile, TechTreeCategory.Resources, 0, 15);
         Unlock(BuildingTypesEnum.BasicResearchLab, TechTreeCategory.ResearchGenetics, 1, 30, generator);
         Unlock(BuildingTypesEnum.RatePerDayAttachmentModule, TechTreeCategory.ResearchGenetics, 0, 0);
+        Unlock(BuildingTypesEnum.CoolingBuilding, TechTreeCategory.LifeSupport, 0, 20);
+        Unlock(BuildingTypesEnum.Elevator, TechTreeCategory.LifeSupport, 0, 0); // unlocked from the start, as the tunnels it ends
         TechTree = Asset<TechTreeSCManager>("TechTreeSCManager", m => m.techTreeItems = items);
         foreach (var p in Prefabs.buildings) p.techTreeItem = items.FirstOrDefault(i => ((TechTreeUnlockItem)i).buildingType == p.buildingModule.buildingType);
     }

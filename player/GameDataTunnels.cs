@@ -59,6 +59,18 @@ public static partial class GameData
         FootprintArea(b);
     }, new[] { typeof(TunnelConnectionPrefab) }));
 
+    /// <summary>The elevator a tunnel being drawn ends in (key G): a shaft up to the floor above, 16 m higher, with connection points
+    /// on its four sides on both floors (its own floor's first, where the tunnel meets it), tall enough to click either, and a
+    /// floor crew walk from one to the other.</summary>
+    static void Elevator(BuildingModule b)
+    {
+        b.ImmuneToHeatDamage = true; // as the heat's exclusion lists leave it out
+        b.tunnelConnections = TunnelConnections(8).Concat(TunnelConnections(8).Select(c => { c.indexInList += 4; c.pos = (Vector3)c.pos + Vector3.up * 16; return c; })).ToList();
+        var volume = (BoxCollider)b.buildingVolumeCollider; volume.center = new Vector3(0, 8, 0); volume.size = new Vector3(8, 26, 8);
+        b.childBuildingPrefab.navMeshFilter.sharedMesh = Square(8, 16);
+        FootprintArea(b);
+    }
+
     /// <summary>What the scene's objects hold for tunnels: the kinds of connection point a tunnel and a building snap to, and
     /// the spline piece a tunnel's straight runs are made of.</summary>
     public static void SetupTunnels(List<GameObject> roots)

@@ -97,14 +97,14 @@ public static partial class GameData
         var rise = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
         ResourceSpawnInfo Res(ResourceType t, int min, int max, bool large = false) => new ResourceSpawnInfo { resourceType = t, minimumAmountToSpawn = min, maximumAmountToSpawn = max, isLargeDeposit = large };
         PointOfInterestSpawnInfo Poi(PointOfInterestTypes t, int min, int max) => new PointOfInterestSpawnInfo { pointOfInterestType = t, minimumAmountToSpawn = min, maximumAmountToSpawn = max };
-        Biome Make(string name, BiomeTypes type, ResourceType primary, ResourceSpawnInfo[] resources, PointOfInterestSpawnInfo[] pois) => Asset<Biome>(name, b =>
+        Biome Make(string name, BiomeTypes type, ResourceType primary, ResourceSpawnInfo[] resources, PointOfInterestSpawnInfo[] pois, BiomeEffect effect = null) => Asset<Biome>(name, b =>
         {
             b.biomeName = name; b.biomeDescription = "_Biome" + type + "Description"; b.biomeType = type; b.primaryResource = primary;
             b.biomeEdgeGradient = edge; b.biomeEdgeGradient2 = rise; b.biomeEdgeGradientEdgeNoise = edge;
             b.treeDensities = new float[0]; b.averageTreeDensity = 0; b.rockType = -1; b.averageRockDensity = 100;
             b.resourceSpawnInfos = resources.ToList(); b.pointOfInterestSpawnInfo = pois.ToList();
             b.animalSpecies = new List<AnimalDefinition>(); b.totalResourceAmount = new List<ResourceCapacity>();
-            b.maxActiveAnimals = 10;
+            b.maxActiveAnimals = 10; b.biomeEffect = effect;
             b.BiomeLightSettings = Asset<BiomeLightSettingsSC>(name + " Light", l => l.biomeLightSettings = new BiomeLightSettings { lightColor = Color.HSVToRGB((int)type / 6f, 0.2f, 1f), volumetricLightColor = Color.white, cookie = new Texture2D(4, 4) { name = name + "Cookie" } });
         });
         return new[]
@@ -118,7 +118,8 @@ public static partial class GameData
             Make("Dark Glows", BiomeTypes.DarkGlows, ResourceType.Aluminium,
                 new[] { Res(ResourceType.Aluminium, 2, 3), Res(ResourceType.Iron, 1, 2, true) }, new[] { Poi(PointOfInterestTypes.DarkGlowsRecovery, 1, 1) }),
             Make("Volcanic Vents", BiomeTypes.Volcanic, ResourceType.Oil,
-                new[] { Res(ResourceType.Oil, 1, 2, true), Res(ResourceType.Uranium, 1, 3) }, new[] { Poi(PointOfInterestTypes.BrinePool, 1, 2) }),
+                new[] { Res(ResourceType.Oil, 1, 2, true), Res(ResourceType.Uranium, 1, 3) }, new[] { Poi(PointOfInterestTypes.BrinePool, 1, 2) },
+                Asset<BiomeEffect>("Heat", e => { e.biomeEffectStrength = 10; e.alwaysDegradeIntegrity = true; })), // 10 integrity every 30 s off an uncooled building
             Make("Anomaly", BiomeTypes.Anomalous, ResourceType.Uranium, new ResourceSpawnInfo[0], new PointOfInterestSpawnInfo[0]),
         };
     }

@@ -214,5 +214,24 @@ public class CrewTests
         Play.Type("wait 10");
         Assert.Same(generator, worker.currentBuildingModule);
         Assert.True(Vector3.Distance(worker.crewObject.transform.position, generator.transform.position) < 12, "the worker stands at " + worker.crewObject.transform.position);
+
+        // Key T on the outpost's side, the pointer out to a spot on its floor, key G: the tunnel ends in an elevator there. A
+        // tunnel from the elevator's upper floor joins an oxygen generator on the floor above; the worker, assigned there, walks
+        // from the generator through both tunnels and the elevator up to it.
+        Play.Type("key T", "wait 0.5");
+        Play.PointAt(outpost.transform.position + new Vector3(7.5f, 5, 4), 0.5f);
+        Play.Type("wait 0.5", "key Mouse0", "wait 0.5");
+        Play.PointAt(outpost.transform.position + new Vector3(52, -8, 4), 0.5f);
+        Play.Type("wait 0.5", "key G", "wait 1", "key Mouse1", "wait 0.5"); // a right click ends drawing tunnels
+        var elevator = SR.buildingManager.buildingModules.Single(b => b.buildingType == BuildingTypesEnum.Elevator);
+        Assert.Equal(new[] { outpost, elevator }, SR.buildingManager.tunnels[1].connectedBuildingModules);
+        var upper = Play.PlaceNearHub(BuildingTypesEnum.OxygenGenerator, outpost.transform.position - hub.transform.position + new Vector3(80, 0, 8));
+        Assert.Equal(elevator.transform.position.y + 16, upper.transform.position.y);
+        Play.DrawTunnel(elevator.transform.position + new Vector3(0, 17, 3.5f), upper.transform.position + new Vector3(-7.5f, 5, 4));
+        Assert.Equal(new[] { elevator, upper }, SR.buildingManager.tunnels[2].connectedBuildingModules.Take(2)); // the ends it was drawn between
+        Assert.True(SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(worker, upper.buildingRoles[0], true));
+        Play.Until(() => worker.currentBuildingModule == upper);
+        Assert.Same(upper, worker.currentBuildingModule);
+        Assert.True(Vector3.Distance(worker.crewObject.transform.position, upper.transform.position) < 12, "the worker stands at " + worker.crewObject.transform.position);
     }
 }

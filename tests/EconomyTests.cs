@@ -232,6 +232,35 @@ public class EconomyTests
         Play.Type("wait 10");
         Assert.True(SR.resourceController.allResources[oil] > stocked);
         Assert.True(field.ResourceAmount < left);
+
+        // The vents' heat: a generator by the outpost, joined to it by a tunnel and staffed by crew a transport submarine (ordered
+        // at the hub, key H taking the camera there and back; the developer's top speed while it is made) is to carry over, loses
+        // integrity and its crew at the next heat check, every 30 s. A cooling station, researched in the tech tree and placed
+        // beside it, stops it. The refinery, immune, is left alone.
+        Play.Type("key H", "wait 3");
+        Play.OrderTransportSubmarine();
+        Play.Type("set DeveloperMode.isDevMode true", "key Alpha9 Alpha0");
+        Play.Until(() => SR.controllableUnitManager.GetSubmarineCount(SubmarineType.Transportation) > 0);
+        Play.Type("key H", "wait 3");
+        var outpost = SR.buildingManager.buildingModules.Single(b => b.buildingType == BuildingTypesEnum.MiniHub);
+        var victim = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, outpost.transform.position - hub.transform.position + new Vector3(-40, 0, 0));
+        Play.DrawTunnel(outpost, victim);
+        Play.Staff(victim);
+        int integrity = victim.BuildingIntegrity;
+        Assert.Equal(2, victim.allWorkplaceCrew.Count);
+        Play.Until(() => victim.allWorkplaceCrew.Count == 0);
+        Assert.Equal(integrity - 10, victim.BuildingIntegrity);
+        Assert.True(victim.TakingHeatDamage);
+        Play.Type("call MenuControllerFullscreenMenus.OpenFullScreenPanels 1", "wait 0.5", "call MenuControllerTechTree.OnClickCategory 2", "wait 0.5",
+            "call TechTreeUIObject[3].ActivateSelected true", "call MenuControllerTechTree.StartResearch", "wait 0.5", "call MenuControllerFullscreenMenus.CloseFullScreenPanels", "wait 0.5");
+        Assert.True(SR.techTreeController.isBuildingUnlocked(BuildingTypesEnum.CoolingBuilding));
+        var cooler = Build(BuildingTypesEnum.CoolingBuilding, victim.transform.position + new Vector3(0, 0, -24));
+        Assert.Contains(victim, cooler.coolingModule.inRangeBuildingModules);
+        integrity = victim.BuildingIntegrity;
+        Play.Type("wait 4"); // 40 s of game time: past the next heat check
+        Assert.False(victim.TakingHeatDamage);
+        Assert.Equal(integrity, victim.BuildingIntegrity);
+        Assert.Equal(100, refinery.BuildingIntegrity);
     }
 
     /// <summary>Chosen in the build menu and clicked where the pointer glides to: the building placed there (a right click ends placing).</summary>
