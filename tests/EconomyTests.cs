@@ -183,6 +183,7 @@ public class EconomyTests
     {
         Play.Start();
         Play.NewGame();
+        Play.OrderTransportSubmarine(); // made meanwhile, for the crew of the heat's victim (at the end)
         // A generator (50 power) and two oxygen generators (30 each) in front of the hub: the oxygen generators on no grid.
         var generator = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, new Vector3(-40, 0, -72));
         var first = Play.PlaceNearHub(BuildingTypesEnum.OxygenGenerator, new Vector3(40, 0, -72));
@@ -233,15 +234,11 @@ public class EconomyTests
         Assert.True(SR.resourceController.allResources[oil] > stocked);
         Assert.True(field.ResourceAmount < left);
 
-        // The vents' heat: a generator by the outpost, joined to it by a tunnel and staffed by crew a transport submarine (ordered
-        // at the hub, key H taking the camera there and back; the developer's top speed while it is made) is to carry over, loses
-        // integrity and its crew at the next heat check, every 30 s. A cooling station, researched in the tech tree and placed
-        // beside it, stops it. The refinery, immune, is left alone.
-        Play.Type("key H", "wait 3");
-        Play.OrderTransportSubmarine();
+        // The vents' heat: a generator by the outpost, joined to it by a tunnel and staffed by crew the transport submarine is to
+        // carry over, loses integrity and its crew at the next heat check, every 30 s (the developer's top speed from here). A
+        // cooling station, researched in the tech tree and placed beside it, stops it. The refinery, immune, is left alone.
         Play.Type("set DeveloperMode.isDevMode true", "key Alpha9 Alpha0");
         Play.Until(() => SR.controllableUnitManager.GetSubmarineCount(SubmarineType.Transportation) > 0);
-        Play.Type("key H", "wait 3");
         var outpost = SR.buildingManager.buildingModules.Single(b => b.buildingType == BuildingTypesEnum.MiniHub);
         var victim = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, outpost.transform.position - hub.transform.position + new Vector3(-40, 0, 0));
         Play.DrawTunnel(outpost, victim);
