@@ -1233,7 +1233,7 @@ public enum TerrainPixelError { }
 public enum ThreatAttackGroup { Small, Large, PartialReveal, Big, Dome, Extractor, Long, Tall, Unique }
 public enum TutorialSectionEnum { None, BaseGameplayIntroduction, ExplorationAndResourceGathering, TechTree, IntroductionToGenetics, Wildlife }
 public enum Urgency { }
-public enum UpgradeableValuesType { LightsAngle, OxygenGeneratorOutput, CloningLabCost, LabPointCap = 14, AlloyFurnaceScrapCost } // tech tree upgrade item ids (an item's id is its place in the tech tree's list, as TechTreeSCManager.UpdateTechTreeItemIDs gives it: the lab upgrade is the 15th)
+public enum UpgradeableValuesType { LightsAngle, OxygenGeneratorOutput, CloningLabCost, LabPointCap = 16, AlloyFurnaceScrapCost } // tech tree upgrade item ids (an item's id is its place in the tech tree's list, as TechTreeSCManager.UpdateTechTreeItemIDs gives it: the lab upgrade is the 17th)
 
 // Status tags: a building tag's id is the number of its SubTagTypes (the sprite index in MenuControllerStatusTags.objectStatusTagSprites).
 public enum SubTagTypes { None = 0, Unlit = 1, Unpowered = 2, RequiresOxygen = 3, UnderConstruction = 4, BuildingDamaged = 5, RawMaterial = 6, Fuel = 7, RequiresCrew = 8,
