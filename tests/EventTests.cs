@@ -120,7 +120,7 @@ public class EventTests
     public void TheAdvisorStepsThroughTheIntroductionASectionCanBeSkippedAndTutorialsOpen()
     {
         Play.Start();
-        Play.Type("wait 3", "call PersistantController.ToggleTutorial true", "wait 10", "key Space", "wait 2");
+        Play.Type("wait 3", "call ScenarioManager.InitialiseNewGamePanel", "set PersistantController.tutorialSelection.isOn true", "wait 10", "key Space", "wait 2");
         var advisor = SR.advisorController;
         var panel = SR.menuController.menuControllerAdvisor;
         Assert.Equal(TutorialSectionEnum.BaseGameplayIntroduction, advisor.currentTutorialSection.section);
