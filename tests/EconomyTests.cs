@@ -119,7 +119,7 @@ public class EconomyTests
         Play.Type($"call MenuControllerClickableObject.IncreaseRelayMiningSubmarines {row}");
         Assert.Equal(deposit, sub.miningSubmarineModule.targetResourceToMine);
         Assert.Equal("1", panel.miningRelayResourceListing.inventoryBase.inventorySlots[row].textItems[2].text);
-        Play.Type("key 3", "wait 40", "key 1");
+        Play.Type("set DeveloperMode.isDevMode true", "key Alpha9 Alpha0", "wait 12", "key 1"); // the developer's top speed for the drone's trips
         Assert.True(deposit.ResourceAmount < left);
         Assert.True(SR.resourceController.allResources[kind] > stocked);
         Play.Type($"call MenuControllerClickableObject.DecreaseRelayMiningSubmarines {row}");

@@ -59,13 +59,13 @@ public class ResearchTests
         var lab = Play.PlaceNearHub(BuildingTypesEnum.BasicResearchLab, new Vector3(48, 0, 0));
         Play.DrawTunnel(SR.buildingManager.centralHubModule, lab);
         Play.Staff(lab);
-        Play.Type("key 3", "wait 5");
+        Play.Type("set DeveloperMode.isDevMode true", "key Alpha9 Alpha0", "wait 2"); // the developer's top speed for the days
         var diag = $"crew {lab.allWorkplaceCrew.Count} functional {lab.FullyFunctional} score {lab.buildingEfficiencyScore} max {lab.researchModule.maxSciencePerDay}";
         Assert.True(lab.allWorkplaceCrew.Count == 2, diag);
         int output = lab.researchModule.CurrentScienceOutput;
         Assert.True(output > 0, diag + $" out {output}");
         var before = SR.techTreeController.TotalResearchData;
-        Play.Type("wait 50"); // a day and a bit
+        Play.Type("wait 15"); // a day and a bit
         Assert.True(SR.techTreeController.TotalResearchData > before && (SR.techTreeController.TotalResearchData - before) % output == 0, $"{before} -> {SR.techTreeController.TotalResearchData} by {output}");
 
         // The lab upgrade doubles its science per day, and the next day's too; a lab built after it gets it as well.
@@ -74,7 +74,7 @@ public class ResearchTests
         Assert.Equal(ItemState.Unlocked, Item("LabEfficiency").itemState);
         Assert.Equal(2 * output, lab.researchModule.CurrentScienceOutput);
         before = SR.techTreeController.TotalResearchData;
-        Play.Type("wait 50");
+        Play.Type("wait 15");
         Assert.True(SR.techTreeController.TotalResearchData > before && (SR.techTreeController.TotalResearchData - before) % (2 * output) == 0, $"{before} -> {SR.techTreeController.TotalResearchData} by {2 * output}");
         Assert.Equal(2 * output, lab.researchModule.CurrentScienceOutput);
         var second = Play.PlaceNearHub(BuildingTypesEnum.BasicResearchLab, new Vector3(48, 0, 56));
@@ -97,7 +97,7 @@ public class ResearchTests
         var ruin = SR.buildingManager.buildingModules.First(b => b.buildingType == BuildingTypesEnum.DestroyedCentralHub);
         Play.Staff(lab);
         Play.Staff(ruin);
-        Play.Type("key 3", "call WildlifeAcquisitionManager.DebugAddSpecialistSamples 1", "wait 1");
+        Play.Type("set DeveloperMode.isDevMode true", "key Alpha9 Alpha0", "call WildlifeAcquisitionManager.DebugAddSpecialistSamples 1", "wait 1"); // the developer's top speed
         var genomes = SR.wildlifeAcquisitionManager.capturedAnimalList;
         Assert.True(genomes.Count > 0);
         Play.Type("call MenuControllerFullscreenMenus.OpenFullScreenPanels 0", "wait 0.5");
@@ -116,7 +116,7 @@ public class ResearchTests
         Assert.True(lab.cloningLabModule.creatingClone);
         foreach (var bar in new[] { "chanceOfSuccessBar", "mutationBar", "lifespanBar" }) // the sequence's bars show its chances
             Assert.Contains(((StackedProgressBar)cloning.geneticSequenceCanvas.Get(bar)).GetComponentsInChildren<StackedBarSlider>(), s => s.slider.value > 0);
-        Play.Type("wait 35");
+        Play.Type("wait 11");
         var c = lab.cloningLabModule;
         Assert.True(crew + 1 == SR.crewManager.allCrew.Count, $"clone {c.currentCloneTime}/{c.tempTimeToClone} {c.cloneToCreate?.cloneState} {c.previousClone?.cloneState}");
         var clone = SR.crewManager.allCrew.Last();

@@ -97,12 +97,14 @@ public class VehicleTests
         int deposits = SR.sonarTowerManager.scannedResources.Count, habitats = SR.sonarTowerManager.scannedHabitats.Count;
         var biome = reef.expeditionObjectReferance.destinationBiomeScriptableObject;
         Assert.Equal(0, threat.CurrentThreatTier);
+        Play.Type("set DeveloperMode.isDevMode true", "key Alpha9 Alpha0"); // the developer's top speed for the voyage and the flare's minute
         Play.Until(() => biome.biomeUnlockAmount > 0);
         // A flare marks the outpost, its tag showing a building, and burns out after its minute.
         var flare = Assert.Single(Object.FindObjectsOfType<TimedBuildingModule>());
         var tags = SR.menuController.menuControllerStatusTags;
         Assert.Contains(tags.allTags.OfType<ObjectTag>(), t => t.objectTagImage.sprite == tags.objectStatusTagSprites[(int)SubTagTypes.Building]);
         Play.Until(() => flare == null && threat.CurrentThreatTier == 1);
+        Play.Type("key 3");
         Assert.True(flare == null);
         Assert.Equal(1, biome.biomeUnlockAmount);
         Assert.True(biome.BiomeDiscovered);
