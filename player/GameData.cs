@@ -75,7 +75,15 @@ public static partial class GameData
         BuildVehicleData();
         BuildStory();
         BuildCrewEvents();
-        BuildingSelectionPrefab = Engine.Asset(() => { var go = Obj("BuildingSelection", null, typeof(RectTransform), typeof(BuildingSelectionBehaviour)); Scenes.FinishPrefab(go); return go; });
+        BuildingSelectionPrefab = Engine.Asset(() =>
+        {
+            var go = Obj("BuildingSelection", null, typeof(RectTransform), typeof(BuildingSelectionBehaviour));
+            var button = go.GetComponent<BuildingSelectionBehaviour>(); // the building's name: a Text with its LocalizedText
+            var name = Obj("BuildingName", go.transform, typeof(RectTransform), typeof(UnityEngine.UI.Text), typeof(Assets.SimpleLocalization.LocalizedText));
+            button.buildingSelectionNameText = name.GetComponent<UnityEngine.UI.Text>();
+            button.localizedText = name.GetComponent<Assets.SimpleLocalization.LocalizedText>();
+            Scenes.FinishPrefab(go); return go;
+        });
         ScenarioButtonPrefab = Engine.Asset(() => new GameObject("ScenarioButton", typeof(ScenarioButton)).GetComponent<ScenarioButton>());
         BuildMods(); // last: the building prefabs' moddable values are read from them as the lines above leave them
     }

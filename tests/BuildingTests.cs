@@ -25,6 +25,9 @@ public class BuildingTests
         var site = hub.transform.position + new Vector3(56, 0, 0);
         Play.Type("call BuildingSelectionBehaviour[Construct Building Button: LivingQuarters].SetSpawnBuilding", "wait 0.5");
         Assert.Equal(ObjectToPlaceState.ObjectToPlace, SR.objectPlacement.ObjectToPlaceState);
+        var names = SR.menuController.menuGenerator.generatedBuildingSelectionBehaviourList.Where(b => b.isActiveAndEnabled).Select(b => b.buildingSelectionNameText.text).ToList();
+        Assert.Contains("Living Quarters", names);
+        Assert.All(names, n => Assert.Matches("^[A-Z][a-z]", n)); // each shown button holds its building's name, not its key
         Play.PointAt(site, 0.5f);
         Play.Type("key R", "wait 0.5");
         Assert.Equal(270, SR.objectPlacement.buildingModule.buildingAssets.transform.eulerAngles.y, 1);
@@ -45,6 +48,8 @@ public class BuildingTests
         Assert.False(PlaceableAt(quarters.transform.position));
         Play.Type("key Mouse0", "wait 0.5", "key Mouse1", "wait 0.5");
         Assert.Single(SR.buildingManager.buildingModules, b => b.buildingType == BuildingTypesEnum.LivingQuarters);
+        var alerts = SR.menuController.menuControllerAlerts.notificationContentParent.GetComponentsInChildren<TMPro.TMP_Text>();
+        Assert.Contains(alerts, t => t.text == "This building can't be placed here"); // the alert shows its text, not its key
 
         // Select it and demolish it: its cost comes back.
         Play.PointAt(quarters.transform.position);

@@ -85,7 +85,7 @@ public class HubTests
         int hungry = critical.NumberOfHungryCrew;
         Assert.InRange(hungry, 1, SR.crewManager.allCrew.Count);
         Assert.Equal(Hungry(), hungry);
-        Assert.Equal("_CriticalMultipleCrewHungryText", SR.menuController.menuControllerCriticalCrew.hungryCrewUIItem.amountText.text);
+        Assert.Equal($"{hungry} crew are hungry", SR.menuController.menuControllerCriticalCrew.hungryCrewUIItem.amountText.text);
 
         Play.Type($"call ResourceController.AddResource {(int)ResourceType.HighQualityFood} 200", "key 3", "wait 10", "key Space", "wait 1.5");
         Assert.True(SR.resourceController.TotalFoodCount() < 200); // the hungry ate
