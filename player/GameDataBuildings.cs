@@ -63,19 +63,40 @@ public static partial class GameData
         foreach (var blank in root.GetComponentsInChildren<UnityEngine.EventSystems.EventSystem>(true).Where(e => e != events)) UnityEngine.Object.DestroyImmediate(blank.gameObject);
     }
 
-    /// <summary>A research attachment: snaps onto a lab's free attachment slot and adds its science a day to the lab's.</summary>
-    static BuildingPrefab ResearchAttachment(List<BuildingPrefab> buildings)
+    /// <summary>An attachment: a small building whose module acts on the building it joins, snapping onto that one's free slot (a lab's
+    /// or a light's), or else joining one of the given buildings at a connection point of theirs (ObjectPlacement's direct connection).</summary>
+    static BuildingPrefab Attachment<T>(BuildingTypesEnum type, BuildingCategoryEnum category, Action<T> fill, params BuildingTypesEnum[] joins) where T : AttachmentBase => Building(type, category, 8, b =>
     {
-        var lab = buildings.First(b => b.buildingModule.buildingType == BuildingTypesEnum.BasicResearchLab).gameObject;
-        lab.GetComponent<ResearchModule>().attachmentSlots = new List<ResearchModule.AttachmentSlot> { new() { snapPoint = Obj("AttachmentSnapPoint", lab.transform) } };
-        lab.GetComponent<ResearchModule>().attachmentSlots[0].snapPoint.transform.localPosition = new Vector3(12, 0, 0);
-        return Building(BuildingTypesEnum.RatePerDayAttachmentModule, BuildingCategoryEnum.Research, 8, b =>
+        var attachment = b.GetComponent<T>();
+        b.attachmentModuleBuilding = attachment; attachment.attachmentBuildingModule = b;
+        if (joins.Length == 0) b.snapToBuilding = true;
+        else { b.directConnectionToBuildingRequired = true; b.directConnectionToBuildingTypes = joins.ToList(); b.tunnelConnections = TunnelConnections(8); }
+        fill(attachment);
+    }, typeof(T));
+
+    /// <summary>The attachments: on a lab's two slots (science a day, the module multiplier, iron turned into research data), on a light's
+    /// slot (UV), beside a generator (its generalists' roles automated), the hub (extraction), a cloning lab (uses, slots, lifespan) or a stabiliser (restoring).</summary>
+    static IEnumerable<BuildingPrefab> Attachments(List<BuildingPrefab> buildings)
+    {
+        GameObject Prefab(BuildingTypesEnum t) => buildings.First(b => b.buildingModule.buildingType == t).gameObject;
+        var lab = Prefab(BuildingTypesEnum.BasicResearchLab).GetComponent<ResearchModule>();
+        lab.attachmentSlots = Enumerable.Range(0, 2).Select(i => new ResearchModule.AttachmentSlot { snapPoint = Obj("AttachmentSnapPoint", lab.transform) }).ToList();
+        for (int i = 0; i < 2; i++) lab.attachmentSlots[i].snapPoint.transform.localPosition = new Vector3(12 - 24 * i, 0, 0); // either side
+        var light = Prefab(BuildingTypesEnum.IncandescentLight).GetComponent<LightModule>();
+        light.attachmentSlot = new LightModule.AttachmentSlot { snapPoint = Obj("AttachmentSnapPoint", light.transform) };
+        yield return Attachment<ResearchAttachmentModule>(BuildingTypesEnum.RatePerDayAttachmentModule, BuildingCategoryEnum.Research, a => { a.type = ResearchModuleType.RatePerDay; a.flatRate = 5; });
+        yield return Attachment<AdvancedResearchAttachmentModule>(BuildingTypesEnum.AdvancedResearchMultiplierAttachmentModule, BuildingCategoryEnum.Research, a => a.moduleMultiplier = 2);
+        yield return Attachment<ResourceSinkModule>(BuildingTypesEnum.IronResearchModule, BuildingCategoryEnum.Research, a =>
         {
-            b.snapToBuilding = true;
-            var attachment = b.GetComponent<ResearchAttachmentModule>();
-            b.attachmentModuleBuilding = attachment; attachment.attachmentBuildingModule = b;
-            attachment.type = ResearchModuleType.RatePerDay; attachment.flatRate = 5;
-        }, typeof(ResearchAttachmentModule));
+            a.inputResource = new List<ResourceCapacity> { new() { resourceType = ResourceType.Iron, amount = 1 } }; a.maxProgressTime = 2; a.flatRate = 5;
+        });
+        yield return Attachment<UVAttachmentModule>(BuildingTypesEnum.UVAttachmentModule, BuildingCategoryEnum.Infrastructure, a => { });
+        yield return Attachment<AutomationModule>(BuildingTypesEnum.AutomationModule, BuildingCategoryEnum.Power, a => a.Set("RoleFillType", CrewSpecialistType.Generalist), BuildingTypesEnum.FuelBurningGenerator);
+        yield return Attachment<ExtractionAttachmentModule>(BuildingTypesEnum.ExtractorEfficencyAttachmentModule, BuildingCategoryEnum.Resources, a => a.extractionRateMultilpier = 0.5f, BuildingTypesEnum.CentralHub);
+        yield return Attachment<AdditionalCloningUsesAttachmentModule>(BuildingTypesEnum.CloningUsesAttachmentModule, BuildingCategoryEnum.Genetics, a => { }, BuildingTypesEnum.CloningLab);
+        yield return Attachment<AdditionalGenomeSlotsAttachmentModule>(BuildingTypesEnum.CloningSlotsAttachmentModule, BuildingCategoryEnum.Genetics, a => { }, BuildingTypesEnum.CloningLab);
+        yield return Attachment<IncreaseCloneLifespanAttachmentModule>(BuildingTypesEnum.CloningLifespanAttachmentModule, BuildingCategoryEnum.Genetics, a => { }, BuildingTypesEnum.CloningLab);
+        yield return Attachment<RestoratorModule>(BuildingTypesEnum.MarineRestorator, BuildingCategoryEnum.Genetics, a => a.baseProductionTime = 5, BuildingTypesEnum.MarineStabiliser);
     }
 
     /// <summary>The main scene's layer masks, as the scene file holds them on the controllers that cast rays.</summary>
@@ -99,7 +120,7 @@ public static partial class GameData
         place.hydroThermalVentSnapLayerMask = Mask("HydrothermalVent");
         place.snapToLayerMask = Mask("Resource", "ClickableObject");
         place.blockingObjectsLayerMask = Mask("BuildingVolume", "Resource");
-        place.researchModuleTypes.Add(BuildingTypesEnum.RatePerDayAttachmentModule);
+        place.researchModuleTypes.AddRange(new[] { BuildingTypesEnum.RatePerDayAttachmentModule, BuildingTypesEnum.AdvancedResearchMultiplierAttachmentModule, BuildingTypesEnum.IronResearchModule });
         var path = Find<PathController>();
         path.buildingVolumeLayerMask = Mask("BuildingVolume");
         path.buildingVolumeAndTunnelLayerMask = Mask("BuildingVolume", "Tunnel");

@@ -131,8 +131,8 @@ public static partial class GameData
         EconomyPrefabs(buildings);
         buildings.AddRange(CrewBuildings());
         buildings.AddRange(ResearchBuildings());
-        buildings.Add(ResearchAttachment(buildings));
         TunnelPrefabs(buildings);
+        buildings.AddRange(Attachments(buildings).ToList()); // after the tunnels: the ones joining a building at a connection point use its connection points
         var units = new List<ControllableUnitPrefab>
         {
             Unit(SubmarineType.ConstructionDrone, typeof(ConstructionSubmarineModule)),

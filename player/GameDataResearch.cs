@@ -84,7 +84,7 @@ public static partial class GameData
         void Unlock(BuildingTypesEnum building, float cost)
         {
             var i = Item<TechTreeUnlockItem>(building.ToString(), TechTreeItemType.Unlock, TechTreeCategory.ResearchGenetics, 0, cost);
-            i.buildingType = building; i.buildingCategoryType = BuildingCategoryEnum.Genetics; i.buildingLocalisationKey = "_Building" + building;
+            i.buildingType = building; i.buildingCategoryType = Prefabs.buildings.First(b => b.buildingModule.buildingType == building).buildingModule.buildingCategory; i.buildingLocalisationKey = "_Building" + building;
         }
         Unlock(BuildingTypesEnum.GenomeHunter, 10); Unlock(BuildingTypesEnum.ObservationTower, 15); Unlock(BuildingTypesEnum.MarineStabiliser, 20);
         Item<TechTreeItem>("Genetics", TechTreeItemType.Default, TechTreeCategory.ResearchGenetics, 0, 30, Asset<BuildingUnlock>("CloningLabUnlock", u => u.buildingType = BuildingTypesEnum.CloningLab));
@@ -93,6 +93,8 @@ public static partial class GameData
         upgrade.buildingToUpgrade = BuildingTypesEnum.BasicResearchLab; upgrade.upgradeMultiplier = 2; upgrade.multiplierDescriptionValue = "100%";
         Item<TechTreeItem>("FlashBang", TechTreeItemType.Default, TechTreeCategory.Exploration, 0, 20, Asset<FlashBangUnlock>("FlashBangUnlock"));
         Item<TechTreeItem>("LongRangeScan", TechTreeItemType.Default, TechTreeCategory.Exploration, 0, 20, Asset<LongRangeScanUnlock>("LongRangeScanUnlock"));
+        foreach (var a in new[] { BuildingTypesEnum.AdvancedResearchMultiplierAttachmentModule, BuildingTypesEnum.IronResearchModule, BuildingTypesEnum.UVAttachmentModule, BuildingTypesEnum.AutomationModule, BuildingTypesEnum.ExtractorEfficencyAttachmentModule,
+            BuildingTypesEnum.CloningUsesAttachmentModule, BuildingTypesEnum.CloningSlotsAttachmentModule, BuildingTypesEnum.CloningLifespanAttachmentModule, BuildingTypesEnum.MarineRestorator }) Unlock(a, 5); // the attachments, after the lab upgrade (its id is its place)
         foreach (var p in Prefabs.buildings.Where(p => p.techTreeItem == null))
             p.techTreeItem = items.OfType<TechTreeUnlockItem>().FirstOrDefault(i => i.buildingType == p.buildingModule.buildingType);
         // A genome in the cloning lists: a list item with every indicator, button, image and text it indexes, and its genome view.

@@ -268,7 +268,7 @@ public class ResearchModule : MonoBehaviour, ISaveable, IBuildingFunctions
     /// <returns>true if the attachment is multiplier.</returns>
     private bool IsMultiplierAttachment(AttachmentBase attachmentBase)
     {
-        ResearchAttachmentModule researchAttachment = (ResearchAttachmentModule)attachmentBase;
+        ResearchAttachmentModule researchAttachment = attachmentBase as ResearchAttachmentModule;
         if (researchAttachment == null)
         {
             return false;

@@ -483,6 +483,7 @@ public class ObjectPlacement : MonoBehaviour, IInitialise, ISaveable
 
       //Get the main script for the preview building so it can be placed later - refactored, was very hard to locate
       buildingModule = instantiatedObject.GetComponent<BuildingModule>();
+      buildingModule.objectPlacement = this;
 
       //Store off whe building being spawned in for the future when the action occurs
       currentBuildingType = buildingModule.buildingType;
