@@ -230,7 +230,7 @@ public class CrewTests
         Play.DrawTunnel(elevator.transform.position + new Vector3(0, 17, 3.5f), upper.transform.position + new Vector3(-7.5f, 5, 4));
         Assert.Equal(new[] { elevator, upper }, SR.buildingManager.tunnels[2].connectedBuildingModules.Take(2)); // the ends it was drawn between
         Assert.True(SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(worker, upper.buildingRoles[0], true));
-        Play.Type("set DeveloperMode.isDevMode true", "key Alpha9 Alpha0"); // the developer's top speed for the walk
+        Play.TopSpeed(); // for the walk
         Play.Until(() => worker.currentBuildingModule == upper);
         Assert.Same(upper, worker.currentBuildingModule);
         Assert.True(Vector3.Distance(worker.crewObject.transform.position, upper.transform.position) < 12, "the worker stands at " + worker.crewObject.transform.position);

@@ -119,7 +119,8 @@ public class EconomyTests
         Play.Type($"call MenuControllerClickableObject.IncreaseRelayMiningSubmarines {row}");
         Assert.Equal(deposit, sub.miningSubmarineModule.targetResourceToMine);
         Assert.Equal("1", panel.miningRelayResourceListing.inventoryBase.inventorySlots[row].textItems[2].text);
-        Play.Type("set DeveloperMode.isDevMode true", "key Alpha9 Alpha0", "wait 12", "key 1"); // the developer's top speed for the drone's trips
+        Play.TopSpeed(); // for the drone's trips
+        Play.Type("wait 12", "key 1");
         Assert.True(deposit.ResourceAmount < left);
         Assert.True(SR.resourceController.allResources[kind] > stocked);
         Play.Type($"call MenuControllerClickableObject.DecreaseRelayMiningSubmarines {row}");
@@ -237,7 +238,7 @@ public class EconomyTests
         // The vents' heat: a generator by the outpost, joined to it by a tunnel and staffed by crew the transport submarine is to
         // carry over, loses integrity and its crew at the next heat check, every 30 s (the developer's top speed from here). A
         // cooling station, researched in the tech tree and placed beside it, stops it. The refinery, immune, is left alone.
-        Play.Type("set DeveloperMode.isDevMode true", "key Alpha9 Alpha0");
+        Play.TopSpeed();
         Play.Until(() => SR.controllableUnitManager.GetSubmarineCount(SubmarineType.Transportation) > 0);
         var outpost = SR.buildingManager.buildingModules.Single(b => b.buildingType == BuildingTypesEnum.MiniHub);
         var victim = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, outpost.transform.position - hub.transform.position + new Vector3(-40, 0, 0));

@@ -33,6 +33,9 @@ public static class Play
             SceneReferenceController.SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(SceneReferenceController.SR.crewManager.allCrew.First(c => c.crewWorkplaceRole == null), role, true);
     }
 
+    /// <summary>Developer mode on and keys 9 and 0 pressed together: the game at the developer's top speed (×10).</summary>
+    public static void TopSpeed() => Type("set DeveloperMode.isDevMode true", "key Alpha9 Alpha0");
+
     /// <summary>Runs the game half a second at a time until the condition holds, for at most 40 seconds.</summary>
     public static void Until(Func<bool> done) { for (int i = 0; i < 80 && !done(); i++) Type("wait 0.5"); }
 

@@ -59,7 +59,8 @@ public class ResearchTests
         var lab = Play.PlaceNearHub(BuildingTypesEnum.BasicResearchLab, new Vector3(48, 0, 0));
         Play.DrawTunnel(SR.buildingManager.centralHubModule, lab);
         Play.Staff(lab);
-        Play.Type("set DeveloperMode.isDevMode true", "key Alpha9 Alpha0", "wait 2"); // the developer's top speed for the days
+        Play.TopSpeed(); // for the days
+        Play.Type("wait 2");
         var diag = $"crew {lab.allWorkplaceCrew.Count} functional {lab.FullyFunctional} score {lab.buildingEfficiencyScore} max {lab.researchModule.maxSciencePerDay}";
         Assert.True(lab.allWorkplaceCrew.Count == 2, diag);
         int output = lab.researchModule.CurrentScienceOutput;
@@ -97,7 +98,8 @@ public class ResearchTests
         var ruin = SR.buildingManager.buildingModules.First(b => b.buildingType == BuildingTypesEnum.DestroyedCentralHub);
         Play.Staff(lab);
         Play.Staff(ruin);
-        Play.Type("set DeveloperMode.isDevMode true", "key Alpha9 Alpha0", "call WildlifeAcquisitionManager.DebugAddSpecialistSamples 1", "wait 1"); // the developer's top speed
+        Play.TopSpeed();
+        Play.Type("call WildlifeAcquisitionManager.DebugAddSpecialistSamples 1", "wait 1");
         var genomes = SR.wildlifeAcquisitionManager.capturedAnimalList;
         Assert.True(genomes.Count > 0);
         Play.Type("call MenuControllerFullscreenMenus.OpenFullScreenPanels 0", "wait 0.5");

@@ -97,7 +97,7 @@ public class VehicleTests
         int deposits = SR.sonarTowerManager.scannedResources.Count, habitats = SR.sonarTowerManager.scannedHabitats.Count;
         var biome = reef.expeditionObjectReferance.destinationBiomeScriptableObject;
         Assert.Equal(0, threat.CurrentThreatTier);
-        Play.Type("set DeveloperMode.isDevMode true", "key Alpha9 Alpha0"); // the developer's top speed for the voyage and the flare's minute
+        Play.TopSpeed(); // for the voyage and the flare's minute
         Play.Until(() => biome.biomeUnlockAmount > 0);
         // A flare marks the outpost, its tag showing a building, and burns out after its minute.
         var flare = Assert.Single(Object.FindObjectsOfType<TimedBuildingModule>());
