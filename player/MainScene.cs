@@ -155,8 +155,8 @@ public static partial class Scenes
         terrain.listOfBiomeScriptableObjects = GameData.Biomes.ToList();
         terrain.tiers = GameData.Tiers; terrain.rapidTestingTiers = GameData.Tiers;
         terrain.habitatPrefab = terrain.anomalyHabitatPrefab = GameData.HabitatPrefab;
-        terrain.minSeed = 0; terrain.maxSeed = 10000; terrain.firstTierInnerRadius = 150; terrain.startingAreaFlattenRadius = 96;
-        terrain.numberOfStarterHabitats = 2; terrain.maxResourceChance = 100; terrain.resourceChance = 10; terrain.smoothingPasses = 1;
+        terrain.minSeed = 0; terrain.maxSeed = 10000; terrain.firstTierInnerRadius = 150; terrain.startingAreaFlattenRadius = 352;
+        terrain.numberOfStarterHabitats = 2; terrain.maxResourceChance = 100; terrain.resourceChance = 10; terrain.smoothingPasses = 1; terrain.perlinScale = 0.0015f;
         typeof(TerrainGenerator3).GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(terrain, null); // as the editor does on a scene change
         // The selection wheel: one category per building category, listing the buildings the prefab manager has in it.
         var wheel = Find<WheelSelectionController>();

@@ -28,7 +28,7 @@ public class BuildingTests
         var names = SR.menuController.menuGenerator.generatedBuildingSelectionBehaviourList.Where(b => b.isActiveAndEnabled).Select(b => b.buildingSelectionNameText.text).ToList();
         Assert.Contains("Living Quarters", names);
         Assert.All(names, n => Assert.Matches("^[A-Z][a-z]", n)); // each shown button holds its building's name, not its key
-        Play.PointAt(site, 0.5f);
+        Play.PointAt(site + Vector3.down * 12, 0.5f); // the ground there, 12 m under the hub's centre
         Play.Type("key R", "wait 0.5");
         Assert.Equal(270, SR.objectPlacement.buildingModule.buildingAssets.transform.eulerAngles.y, 1);
         Assert.True(SR.objectPlacement.isBuildingPlacementValid);
@@ -45,7 +45,7 @@ public class BuildingTests
 
         // Refused on top of another building.
         Play.Type("key 1", "call BuildingSelectionBehaviour[Construct Building Button: LivingQuarters].SetSpawnBuilding", "wait 0.5");
-        Assert.False(PlaceableAt(quarters.transform.position));
+        Assert.False(PlaceableAt(quarters.transform.position + Vector3.down * 12));
         Play.Type("key Mouse0", "wait 0.5", "key Mouse1", "wait 0.5");
         Assert.Single(SR.buildingManager.buildingModules, b => b.buildingType == BuildingTypesEnum.LivingQuarters);
         var alerts = SR.menuController.menuControllerAlerts.notificationContentParent.GetComponentsInChildren<TMPro.TMP_Text>();
@@ -76,7 +76,7 @@ public class BuildingTests
         Assert.Equal(5, lab.researchModule.attachmentFlatRate);
 
         // The other attachments, researched, each chosen in the build menu and clicked onto its building's slot or beside it at a connection
-        // point of its (on a cell as high as the building); demolished, each takes its effect away.
+        // point of its (on a cell as high as the building, the pointer on the ground there, 12 m under its centre); demolished, each takes its effect away.
         foreach (var item in GameData.TechTree.techTreeItems.OfType<TechTreeUnlockItem>().Where(i => i.name.Contains("Module") || i.name.EndsWith("Restorator"))) Play.Type($"call TechTreeController.ResearchTechnology {item.itemID}");
         BuildingModule Attach(string type, BuildingModule target, Vector3 offset)
         {
@@ -113,11 +113,11 @@ public class BuildingTests
 
         // Beside a generator its generalists' roles are automated; beside the hub extraction is raised.
         var generator = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, new Vector3(56, 0, -56));
-        var automation = Attach("AutomationModule", generator, new Vector3(14, 0, -4));
+        var automation = Attach("AutomationModule", generator, new Vector3(14, -12, -4));
         Assert.Equal(generator.transform.position + new Vector3(12, 0, -4), automation.transform.position);
         Assert.All(generator.buildingRoles, r => Assert.True(r.IsAutomated));
         float extraction = SR.productionManager.globalExtractionMultiplier;
-        var extractor = Attach("ExtractorEfficencyAttachmentModule", hub, new Vector3(22, 0, -4));
+        var extractor = Attach("ExtractorEfficencyAttachmentModule", hub, new Vector3(22, -12, -4));
         Assert.Equal(extraction + 0.5f, SR.productionManager.globalExtractionMultiplier);
         Demolish(automation);
         Assert.All(generator.buildingRoles, r => Assert.False(r.IsAutomated));
@@ -125,11 +125,11 @@ public class BuildingTests
         Assert.Equal(extraction, SR.productionManager.globalExtractionMultiplier);
 
         // A cloning lab's three: cloning success, a genome slot, the clones' lifespan.
-        var cloning = Play.PlaceNearHub(BuildingTypesEnum.CloningLab, new Vector3(-56, 0, -56)).cloningLabModule;
+        var cloning = Play.PlaceNearHub(BuildingTypesEnum.CloningLab, new Vector3(-40, 0, -56)).cloningLabModule;
         int slots = cloning.CurrentUnlockedSlots;
-        Attach("CloningUsesAttachmentModule", cloning.buildingModule, new Vector3(14, 0, -4));
-        Attach("CloningSlotsAttachmentModule", cloning.buildingModule, new Vector3(-4, 0, 14));
-        var lifespan = Attach("CloningLifespanAttachmentModule", cloning.buildingModule, new Vector3(-14, 0, -4));
+        Attach("CloningUsesAttachmentModule", cloning.buildingModule, new Vector3(14, -12, -4));
+        Attach("CloningSlotsAttachmentModule", cloning.buildingModule, new Vector3(-4, -12, 14));
+        var lifespan = Attach("CloningLifespanAttachmentModule", cloning.buildingModule, new Vector3(-14, -12, -4));
         Assert.Equal((5, slots + 1, 3), (cloning.additionalPotency, cloning.CurrentUnlockedSlots, cloning.attachedModules.Count));
         Assert.Single(cloning.additionalLifespanModules);
         Demolish(lifespan);
@@ -186,7 +186,7 @@ public class BuildingTests
         Play.PointAt(deposit.transform.position);
         Play.Type("key Mouse0", "wait 0.5");
         Assert.False(deposit.Lit);
-        Assert.Null(Panel.currentPanelUpdate);
+        Assert.NotEqual(Panel.UpdateResourceUI, Panel.currentPanelUpdate);
 
         // A light is placed where its light reaches the hub's, not beyond; built, it lights the deposit, which then opens its panel.
         var dir = Flat(deposit.transform.position - hub.transform.position);

@@ -198,8 +198,8 @@ public class CrewTests
         Play.NewGame();
         var hub = SR.buildingManager.centralHubModule;
         var outpost = Play.PlaceNearHub(BuildingTypesEnum.MiniHub, new Vector3(0, 0, -56));
-        var generator = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, new Vector3(-56, 0, -56));
-        Play.DrawTunnel(outpost.transform.position + new Vector3(-7.5f, 5, 4), generator.transform.position + new Vector3(8, 0, 4));
+        var generator = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, new Vector3(56, 0, -56));
+        Play.DrawTunnel(outpost.transform.position + new Vector3(7.5f, 5, 4), generator.transform.position + new Vector3(-8, 0, 4));
         Assert.Equal(new[] { outpost, generator }, Assert.Single(SR.buildingManager.tunnels).connectedBuildingModules);
         Play.OrderTransportSubmarine();
         Play.Until(() => SR.controllableUnitManager.GetSubmarineCount(SubmarineType.Transportation) > 0);
@@ -219,15 +219,15 @@ public class CrewTests
         // tunnel from the elevator's upper floor joins an oxygen generator on the floor above; the worker, assigned there, walks
         // from the generator through both tunnels and the elevator up to it.
         Play.Type("key T", "wait 0.5");
-        Play.PointAt(outpost.transform.position + new Vector3(7.5f, 5, 4), 0.5f);
+        Play.PointAt(outpost.transform.position + new Vector3(-7.5f, 5, 4), 0.5f);
         Play.Type("wait 0.5", "key Mouse0", "wait 0.5");
-        Play.PointAt(outpost.transform.position + new Vector3(52, -8, 4), 0.5f);
+        Play.PointAt(outpost.transform.position + new Vector3(-52, -8, 4), 0.5f);
         Play.Type("wait 0.5", "key G", "wait 1", "key Mouse1", "wait 0.5"); // a right click ends drawing tunnels
         var elevator = SR.buildingManager.buildingModules.Single(b => b.buildingType == BuildingTypesEnum.Elevator);
         Assert.Equal(new[] { outpost, elevator }, SR.buildingManager.tunnels[1].connectedBuildingModules);
-        var upper = Play.PlaceNearHub(BuildingTypesEnum.OxygenGenerator, outpost.transform.position - hub.transform.position + new Vector3(80, 0, 8));
+        var upper = Play.PlaceNearHub(BuildingTypesEnum.OxygenGenerator, outpost.transform.position - hub.transform.position + new Vector3(-80, 0, -8));
         Assert.Equal(elevator.transform.position.y + 16, upper.transform.position.y);
-        Play.DrawTunnel(elevator.transform.position + new Vector3(0, 17, 3.5f), upper.transform.position + new Vector3(-7.5f, 5, 4));
+        Play.DrawTunnel(elevator.transform.position + new Vector3(-3.5f, 17, 0), upper.transform.position + new Vector3(7.5f, 5, 4));
         Assert.Equal(new[] { elevator, upper }, SR.buildingManager.tunnels[2].connectedBuildingModules.Take(2)); // the ends it was drawn between
         Assert.True(SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(worker, upper.buildingRoles[0], true));
         Play.TopSpeed(); // for the walk

@@ -75,18 +75,23 @@ public class TunnelTests
         Play.Type("wait 8");
         Assert.NotNull(EventTests.Queued("ColonyEstablished"));
 
-        // Move a mining relay: select it, move, point at the new place and click; it stands there.
+        // Move a mining relay: select it, move, point at the new place on the terrace above and click; it stands there, on
+        // that ground, and is clicked again.
         var relay = Play.PlaceNearHub(BuildingTypesEnum.MiningRelay, new Vector3(-40, 0, -16));
         PointAt(relay.transform.position + new Vector3(0, 5, 0));
         Play.Type("key Mouse0", "wait 0.5");
         Assert.Equal(relay, SR.menuController.menuControllerClickableObject.CurrentBuildingModule);
         Play.Type("call MenuControllerClickableObject.OnClickMoveBuilding", "wait 0.5");
         Assert.Equal(ObjectToPlaceState.Preview, SR.objectPlacement.ObjectToPlaceState);
-        var site = hub.transform.position + new Vector3(-56, 0, 40);
+        var site = hub.transform.position + new Vector3(-92, 0, 0);
         site.y = SR.terrainUtilities.SampleTerrainHeight(site); // the ground the pointer is over
         PointAt(site);
         Play.Type("key Mouse0", "wait 0.5");
         Assert.True(Vector2.Distance(new Vector2(relay.transform.position.x, relay.transform.position.z), new Vector2(site.x, site.z)) < 8, "the relay stands at " + relay.transform.position);
         Assert.Equal(ObjectToPlaceState.NoPlacement, SR.objectPlacement.ObjectToPlaceState);
+        Assert.InRange(relay.transform.position.y - site.y, 4, 12);
+        PointAt(relay.transform.position + new Vector3(0, 5, 0));
+        Play.Type("key Mouse0", "wait 0.5");
+        Assert.Equal(relay, SR.menuController.menuControllerClickableObject.CurrentBuildingModule);
     }
 }

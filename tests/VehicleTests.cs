@@ -201,7 +201,8 @@ public class VehicleTests
 
         // A beacon of each kind chosen in the tower's panel and put down with a click, out in the dark within the tower's range.
         int deposits = sonar.scannedResources.Count;
-        var kinds = new[] { (SonarScanType.Ore, new Vector3(-104, 0, 56)), (SonarScanType.Habitat, new Vector3(-144, 0, 40)), (SonarScanType.PointOfInterest, new Vector3(-240, 0, -48)) };
+        var kinds = new[] { (SonarScanType.Ore, new Vector3(-104, 0, 56)), (SonarScanType.Habitat, new Vector3(-144, 0, 40)), (SonarScanType.PointOfInterest, new Vector3(45, 0, -262)) };
+        Play.Type("hold S 2"); // the camera back, over the sunken ship's side of the hub too
         foreach (var (kind, offset) in kinds)
         {
             var spot = hub + offset;
