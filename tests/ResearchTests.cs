@@ -269,8 +269,16 @@ public class ResearchTests
         Play.Type("call BuildingSelectionBehaviour[Construct Building Button: MarineRestorator].SetSpawnBuilding", "wait 0.5");
         Play.PointAt(stabiliser.transform.position + new Vector3(-10, -8, 0), 0.5f);
         Play.Type("wait 0.5", "key Mouse0", "wait 0.5", "key Mouse1", "wait 6");
-        Assert.IsType<RestoratorModule>(Assert.Single(stabiliser.attachmentModules));
+        var restorator = Assert.IsType<RestoratorModule>(Assert.Single(stabiliser.attachmentModules)).attachmentBuildingModule;
         Assert.True(eel.habitant.Population > population, $"{population} -> {eel.habitant.Population}");
+        // Demolished from its panel, it replenishes no more.
+        Play.PointAt(restorator.transform.position);
+        Play.Type("key Mouse0", "wait 0.5");
+        Assert.Same(restorator, SR.menuController.menuControllerClickableObject.CurrentBuildingModule);
+        Play.Type("call MenuControllerClickableObject.OnClickDestroyBuilding", "wait 1");
+        population = eel.habitant.Population;
+        Play.Type("wait 6");
+        Assert.Equal(population, eel.habitant.Population);
     }
 
     [Fact]
