@@ -78,66 +78,48 @@ public class BuildingTests
         // The other attachments, researched, each chosen in the build menu and clicked onto its building's slot or beside it at a connection
         // point of its (on a cell as high as the building, the pointer on the ground there, 12 m under its centre); demolished, each takes its effect away.
         foreach (var item in GameData.TechTree.techTreeItems.OfType<TechTreeUnlockItem>().Where(i => i.name.Contains("Module") || i.name.EndsWith("Restorator"))) Play.Type($"call TechTreeController.ResearchTechnology {item.itemID}");
-        BuildingModule Attach(string type, BuildingModule target, Vector3 offset)
-        {
-            int count = target.attachmentModules.Count;
-            Play.Type($"call BuildingSelectionBehaviour[Construct Building Button: {type}].SetSpawnBuilding", "wait 0.5");
-            Play.PointAt(target.transform.position + offset, 0.5f);
-            Play.Type("wait 0.5");
-            var diag = $"{type}: valid {SR.objectPlacement.isBuildingPlacementValid} at {SR.objectPlacement.instantiatedObject?.transform.position - target.transform.position} msg {Kit.Get(SR.objectPlacement, "buildingPlacementInvalidMessage")}";
-            Play.Type("key Mouse0", "wait 0.5", "key Mouse1", "wait 0.5");
-            Assert.True(target.attachmentModules.Count > count, diag);
-            return target.attachmentModules.Last().attachmentBuildingModule;
-        }
-        void Demolish(BuildingModule attachment)
-        {
-            Play.PointAt(attachment.transform.position);
-            Play.Type("key Mouse0", "wait 0.5");
-            Assert.True(attachment == Panel.CurrentBuildingModule, $"clicked {SR.clickController.ClickedBuildingModule?.buildingType} panel {Panel.CurrentBuildingModule?.buildingType}");
-            Play.Type("call MenuControllerClickableObject.OnClickDestroyBuilding", "wait 1");
-        }
         // The lab's second slot: iron turned into research data. The rate attachment demolished takes its science away, and the
         // module multiplier snaps to the slot it freed.
         Play.Type($"call ResourceController.AddResource {(int)ResourceType.Iron} 10");
-        var sink = Attach("IronResearchModule", lab, Vector3.zero);
+        var sink = Play.Attach("IronResearchModule", lab, Vector3.zero);
         Assert.Equal(lab.researchModule.attachmentSlots[1].snapPoint.transform.position, sink.transform.position);
         float iron = Stock(ResourceType.Iron), data = SR.techTreeController.TotalResearchData;
-        Demolish(attachment.attachmentBuildingModule);
+        Play.Demolish(attachment.attachmentBuildingModule);
         Assert.Equal(0, lab.researchModule.attachmentFlatRate);
         Assert.True(Stock(ResourceType.Iron) < iron && SR.techTreeController.TotalResearchData > data, $"iron {iron} -> {Stock(ResourceType.Iron)}, data {data} -> {SR.techTreeController.TotalResearchData}");
-        var multiplier = Attach("AdvancedResearchMultiplierAttachmentModule", lab, Vector3.zero);
+        var multiplier = Play.Attach("AdvancedResearchMultiplierAttachmentModule", lab, Vector3.zero);
         Assert.Equal(lab.researchModule.attachmentSlots[0].snapPoint.transform.position, multiplier.transform.position);
         Assert.Equal(2, lab.researchModule.moduleMultiplier);
-        Demolish(multiplier);
+        Play.Demolish(multiplier);
         Assert.Equal(0, lab.researchModule.moduleMultiplier);
 
         // Beside a generator its generalists' roles are automated; beside the hub extraction is raised.
         var generator = Play.PlaceNearHub(BuildingTypesEnum.FuelBurningGenerator, new Vector3(56, 0, -56));
-        var automation = Attach("AutomationModule", generator, new Vector3(14, -12, -4));
+        var automation = Play.Attach("AutomationModule", generator, new Vector3(14, -12, -4));
         Assert.Equal(generator.transform.position + new Vector3(12, 0, -4), automation.transform.position);
         Assert.All(generator.buildingRoles, r => Assert.True(r.IsAutomated));
         float extraction = SR.productionManager.globalExtractionMultiplier;
-        var extractor = Attach("ExtractorEfficencyAttachmentModule", hub, new Vector3(22, -12, -4));
+        var extractor = Play.Attach("ExtractorEfficencyAttachmentModule", hub, new Vector3(22, -12, -4));
         Assert.Equal(extraction + 0.5f, SR.productionManager.globalExtractionMultiplier);
-        Demolish(automation);
+        Play.Demolish(automation);
         Assert.All(generator.buildingRoles, r => Assert.False(r.IsAutomated));
-        Demolish(extractor);
+        Play.Demolish(extractor);
         Assert.Equal(extraction, SR.productionManager.globalExtractionMultiplier);
 
         // A cloning lab's three: cloning success, a genome slot, the clones' lifespan.
         var cloning = Play.PlaceNearHub(BuildingTypesEnum.CloningLab, new Vector3(-40, 0, -56)).cloningLabModule;
         int slots = cloning.CurrentUnlockedSlots;
-        Attach("CloningUsesAttachmentModule", cloning.buildingModule, new Vector3(14, -12, -4));
-        Attach("CloningSlotsAttachmentModule", cloning.buildingModule, new Vector3(-4, -12, 14));
-        var lifespan = Attach("CloningLifespanAttachmentModule", cloning.buildingModule, new Vector3(-14, -12, -4));
+        Play.Attach("CloningUsesAttachmentModule", cloning.buildingModule, new Vector3(14, -12, -4));
+        Play.Attach("CloningSlotsAttachmentModule", cloning.buildingModule, new Vector3(-4, -12, 14));
+        var lifespan = Play.Attach("CloningLifespanAttachmentModule", cloning.buildingModule, new Vector3(-14, -12, -4));
         Assert.Equal((5, slots + 1, 3), (cloning.additionalPotency, cloning.CurrentUnlockedSlots, cloning.attachedModules.Count));
         Assert.Single(cloning.additionalLifespanModules);
-        Demolish(lifespan);
+        Play.Demolish(lifespan);
         Assert.Empty(cloning.additionalLifespanModules);
 
         // A light's UV attachment: with UV mode researched and on, the light shines UV.
         var light = Play.PlaceNearHub(BuildingTypesEnum.IncandescentLight, new Vector3(-40, 0, 0));
-        Attach("UVAttachmentModule", light, Vector3.zero);
+        Play.Attach("UVAttachmentModule", light, Vector3.zero);
         Play.Type($"call TechTreeController.ResearchTechnology {GameData.TechTree.techTreeItems.OfType<UVModeUnlockUpgrade>().Single().itemID}", "call MenuControllerThreat.SetUVMode", "wait 0.5");
         Assert.Equal(LightType.UV, light.lightModule.DeterminCurrentLightType());
     }

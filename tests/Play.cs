@@ -48,6 +48,31 @@ public static class Play
         Type("key Mouse0", "wait 0.5", "call VehicleSelectionBehaviour[Transportation].SetSpawnVehicle");
     }
 
+    /// <summary>An attachment chosen in the build menu and clicked where the pointer is over the target plus the offset (its slot,
+    /// or beside it at a connection point of its); it joins the target. Returns the attachment's building.</summary>
+    public static BuildingModule Attach(string type, BuildingModule target, Vector3 offset)
+    {
+        var SR = SceneReferenceController.SR;
+        int count = target.attachmentModules.Count;
+        Type($"call BuildingSelectionBehaviour[Construct Building Button: {type}].SetSpawnBuilding", "wait 0.5");
+        PointAt(target.transform.position + offset, 0.5f);
+        Type("wait 0.5");
+        var diag = $"{type}: valid {SR.objectPlacement.isBuildingPlacementValid} at {SR.objectPlacement.instantiatedObject?.transform.position - target.transform.position} msg {Kit.Get(SR.objectPlacement, "buildingPlacementInvalidMessage")}";
+        Type("key Mouse0", "wait 0.5", "key Mouse1", "wait 0.5");
+        Assert.True(target.attachmentModules.Count > count, diag);
+        return target.attachmentModules.Last().attachmentBuildingModule;
+    }
+
+    /// <summary>A building clicked, its panel shown, and demolished with the panel's button.</summary>
+    public static void Demolish(BuildingModule building)
+    {
+        var panel = SceneReferenceController.SR.menuController.menuControllerClickableObject;
+        PointAt(building.transform.position);
+        Type("key Mouse0", "wait 0.5");
+        Assert.True(building == panel.CurrentBuildingModule, $"clicked {SceneReferenceController.SR.clickController.ClickedBuildingModule?.buildingType} panel {panel.CurrentBuildingModule?.buildingType}");
+        Type("call MenuControllerClickableObject.OnClickDestroyBuilding", "wait 1");
+    }
+
     /// <summary>Moves the mouse over a world position (over the given seconds), as the user does.</summary>
     public static void PointAt(Vector3 world, float seconds = 0)
     {

@@ -266,16 +266,12 @@ public class ResearchTests
         // A marine restorator, researched, chosen in the build menu and clicked beside the stabiliser (at its west connection point,
         // the pointer on the ground there, 8 m under the stabiliser's centre), replenishes the habitats the stabiliser holds.
         Play.Type($"call TechTreeController.ResearchTechnology {GameData.TechTree.techTreeItems.OfType<TechTreeUnlockItem>().Single(i => i.name.EndsWith("Restorator")).itemID}");
-        Play.Type("call BuildingSelectionBehaviour[Construct Building Button: MarineRestorator].SetSpawnBuilding", "wait 0.5");
-        Play.PointAt(stabiliser.transform.position + new Vector3(-10, -8, 0), 0.5f);
-        Play.Type("wait 0.5", "key Mouse0", "wait 0.5", "key Mouse1", "wait 6");
-        var restorator = Assert.IsType<RestoratorModule>(Assert.Single(stabiliser.attachmentModules)).attachmentBuildingModule;
+        var restorator = Play.Attach("MarineRestorator", stabiliser, new Vector3(-10, -8, 0));
+        Play.Type("wait 6");
+        Assert.IsType<RestoratorModule>(Assert.Single(stabiliser.attachmentModules));
         Assert.True(eel.habitant.Population > population, $"{population} -> {eel.habitant.Population}");
         // Demolished from its panel, it replenishes no more.
-        Play.PointAt(restorator.transform.position);
-        Play.Type("key Mouse0", "wait 0.5");
-        Assert.Same(restorator, SR.menuController.menuControllerClickableObject.CurrentBuildingModule);
-        Play.Type("call MenuControllerClickableObject.OnClickDestroyBuilding", "wait 1");
+        Play.Demolish(restorator);
         population = eel.habitant.Population;
         Play.Type("wait 6");
         Assert.Equal(population, eel.habitant.Population);
