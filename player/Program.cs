@@ -151,13 +151,15 @@ public static class Program
         throw new MissingMemberException(type.Name, name);
     }
 
-    // The live component of that type; with a pick, the one whose GameObject has that name (or that name and "(Clone)"), or the pick-th.
+    // The live component of that type; with a pick, the one whose GameObject has that name (or that name and "(Clone)"), an active
+    // one before an inactive one, as a user sees only those; or the pick-th.
     static object Live(Type type, string pick = null)
     {
         var all = UnityEngine.Object.FindObjectsOfType(type, true);
+        var seen = all.OrderBy(o => o is not UnityEngine.Component c || c.gameObject.activeInHierarchy ? 0 : 1);
         var found = pick == null ? all.FirstOrDefault()
             : int.TryParse(pick, out int i) ? all.ElementAtOrDefault(i)
-            : all.FirstOrDefault(o => o.name == pick) ?? all.FirstOrDefault(o => o.name == pick + "(Clone)");
+            : seen.FirstOrDefault(o => o.name == pick) ?? seen.FirstOrDefault(o => o.name == pick + "(Clone)");
         return found ?? throw new InvalidOperationException("no live " + type.Name + (pick == null ? "" : "[" + pick + "]"));
     }
 
