@@ -65,7 +65,7 @@ public static partial class GameData
         buildings.Add(Building(BuildingTypesEnum.MiningRelay, BuildingCategoryEnum.Resources, 8, b =>
         {
             b.GetComponent<MiningRelayModule>().miningRange = 120;
-            b.GetComponent<AreaOfEffectModule>().Set("moddableValues", new AreaOfEffectModule.ModdableValues { radius = 120, tickRate = 2 });
+            Area(b, 120, 2);
         }, typeof(MiningRelayModule), typeof(AreaOfEffectModule)));
 
         // Oil: a large oil deposit is an oil field; a drill placed in it finds the field, a well snapped onto the drill takes its
@@ -77,7 +77,7 @@ public static partial class GameData
         buildings.Add(Building(BuildingTypesEnum.OilDrill, BuildingCategoryEnum.Resources, 8, b =>
         {
             b.ImmuneToHeatDamage = true;
-            b.GetComponent<AreaOfEffectModule>().Set("moddableValues", new AreaOfEffectModule.ModdableValues { radius = 120, tickRate = 2 });
+            Area(b, 120, 2);
             var drill = b.GetComponent<OilDrillModule>();
             var arrow = Obj("OilDirection", b.transform, typeof(MeshFilter), typeof(MeshRenderer));
             drill.Set("visualDirectionIndicatorGameobject", arrow).Set("visualDirectionIndicatorRenderer", arrow.GetComponent<MeshRenderer>()).Set("oilInfoLight", Obj("OilInfoLight", b.transform, typeof(Light)).GetComponent<Light>());

@@ -20,7 +20,9 @@ public static partial class GameData
         b.requiresCrew = true; b.buildingRequiredSpecialistType = CrewSpecialistType.Generalist;
     }
 
-    static AreaOfEffectModule Area(BuildingModule b, float radius) => b.GetComponent<AreaOfEffectModule>().Set("moddableValues", new AreaOfEffectModule.ModdableValues { tickRate = 1, radius = radius });
+    // Its Lua callback names are empty, as a prefab file holds a string (the mod editor lists them as text fields).
+    static AreaOfEffectModule Area(BuildingModule b, float radius, float tickRate = 1) => b.GetComponent<AreaOfEffectModule>().Set("moddableValues", new AreaOfEffectModule.ModdableValues { tickRate = tickRate, radius = radius,
+        _luaCrewCallbackFunction = "", _luaBuildingCallbackFunction = "", _luaResourceCallbackFunction = "", _luaHabitatCallbackFunction = "", _luaPOICallbackFunction = "" });
 
     static GameObject Effect(string name, params Type[] types) => Prefab(name, go => { foreach (var f in new[] { "model", "vfx", "bombObject", "explosionObject" }) if (go.GetComponent(types.Last()) is Component c && c.GetType().GetField(f, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public) != null) c.Set(f, Obj(f, go.transform)); }, types);
 

@@ -80,11 +80,13 @@ public class ModTests
         Play.Type("call PersistantController.OpenModEditorScene", "wait 2");
         var viewer = Object.FindObjectOfType<ObjectModViewer>();
         Assert.True(viewer.mainCamera.gameObject.activeSelf);
-        // The base building: living quarters; its values are listed, one row each.
-        int quarters = GameData.Prefabs.buildings.FindIndex(b => b.buildingModule.buildingType == BuildingTypesEnum.LivingQuarters);
+        // The base building: the cooling station; its values are listed, one row each, its area of effect's after its own.
+        int quarters = GameData.Prefabs.buildings.FindIndex(b => b.buildingModule.buildingType == BuildingTypesEnum.CoolingBuilding);
         Play.Type($"set Dropdown[buildingTypeDropdown].value {quarters}");
         Assert.Equal("requiredPower:", Play.Print<System.Collections.Generic.List<UnityEngine.UI.Text>>("ModSceneInventoryItem[7].textItems")[0].text);
-        Play.Type("set ModSceneInventoryItem[6].boolToggle.isOn true", "set ModSceneInventoryItem[7].floatInputField.text 12.5");
+        Assert.Equal("radius:", Play.Print<System.Collections.Generic.List<UnityEngine.UI.Text>>("ModSceneInventoryItem[12].textItems")[0].text);
+        Play.Type("set ModSceneInventoryItem[6].boolToggle.isOn true", "set ModSceneInventoryItem[7].floatInputField.text 12.5",
+            "call ModSceneInventoryItem[12].floatInputField.Select", "type 90");
         // The exterior model, through the file picker: a path to no file loads nothing, the model file loads.
         Play.Type("call ModelLoader.LoadModel 0", $"type {model}.missing", "key Return");
         Assert.True(viewer.loadedModExteriorObj == null);
@@ -120,9 +122,10 @@ public class ModTests
         Assert.All(SR.crewManager.allCrew, c => Assert.Contains(c.crewFirstName, new[] { "Nemo", "Coral" }));
         Assert.True(System.Convert.ToInt32(LuaController.lua.state["reefMeals"]) > 0);
         Assert.Null(LuaController.lua.state["kelpLoaded"]);
-        Play.Type("call ObjectPlacement.SpawnGameObject LivingQuarters");
+        Play.Type($"call ResourceController.AddResource {(int)ResourceType.Copper} 4", "call ObjectPlacement.SpawnGameObject CoolingBuilding"); // the copper it costs
         var hut = SR.objectPlacement.buildingModule;
-        Assert.Equal(BuildingTypesEnum.LivingQuarters, hut.buildingType);
+        Assert.Equal(BuildingTypesEnum.CoolingBuilding, hut.buildingType);
+        Assert.Equal(90, hut.GetComponent<AreaOfEffectModule>().radius);
         Assert.True(hut.requiresPower);
         Assert.Equal(12.5f, hut.RequiredPower);
         Assert.StartsWith("Hut_Exterior", hut.childBuildingPrefab.exteriorMeshes.Single().transform.parent.name); // the mod's model in place of the building's own

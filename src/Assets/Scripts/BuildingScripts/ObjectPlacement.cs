@@ -638,8 +638,9 @@ public class ObjectPlacement : MonoBehaviour, IInitialise, ISaveable
 
         try
         {
+          var moddable = (IModdable)moduleValue; // cast first, as the mod editor does: a module that isn't IModdable may have no ModAsset field
           var newValue = modAsset.GetField(BMAttachedModuleField.Name).GetValue(foundBuildingMod.modAsset);
-          ((IModdable)moduleValue).SyncModdableValues(newValue);
+          moddable.SyncModdableValues(newValue);
         }
         catch (InvalidCastException)
         {
