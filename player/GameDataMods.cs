@@ -47,6 +47,11 @@ public static partial class GameData
         var name = new GameObject("SelectedScenarioName", typeof(TMPro.TextMeshProUGUI)); // its own text, not one the scene's other text fields share
         name.transform.SetParent(scenarios.transform, false);
         scenarios.selectedScenarioNameText = name.GetComponent<TMPro.TMP_Text>();
+        // The editor's slider ranges, the code's [Range] of each; food consumption and the cloning lifespan, multipliers of x1 by
+        // default with no range declared, go from x0.5 to x2.
+        foreach (var (slider, min, max) in new[] { (scenarios.powerOutputSlider, 1f, 4f), (scenarios.oxygenOutputSlider, 1f, 4f), (scenarios.resourceDensitySlider, 1f, 6f),
+            (scenarios.terrainVerticalitySlider, -2.5f, -0.5f), (scenarios.anomolyAggressionSlider, 1f, 5f), (scenarios.foodConsumptionRateSlider, 0.5f, 2f), (scenarios.cloningMaxLifespanSlider, 0.5f, 2f) })
+            (slider.minValue, slider.maxValue) = (min, max);
         foreach (var (control, setter) in new (UnityEngine.Events.UnityEventBase, string)[]
         {
             (scenarios.scenarioNameInputField.onValueChanged, nameof(scenarios.ScenarioName)), (scenarios.numberOfGeneralistsInputField.onValueChanged, nameof(scenarios.NumberOfGeneralistCrew)),

@@ -57,13 +57,14 @@ public class MenuTests
 
         // Another typed in, saved and started: the game has the crew and resources typed.
         foreach (var (field, text) in new[] { ("scenarioNameInputField", "Lagoon"), ("steelInputField", "77"), ("numberOfEngineerInputField", "5"), ("researchDataInputField", "300") }) Play.Type(TypeInto(field, text));
-        Play.Type("set Slider[foodConsumptionRateSlider].value 0.5", "set Toggle[timeAttackActiveToggle].isOn true");
+        Play.Type("set Slider[foodConsumptionRateSlider].value 0.5", "set Slider[powerOutputSlider].value 2.5", "set Slider[terrainVerticalitySlider].value -2", "set Toggle[timeAttackActiveToggle].isOn true");
         Play.Type("call ScenarioManager.OnClickSaveCustomScenario", "call ScenarioManager.OnClickStartGameWithCustomScenario", "wait 10", "key Space", "wait 1");
         var sr = SceneReferenceController.SR;
         Assert.Equal("Lagoon", Game.current.scenarioSettings.scenarioName);
         Assert.Equal(5, sr.crewManager.allCrew.Count(c => c.crewSpecialistType == CrewSpecialistType.Engineer));
         Assert.Equal(77, sr.resourceController.allResources[(int)ResourceType.Steel], 0);
         Assert.Equal((300, 0.5f, true), (Game.current.scenarioSettings.researchData, Game.current.scenarioSettings.foodConsumptionRate, Game.current.scenarioSettings.isTimeAttackActive));
+        Assert.Equal((2.5f, -2f), (Game.current.scenarioSettings.powerOutputMult, Game.current.scenarioSettings.terrainVerticality));
     }
 
     [Fact]
