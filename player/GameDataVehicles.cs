@@ -99,7 +99,8 @@ public static partial class GameData
 
         // The anomaly attacks buildings that are no lights (a light becomes attackable once lit: LightModule.setAttackableOnLight).
         foreach (var b in Prefabs.buildings.Where(b => b.buildingModule.lightModule == null)) b.buildingModule.attackable = true;
-        // The anomaly: the first tier acts in the dark and flickers lights out; the second, once a coral reef is found, sends tentacles.
+        // The anomaly: the first tier acts in the dark and flickers lights out; the second, once a coral reef is found, sends tentacles
+        // and takes a mining drone out in the dark, the first time with an event (a header, a text, and the one option to acknowledge).
         var creep = Prefab("AnomalyCreep", null, typeof(Anomaly_Creep_Controller));
         var tentacle = Prefab("TentacleAttack", go => Obj("Tentacle", go.transform, typeof(Animator)), typeof(TentacleEventHandler));
         TentacleAttack = Asset<ThreatTentcleAttack>("ThreatTentacleAttack", a =>
@@ -107,6 +108,13 @@ public static partial class GameData
             a.tentacleAttackSmallPrefab = a.tentacleAttackLargePrefab = a.tentaclePartialRevealPrefab = tentacle;
             a.attackLightGameObject = Prefab("AttackLight", null); a.attackLightGameObjectYOffset = 20;
         });
+        var droneAttack = Asset<ThreatDroneAttack>("ThreatDroneAttack", a => a.firstTimeEvent = Asset<EmergentEvent>("DroneDestroyed", e =>
+        {
+            e.eventBaseName = "_EventDroneDestroyed"; e.eventIndex = Events.allEvents.Count; e.eventID = "DroneDestroyed"; e.eventActivateMessage = Message("DroneDestroyed", Messagetype.Danger);
+            e.allObjectiveTasks = new List<EventTaskBase>(); e.decisions = new List<Decision>(); e.successEventOutcomes = new List<EventOutcome>(); e.failureEventOutcomes = new List<EventOutcome>();
+            e.isSingleTimeEvent = true;
+            Events.allEvents.Add(e);
+        }));
         ThreatTiers = new List<ThreatTier>
         {
             new()
@@ -120,7 +128,7 @@ public static partial class GameData
             {
                 threatTierRequirement = new ThreatTierRequirement { Condition = Asset<BiomeTierRequirement>("BiomeTierRequirement"), RequiredBiome = BiomeTypes.CoralReef },
                 ThreatEffects = new List<ThreatConstantEffect>(),
-                ThreatAttacks = new List<ThreatPrimaryAttack> { (ThreatPrimaryAttack)TentacleAttack, Asset<ThreatAnomalyCreep>("ThreatAnomalyCreep", s => s.Set("ThreatCreepPrefab", creep)) },
+                ThreatAttacks = new List<ThreatPrimaryAttack> { (ThreatPrimaryAttack)TentacleAttack, Asset<ThreatAnomalyCreep>("ThreatAnomalyCreep", s => s.Set("ThreatCreepPrefab", creep)), droneAttack },
                 ThreatAmbients = new List<ThreatAmbientEffect>(),
             },
         };

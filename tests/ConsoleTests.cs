@@ -92,6 +92,14 @@ public class ConsoleTests
         Assert.False(SR.menuController.mainGameplayCanvas.activeSelf);
         Play.Type("key F1");
         Assert.True(SR.menuController.mainGameplayCanvas.activeSelf);
+
+        // The wave typed above finds nothing lit by lamps alone in a new colony: it makes no attack, ends at its timer, and the next comes.
+        Play.Type("key Alpha9 Alpha0", "wait 15");
+        Assert.IsType<ThreatActiveState>(SR.threatManager.CurrentThreatState);
+        Assert.Equal(0, SR.threatManager.ThreatWave.waveNumber);
+        Play.Type("key BackQuote", "type threatattack 5", "key Return", "key BackQuote", "wait 1");
+        Assert.IsType<ThreatAttackState>(SR.threatManager.CurrentThreatState);
+        Assert.Equal(1, SR.threatManager.ThreatWave.waveNumber);
     }
 
     [Fact]

@@ -111,6 +111,26 @@ public class VehicleTests
         Assert.True(SR.sonarTowerManager.scannedResources.Count > deposits);
         Assert.True(SR.sonarTowerManager.scannedHabitats.Count > habitats);
         Assert.Equal(1, threat.CurrentThreatTier);
+
+        // With the reef found, a mining drone working out in the dark (a relay in the hub's light sends it to a deposit lit by a lamp
+        // far out) is taken by the next wave, brought with the console: its event comes and its wreck is tagged on the map.
+        var hub = SR.buildingManager.centralHubModule.transform.position;
+        var deposit = SR.resourceManager.resourceList.Where(r => !r.isLargeResourceDeposit && Vector3.Distance(r.transform.position, hub) > 180).OrderBy(r => Vector3.Distance(r.transform.position, hub)).First();
+        var away = (deposit.transform.position - hub).normalized;
+        Play.PlaceNearHub(BuildingTypesEnum.IncandescentLight, deposit.transform.position - hub + away * 40);
+        Play.Type("call BuildingSelectionBehaviour[Construct Building Button: MiningRelay].SetSpawnBuilding");
+        Play.PointAt(hub + away * 90, 0.5f);
+        Play.Type("wait 3", "key Mouse0", "wait 0.5", "key Mouse1", "wait 0.5");
+        var relay = SR.buildingManager.buildingModules[^1];
+        Click(relay);
+        var miner = units.controllableUnits.Single(u => u.submarineType == SubmarineType.MiningDrone);
+        Play.Type($"call MenuControllerClickableObject.IncreaseRelayMiningSubmarines {relay.miningRelayModule.miningRelayListings.ToList().FindIndex(l => l.resource == deposit)}");
+        Play.Until(() => !miner.IsLit);
+        Play.Type("key BackQuote", "type threatattack 0", "key Return", "key BackQuote");
+        Play.Until(() => miner == null);
+        Assert.True(miner == null);
+        Assert.NotNull(EventTests.Queued("DroneDestroyed"));
+        Assert.Contains(SR.sonarTowerManager.scannedPointsOfInterest, p => p.pointOfInterestType == PointOfInterestTypes.DestroyedDrone && p.IsTaggedBySonar);
     }
 
     [Fact]

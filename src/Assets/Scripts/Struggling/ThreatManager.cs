@@ -456,7 +456,9 @@ public class ThreatManager : MonoBehaviour, ISaveable, IInitialise
     {
         if (!ThreatWave.HasMoreAttacks()) { return null; }
 
-        SerializableVector2 index = PickThreatAttackIndex(ThreatWave.attacksLeftThisWave);
+        List<ThreatPrimaryAttack> validAttacks = GetAllValidThreatAttacks();
+        SerializableVector2 index = PickThreatAttackIndex(ThreatWave.attacksLeftThisWave.Where(i => validAttacks.Contains(ThreatTiers[(int)i.x].ThreatAttacks[(int)i.y])).ToList());
+        if (index.x < 0) { return null; }
         ThreatWave.currentThreatAttackIndex = index;
         if (removeFromList) { ThreatWave.attacksLeftThisWave.Remove(index); }
         return IndexToThreatAttack(index);
