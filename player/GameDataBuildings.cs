@@ -151,5 +151,7 @@ public static partial class Scenes
         foreach (var slot in (List<InternalCrewAssignment>)panel.Get("internalCrewSlots"))
             slot.Items(7, "images").Items(2, "buttons").Items(3, "gameObjects").Set("menuControllerClickableObject", panel);
         foreach (var b in ((List<InternalCrewAssignment>)panel.Get("internalCrewSlots")).SelectMany(slot => slot.buttons)) b.button.image = b.gameObject.AddComponent<UnityEngine.UI.Image>(); // each slot button's own image
+        // The no-toggle image in the power toggle's button, in the panel's button group (the group is what the panel shows and hides).
+        ((Component)panel.Get("powerNoToggleImage")).transform.SetParent(Obj("PowerToggleButton", Obj("PowerButtonGroup", panel.transform).transform).transform, false);
     }
 }

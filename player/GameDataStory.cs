@@ -90,6 +90,9 @@ public static partial class GameData
         var tutorialPrompt = menu.menuControllerTutorialPrompt.Items(3, "tutorialStepUIObjects");
         foreach (var step in tutorialPrompt.tutorialStepUIObjects) step.Items(3, "images", "videoClipRawImages");
         tutorialPrompt.TutorialSelectionButtonPrefab = TutorialSelectionPrefab;
+        // The tutorial log's own canvas (not the UI's: closing a full-screen panel hides it), off until the log opens.
+        tutorialPrompt.tutorialPromptCanvas = Obj("tutorialPromptCanvas", tutorialPrompt.transform, typeof(Canvas)).GetComponent<Canvas>();
+        tutorialPrompt.tutorialPromptCanvas.gameObject.SetActive(false);
         // The ending: its video on the ending canvas (off until the ending), a clip of a few seconds.
         var ending = menu.menuControllerGameEnding;
         ending.videoPlayer.transform.SetParent(ending.endingCanvas.transform, false);

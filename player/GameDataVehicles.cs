@@ -223,5 +223,15 @@ public static partial class GameData
             foreach (var b in slot.buttons) b.button.image = b.button.gameObject.AddComponent<UnityEngine.UI.Image>();
             slot.Set("menuControllerExpeditionSetup", setup);
         }
+        // The map: a 1000 px square image in the middle of the screen (the lists left of it, the expedition setup right; the
+        // canvas's origin is the screen's corner), zoomed in its frame. Its click reads the pointer on it (mapRect); the hub's
+        // and the camera's icons are drawn on it.
+        var exploration = menu.menuControllerExploration;
+        var map = (RectTransform)exploration.uIZoomImage.transform;
+        map.SetParent(Obj("MapFrame", exploration.subCommandCanvas.transform).transform, false);
+        map.parent.localPosition = new Vector3(960, 540, 0);
+        map.sizeDelta = new Vector2(1000, 1000);
+        exploration.Set("mapRect", map);
+        foreach (var icon in new[] { "centralHubImage", "playerIcon" }) ((GameObject)exploration.Get(icon)).transform.SetParent(map, false);
     }
 }

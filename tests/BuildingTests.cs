@@ -151,12 +151,16 @@ public class BuildingTests
         Play.Type("key Mouse0", "wait 0.5");
         Assert.Same(worker, Kit.Get(Panel, "currentCrewModule"));
         Assert.StartsWith(worker.crewFirstName, ((TMPro.TextMeshProUGUI)Kit.Get(Panel, "generalNameText")).text);
+        // The map opened and closed twice (key M) leaves the UI and its full-screen menus on.
+        Play.Type("key M", "wait 0.5", "key M", "wait 0.5", "key M", "wait 0.5", "key M", "wait 0.5");
+        Assert.True(Panel.transform.parent.gameObject.activeInHierarchy && SR.menuController.menuControllerFullscreenMenus.isActiveAndEnabled);
 
-        // A power line costs copper, which the colony has none of: choosing it places nothing.
+        // A power line costs copper, which the colony has none of: choosing it places nothing, and an alert says so.
         Assert.Equal(0, Stock(ResourceType.Copper));
         Play.Type("call BuildingSelectionBehaviour[Construct Building Button: PowerLine].SetSpawnBuilding", "wait 0.5");
         Assert.Equal(ObjectToPlaceState.NoPlacement, SR.objectPlacement.ObjectToPlaceState);
         Assert.Null(SR.objectPlacement.instantiatedObject);
+        Assert.Contains(SR.menuController.menuControllerAlerts.notificationContentParent.GetComponentsInChildren<TMPro.TMP_Text>(), t => t.text == "Not enough resources to build Power Line");
 
         // The camera moves right; a deposit in view out of the hub's light can't be opened.
         Play.Type("hold D 2");

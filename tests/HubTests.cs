@@ -16,9 +16,9 @@ public class HubTests
         Play.NewGame();
         var camera = SR.cameraController;
         var hub = SR.buildingManager.centralHubModule.transform.position;
-        camera.SendCameraToPosition(hub + new Vector3(400, 0, 300), Vector3.back); // the exploration map's click
+        Play.MapClick(hub + new Vector3(400, 0, 300));
         Play.Type("wait 1");
-        Assert.True(FlatDistance(camera.cameraOrbitTarget.transform.position, hub) > 400);
+        Assert.True(FlatDistance(camera.cameraOrbitTarget.transform.position, hub + new Vector3(400, 0, 300)) < 5);
         Assert.True(FlatDistance(camera.cameraParent.transform.position, hub) > 300);
 
         Play.Type("key H", "wait 1");

@@ -80,6 +80,11 @@ public static class Play
         Type(FormattableString.Invariant($"mouse {p.x} {p.y} {seconds}"));
     }
 
+    /// <summary>The map opened (key M), the pointer on a place's spot on it (the map is 1000 px square in the screen's middle, the
+    /// world's 4096 m across it) and clicked (what the map's button calls), the map closed: the camera goes there.</summary>
+    public static void MapClick(Vector3 world) => Type("key M", "wait 0.5", FormattableString.Invariant($"mouse {460 + world.x / 4.096f} {40 + world.z / 4.096f}"),
+        "call MenuControllerExploration.FocusCameraOnLocation", "wait 0.5", "key M", "wait 0.5");
+
     /// <summary>Key T, a click on the first building's side (its connection there), a click on the second's: a tunnel between them; a right click ends.</summary>
     public static void DrawTunnel(Vector3 fromSide, Vector3 toSide)
     {

@@ -146,10 +146,10 @@ public class ResearchTests
         Assert.Equal(lab, SR.cloningManager.selectedCloningLabModule);
         Assert.Equal($"{clone.crewFirstName} {clone.crewLastName}", ((InventoryItem)cloning.Get("lastCloneItem")).textItems[0].text);
 
-        // Meanwhile its three scientists repaired the ruined hub's lab: clicked (the camera sent there), its panel's sample list
+        // Meanwhile its three scientists repaired the ruined hub's lab: clicked (the camera sent there from the map), its panel's sample list
         // opened and a species' line chosen, the sample is researched.
         Assert.True(ruin.destroyedLab.IsRepaired);
-        SR.cameraController.SendCameraToPosition(ruin.transform); // the exploration map's click
+        Play.MapClick(ruin.transform.position);
         Play.Type("wait 2");
         Play.PointAt(ruin.transform.position + Vector3.up * 4);
         Play.Type("key Mouse0", "wait 0.5", "call DestroyedLabCanvas.AssignSample", "wait 0.5");

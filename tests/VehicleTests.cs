@@ -269,7 +269,7 @@ public class VehicleTests
         int tumors = SR.tumorManager.allTumors.Count, ammo = Ammo;
         var toHub = (hub - tumor.transform.position).normalized;
         var tower = Play.PlaceNearHub(BuildingTypesEnum.DefensiveTower, tumor.transform.position + toHub * 120 - hub);
-        SR.cameraController.SendCameraToPosition(tower.transform);
+        Play.MapClick(tumor.transform.position);
         Play.Type("wait 3");
         SR.clickController.clickedScanningModule = tower; // until the click lands: the tower stands in a hollow of the rough ground, out of the camera's sight
         var threat = SR.threatManager;

@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Keeps pools of reusable objects by tag. Objects are made up front (SetupPools, or on first use), handed out active by
-/// GetPooledObject (more are made when a pool may expand) and handed back inactive by ReturnObjectToPool.
+/// GetPooledObject (more are made when a pool may expand) and handed back inactive by ReturnObjectToPool (which takes back only objects of its own).
 /// </summary>
 public class SimpleObjectPooler : MonoBehaviour
 {
@@ -58,10 +58,9 @@ public class SimpleObjectPooler : MonoBehaviour
 
     public void ReturnObjectToPool(string tag, GameObject pooledObject)
     {
-        if (pooledObject == null) return;
+        if (pooledObject == null || !pooledObjects.TryGetValue(tag, out List<GameObject> objects) || !objects.Contains(pooledObject)) return; // only what this pool holds
         pooledObject.SetActive(false);
         pooledObject.transform.SetParent(poolParent != null ? poolParent : transform);
-        if (pooledObjects.TryGetValue(tag, out List<GameObject> objects) && !objects.Contains(pooledObject)) objects.Add(pooledObject);
     }
 
     /// <summary>Deactivates every pooled object.</summary>
