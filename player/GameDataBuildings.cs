@@ -151,5 +151,8 @@ public static partial class Scenes
         foreach (var slot in (List<InternalCrewAssignment>)panel.Get("internalCrewSlots"))
             slot.Items(7, "images").Items(2, "buttons").Items(3, "gameObjects").Set("menuControllerClickableObject", panel);
         foreach (var b in ((List<InternalCrewAssignment>)panel.Get("internalCrewSlots")).SelectMany(slot => slot.buttons)) b.button.image = b.gameObject.AddComponent<UnityEngine.UI.Image>(); // each slot button's own image
+        var build = menu.menuControllerBuilding.Items(Enum.GetNames(typeof(ResourceType)).Length, "buildingCostBehaviours").Items(8, "crewSlots"); // the build menu's hover panel: a building's cost and crew roles
+        foreach (var slot in (InternalCrewAssignment[])build.Get("crewSlots"))
+            slot.Items(7, "images").Items(2, "buttons").Items(3, "gameObjects");
     }
 }

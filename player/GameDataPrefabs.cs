@@ -37,7 +37,7 @@ public static partial class GameData
     {
         var go = Obj(type.ToString());
         var module = go.AddComponent<BuildingModule>();
-        module.buildingType = type; module.buildingCategory = category; module.objectName = "_Building" + type;
+        module.buildingType = type; module.buildingCategory = category; module.objectName = "_Building" + type; module.objectDescription = "_Building" + type + "Description";
         module.savableEntity = go.AddComponent<SavableEntity>();
         foreach (var t in modules) go.AddComponent(t);
         var footprint = Obj("Footprint", go.transform, typeof(MeshCollider), typeof(MeshFilter), typeof(MeshRenderer));

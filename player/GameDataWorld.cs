@@ -34,7 +34,7 @@ public static partial class GameData
             .Select(t => WorldObject(t.ToString(), typeof(PointOfInterest), t == PointOfInterestTypes.Trench ? 48 : 16, ExpeditionDestinationObjectType.PointOfInterest, go =>
             {
                 var poi = go.GetComponent<PointOfInterest>();
-                poi.pointOfInterestType = t; poi.objectName = t.ToString();
+                poi.pointOfInterestType = t; poi.objectName = "_POI" + t;
                 go.GetComponent<ExpeditionObject>().destinationPointOfInterest = poi;
                 go.GetComponent<ExpeditionObject>().showConfirmationDialogue = t == PointOfInterestTypes.CreatureHabitat; // the final destination asks first
                 go.transform.Find("FootprintPlane").gameObject.layer = LayerMask.NameToLayer("ClickableObject"); // where an area of effect (a sonar beacon's) finds it

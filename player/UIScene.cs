@@ -39,6 +39,8 @@ public static partial class Scenes
         menu.menuControllerStatusTags.objectStatusTagSprites = Enumerable.Range(0, (int)SubTagTypes.Null + 1).Select(i => GameData.Sprite("StatusTag" + (SubTagTypes)i)).ToList(); // one per status, by its value
         menu.menuGenerator.buildingSelectionPrefab = GameData.BuildingSelectionPrefab;
         menu.menuGenerator.Items(9, "buildingSelectionMenuStartTransform");
+        menu.menuControllerBuilding.localisationHoverCategoryKeys = new[] { "LifeSupport", "Genetics", "Power", "Infrastructure", "Exploration", "Resources", "Research", "Population" }
+            .Select(k => "_BuildingCategory" + k).ToArray(); // the build menu's category titles, in the order ChangeText switches on them
         GameData.EconomyUI(menu);
         Finish(roots, t => persistentTypes.Contains(t) || mainTypes.Contains(t) || HubType(t));
         GameData.WireStoryUI(menu);

@@ -20,6 +20,12 @@ public class BuildingTests
         Assert.True(Panel.buildingPanels[19].activeSelf); // the hub's panel, with its grids
         Assert.Equal("A", ((TMPro.TextMeshProUGUI)Kit.Get(Panel, "centralHubPowerGrid")).text);
 
+        // The build menu (key B) on its population category; living quarters' button hovered shows their name, description and cost.
+        var build = SR.menuController.menuControllerBuilding;
+        Play.Type("key B", "call MenuControllerBuilding.SwapBuildingPanelCategory 7", "call BuildingSelectionBehaviour[Construct Building Button: LivingQuarters].HoverFunctionality true");
+        Assert.Equal(new[] { "Population", "Living Quarters", "Houses eight crew members.", "10", "5" }, new[] { build.selectedBuildingCategoryText.text,
+            build.buildingHeaderText.text, build.buildingDescriptionText.text, build.buildingCostBehaviours[0].resourceAmountText.text, build.buildingCostBehaviours[1].resourceAmountText.text });
+
         // Choose living quarters in the build menu, turn them, place them where the pointer is; right click ends placing.
         float concrete = Stock(ResourceType.Concrete), steel = Stock(ResourceType.Steel);
         var site = hub.transform.position + new Vector3(56, 0, 0);
@@ -237,13 +243,16 @@ public class BuildingTests
         TagGroup Tags(BuildingModule b) => tags[System.Tuple.Create((object)b, TagType.Building)];
         Assert.Contains(Tags(farm).statusTagList, t => t.tagStatus == SubTagTypes.RequiresCrew);
         Assert.Contains(Tags(oxygen).statusTagList, t => t.tagStatus == SubTagTypes.PowerlineRequired);
-        // Hovering the farm's tag shows its tooltip.
-        var tip = Assert.Single(Tags(farm).uiTag.GetComponentsInChildren<ToolTipModule>(), m => m.gameObject.activeSelf);
-        Play.Type($"call ToolTipModule[{System.Array.IndexOf(Object.FindObjectsOfType(typeof(ToolTipModule), true), tip)}].GetToolTipModule");
+        // Hovering the farm's tag, then the oxygen generator's, shows its tooltip in words.
         var tips = SR.persistantController.toolTipManager;
-        Assert.Same(tip, tips.currentToolTipModule);
-        Assert.True(tips.toolTipParent.gameObject.activeSelf);
-        Assert.Equal(Assets.SimpleLocalization.LocalizationManager.Localize(tip.tooltipHeader), tips.toolTipHeaderTMP.text);
+        foreach (var (building, text) in new[] { (farm, "No crew"), (oxygen, "No power line") })
+        {
+            var tip = Assert.Single(Tags(building).uiTag.GetComponentsInChildren<ToolTipModule>(), m => m.gameObject.activeSelf);
+            Play.Type($"call ToolTipModule[{System.Array.IndexOf(Object.FindObjectsOfType(typeof(ToolTipModule), true), tip)}].GetToolTipModule");
+            Assert.Same(tip, tips.currentToolTipModule);
+            Assert.True(tips.toolTipParent.gameObject.activeSelf);
+            Assert.Equal(text, tips.toolTipHeaderTMP.text);
+        }
 
         // The farm's priority set high from its panel's list.
         Click(farm);

@@ -131,6 +131,7 @@ public class VehicleTests
         Play.Type("key Mouse1", "wait 0.5");
         var target = drone.destinationPosition; // the ground under the pointer, on the hill's near slope
         Assert.True(new Vector2(target.x - spot.x, target.z - spot.z).magnitude < 20, $"{target} {spot}");
+        Assert.Equal("Moving to destination", ((SelectedObjectUI)Kit.Get(SR.menuController.menuControllerClickableObject, "selectedObjectUI")).objectStatus.text); // its panel's status, in words
         float Away() => new Vector2(drone.transform.position.x - target.x, drone.transform.position.z - target.z).magnitude;
         float away = Away();
         Play.Type("wait 3");
