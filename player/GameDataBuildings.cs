@@ -153,5 +153,8 @@ public static partial class Scenes
         foreach (var b in ((List<InternalCrewAssignment>)panel.Get("internalCrewSlots")).SelectMany(slot => slot.buttons)) b.button.image = b.gameObject.AddComponent<UnityEngine.UI.Image>(); // each slot button's own image
         // The no-toggle image in the power toggle's button, in the panel's button group (the group is what the panel shows and hides).
         ((Component)panel.Get("powerNoToggleImage")).transform.SetParent(Obj("PowerToggleButton", Obj("PowerButtonGroup", panel.transform).transform).transform, false);
+        var build = menu.menuControllerBuilding.Items(Enum.GetNames(typeof(ResourceType)).Length, "buildingCostBehaviours").Items(8, "crewSlots"); // the build menu's hover panel: a building's cost and crew roles
+        foreach (var slot in (InternalCrewAssignment[])build.Get("crewSlots"))
+            slot.Items(7, "images").Items(2, "buttons").Items(3, "gameObjects");
     }
 }
