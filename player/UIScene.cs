@@ -41,6 +41,9 @@ public static partial class Scenes
         menu.menuGenerator.Items(9, "buildingSelectionMenuStartTransform");
         menu.menuControllerBuilding.localisationHoverCategoryKeys = new[] { "LifeSupport", "Genetics", "Power", "Infrastructure", "Exploration", "Resources", "Research", "Population" }
             .Select(k => "_BuildingCategory" + k).ToArray(); // the build menu's category titles, in the order ChangeText switches on them
+        menu.menuControllerFullscreenMenus.localisationKeys = new[] { "Cloning", "TechTree", "Map", "Messages", "Tutorials", "Crew", "Objectives" }
+            .Select(k => "_FullScreenHeader" + k).ToList(); // the full-screen panels' titles, by the number OpenFullScreenPanels takes
+        menu.menuControllerClickableObject.Set("crewStateStringLocalisationKeys", new List<string> { "_CrewStateIdleText", "_CrewStateMovingToBuildingText" }); // a crew member's state: idle, walking
         GameData.EconomyUI(menu);
         Finish(roots, t => persistentTypes.Contains(t) || mainTypes.Contains(t) || HubType(t));
         GameData.WireStoryUI(menu);

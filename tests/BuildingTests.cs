@@ -157,6 +157,7 @@ public class BuildingTests
         Play.Type("key Mouse0", "wait 0.5");
         Assert.Same(worker, Kit.Get(Panel, "currentCrewModule"));
         Assert.StartsWith(worker.crewFirstName, ((TMPro.TextMeshProUGUI)Kit.Get(Panel, "generalNameText")).text);
+        Assert.Equal("Walking to a building", ((UnityEngine.UI.Text)Kit.Get(Panel, "crewStatusText")).text);
         // The map opened and closed twice (key M) leaves the UI and its full-screen menus on.
         Play.Type("key M", "wait 0.5", "key M", "wait 0.5", "key M", "wait 0.5", "key M", "wait 0.5");
         Assert.True(Panel.transform.parent.gameObject.activeInHierarchy && SR.menuController.menuControllerFullscreenMenus.isActiveAndEnabled);

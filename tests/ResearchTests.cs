@@ -24,6 +24,7 @@ public class ResearchTests
 
         // Research and genetics: the fauna trap (a building unlock), then genetics (its BuildingUnlock opens the cloning lab).
         Play.Type("call MenuControllerFullscreenMenus.OpenFullScreenPanels 1", "wait 0.5", "call MenuControllerTechTree.OnClickCategory 1", "wait 0.5");
+        Assert.Equal("Tech Tree", SR.menuController.menuControllerFullscreenMenus.headerText.text);
         Play.Type($"call TechTreeUIObject[{Trap}].ActivateSelected true", "call MenuControllerTechTree.StartResearch", "wait 0.5");
         Assert.True(tree.isBuildingUnlocked(BuildingTypesEnum.GenomeHunter));
         Assert.Equal(ItemState.Unlocked, Item("GenomeHunter").itemState);
