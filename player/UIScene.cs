@@ -41,6 +41,7 @@ public static partial class Scenes
         menu.menuGenerator.Items(9, "buildingSelectionMenuStartTransform");
         menu.menuControllerBuilding.localisationHoverCategoryKeys = new[] { "LifeSupport", "Genetics", "Power", "Infrastructure", "Exploration", "Resources", "Research", "Population" }
             .Select(k => "_BuildingCategory" + k).ToArray(); // the build menu's category titles, in the order ChangeText switches on them
+        menu.menuControllerBuilding.selectedBuildingCategoryText.text = "Life Support"; // the title as the scene holds it: the first category's, shown until another is chosen
         menu.menuControllerFullscreenMenus.localisationKeys = new[] { "Cloning", "TechTree", "Map", "Messages", "Tutorials", "Crew", "Objectives" }
             .Select(k => "_FullScreenHeader" + k).ToList(); // the full-screen panels' titles, by the number OpenFullScreenPanels takes
         menu.menuControllerClickableObject.Set("crewStateStringLocalisationKeys", new List<string> { "_CrewStateIdleText", "_CrewStateMovingToBuildingText" }); // a crew member's state: idle, walking

@@ -20,9 +20,11 @@ public class BuildingTests
         Assert.True(Panel.buildingPanels[19].activeSelf); // the hub's panel, with its grids
         Assert.Equal("A", ((TMPro.TextMeshProUGUI)Kit.Get(Panel, "centralHubPowerGrid")).text);
 
-        // The build menu (key B) on its population category; living quarters' button hovered shows their name, description and cost.
+        // The build menu (key B), its first category's title, then its population category; living quarters' button hovered shows their name, description and cost.
         var build = SR.menuController.menuControllerBuilding;
-        Play.Type("key B", "call MenuControllerBuilding.SwapBuildingPanelCategory 7", "call BuildingSelectionBehaviour[Construct Building Button: LivingQuarters].HoverFunctionality true");
+        Play.Type("key B");
+        Assert.Equal("Life Support", build.selectedBuildingCategoryText.text); // the first category's title
+        Play.Type("call MenuControllerBuilding.SwapBuildingPanelCategory 7", "call BuildingSelectionBehaviour[Construct Building Button: LivingQuarters].HoverFunctionality true");
         Assert.Equal(new[] { "Population", "Living Quarters", "Houses eight crew members.", "10", "5" }, new[] { build.selectedBuildingCategoryText.text,
             build.buildingHeaderText.text, build.buildingDescriptionText.text, build.buildingCostBehaviours[0].resourceAmountText.text, build.buildingCostBehaviours[1].resourceAmountText.text });
 
