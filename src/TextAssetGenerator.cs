@@ -99,7 +99,7 @@ public class TextAssetGenerator : MonoBehaviour
                     var moddableValue = ((IModdable)value).GetModProperties();
 
                     //Grab each module fields and corrolating value
-                    modAsset.GetType().GetField(info.Name).SetValue(modAsset, moddableValue);
+                    Array.Find(assetFields, f => f.Name == info.Name).SetValue(modAsset, moddableValue);
 
                     //Get list of properties and values for the ModInventory display
                     propertiesList.AddRange(GetPropertiesAndvalues(info, moddableValue));
