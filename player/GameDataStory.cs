@@ -13,6 +13,15 @@ public static partial class GameData
     public static List<Tutorial> Tutorials;
     public static GameObject TutorialSelectionPrefab;
 
+    // A single-time event with its message and decisions (none: the message's one option to acknowledge), listed among all events.
+    static EmergentEvent Emergent(string name, MessageObject message, params Decision[] decisions) => Asset<EmergentEvent>(name, e =>
+    {
+        e.eventBaseName = "_Event" + name; e.eventIndex = Events.allEvents.Count; e.eventID = name; e.eventActivateMessage = message;
+        e.decisions = decisions.ToList(); e.successEventOutcomes = new List<EventOutcome>(); e.failureEventOutcomes = new List<EventOutcome>();
+        e.isSingleTimeEvent = true;
+        Events.allEvents.Add(e);
+    });
+
     static void BuildStory()
     {
         Asset<SpecialWordsManager>("SpecialWordsManager", w => { w.allKeyPhrases.Add("hub"); w.allResourceRelatedPhrases.Add("concrete"); });
@@ -20,13 +29,6 @@ public static partial class GameData
         // or tow it home (concrete, research data, its survivor, and its beacon follows as an audio message).
         MessageObject Choices(string key, params string[] choices) { var m = Message(key, Messagetype.DecisionMaking); m.messageHasChoices = true; m.choiceTextList = choices.Select(c => "_Choice" + c).ToList(); return m; }
         T Outcome<T>(string name, int amount, System.Action<T> fill = null) where T : EventOutcome => Asset<T>(name, o => { o.outcomeAmount = amount; o.outcomeDescription = "_Outcome" + name; fill?.Invoke(o); Events.eventOutcomes.Add(o); });
-        EmergentEvent Emergent(string name, MessageObject message, params Decision[] decisions) => Asset<EmergentEvent>(name, e =>
-        {
-            e.eventBaseName = "_Event" + name; e.eventIndex = Events.allEvents.Count; e.eventID = name; e.eventActivateMessage = message;
-            e.decisions = decisions.ToList(); e.successEventOutcomes = new List<EventOutcome>(); e.failureEventOutcomes = new List<EventOutcome>();
-            e.isSingleTimeEvent = true;
-            Events.allEvents.Add(e);
-        });
         Decision Choice(params EventOutcome[] outcomes) => new(chanceOfSuccess: 100, decisionRequirements: new List<DecisionRequirements>(), outcomes: outcomes.ToList(), tasks: new List<EventTaskBase>());
         var beacon = Asset<AudioEventTask>("PodBeaconAudio", t => { t.uniqueId = "PodBeaconAudio"; t.audioTextKey = "_AudioPodBeacon"; t.shortDescriptionKey = "_TaskPodBeacon"; t.audio = AudioClip.Create("PodBeacon", 44100 * 4, 1, 44100, false); Events.allEventTasks.Add(t); });
         var followUp = Emergent("PodBeacon", Message("PodBeacon", Messagetype.Information));

@@ -110,13 +110,7 @@ public static partial class GameData
             a.tentacleAttackSmallPrefab = a.tentacleAttackLargePrefab = a.tentaclePartialRevealPrefab = tentacle;
             a.attackLightGameObject = Prefab("AttackLight", null); a.attackLightGameObjectYOffset = 20;
         });
-        var droneAttack = Asset<ThreatDroneAttack>("ThreatDroneAttack", a => a.firstTimeEvent = Asset<EmergentEvent>("DroneDestroyed", e =>
-        {
-            e.eventBaseName = "_EventDroneDestroyed"; e.eventIndex = Events.allEvents.Count; e.eventID = "DroneDestroyed"; e.eventActivateMessage = Message("DroneDestroyed", Messagetype.Danger);
-            e.allObjectiveTasks = new List<EventTaskBase>(); e.decisions = new List<Decision>(); e.successEventOutcomes = new List<EventOutcome>(); e.failureEventOutcomes = new List<EventOutcome>();
-            e.isSingleTimeEvent = true;
-            Events.allEvents.Add(e);
-        }));
+        var droneAttack = Asset<ThreatDroneAttack>("ThreatDroneAttack", a => a.firstTimeEvent = Emergent("DroneDestroyed", Message("DroneDestroyed", Messagetype.Danger)));
         ThreatTiers = new List<ThreatTier>
         {
             new()
