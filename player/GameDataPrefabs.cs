@@ -148,7 +148,7 @@ public static partial class GameData
             p.resourcePrefabs = ResourcePrefabs;
             p.pointOfInterestPrefabs = PointsOfInterest.Select(g => new PointOfInterestPrefab { gameObject = g, pointOfInterestScript = g.GetComponent<PointOfInterest>(), localizationKey = "_POI" + g.name, pointOfInterestSprite = Sprite(g.name + "Sprite") }).ToList();
             p.controllableUnitPrefabs = units;
-            p.allPrefabs = buildings.Select(b => b.gameObject).Concat(ResourcePrefabs.Select(r => r.gameObject)).Concat(PointsOfInterest).Append(TumorPrefab).Append(HabitatPrefab)
+            p.allPrefabs = buildings.Select(b => b.gameObject).Concat(ResourcePrefabs.Select(r => r.gameObject)).Concat(PointsOfInterest).Append(TumorPrefab).Append(HabitatPrefab).Concat(TunnelSegmentPrefabs).Append(TunnelSplinePrefab).Append(PowerSplinePrefab)
                 .Concat(units.Select(u => u.gameObject)).Concat(CrewBodies.Select(c => c.gameObject)).Append(ExpeditionDestinationPrefab).ToList();
         });
         // Save ids: each prefab's index in allPrefabs; instances made from it get their own unique id on Awake.

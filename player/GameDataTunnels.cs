@@ -40,7 +40,20 @@ public static partial class GameData
         tunnel.snapToBuilding = true;
         tunnel.buildingVolumeCollider.gameObject.layer = LayerMask.NameToLayer("Tunnel"); // the tunnel's own volume: its path may start inside it
         TunnelSegmentPrefabs = TunnelSegments.Select(TunnelSegment).ToArray();
+        TunnelSplinePrefab = Spline("TunnelSpline", SplineType.Tunnel);
+        TunnelSplinePrefab.layer = LayerMask.NameToLayer("NavMeshTunnel"); // its mesh is the tunnel's floor crew walk on
+        PowerSplinePrefab = Spline("PowerSpline", SplineType.Powerline);
+        PowerSplinePrefab.GetComponent<MeshRenderer>().sharedMaterials = new[] { new Material(Shader.Find("HDRP/Lit")) { name = "Cable" }, new Material(Shader.Find("HDRP/Lit")) { name = "CableGlow" } }; // the cable's two materials, which the builder colours
     }
+
+    /// <summary>The spline piece a tunnel's straight runs (or a power line's cable) are made of.</summary>
+    static GameObject Spline(string name, SplineType type) => Engine.Asset(() =>
+    {
+        var go = Obj(name, null, typeof(Dreamteck.Splines.SplineComputer), typeof(Dreamteck.Splines.SplineMesh), typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider), typeof(SavableEntity), typeof(TunnelSplineModule));
+        go.GetComponent<TunnelSplineModule>().splineType = type;
+        Scenes.FinishPrefab(go);
+        return go;
+    });
 
     /// <summary>A tunnel segment the tunnel builder lays at each node of its path (pooled by the name of its turn): a junction
     /// piece with its mesh and floor, itself a small building with connection points on its four sides.</summary>
@@ -72,26 +85,17 @@ public static partial class GameData
     }
 
     /// <summary>What the scene's objects hold for tunnels: the kinds of connection point a tunnel and a building snap to, and
-    /// the spline piece a tunnel's straight runs are made of.</summary>
+    /// the spline pieces of tunnels and power lines.</summary>
     public static void SetupTunnels(List<GameObject> roots)
     {
         T Find<T>() where T : Component => roots.Select(r => r.GetComponentInChildren<T>(true)).First(c => c != null);
         var place = Find<ObjectPlacement>();
         place.tunnelOctagonConnection = Find<LensController>().tunnelOctagonConnectionType = OctagonConnectionTypes.Tunnel;
         place.buildingModuleOctagonConnection = OctagonConnectionTypes.BuildingModule;
-        GameObject Spline(string name, SplineType type) => Engine.Asset(() =>
-        {
-            var go = Obj(name, null, typeof(Dreamteck.Splines.SplineComputer), typeof(Dreamteck.Splines.SplineMesh), typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider), typeof(SavableEntity), typeof(TunnelSplineModule));
-            go.GetComponent<TunnelSplineModule>().splineType = type;
-            Scenes.FinishPrefab(go);
-            return go;
-        });
-        Find<TunnelBuilder>().tunnelSplinePrefab = Spline("TunnelSpline", SplineType.Tunnel);
-        Find<TunnelBuilder>().tunnelSplinePrefab.layer = LayerMask.NameToLayer("NavMeshTunnel"); // its mesh is the tunnel's floor crew walk on
+        Find<TunnelBuilder>().tunnelSplinePrefab = TunnelSplinePrefab;
         // A power line's spline piece; the line finds the buildings within its detection range on their volume's layer.
         var power = Find<PowerlineBuilder>();
-        power.powerSplinePrefab = Spline("PowerSpline", SplineType.Powerline);
-        power.powerSplinePrefab.GetComponent<MeshRenderer>().sharedMaterials = new[] { new Material(Shader.Find("HDRP/Lit")) { name = "Cable" }, new Material(Shader.Find("HDRP/Lit")) { name = "CableGlow" } }; // the cable's two materials, which the builder colours
+        power.powerSplinePrefab = PowerSplinePrefab;
         power.powerLineDetectionRange = new Vector3(12, 10, 12);
         power.Set("powerLineBuildingModuleLayerMask", (LayerMask)LayerMask.GetMask("BuildingVolume"));
     }

@@ -10,6 +10,7 @@ public static partial class GameData
     public static GameObject NotificationPrefab, MissionRewardPrefab, TunnelConnectionMarkerPrefab, ToggleButtonPrefab;
     public static readonly string[] TunnelSegments = { "180", "90", "90B", "45", "45B", "-45", "-45B" };
     public static GameObject[] TunnelSegmentPrefabs;
+    public static GameObject TunnelSplinePrefab, PowerSplinePrefab;
 
     static GameObject Prefab(string name, Action<GameObject> fill, params Type[] types) => Engine.Asset(() =>
     {

@@ -22,6 +22,7 @@ public static partial class GameData
         plane.GetComponent<MeshCollider>().sharedMesh = Square(size);
         go.GetComponent<Footprint>().footprintPlaneMeshCollider = plane.GetComponent<MeshCollider>();
         go.GetComponent<ExpeditionObject>().expeditionDestinationObjectType = destination;
+        go.GetComponent<SavableEntity>().savableType = SavableType.Resource; // made again on load and restored with the resources, under whose parent they stand
         Renderer(go.transform, name + "Visual");
         fill?.Invoke(go);
         Scenes.FinishPrefab(go);

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -36,13 +37,21 @@ public class SaveLoadTests
     }
 
     [Fact]
-    public void LoadingASaveRestoresItsResourcesBuildingsAndCrew()
+    public void LoadingASaveRestoresItsResourcesBuildingsCrewTunnelsAndTheWorldsObjects()
     {
         var folder = Play.Start();
         Play.NewGame();
+        var hub = SceneReferenceController.SR.buildingManager.centralHubModule;
+        var quarters = Play.PlaceNearHub(BuildingTypesEnum.LivingQuarters, new Vector3(0, 0, -56));
+        Play.DrawTunnel(hub.transform.position + new Vector3(-4, 2, -16), quarters.transform.position + new Vector3(-4, 5, 7.5f));
+        int pieces = Assert.Single(SceneReferenceController.SR.buildingManager.tunnels).tunnelSegments.Count;
         float steel = Steel;
         int crew = Play.Print<int>("CrewManager.allCrew.Count");
         int buildings = Play.Print<int>("BuildingManager.buildingModules.Count");
+        var world = World();
+        Assert.Contains(world, w => w.StartsWith("DestroyedCentralHub "));
+        Assert.Contains(world, w => w.StartsWith("Habitat ") && !w.EndsWith(" 0"));
+        Assert.Contains(world, w => w.StartsWith("AnomalyTumor "));
         Play.Type("call SaveGameController.OnClickConfirmNewSaveFile Colony", "wait 1",
             "call ResourceController.ConsoleAddResourceToStockpile 50 15", "wait 1");
         Assert.NotEqual(steel, Steel);
@@ -52,7 +61,16 @@ public class SaveLoadTests
         Assert.Equal(steel, Steel);
         Assert.Equal(crew, Play.Print<int>("CrewManager.allCrew.Count"));
         Assert.Equal(buildings, Play.Print<int>("BuildingManager.buildingModules.Count"));
+        var tunnel = Assert.Single(SceneReferenceController.SR.buildingManager.tunnels);
+        Assert.Contains(tunnel.buildingModule, SceneReferenceController.SR.buildingManager.buildingModules);
+        Assert.Equal(pieces, tunnel.tunnelSegments.Count);
+        Assert.Equal(world, World());
     }
+
+    /// <summary>The habitats (animal and population), points of interest and tumours, each with its place.</summary>
+    static string[] World() => SceneReferenceController.SR.wildlifeAcquisitionManager.allHabitats.Select(h => $"Habitat {h.transform.position} {h.habitant.AnimalDefinition?.name} {h.habitant.Population}")
+        .Concat(SceneReferenceController.SR.pointOfInterestController.pointsOfInterest.Select(p => $"{p.pointOfInterestType} {p.transform.position}"))
+        .Concat(UnityEngine.Object.FindObjectsOfType<AnomalyTumor>().Select(t => $"AnomalyTumor {t.transform.position}")).OrderBy(w => w).ToArray();
 
     [Fact]
     public void ContinueLoadsTheNewestSave()

@@ -1949,7 +1949,7 @@ public class BuildingModule : NonLivingObject, ISaveable, IModdable, IBuildingFu
 		    allPowerlines.Add(SceneReferenceController.SR.prefabManager.GetUniqueBuildingModule(saveData.allPowerLinesUIDs[i]).powerLineModule);
 	    }
 	    
-	    if(buildingType != BuildingTypesEnum.ConnectingTunnel) {
+	    if(buildingType != BuildingTypesEnum.ConnectingTunnel || tunnelModule != null) {
 		    SceneReferenceController.SR.buildingManager.buildingModules.Add(this);
 	    }
 
