@@ -47,6 +47,10 @@ public static partial class Scenes
         menu.menuControllerClickableObject.Set("crewStateStringLocalisationKeys", new List<string> { "_CrewStateIdleText", "_CrewStateMovingToBuildingText" }); // a crew member's state: idle, walking
         GameData.EconomyUI(menu);
         Finish(roots, t => persistentTypes.Contains(t) || mainTypes.Contains(t) || HubType(t));
+        // The sub-panels whose canvas the code switches on and off, each with its own (Wire gave them the UI's, which the map then switched off).
+        OwnCanvases(menu.menuControllerExploration, "explorationPanelCanvas", "miningPanelCanvas", "constructionPanelCanvas");
+        OwnCanvases(menu.menuControllerExploration.expeditionSetup, "biomeInfoCanvas", "expeditionSetupCanvas");
+        OwnCanvases(menu.menuControllerClickableObject, "buildingCyclePanel", "subCyclePanel");
         GameData.WireStoryUI(menu);
         GameData.VehicleUI(menu);
         GameData.EconomyListsUI(menu);
@@ -65,6 +69,17 @@ public static partial class Scenes
         menu.menuGenerator.GenerateBuildingSelectionList();
         BuildingPanelUI(menu);
         GameData.CrewPanels(menu);
+    }
+
+    // A panel's canvases, each on a child named after its field, off until the code shows it.
+    static void OwnCanvases(Component panel, params string[] fields)
+    {
+        foreach (var f in fields)
+        {
+            var canvas = Obj(f, panel.transform, typeof(Canvas)).GetComponent<Canvas>();
+            canvas.enabled = false;
+            panel.Set(f, canvas);
+        }
     }
 
     // The tech tree screen: a tier group per tier, each with 7 rows × 3 columns of slots; a header per category.

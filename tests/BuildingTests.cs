@@ -163,6 +163,7 @@ public class BuildingTests
         // The map opened and closed twice (key M) leaves the UI and its full-screen menus on.
         Play.Type("key M", "wait 0.5", "key M", "wait 0.5", "key M", "wait 0.5", "key M", "wait 0.5");
         Assert.True(Panel.transform.parent.gameObject.activeInHierarchy && SR.menuController.menuControllerFullscreenMenus.isActiveAndEnabled);
+        Assert.True(Play.Print<bool>("Canvas[UICanvas].enabled")); // the map's sub-panels switch their own canvases, not the UI's
 
         // A power line costs copper, which the colony has none of: choosing it places nothing, and an alert says so.
         Assert.Equal(0, Stock(ResourceType.Copper));

@@ -91,6 +91,9 @@ public class ResearchTests
     {
         Play.Start();
         Play.NewGame();
+        // With no cloning lab the cloning panel doesn't open, and an alert says why.
+        Play.Type("call MenuControllerFullscreenMenus.OpenFullScreenPanels 0", "wait 0.5");
+        Assert.Contains(SR.menuController.menuControllerAlerts.notificationContentParent.GetComponentsInChildren<TMPro.TMP_Text>(), t => t.text == "Cloning needs a working cloning lab");
         var lab = Play.PlaceNearHub(BuildingTypesEnum.CloningLab, new Vector3(48, 0, 0));
         Play.DrawTunnel(SR.buildingManager.centralHubModule, lab);
         // The ruined hub lies far off: its scientists ride a transport submarine from the hub's dock to the ruin's.
