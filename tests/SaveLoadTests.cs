@@ -64,6 +64,11 @@ public class SaveLoadTests
         var tunnel = Assert.Single(SceneReferenceController.SR.buildingManager.tunnels);
         Assert.Contains(tunnel.buildingModule, SceneReferenceController.SR.buildingManager.buildingModules);
         Assert.Equal(pieces, tunnel.tunnelSegments.Count);
+        Play.Type("key 3", "wait 5"); // the quarters, joined to the hub by the loaded tunnel alone, take residents, who walk there through it
+        var loadedQuarters = SceneReferenceController.SR.buildingManager.buildingModules.Single(b => b.buildingType == BuildingTypesEnum.LivingQuarters);
+        var resident = Assert.IsType<Crew>(loadedQuarters.allResidentialCrew.FirstOrDefault()).crewObject;
+        Play.Type("wait 10");
+        Assert.True(Vector3.Distance(resident.transform.position, loadedQuarters.transform.position) < 12, "the resident stands at " + resident.transform.position);
         Assert.Equal(world, World());
     }
 
