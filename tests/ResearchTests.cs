@@ -160,7 +160,7 @@ public class ResearchTests
     }
 
     // A genome line's button in one of the cloning panel's lists (the genome list's lines hold their genome as animalInstance, the batch's as animal).
-    static void Press(Component list, AnimalInstance genome, InventoryButtonData button) =>
+    internal static void Press(Component list, AnimalInstance genome, InventoryButtonData button) =>
         list.GetComponentsInChildren<InventoryItem>().First(i => (i.animalInstance ?? i.animal) == genome).buttons[(int)button].onClick.Invoke();
 
     // The pointer put where the sea floor under it is nearest a place (as a user aims at a habitat on screen).

@@ -118,6 +118,8 @@ public class VehicleTests
         var deposit = SR.resourceManager.resourceList.Where(r => !r.isLargeResourceDeposit && Vector3.Distance(r.transform.position, hub) > 180).OrderBy(r => Vector3.Distance(r.transform.position, hub)).First();
         var away = (deposit.transform.position - hub).normalized;
         Play.PlaceNearHub(BuildingTypesEnum.IncandescentLight, deposit.transform.position - hub + away * 40);
+        var ruin = SR.buildingManager.destroyedLab; // far out, lit by a lamp too: from this wave on the dark wrecks unlit buildings
+        Play.PlaceNearHub(BuildingTypesEnum.IncandescentLight, ruin.transform.position - hub + new Vector3(30, 0, 0));
         Play.Type("call BuildingSelectionBehaviour[Construct Building Button: MiningRelay].SetSpawnBuilding");
         Play.PointAt(hub + away * 90, 0.5f);
         Play.Type("wait 3", "key Mouse0", "wait 0.5", "key Mouse1", "wait 0.5");
@@ -131,6 +133,29 @@ public class VehicleTests
         Assert.True(miner == null);
         Assert.NotNull(EventTests.Queued("DroneDestroyed"));
         Assert.Contains(SR.sonarTowerManager.scannedPointsOfInterest, p => p.pointOfInterestType == PointOfInterestTypes.DestroyedDrone && p.IsTaggedBySonar);
+
+        // The tentacle takes a building over 150 m from the hub where a clone (crew with a lifespan) works, and the light flicker leaves
+        // the ruined lab alone: a clone made in a cloning lab by the hub and assigned to the ruin (it rides a transport submarine, built
+        // now that the lost drone's dock is free) makes the ruin the one target of the next wave, brought with the console: the tentacle rises there.
+        Play.TopSpeed();
+        var lab = Play.PlaceNearHub(BuildingTypesEnum.CloningLab, new Vector3(0, 0, 60));
+        Play.DrawTunnel(SR.buildingManager.centralHubModule, lab);
+        Play.Staff(lab);
+        Click(bay);
+        Play.Type($"call ResourceController.AddResource {(int)ResourceType.Steel} 20", "call VehicleSelectionBehaviour[Transportation].SetSpawnVehicle", "wait 0.5");
+        Play.Type("call WildlifeAcquisitionManager.DebugAddSpecialistSamples 1", "wait 0.5", "call MenuControllerFullscreenMenus.OpenFullScreenPanels 0", "wait 0.5");
+        ResearchTests.Press(SR.menuController.menuControllerCloning.sortedAnimalListInventory, SR.wildlifeAcquisitionManager.capturedAnimalList[0], InventoryButtonData.Submit);
+        int crew = SR.crewManager.allCrew.Count;
+        Play.Type("call MenuControllerCloning.ToggleCloneBatching", "call CloningManager.MakeNextCloneSucceed", "call MenuControllerCloning.OnClickStartCloning", "wait 0.5", "call MenuControllerFullscreenMenus.CloseFullScreenPanels");
+        Play.Until(() => SR.crewManager.allCrew.Count > crew && units.GetSubmarineCount(SubmarineType.Transportation) > 0);
+        var clone = SR.crewManager.allCrew.Last();
+        Assert.True(clone.crewLifespan > 0);
+        SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(clone, ruin.buildingRoles[0], true); // what the crew list's assign button does
+        Play.Type("key BackQuote", "type threatattack 0", "key Return", "key BackQuote", "wait 0.5");
+        Assert.IsType<ThreatAttackState>(threat.CurrentThreatState);
+        Play.Until(() => ruin.GetComponentInChildren<TentacleEventHandler>() != null);
+        Assert.NotNull(ruin.GetComponentInChildren<TentacleEventHandler>());
+        Assert.True(ruin.UnderAttackFromThreat);
     }
 
     [Fact]

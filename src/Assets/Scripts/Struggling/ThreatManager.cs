@@ -457,6 +457,7 @@ public class ThreatManager : MonoBehaviour, ISaveable, IInitialise
         if (!ThreatWave.HasMoreAttacks()) { return null; }
 
         List<ThreatPrimaryAttack> validAttacks = GetAllValidThreatAttacks();
+        ClearAttackTargets();
         SerializableVector2 index = PickThreatAttackIndex(ThreatWave.attacksLeftThisWave.Where(i => validAttacks.Contains(ThreatTiers[(int)i.x].ThreatAttacks[(int)i.y])).ToList());
         if (index.x < 0) { return null; }
         ThreatWave.currentThreatAttackIndex = index;
