@@ -109,6 +109,9 @@ public static partial class GameData
             Building(BuildingTypesEnum.DestroyedCentralHub, BuildingCategoryEnum.Research, 32, b =>
             {
                 b.playerCanDestroyInMenu = false; // built on the spot (SpawnBuildingAndPlaceAtLocation), so it joins the buildings list as a loaded one does
+                // Three scientists repair it and research the samples assigned to it. It needs them to work (as the crew lens and the crew
+                // requirements task take it), so it is no working building, which drops its point of interest, until staffed.
+                Roles(b, RoleType.Workplace, 3, CrewSpecialistType.Scientist);
                 b.childBuildingPrefab.exteriorMeshes = new[] { "Repaired", "Glass", "Destroyed", "GlassBroken" }.Select(n => (Renderer)Renderer(b.buildingAssets.transform, n)).ToArray();
                 var poi = b.GetComponent<PointOfInterest>(); poi.pointOfInterestType = PointOfInterestTypes.DestroyedCentralHub; poi.objectName = "_POIDestroyedCentralHub";
                 var target = b.GetComponent<ExpeditionObject>(); target.expeditionDestinationObjectType = ExpeditionDestinationObjectType.PointOfInterest; target.destinationPointOfInterest = poi;

@@ -62,11 +62,6 @@ public static partial class GameData
         var alerts = (InventoryItem[])NotificationPrefab.GetComponent<NotificationUIItem>().Get("outcomePanelInventories");
         Serialized(alerts[0].gameObject.AddComponent<FaunaInventoryItem>());
         Engine.Asset(() => alerts[2].Items(9, "imagesItems"));
-        // The ruined hub's lab: three scientists repair it and research the samples assigned to it. It needs them to work
-        // (as the crew lens and the crew requirements task take it), so it is no working building, which drops its point of interest, until staffed.
-        var ruin = Prefabs.buildings.First(b => b.buildingModule.buildingType == BuildingTypesEnum.DestroyedCentralHub).buildingModule;
-        for (int i = 0; i < 3; i++) ruin.buildingRoles.Add(new BuildingRole { roleType = RoleType.Workplace, specialistTypeRequired = CrewSpecialistType.Scientist, buildingModule = ruin });
-        ruin.requiresCrew = true; ruin.buildingRequiredSpecialistType = CrewSpecialistType.Scientist;
         foreach (var c in HabitatPrefab.GetComponentsInChildren<Collider>(true)) c.gameObject.layer = LayerMask.NameToLayer("ClickableObject");
         // What the lights find a habitat by (as a deposit's collider): tagged Habitat, on the resource layer.
         var lightHit = Obj("HabitatCollider", HabitatPrefab.transform, typeof(BoxCollider));
