@@ -178,6 +178,7 @@ public static partial class GameData
         foreach (var outcomes in menu.transform.root.GetComponentsInChildren<CrewOutcomeInventroy>(true)) // an icon per specialist type
         {
             outcomes.Items(Enum.GetNames(typeof(CrewSpecialistType)).Length, "crewIcons", "crewIconTooltips");
+            foreach (var tip in outcomes.GetComponentsInChildren<ToolTipModule>(true)) tip.tooltipStyle = ToolTipStyle.Simple; // the header holds the chance in words
             foreach (var icon in outcomes.GetComponentsInChildren<CrewIcon>(true)) icon.Set("text", Obj("Text", icon.transform, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>());
         }
         foreach (var population in menu.transform.root.GetComponentsInChildren<GeneticSequencePopulation>(true)) // the clones to expect, per specialist type

@@ -249,6 +249,9 @@ public class EconomyTests
         Play.Until(() => victim.allWorkplaceCrew.Count == 0);
         Assert.Equal(integrity - 10, victim.BuildingIntegrity);
         Assert.True(victim.TakingHeatDamage);
+        Play.PointAt(victim.transform.position + Vector3.up * 4); // clicked, its panel's state line says so
+        Play.Type("key Mouse0", "wait 0.5");
+        Assert.Equal("Not functional: overheating", Play.Print<string>("MenuControllerClickableObject.buildingOperableText.text"));
         Play.Type("call MenuControllerFullscreenMenus.OpenFullScreenPanels 1", "wait 0.5", "call MenuControllerTechTree.OnClickCategory 2", "wait 0.5",
             "call TechTreeUIObject[3].ActivateSelected true", "call MenuControllerTechTree.StartResearch", "wait 0.5", "call MenuControllerFullscreenMenus.CloseFullScreenPanels", "wait 0.5");
         Assert.True(SR.techTreeController.isBuildingUnlocked(BuildingTypesEnum.CoolingBuilding));

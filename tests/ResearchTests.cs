@@ -122,6 +122,10 @@ public class ResearchTests
         Assert.True(lab.cloningLabModule.creatingClone);
         foreach (var bar in new[] { "chanceOfSuccessBar", "mutationBar", "lifespanBar" }) // the sequence's bars show its chances
             Assert.Contains(((StackedProgressBar)cloning.geneticSequenceCanvas.Get(bar)).GetComponentsInChildren<StackedBarSlider>(), s => s.slider.value > 0);
+        // Hovering a specialist type's icon shows its chance in words.
+        var tip = ((System.Collections.Generic.List<ToolTipModule>)Object.FindObjectOfType<CrewOutcomeInventroy>().Get("crewIconTooltips")).First(t => t.tooltipHeader.Contains('%'));
+        Play.Type($"call ToolTipModule[{System.Array.IndexOf(Object.FindObjectsOfType(typeof(ToolTipModule), true), tip)}].GetToolTipModule");
+        Assert.Matches(@"^[A-Z][a-z]+ chance: \d+%$", SR.persistantController.toolTipManager.toolTipHeaderTMP.text);
         Play.Type("wait 11");
         var c = lab.cloningLabModule;
         Assert.True(crew + 1 == SR.crewManager.allCrew.Count, $"clone {c.currentCloneTime}/{c.tempTimeToClone} {c.cloneToCreate?.cloneState} {c.previousClone?.cloneState}");

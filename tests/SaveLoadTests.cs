@@ -49,6 +49,7 @@ public class SaveLoadTests
         int crew = Play.Print<int>("CrewManager.allCrew.Count");
         int buildings = Play.Print<int>("BuildingManager.buildingModules.Count");
         var world = World();
+        var view = Camera.main.transform.rotation;
         Assert.Contains(world, w => w.StartsWith("DestroyedCentralHub "));
         Assert.Contains(world, w => w.StartsWith("Habitat ") && !w.EndsWith(" 0"));
         Assert.Contains(world, w => w.StartsWith("AnomalyTumor "));
@@ -59,6 +60,7 @@ public class SaveLoadTests
         Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
         Assert.True(Play.Print<bool>("GameController.loadedFromSaveFile"));
         Assert.Equal(steel, Steel);
+        Assert.True(Quaternion.Angle(view, Camera.main.transform.rotation) < 1, "the loaded camera looks along " + Camera.main.transform.forward);
         Assert.Equal(crew, Play.Print<int>("CrewManager.allCrew.Count"));
         Assert.Equal(buildings, Play.Print<int>("BuildingManager.buildingModules.Count"));
         var tunnel = Assert.Single(SceneReferenceController.SR.buildingManager.tunnels);
@@ -112,6 +114,8 @@ public class SaveLoadTests
         Play.Type("call SaveGameController.LoadGame " + Path.Combine(folder, "Saves", "Old.gd"), "wait 3");
         Assert.Equal(Assets.SimpleLocalization.LocalizationManager.Localize("_SLOutdatedSaveFileText"), Play.Print<string>("GlobalConfirmationPanel.headerText.text"));
         Assert.False(Play.Print<bool>("GameController.loadedFromSaveFile"));
+        Play.Type("call SaveGameController.LoadGame " + Path.Combine(folder, "Saves", "Gone.gd"), "wait 1"); // a save no longer there: the failed-load dialog
+        Assert.Equal(("Load failed", "This save could not be loaded."), (Play.Print<string>("GlobalConfirmationPanel.headerText.text"), Play.Print<string>("GlobalConfirmationPanel.mainText.text")));
     }
 
     [Fact]

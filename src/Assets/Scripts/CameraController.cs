@@ -129,6 +129,7 @@ public class CameraController : MonoBehaviour, IInitialise
         cameraParent.transform.rotation = Quaternion.Euler((Vector3)cameraInfo.cameraRotation);
         cameraOrbitTarget.transform.position = (Vector3)cameraInfo.cameraOrbitPosition;
         cameraOrbitRaycaster.transform.position = (Vector3)cameraInfo.cameraOrbitRaycasterPosition;
+        FaceOrbitTarget();
     }
 
     public float GetDistanceToBuilding(BuildingModule buildingModule) =>
