@@ -104,7 +104,13 @@ public static partial class GameData
         // The anomaly: the first tier acts in the dark and flickers lights out; the second, once a coral reef is found, sends tentacles
         // and takes a mining drone out in the dark, the first time with an event (a header, a text, and the one option to acknowledge).
         var creep = Prefab("AnomalyCreep", null, typeof(Anomaly_Creep_Controller));
-        var tentacle = Prefab("TentacleAttack", go => Obj("Tentacle", go.transform, typeof(Animator)), typeof(TentacleEventHandler));
+        // The tentacle's clips call its animation events: the attack hits (after the building's rumble, 11.5 s in) and then ends; a cancel (a flash-bang) ends it.
+        var tentacle = Prefab("TentacleAttack", go =>
+        {
+            var t = Obj("Tentacle", go.transform, typeof(Animator), typeof(TentacleAnimationEvent));
+            var events = t.GetComponent<TentacleAnimationEvent>(); events.ParentEventHandler = go.GetComponent<TentacleEventHandler>(); events.objectToDestroy = go;
+            t.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { Clip("Attack", 16, (12, "BuildingHit", 1), (16, "DestroyObject", 0)), Clip("Cancel", 0, (0, "DestroyObject", 0)) } };
+        }, typeof(TentacleEventHandler));
         TentacleAttack = Asset<ThreatTentcleAttack>("ThreatTentacleAttack", a =>
         {
             a.tentacleAttackSmallPrefab = a.tentacleAttackLargePrefab = a.tentaclePartialRevealPrefab = tentacle;

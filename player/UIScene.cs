@@ -32,6 +32,9 @@ public static partial class Scenes
         menu.menuControllerCrewManagement.crewFilter.options = new[] { "LastName", "HealthLowToHigh", "HealthHighToLow", "Oxygen", "Food", "Age", "Ailments", "Employment" }
             .Select(k => new TMPro.TMP_Dropdown.OptionData("_CrewSort" + k)).ToList();
         menu.menuControllerPhotoMode.photoModeMenu.SetActive(false); // shown by photo mode
+        // The discovery card, shown by a cutscene; its clip hides it again at its end.
+        var card = menu.menuControllerPhotoMode.CinematicCanvas; card.SetActive(false); card.AddComponent<CinemachinaAnimationEvents>();
+        card.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { Clip("Discovery", 6, (6, "CutsceneEndAnimationTrigger", 0)) } };
         menu.menuControllerMessagingSystem.messagingSystemCanvasGameObject.SetActive(false); // shown by the messages button (a full-screen panel: open, key M would close it before the map)
         menu.menuControllerPause.Items(4, "buttonSelectedList", "buttonExplorationSelectedList"); // time speeds 0-3
         menu.menuControllerResources.Items(Enum.GetNames(typeof(ResourceType)).Length, "resourceHUDStatItem"); // one per resource type

@@ -103,8 +103,13 @@ public class VehicleTests
         var flare = Assert.Single(Object.FindObjectsOfType<TimedBuildingModule>());
         var tags = SR.menuController.menuControllerStatusTags;
         Assert.Contains(tags.allTags.OfType<ObjectTag>(), t => t.objectTagImage.sprite == tags.objectStatusTagSprites[(int)SubTagTypes.Building]);
+        // The discovery card comes up, and goes by itself.
+        var card = SR.menuController.menuControllerPhotoMode.CinematicCanvas;
+        Play.Until(() => card.activeSelf);
+        Assert.True(card.activeSelf);
         Play.Until(() => flare == null && threat.CurrentThreatTier == 1);
         Play.Type("key 3");
+        Assert.False(card.activeSelf);
         Assert.True(flare == null);
         Assert.Equal(1, biome.biomeUnlockAmount);
         Assert.True(biome.BiomeDiscovered);
@@ -151,11 +156,43 @@ public class VehicleTests
         var clone = SR.crewManager.allCrew.Last();
         Assert.True(clone.crewLifespan > 0);
         SR.crewManager.crewAssignmentManager.AssignCrewToBuilding(clone, ruin.buildingRoles[0], true); // what the crew list's assign button does
+        // Flash-bangs researched and an ammo in stock, the map takes the camera to the ruin and the console brings the wave.
+        int flashBangs = GameData.TechTree.techTreeItems.Single(i => i.name == "TechTreeFlashBangs").itemID;
+        Play.Type($"call TechTreeController.ResearchTechnology {flashBangs}", $"call ResourceController.AddResource {(int)ResourceType.Ammo} 1");
+        Play.MapClick(ruin.transform.position);
         Play.Type("key BackQuote", "type threatattack 0", "key Return", "key BackQuote", "wait 0.5");
         Assert.IsType<ThreatAttackState>(threat.CurrentThreatState);
+        // Once the ruin is under attack, at speed 3, a defensive tower is built past its lamp (the tentacle attack under way, the
+        // light flicker can't take the tower, lit by a lamp alone, this wave) and clicked; the tentacle rises.
+        Play.Until(() => ruin.UnderAttackFromThreat);
+        Play.Type("key 3");
+        var defence = Play.PlaceNearHub(BuildingTypesEnum.DefensiveTower, ruin.transform.position - hub + new Vector3(60, 0, 0));
+        Click(defence);
         Play.Until(() => ruin.GetComponentInChildren<TentacleEventHandler>() != null);
         Assert.NotNull(ruin.GetComponentInChildren<TentacleEventHandler>());
         Assert.True(ruin.UnderAttackFromThreat);
+        // A flash-bang launched then (the tower is within 400 m) spares the ruin: the tentacle retracts, and the attack and the wave end at once.
+        int integrity = ruin.BuildingIntegrity;
+        Play.Type($"call MenuControllerClickableObject.OnClickLaunchSonarBeacon {(int)SonarScanType.Ambush}", "wait 3");
+        Assert.True(ruin.GetComponentInChildren<TentacleEventHandler>() == null);
+        Assert.IsType<ThreatActiveState>(threat.CurrentThreatState);
+        Assert.Equal(integrity, ruin.BuildingIntegrity);
+        Assert.Contains(clone, SR.crewManager.allCrew);
+        // Demolished, the tower leaves the ruin the one target again.
+        Play.Demolish(defence);
+        Play.TopSpeed();
+        // The next wave the console can bring raises the tentacle there again. After the ruin's rumble it hits: the clone dies, the ruin
+        // loses 100 integrity and the tentacle attack's event comes; then the attack ends before the wave's timer runs out, and the wave goes on.
+        Play.Until(() => (float)Kit.Get(threat, "attackWaveCooldown") <= 0);
+        Play.Type("key BackQuote", "type threatattack 0", "key Return", "key BackQuote", "wait 0.5");
+        Play.Until(() => ruin.GetComponentInChildren<TentacleEventHandler>() != null);
+        Play.Until(() => threat.ThreatWave.finishedLastAttack);
+        Assert.DoesNotContain(clone, SR.crewManager.allCrew);
+        Assert.Equal(integrity - 100, ruin.BuildingIntegrity);
+        Assert.NotNull(EventTests.Queued("TentacleAttack"));
+        Assert.True(ruin.GetComponentInChildren<TentacleEventHandler>() == null);
+        Assert.IsType<ThreatAttackState>(threat.CurrentThreatState);
+        Assert.True(threat.ThreatWave.finishedLastAttack && threat.ThreatWave.waveTimer > 0, $"{threat.ThreatWave.waveTimer}");
     }
 
     [Fact]

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine (AnimationModule): Animator (keeps parameters and the played state), controllers, clips, curves and gradients.
+// Stand-in for UnityEngine (AnimationModule): Animator (keeps parameters and the played state; plays its controller's clips and
+// fires their events), controllers, clips with their events, curves and gradients.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +13,23 @@ namespace UnityEngine
         public float length { get => m_Length; set => m_Length = value; }
         public float frameRate { get; set; } = 60;
         public bool isLooping { get; set; }
+        [SerializeField] AnimationEvent[] m_Events = new AnimationEvent[0];
+        public AnimationEvent[] events { get => m_Events; set => m_Events = (value ?? new AnimationEvent[0]).OrderBy(e => e.time).ToArray(); }
+        public void AddEvent(AnimationEvent evt) => events = m_Events.Append(evt).ToArray();
+    }
+
+    // At its time in the clip, the function of that name is called with the parameter its argument's type takes.
+    [Serializable]
+    public sealed class AnimationEvent
+    {
+        public float time { get; set; }
+        public string functionName { get; set; }
+        public int intParameter { get; set; }
+        public float floatParameter { get; set; }
+        public string stringParameter { get; set; }
+        public Object objectReferenceParameter { get; set; }
+        internal object Parameter(Type t) => t == typeof(int) ? intParameter : t == typeof(float) ? floatParameter : t == typeof(string) ? stringParameter
+            : typeof(Object).IsAssignableFrom(t) ? objectReferenceParameter : this;
     }
 
     public class RuntimeAnimatorController : Object
@@ -43,13 +61,18 @@ namespace UnityEngine
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
-    // Keeps parameter values by hash (name or StringToHash), and the state last played per layer; nothing animates.
-    public class Animator : Behaviour
+    // A Behaviour in Unity; a MonoBehaviour here so that the frame loop sends it Update. Keeps parameter values by hash (name or
+    // StringToHash), and the state last played per layer. Enabled, it plays its controller's first clip from the start (a trigger
+    // of a clip's name plays that clip), moved on each frame by deltaTime × speed; each event the clip passes calls its function
+    // on the MonoBehaviours of the Animator's GameObject. With no controller or no clips nothing plays.
+    public class Animator : MonoBehaviour
     {
         [SerializeField] RuntimeAnimatorController m_Controller;
         [SerializeField] float m_Speed = 1;
         [NonSerialized] readonly Dictionary<int, object> values = new();
         [NonSerialized] readonly Dictionary<int, (int hash, float time)> states = new();
+        [NonSerialized] AnimationClip clip;
+        [NonSerialized] float clipTime;
         public RuntimeAnimatorController runtimeAnimatorController { get => m_Controller; set => m_Controller = value; }
         public float speed { get => m_Speed; set => m_Speed = value; }
         public bool applyRootMotion { get; set; }
@@ -76,8 +99,8 @@ namespace UnityEngine
         public int GetInteger(string name) => Get<int>(StringToHash(name));
         public int GetInteger(int id) => Get<int>(id);
         // A trigger stays set until reset (no state machine consumes it here).
-        public void SetTrigger(string name) => values[StringToHash(name)] = true;
-        public void SetTrigger(int id) => values[id] = true;
+        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
+        public void SetTrigger(int id) { values[id] = true; if (m_Controller?.animationClips.FirstOrDefault(c => StringToHash(c.name) == id) is { } c) PlayClip(c); }
         public void ResetTrigger(string name) => values[StringToHash(name)] = false;
         public void ResetTrigger(int id) => values[id] = false;
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(StringToHash(stateName), layer, normalizedTime);
@@ -87,7 +110,18 @@ namespace UnityEngine
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) => default;
         public bool IsInTransition(int layer) => false;
         public void Rebind() { values.Clear(); states.Clear(); }
-        public void Update(float deltaTime) { }
+        void OnEnable() => PlayClip(m_Controller?.animationClips.FirstOrDefault());
+        void PlayClip(AnimationClip c) { clip = c; clipTime = 0; }
+        void Update() => Update(Time.deltaTime);
+        public void Update(float deltaTime)
+        {
+            if (clip == null) return;
+            float from = clipTime; clipTime += deltaTime * m_Speed;
+            foreach (var e in clip.events.Where(e => e.time >= from && e.time < clipTime).ToArray())
+                foreach (var mb in GetComponents<MonoBehaviour>())
+                    if ((Messages.Find(mb.GetType(), e.functionName, 1) ?? Messages.Find(mb.GetType(), e.functionName)) is { } m)
+                        Messages.Send(mb, m, m.GetParameters().Select(p => e.Parameter(p.ParameterType)).ToArray());
+        }
     }
 
 
