@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using static Kit;
+using Affected = EventDecisionEffect.ResourceAffected;
 
 // The story's data: an emergent event with decisions (outcomes, a requirement, a following audio message), the narrative
 // objectives, the key words the prompts colour, the tutorial prompts, and the UI lists the event, objective and tutorial
@@ -22,22 +23,28 @@ public static partial class GameData
         Events.allEvents.Add(e);
     });
 
+    /// <summary>An outcome's effect as its asset holds it: the resource it changes and its amount, signed, as the text shows it.</summary>
+    static EventDecisionEffect Effect(Affected affected, float amount) =>
+        new() { resourceAffected = affected, decisionEffectsInjectedValue = affected == Affected.None ? "" : amount.ToString("+0;-0") };
+
     static void BuildStory()
     {
         Asset<SpecialWordsManager>("SpecialWordsManager", w => { w.allKeyPhrases.Add("hub"); w.allResourceRelatedPhrases.Add("concrete"); });
         // A drifting supply pod: salvage it (concrete), trade concrete for its survivors (needs more than a new colony has),
         // or tow it home (concrete, research data, its survivor, and its beacon follows as an audio message).
         MessageObject Choices(string key, params string[] choices) { var m = Message(key, Messagetype.DecisionMaking); m.messageHasChoices = true; m.choiceTextList = choices.Select(c => "_Choice" + c).ToList(); return m; }
-        T Outcome<T>(string name, int amount, System.Action<T> fill = null) where T : EventOutcome => Asset<T>(name, o => { o.outcomeAmount = amount; o.outcomeDescription = "_Outcome" + name; fill?.Invoke(o); Events.eventOutcomes.Add(o); });
+        // Each outcome with the effect its choice's hover lists: what it changes, by its amount (None: nothing the list names).
+        T Outcome<T>(string name, int amount, Affected affected, System.Action<T> fill = null) where T : EventOutcome => Asset<T>(name, o =>
+        { o.outcomeAmount = amount; o.outcomeDescription = "_Outcome" + name; o.eventDecisionEffect = Effect(affected, amount); fill?.Invoke(o); Events.eventOutcomes.Add(o); });
         Decision Choice(params EventOutcome[] outcomes) => new(chanceOfSuccess: 100, decisionRequirements: new List<DecisionRequirements>(), outcomes: outcomes.ToList(), tasks: new List<EventTaskBase>());
         var beacon = Asset<AudioEventTask>("PodBeaconAudio", t => { t.uniqueId = "PodBeaconAudio"; t.audioTextKey = "_AudioPodBeacon"; t.shortDescriptionKey = "_TaskPodBeacon"; t.audio = AudioClip.Create("PodBeacon", 44100 * 4, 1, 44100, false); Events.allEventTasks.Add(t); });
         var followUp = Emergent("PodBeacon", Message("PodBeacon", Messagetype.Information));
         followUp.isAudioEvent = true; followUp.allObjectiveTasks = new List<EventTaskBase> { beacon }; beacon.parentObjective = followUp;
         var pod = Emergent("SupplyPod", Choices("SupplyPod", "Salvage", "Trade", "Tow"),
-            Choice(Outcome<ResourceOutcome>("SalvageConcrete", 40, o => o.resourceType = ResourceType.Concrete)),
-            Choice(Outcome<ResourceOutcome>("TradeConcrete", -5000, o => o.resourceType = ResourceType.Concrete), Outcome<AddCrewOutcome>("TradeCrew", 3)),
-            Choice(Outcome<ResourceOutcome>("TowConcrete", 25, o => o.resourceType = ResourceType.Concrete), Outcome<ResearchDataOutcome>("TowResearch", 15),
-                Outcome<AddCrewOutcome>("TowCrew", 1), Outcome<ActivateEventOutcome>("FollowBeacon", 0, o => o.eventToActivate = followUp)));
+            Choice(Outcome<ResourceOutcome>("SalvageConcrete", 40, Affected.Concrete, o => o.resourceType = ResourceType.Concrete)),
+            Choice(Outcome<ResourceOutcome>("TradeConcrete", -5000, Affected.Concrete, o => o.resourceType = ResourceType.Concrete), Outcome<AddCrewOutcome>("TradeCrew", 3, Affected.Crew)),
+            Choice(Outcome<ResourceOutcome>("TowConcrete", 25, Affected.Concrete, o => o.resourceType = ResourceType.Concrete), Outcome<ResearchDataOutcome>("TowResearch", 15, Affected.None),
+                Outcome<AddCrewOutcome>("TowCrew", 1, Affected.Crew), Outcome<ActivateEventOutcome>("FollowBeacon", 0, Affected.None, o => o.eventToActivate = followUp)));
         EmergentEvents = new List<EmergentEvent> { pod };
 
         // The first strand's last step: the colony stands, and the game is won.

@@ -71,7 +71,7 @@ public static partial class Scenes
         typeof(SettingsManager.SettingsConfig).GetConstructor(new[] { typeof(SettingsManager.SettingsConfig) }).Invoke(config, new object[] { config });
         settings.defaultSettings = config;
         Obj("GlobalConfirmationPanel", root.transform, typeof(GlobalConfirmationPanel));
-        Obj("ToolTipManager", root.transform, typeof(ToolTipManager)).GetComponent<ToolTipManager>().Items(4, "toolTipInfoItems");
+        Obj("ToolTipManager", root.transform, typeof(ToolTipManager)).GetComponent<ToolTipManager>().Items(9, "toolTipInfoItems"); // as many lines as the longest tooltip has (the population's)
         var scenarios = Obj("Scenarios", root.transform, typeof(ScenarioManager)).GetComponent<ScenarioManager>();
         var defaults = Obj("DefaultScenarios", scenarios.transform, typeof(DefaultScenariosInventory), typeof(InventoryBase));
         var customs = Obj("CustomScenarios", scenarios.transform, typeof(CustomScenarioInventory), typeof(InventoryBase));

@@ -67,6 +67,7 @@ public static partial class Scenes
         hud.allStatUIItem = typeof(MenuControllerHUD).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
             .Where(f => f.FieldType == typeof(HUDStatUIItem)).Select(f => (HUDStatUIItem)f.GetValue(hud)).Where(i => i != null).Distinct().ToList();
         for (int i = 0; i < hud.allStatUIItem.Count; i++) hud.allStatUIItem[i].id = i + 1;
+        GameData.Tooltips(menu);
         // What the editor generates and saves in the scene: the build menu's buttons, one per building.
         menu.menuGenerator.ResetBuildingSelectionOrder();
         menu.menuGenerator.GenerateBuildingSelectionList();

@@ -69,6 +69,9 @@ public class BuildingTests
         Play.Type("call MenuControllerClickableObject.OnClickPowerToggle true");
         Assert.False(quarters.buildingManuallyPoweredDown);
         Assert.True(quarters.BuildingActivityToggle);
+        // The demolish button's hover lists what demolishing returns: the whole cost, as the quarters are not yet built.
+        Play.Type("call ToolTipModule[BuildingDestroy].GetToolTipModule");
+        Assert.Equal(new[] { "Concrete 10", "Steel 5" }, SR.persistantController.toolTipManager.toolTipInfoItems.Where(i => i.gameObject.activeSelf).Select(i => i.infoText.text + " " + i.infoAmount.text));
         Play.Type("call MenuControllerClickableObject.OnClickDestroyBuilding", "key 3", "wait 5");
         Assert.True(quarters == null);
         Assert.Equal(concrete, Stock(ResourceType.Concrete));

@@ -26,6 +26,14 @@ public class EconomyTests
         Assert.Equal(((int)SR.resourceController.allResources[steelIndex]).ToString(), rows[steelIndex].resourceAmountText.text);
         Play.Type("call MenuControllerResources.OpenCloseResourceMenu 0");
         Assert.False(resources.resourceMenu.activeSelf);
+        // The HUD's figures' hovers: steel's stock against its storage (the item's own hover), the population's nine lines with the crew's counts.
+        var tips = SR.persistantController.toolTipManager;
+        Play.Type("call ToolTipModule[steelStatUIItem].ActivateToolTip");
+        Assert.Equal(("Steel", $"{SR.resourceController.allResources[steelIndex]}/{SR.resourceController.allResourcesMaxStorage[steelIndex]}"), (tips.toolTipHeaderTMP.text, tips.toolTipHeaderAmountTMP.text));
+        Play.Type("wait 4.5", "call ToolTipModule[populationStatUIItem].GetToolTipModule"); // the crew's counts as their vitals' check (every 4 s) gave them
+        Assert.Equal(9, tips.toolTipInfoItems.Count(i => i.gameObject.activeSelf));
+        Assert.Equal(new[] { CrewSpecialistType.Basic, CrewSpecialistType.Generalist, CrewSpecialistType.Scientist, CrewSpecialistType.Engineer, CrewSpecialistType.Explorer }
+            .Select(t => SR.crewManager.allCrew.Count(c => c.crewSpecialistType == t).ToString()), tips.toolTipInfoItems.Skip(2).Take(5).Select(i => i.infoAmount.text));
 
         // At the cap, more is not stored.
         int iron = (int)ResourceType.Iron;

@@ -43,6 +43,10 @@ public class EventTests
         Assert.False(Play.Print<bool>("UIPromptSelection[uIPromptSelections1].selectionButton.interactable")); // 5000 concrete: refused
         Assert.True(prompt.uIPromptSelections[2].selectionButton.interactable);
 
+        // Its hover lists in English what the choice changes, each by its amount (research data and the beacon are none of those).
+        Play.Type("call MenuControllerCrewRelations.OnHoverEnterDecision 2");
+        Assert.Equal(new[] { "+25 concrete", "+1 crew" }, prompt.decisionEffectStrings.Where(t => t.gameObject.activeSelf).Select(t => t.text));
+
         // Tow it home: concrete, research data and a crew member, the reward shows, and the pod's beacon follows as an audio message.
         int crew = SR.crewManager.allCrew.Count;
         float concrete = SR.resourceController.allResources[(int)ResourceType.Concrete], research = SR.techTreeController.TotalResearchData;
