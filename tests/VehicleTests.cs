@@ -314,15 +314,23 @@ public class VehicleTests
         var units = SR.controllableUnitManager;
         var bay = Play.PlaceNearHub(BuildingTypesEnum.VehicleManufacturing, new Vector3(60, 0, 0));
         Play.Type("wait 1");
-        Play.Type($"call ResourceController.AddResource {(int)ResourceType.Steel} 100", $"call ResourceController.AddResource {(int)ResourceType.Aluminium} 40", $"call ResourceController.AddResource {(int)ResourceType.Ammo} 10", $"call ResourceController.AddResource {(int)ResourceType.LowQualityFood} 30");
-        // A drone scrapped leaves a second dock free at the hub: room for two submarines.
-        Play.PointAt(units.controllableUnits.First(u => u.submarineType == SubmarineType.MiningDrone).transform.position);
-        Play.Type("key Mouse0", "wait 0.5", "call MenuControllerClickableObject.OnClickDestroySubmarine", "wait 0.5");
+        Play.Type($"call ResourceController.AddResource {(int)ResourceType.Steel} 100", $"call ResourceController.AddResource {(int)ResourceType.Aluminium} 40", $"call ResourceController.AddResource {(int)ResourceType.Ammo} 10", $"call ResourceController.AddResource {(int)ResourceType.LowQualityFood} 60");
+        // Two drones scrapped leave three docks free at the hub: room for three submarines.
+        foreach (var drone in new[] { SubmarineType.MiningDrone, SubmarineType.ConstructionDrone })
+        {
+            Play.PointAt(units.controllableUnits.First(u => u.submarineType == drone).transform.position);
+            Play.Type("key Mouse0", "wait 0.5", "call MenuControllerClickableObject.OnClickDestroySubmarine", "wait 0.5");
+        }
         Click(bay);
         Play.Type("call VehicleSelectionBehaviour[Exploration].SetSpawnVehicle", "key 3", "wait 26", "call VehicleSelectionBehaviour[Exploration].SetSpawnVehicle");
 
-        // The story's discovery tasks put the trench and the anomaly's creature habitat on the map; the first submarine goes to the trench.
-        Play.Type("call SonarTowerManager.SonarDiscoverSpecificPOI Trench", "call SonarTowerManager.SonarDiscoverSpecificPOI CreatureHabitat", "key M", "wait 0.5");
+        // The story's discovery tasks put the trench and the anomaly's creature habitat on the map, the sonar a sunken ship. The submarine built goes to
+        // the ship; the first goes to the trench as soon as it is built (on its way to its dock: sent from the dock it would reach the trench seconds
+        // sooner, and its flares would burn out before the trench is looked at).
+        Play.Type("call SonarTowerManager.SonarDiscoverSpecificPOI Trench", "call SonarTowerManager.SonarDiscoverSpecificPOI CreatureHabitat", "call SonarTowerManager.SonarDiscoverSpecificPOI SunkenShip", "key M", "wait 0.5");
+        Send(SR.pointOfInterestController.pointsOfInterest.First(p => p.pointOfInterestType == PointOfInterestTypes.SunkenShip).GetComponent<ExpeditionObject>());
+        Play.Until(() => units.GetSubmarineCount(SubmarineType.Exploration) == 2);
+        Play.Type("call VehicleSelectionBehaviour[Exploration].SetSpawnVehicle");
         var trench = SR.pointOfInterestController.pointsOfInterest.Single(p => p.pointOfInterestType == PointOfInterestTypes.Trench);
         var habitat = SR.pointOfInterestController.pointsOfInterest.Single(p => p.pointOfInterestType == PointOfInterestTypes.CreatureHabitat);
         var first = Send(trench.GetComponent<ExpeditionObject>());
@@ -376,6 +384,12 @@ public class VehicleTests
         var decision = EventTests.Queued("POITrench");
         var flares = Object.FindObjectsOfType<TimedBuildingModule>().Select(f => f.transform.position).ToList();
         foreach (int i in new[] { 1, 3 }) Assert.Contains(flares, f => new Vector2(f.x - trench.snapPointsObjects[i].transform.position.x, f.z - trench.snapPointsObjects[i].transform.position.z).magnitude < 12); // on the 8 m grid
+        // The ship's event, waiting since, reads in English; investigating it sends that submarine home.
+        EventTests.ClickTag(EventTests.Queued("POISunkenShip"));
+        var prompt = SR.menuController.menuControllerCrewRelations;
+        Assert.Equal("A sunken ship", prompt.promptHeaderText.text);
+        Assert.Equal("The expedition has reached the wreck of a sunken ship. The crew search it for anything worth studying.", prompt.promptDescriptionTMP.text);
+        Play.Type("call MenuControllerCrewRelations.OnClickDecision 0", "wait 0.5");
         EventTests.ClickTag(decision);
         float research = SR.techTreeController.TotalResearchData;
         Play.Type("call MenuControllerCrewRelations.OnClickDecision 0", "wait 0.5");
