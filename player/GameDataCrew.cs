@@ -40,7 +40,7 @@ public static partial class GameData
         crew.noFoodHealthDecrease = 5; crew.lowQualityFoodHealthDecrease = 1; crew.lowQualityFoodHealthIncrease = 1;
         crew.crewIncapacitatedHealthThreshold = 30;
         crew.crewSicknessManager.Set("crewHealthSicknessChanceCurve", new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.8f, 0)));
-        crew.crewTraitManager.traitUIStyles = System.Enum.GetNames(typeof(ECATrait)).Select(t => new TraitUIStyle { displayText = "_Trait" + t, tooltip = "_Trait" + t + "Tooltip", icon = Sprite("Trait" + t) }).ToArray();
+        crew.crewTraitManager.traitUIStyles = System.Enum.GetNames(typeof(ECATrait)).Where(t => t != nameof(ECATrait.NONE)).Select(t => new TraitUIStyle { displayText = "_Trait" + t, tooltip = "_Trait" + t + "Tooltip", icon = Sprite("Trait" + t) }).ToArray(); // one a value, by its number (NONE names None's)
     }
 
     /// <summary>The crew panels (after the UI scene's parts are made): the building panel's brig part (a slot per cell, the

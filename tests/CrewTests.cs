@@ -80,6 +80,9 @@ public class CrewTests
         Play.Type("key 1", "call CrewManager.MakeCrewAggressive 1", "wait 1");
         var aggressive = crew.allCrew.Single(c => c.IsCrewAggressive);
         Assert.Equal(1, SR.criticalCrewController.numberOfAggressiveCrew);
+        Play.Type("call MenuControllerCrewManagement.ToggleCrewManagementPanel"); // the crew list names the trait
+        Assert.Contains(SR.menuController.menuControllerCrewManagement.crewManagementInventory.inventoryBase.inventorySlots, i => i.textItemsTMP[8].text == "Aggressive");
+        Play.Type("call MenuControllerCrewManagement.ToggleCrewManagementPanel");
         var panel = SR.menuController.menuControllerClickableObject;
         Click(brig);
         Play.Type("call MenuControllerClickableObject.OnClickAssignPrisoner 0");
