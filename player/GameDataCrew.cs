@@ -73,7 +73,7 @@ public static partial class GameData
     static void BuildCrewEvents()
     {
         CrewRelationsOutcome Relations(string name, float amount) => Asset<CrewRelationsOutcome>(name, o => { o.crewRelationsAmount = amount; o.crewRelationsModifierDuration = 600; o.outcomeDescription = "_Outcome" + name; o.eventDecisionEffect = Effect(EventDecisionEffect.ResourceAffected.CrewRelations, amount); Events.eventOutcomes.Add(o); });
-        var food = Asset<ResourceOutcome>("BirthdayFood", o => { o.resourceType = ResourceType.LowQualityFood; o.outcomeAmount = -10; o.outcomeDescription = "_OutcomeBirthdayFood"; o.eventDecisionEffect = Effect(EventDecisionEffect.ResourceAffected.Food, -10); Events.eventOutcomes.Add(o); });
+        var food = Asset<ResourceOutcome>("BirthdayFood", o => { o.resourceType = ResourceType.LowQualityFood; o.outcomeAmount = -10; o.outcomeDescription = "_OutcomeBirthdayFood"; o.eventDecisionEffect = Effect(EventDecisionEffect.ResourceAffected.Food, o.outcomeAmount); Events.eventOutcomes.Add(o); });
         var message = Message("Birthday", Messagetype.DecisionMaking); message.messageHasChoices = true; message.choiceTextList = new List<string> { "_ChoiceParty", "_ChoiceNoParty" };
         Decision Choice(params EventOutcome[] outcomes) => new(chanceOfSuccess: 100, decisionRequirements: new List<DecisionRequirements>(), outcomes: outcomes.ToList(), tasks: new List<EventTaskBase>());
         var birthday = Asset<BirthdayDecisionEvent>("Birthday", e =>

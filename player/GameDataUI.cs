@@ -59,16 +59,15 @@ public static partial class GameData
         module.tooltipID = id; module.tooltipHeader = TooltipHeaders[id];
     }
 
-    /// <summary>The tooltips' modules as the UI scene holds them: each HUD figure's, with the id its field names (the figures that name
+    /// <summary>The tooltips' modules as the UI scene holds them (after the HUD's list of its figures): each HUD figure's, with the id its field names (the figures that name
     /// none take the tooltip whose lines list them), and, as elements named after their tooltip, the buttons and counts the code
     /// has no field for.</summary>
     public static void Tooltips(MenuController menu)
     {
-        foreach (var f in typeof(MenuControllerHUD).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
-            .Where(f => f.FieldType == typeof(HUDStatUIItem) && f.GetValue(menu.menuControllerHUD) != null))
+        foreach (var item in menu.menuControllerHUD.allStatUIItem) // each on an object named after its field
         {
-            var name = new[] { "StatExplorationUIItem", "StatUIItem", "UIItem", "StatItem" }.Aggregate(f.Name, (n, suffix) => n.Replace(suffix, ""));
-            Tooltip(((HUDStatUIItem)f.GetValue(menu.menuControllerHUD)).gameObject, name switch
+            var name = new[] { "StatExplorationUIItem", "StatUIItem", "UIItem", "StatItem" }.Aggregate(item.name, (n, suffix) => n.Replace(suffix, ""));
+            Tooltip(item.gameObject, name switch
             {
                 "airQuality" => ToolTipManager.ToolTipID.Oxygen,
                 "generalists" or "scientist" or "engineer" or "explorer" => ToolTipManager.ToolTipID.Population,
