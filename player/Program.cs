@@ -98,14 +98,27 @@ public static class Program
         var (path, valueText) = Head(text);
         var (type, pick, names) = Parse(path);
         object target = Root(type, pick, names[0]);
-        foreach (var name in names.Take(names.Length - 1)) target = Member(target, target?.GetType() ?? type, name);
+        var chain = new System.Collections.Generic.List<object> { target };
+        foreach (var name in names.Take(names.Length - 1)) chain.Add(target = Member(target, target?.GetType() ?? type, name));
         const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
         for (var t = target?.GetType() ?? type; t != null; t = t.BaseType)
         {
-            if (t.GetField(names[^1], all) is FieldInfo field) { field.SetValue(target, Convert(valueText, field.FieldType)); return; }
-            if (t.GetProperty(names[^1], all) is PropertyInfo prop && prop.CanWrite) { prop.SetValue(target, Convert(valueText, prop.PropertyType)); return; }
+            if (t.GetField(names[^1], all) is FieldInfo field) { field.SetValue(target, Convert(valueText, field.FieldType)); StoreBack(chain, names, type); return; }
+            if (t.GetProperty(names[^1], all) is PropertyInfo prop && prop.CanWrite) { prop.SetValue(target, Convert(valueText, prop.PropertyType)); StoreBack(chain, names, type); return; }
         }
         throw new MissingMemberException(type.Name, names[^1]);
+    }
+
+    // A struct read along the path is a copy: each one is stored back into the member it came from, up to the first reference.
+    static void StoreBack(System.Collections.Generic.List<object> chain, string[] names, Type type)
+    {
+        const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+        for (int i = chain.Count - 2; i >= 0 && chain[i + 1] is ValueType; i--)
+            for (var t = chain[i]?.GetType() ?? type; t != null; t = t.BaseType)
+            {
+                if (t.GetField(names[i], all) is FieldInfo field) { field.SetValue(chain[i], chain[i + 1]); break; }
+                if (t.GetProperty(names[i], all) is PropertyInfo prop && prop.CanWrite) { prop.SetValue(chain[i], chain[i + 1]); break; }
+            }
     }
 
     // The first word of a line, where a [Pick] may hold spaces, and the rest.
