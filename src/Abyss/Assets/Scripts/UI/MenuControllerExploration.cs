@@ -387,6 +387,8 @@ public class MenuControllerExploration : MonoBehaviour
 
         OnRebuildSubMapInfo -= BuildExpeditionsList;
         uIZoomImage.OnScaleUpdated -= OnScaleUpdated;
+
+        SceneReferenceController.SR.controllableUnitManager.controllableUnits.CollectionChanged -= BuildSubsList;
     }
 
     private void BuildSubsList(object sender, EventArgs args)
@@ -425,7 +427,6 @@ public class MenuControllerExploration : MonoBehaviour
                 list.AddRange(GetSmallResources());
                 list.AddRange(GetScannedPOIs());
                 list.AddRange(GetScannedHabitats());
-                list.AddRange(GetUnlockedBiomes());
                 list.AddRange(GetUnlockedBiomes());
                 list.AddRange(GetScannedTumors());
                 break;
