@@ -208,6 +208,16 @@ public class AreaLightManager : MonoBehaviour, IInitialise
         List<BuildingModule> lightsOrdered = areaLightBuildingModules.OrderByDescending(x => !x.FullyFunctional).ToList();
         for (int x = 0; x < lightsOrdered.Count; x++)
         {
+            foreach (BuildingModule inRange in lightsOrdered[x].lightModule.buildingsInRange)
+            {
+                if (inRange != null)
+                {
+                    inRange.litByUV = false;
+                }
+            }
+        }
+        for (int x = 0; x < lightsOrdered.Count; x++)
+        {
             CheckSingleLightRange(lightsOrdered[x]);
         }
     }    
@@ -245,7 +255,7 @@ public class AreaLightManager : MonoBehaviour, IInitialise
                     }
                     else
                     {
-                        lightModule.lightModule.buildingsInRange[x].litByUV = false;
+                        // keep any UV state already set by another light
                     }                    
                 }
                 else
@@ -475,6 +485,7 @@ public class AreaLightManager : MonoBehaviour, IInitialise
             areaLightBuildingModules.Move(areaLightBuildingModules.IndexOf(orderedAL[a]), a);
         }
 
+        HashSet<LODGroupSwapper> resetObjects = new HashSet<LODGroupSwapper>();
         for (int x = 0; x < areaLightBuildingModules.Count; x++)
         {
             Collider[] hits = Physics.OverlapSphere(areaLightBuildingModules[x].transform.position, 500f, environmentLayer);
@@ -485,7 +496,7 @@ public class AreaLightManager : MonoBehaviour, IInitialise
 
                 if (envObject != null)
                 {
-                    if (x == 0)
+                    if (resetObjects.Add(envObject))
                     {
                         envObject.AddLASV(int.MinValue);
                         envObject.AddLAFV(int.MinValue);
