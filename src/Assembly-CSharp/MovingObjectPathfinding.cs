@@ -73,8 +73,8 @@ public class MovingObjectPathfinding : AIPath
             GetRemainingPath(remainingPoints, out stale);
             if (path != null)
             {
-                int numberOfPointsToAdvanceNodeBy = Mathf.RoundToInt(
-                    path.vectorPath.Count / (float)path.path.Count);
+                int numberOfPointsToAdvanceNodeBy = Mathf.Max(1, Mathf.RoundToInt(
+                    path.vectorPath.Count / (float)path.path.Count));
                 int curNodeIndex = Mathf.FloorToInt(interpolator.segmentIndex / numberOfPointsToAdvanceNodeBy);
                 if (curNodeIndex < path.path.Count)
                 {
