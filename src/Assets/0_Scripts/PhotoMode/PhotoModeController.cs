@@ -64,6 +64,8 @@ public class PhotoModeController : MonoBehaviour
                      
             if(playerCamera.gameObject.activeSelf == true) {
 
+                startPosition = photomodeMainCamera.transform.position;
+                startRotation = photomodeMainCamera.transform.rotation;
                 photomodeCamera.gameObject.SetActive(true);
                 playerCamera.gameObject.SetActive(false);
             } else
