@@ -19,6 +19,7 @@ public class MenuControllerScenarioUI : MonoBehaviour
 
     public void UpdateTimeAttackText(float t)
     {
-        timeAttackText.text = "Time Remainin: " + t.ToString("hh':'mm");
+        timeSpan = System.TimeSpan.FromSeconds(t);
+        timeAttackText.text = "Time Remainin: " + timeSpan.ToString("hh':'mm");
     }
 }
