@@ -303,7 +303,7 @@ public class EventTriggerManager : MonoBehaviour, IInitialise
             if (currentActiveObjectiveEventStrands[i].currentStepInObjectiveStrand < currentActiveObjectiveEventStrands[i].objectiveEvents.Count)
             {
                 //Add more step if needed as its out of sync
-                if (i >= currentActiveObjectiveEventStrands[i].delayTimeBeforeEventStep.Count)
+                while (currentActiveObjectiveEventStrands[i].currentStepInObjectiveStrand >= currentActiveObjectiveEventStrands[i].delayTimeBeforeEventStep.Count)
                 {
                     currentActiveObjectiveEventStrands[i].delayTimeBeforeEventStep.Add(0f);
                 }
