@@ -116,7 +116,7 @@ public class GeneticSequencePopulation : MonoBehaviour
                         continue;
                     }
 
-                    var trueChance = Mathf.Clamp01(item.specialistChance / totalChance);
+                    var trueChance = totalChance > 0f ? Mathf.Clamp01(item.specialistChance / totalChance) : 0f;
 
                     //ave output = success rate * organ success of the crew * crewtime / actual cloning duration
                     var crewCount = actualCloneSuccessRate * trueChance * lifespan / cloneProcessSpeed;
