@@ -592,7 +592,7 @@ public class BuildingModule : NonLivingObject, ISaveable, IModdable, IBuildingFu
 			} else {
 				RemoveObjectStatusTag(10.ToString());
 				if(currentBuildingIntegrityState != BuildingIntegrityState.Repairing) {
-					if(BuildingIntegrity < 100) {
+					if(BuildingIntegrity > 0 && BuildingIntegrity < 100) {
 						currentBuildingIntegrityState = BuildingIntegrityState.Damaged;
 						AddStatusTag(TagType.Building, 5.ToString(), 12, SubTagTypes.BuildingDamaged, gameObject, buildingStatusTagPosition);
 						ToggleActivity(false);
@@ -1929,7 +1929,9 @@ public class BuildingModule : NonLivingObject, ISaveable, IModdable, IBuildingFu
 	    }
 	    
 	    for (int i = 0; i < saveData.resourceGatheringUnitsUIDs.Count; i++) {
-		    resourceGatheringUnits.Add(SceneReferenceController.SR.prefabManager.GetControllableUnit(saveData.resourceGatheringUnitsUIDs[i]));
+		    ControllableUnit gu = SceneReferenceController.SR.prefabManager.GetControllableUnit(saveData.resourceGatheringUnitsUIDs[i]);
+		    if(!gu) continue;
+		    resourceGatheringUnits.Add(gu);
 	    }
 	    
 	    for(int i = 0; i < saveData.connectedTunnelModuleUIDs.Count; i++) {
@@ -1942,11 +1944,15 @@ public class BuildingModule : NonLivingObject, ISaveable, IModdable, IBuildingFu
 	    }
 	    
 	    for(int i = 0; i < saveData.connectedAdjacentBuildingUIDs.Count; i++) {
-		    AddConnectedAdjacentBuilding(SceneReferenceController.SR.prefabManager.GetUniqueBuildingModule(saveData.connectedAdjacentBuildingUIDs[i]));
+		    BuildingModule adj = SceneReferenceController.SR.prefabManager.GetUniqueBuildingModule(saveData.connectedAdjacentBuildingUIDs[i]);
+		    if(!adj) continue;
+		    AddConnectedAdjacentBuilding(adj);
 	    }
 
 	    for(int i = 0; i < saveData.allPowerLinesUIDs.Count; i++) {
-		    allPowerlines.Add(SceneReferenceController.SR.prefabManager.GetUniqueBuildingModule(saveData.allPowerLinesUIDs[i]).powerLineModule);
+		    BuildingModule pl = SceneReferenceController.SR.prefabManager.GetUniqueBuildingModule(saveData.allPowerLinesUIDs[i]);
+		    if(!pl) continue;
+		    allPowerlines.Add(pl.powerLineModule);
 	    }
 	    
 	    if(buildingType != BuildingTypesEnum.ConnectingTunnel || tunnelModule != null) {
@@ -1984,7 +1990,8 @@ public class BuildingModule : NonLivingObject, ISaveable, IModdable, IBuildingFu
 		    requiredOxygen = saveData.requiredOxygen;
 	    }
 	    if(saveData.requiredPower > 0) {
-		    requiredPower = saveData.requiredPower;
+		    requiredPower = 1; // the save holds RequiredPower, with its upgrade's multiplier: take that back off
+		    requiredPower = saveData.requiredPower / RequiredPower;
 	    }
 
 	    if(powerLineModule) {
