@@ -311,6 +311,16 @@ public class RecreationalModule : MonoBehaviour, IBuildingFunctions, IMoveBuildi
 
     public void OnMoveBuildingComplete()
     {
+        for (int i = 0; i < inRangeBuildingModules.Count; i++)
+        {
+            inRangeBuildingModules[i].recreationModulesInRange.Remove(buildingModule);
+
+            if (inRangeBuildingModules[i].recreationModulesInRange.Count < 1)
+            {
+                inRangeBuildingModules[i].recreationBuildingInRange = false;
+            }
+        }
+
         OnPrePlacement();
 
         inRangeBuildingModules.CollectionChanged -= HighlightTargetBuildingModules;
@@ -319,6 +329,12 @@ public class RecreationalModule : MonoBehaviour, IBuildingFunctions, IMoveBuildi
         areaOfEffectModule.FindAllInRadius();
 
         areaOfEffectModule.AOEBuildingEvent.BTBRemoveListener(checkBuildingModulesAction);
+
+        for (int i = 0; i < inRangeBuildingModules.Count; i++)
+        {
+            inRangeBuildingModules[i].recreationBuildingInRange = true;
+            inRangeBuildingModules[i].recreationModulesInRange.Add(buildingModule);
+        }
     }
 
     public void OnNoEnergy()
