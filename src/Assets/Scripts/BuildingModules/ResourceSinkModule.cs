@@ -34,6 +34,8 @@ public class ResourceSinkModule : ResearchAttachmentModule, ISaveable
     /// we need to be able to give player some researchData.
     /// </summary>
     public int maxProgressTime;
+
+    private Coroutine processCoroutine;
     #endregion
 
 
@@ -52,7 +54,7 @@ public class ResourceSinkModule : ResearchAttachmentModule, ISaveable
     protected override void OnAttachmentActivate()
     {
         attachmentActive = true;
-        StartCoroutine(ProcessResource());
+        processCoroutine = StartCoroutine(ProcessResource());
     }
 
     /// <summary>
@@ -63,7 +65,7 @@ public class ResourceSinkModule : ResearchAttachmentModule, ISaveable
         if (attachmentActive == true)
         {
             attachmentActive = false;
-            StopCoroutine(ProcessResource());
+            StopCoroutine(processCoroutine);
         }
     }
 
@@ -89,7 +91,7 @@ public class ResourceSinkModule : ResearchAttachmentModule, ISaveable
 
         if (attachmentActive == true)
         {
-            StartCoroutine(ProcessResource());
+            processCoroutine = StartCoroutine(ProcessResource());
         }
     }
 
@@ -132,7 +134,7 @@ public class ResourceSinkModule : ResearchAttachmentModule, ISaveable
 
         if (attachmentActive == true)
         {
-            StartCoroutine(ProcessResource());
+            processCoroutine = StartCoroutine(ProcessResource());
         }
     }
 }
