@@ -12,7 +12,7 @@ public class WorshipManager : MonoBehaviour
     {
         if(numberOfShrineModules.Count == 0)
         {
-            return 100;
+            return 0;
         }
         else if(numberOfShrineModules.Count >= 3)
         {
