@@ -1496,7 +1496,7 @@ public class ObjectPlacement : MonoBehaviour, IInitialise, ISaveable
 
           selectedHitCollider = hitColliders[shortestIndex];
           var delta = hitColliders[0].transform.position - new Vector3(currentTerrainPosition.x, hitColliders[shortestIndex].transform.position.y, currentTerrainPosition.z);
-          Physics.Raycast(new Vector3(currentTerrainPosition.x - delta.x, hitColliders[shortestIndex].transform.position.y, currentTerrainPosition.z - delta.z), delta * 2f, out buildingVolumeRaycastHit, buildingVolumeLayerMask);
+          Physics.Raycast(new Vector3(currentTerrainPosition.x - delta.x, hitColliders[shortestIndex].transform.position.y, currentTerrainPosition.z - delta.z), delta * 2f, out buildingVolumeRaycastHit, delta.magnitude * 2f, buildingVolumeLayerMask);
           Debug.DrawRay(new Vector3(currentTerrainPosition.x - delta.x, hitColliders[shortestIndex].transform.position.y, currentTerrainPosition.z - delta.z), delta * 2f, Color.yellow, 2f);
         }
         else
