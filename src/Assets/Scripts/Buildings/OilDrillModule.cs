@@ -104,7 +104,7 @@ public class OilDrillModule : MonoBehaviour, IBuildingFunctions, ISaveable
 
 		var targetPosition = targetOilFieldResource.transform.TransformPoint(targetOilFieldResource.oilField.maxEfficiencyLocalPosition);
 
-		var direction = transform.position - targetPosition;
+		var direction = targetPosition - transform.position;
 		var randomOffset = Random.Range(-maxAngleOffset, maxAngleOffset);
 
 		visualDirectionIndicatorGameobject.transform.rotation = Quaternion.LookRotation(direction);
