@@ -46,6 +46,7 @@ public class GeneticSequenceStaffUI : MonoBehaviour
         {
             if (i < currentCloningLab.buildingModule.buildingRoles.Count)
             {
+                staffIcons[i].gameObject.SetActive(true);
                 staffIcons[i].SetType(currentCloningLab.buildingModule.buildingRoles[i].specialistTypeRequired);
                 if (currentCloningLab.buildingModule.buildingRoles[i].crewMemberInRole == null && !currentCloningLab.buildingModule.buildingRoles[i].IsAutomated)
                 {
