@@ -30,6 +30,7 @@ public class ModSceneInputController : MonoBehaviour
         inputManager.PlayerControls.MouseDelta.performed += ctx => middleMouseDeltaValue = ctx.ReadValue<Vector2>();
         inputManager.PlayerControls.Orbit.performed += ctx => orbitVector2 = ctx.ReadValue<Vector2>();
         inputManager.PlayerControls.MiddleMouse.performed += ctx => middleMouseInputValue = ctx.ReadValue<float>();
+        inputManager.PlayerControls.MiddleMouse.canceled += ctx => middleMouseInputValue = 0f;
 
         ModEditorSceneReferenceController.SR.menuControllerGameStart = FindObjectOfType<MenuControllerGameStart>();
     }
