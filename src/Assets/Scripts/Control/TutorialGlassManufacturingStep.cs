@@ -17,7 +17,7 @@ public class TutorialGlassManufacturingStep : ITutorialExecuteState
         {
             return advisorController.tutorialEndStep;
         }
-        return advisorController.tutorialPlaceConcreteExtractorStep;
+        return this;
     }
 
     public bool TutorialExecuteObjetive1(AdvisorController advisorController)
