@@ -236,7 +236,7 @@ public class ClickController : MonoBehaviour, IInitialise
                 }
                 else if (raycastHitAll.collider.tag == "Fish")
                 {
-                    if (!clickedControllableUnit.huntingSubmarineModule.targetFishLockedIn && clickedControllableUnit.submarineType == SubmarineType.NULL)
+                    if (clickedControllableUnit.huntingSubmarineModule != null && !clickedControllableUnit.huntingSubmarineModule.targetFishLockedIn && clickedControllableUnit.submarineType == SubmarineType.NULL)
                     {
                         clickedControllableUnit.huntingSubmarineModule.targetAnimal.animalObject = raycastHitAll.collider.gameObject.GetComponentInParent<ObjectToPool>();
                         clickedControllableUnit.huntingSubmarineModule.capturingSpecificAnimal = true;
