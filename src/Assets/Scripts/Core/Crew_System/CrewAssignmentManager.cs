@@ -639,7 +639,7 @@ public class CrewAssignmentManager : MonoBehaviour
     {
 
         //Validate.
-        if ((!buildingRole.buildingModule.crewCanAssign || buildingRole.crewMemberInRole != null || currentCrew.crewSubmarineRole != null) && !manualAssignment || buildingRole.roleType == RoleType.HoldingArea)
+        if ((!buildingRole.buildingModule.crewCanAssign || buildingRole.crewMemberInRole != null || currentCrew.crewSubmarineRole != null) && !manualAssignment && buildingRole.roleType != RoleType.HoldingArea)
         {
             return false;
         }
@@ -868,7 +868,7 @@ public class CrewAssignmentManager : MonoBehaviour
         {
             if (holdingBuilding.buildingRoles[i].roleType == RoleType.HoldingArea)
             {
-                if (holdingBuilding.buildingRoles[i].crewMemberInRole == null || holdingBuilding.buildingRoles[i].crewMemberInRole.crewRefUID != currentCrew.crewRefUID)
+                if (holdingBuilding.buildingRoles[i].crewMemberInRole == null || holdingBuilding.buildingRoles[i].crewMemberInRole.crewRefUID == currentCrew.crewRefUID)
                 {
                     holdingAreaRole = holdingBuilding.buildingRoles[i];
                     break;
