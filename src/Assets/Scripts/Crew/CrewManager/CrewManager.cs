@@ -736,7 +736,7 @@ public class CrewManager : MonoBehaviour, ISaveable, IInitialise
 
     private void AirQualityDamage(Crew crew)
     {
-        if (crew.crewPatientRole != null)
+        if (crew.crewPatientRole != null || crew.currentBuildingModule == null)
         {
             return;
         }
@@ -1265,15 +1265,15 @@ public class CrewManager : MonoBehaviour, ISaveable, IInitialise
     /// <returns>All unemployed crew and not incapacitated</returns>
     public int GetUnemployedCrewAmount()
     {
-        allEmployedCrew.Clear();
+        int unemployedCount = 0;
         for (int c = 0; c < allCrew.Count; c++)
         {
             if (allCrew[c].crewWorkplaceRole == null && !allCrew[c].IsCrewMemberIncapacitated)
             {
-                allEmployedCrew.Add(allCrew[c]);
+                unemployedCount++;
             }
         }
-        return allEmployedCrew.Count;
+        return unemployedCount;
     }
 
     /// <summary>
