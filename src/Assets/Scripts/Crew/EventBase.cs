@@ -386,7 +386,7 @@ public class EventBase : ScriptableObject, ISaveable
             allObjectiveTasks[i].parentObjective = this;
         }
 
-        eventActivateMessage.eventUID = uniqueID;
+        if (eventActivateMessage != null) eventActivateMessage.eventUID = uniqueID;
     }
 
     public void SetAvailableOptions()
