@@ -1109,7 +1109,10 @@ public class Crew : ISaveable
 			{
 				hospitalBuildingModule = SceneReferenceController.SR.prefabManager.GetUniqueBuildingModule(SaveData.hospitalBuildingModuleUID);
 				crewPatientRole = hospitalBuildingModule.secondaryBuildingRoles.Where((BuildingRole x) => x.uniqueID == SaveData.crewPatientRoleID).FirstOrDefault();
-				crewPatientRole.AssignCrewToRole(this, fromLoad: true);
+				if (crewPatientRole != null)
+				{
+					crewPatientRole.AssignCrewToRole(this, fromLoad: true);
+				}
 				hospitalBuildingModule.medicalBayModule.CheckTreatableCrew();
 			}
 		}
@@ -1133,7 +1136,7 @@ public class Crew : ISaveable
 				Debug.LogError("Crew (Prisoner) could not find their brig");
 			}
 		}
-		if (SaveData.crewHoldingAreaRoleID != "-1")
+		if (SaveData.crewHoldingAreaRoleID != "-1" && SceneReferenceController.SR.prefabManager.GetUniqueBuildingModule(SaveData.holdingAreaModuleID) != null)
 		{
 			BuildingModule uniqueBuildingModule5 = SceneReferenceController.SR.prefabManager.GetUniqueBuildingModule(SaveData.holdingAreaModuleID);
 			crewHoldingRole = uniqueBuildingModule5.buildingRoles.Where((BuildingRole x) => x.uniqueID == SaveData.crewHoldingAreaRoleID).FirstOrDefault();
