@@ -219,12 +219,12 @@ public class ClickableObject : MonoBehaviour
 
     public void AddStatusTag(TagType tagType, string ID, int tagPriority, SubTagTypes objectStatusTags, GameObject objectToTag, Vector3 objectToTagPosition, int associatedMessagetype = -1, string associatedEventUID = "-1", bool isSnappedToScreen = false)
     {
-        OnAddObjectStatusTag?.Invoke(this, CreateNewTagInformation(tagType, ID, tagPriority, objectStatusTags, objectStatusTags, objectToTag, objectToTagPosition, associatedMessagetype, associatedEventUID));
+        OnAddObjectStatusTag?.Invoke(this, CreateNewTagInformation(tagType, ID, tagPriority, objectStatusTags, objectStatusTags, objectToTag, objectToTagPosition, associatedMessagetype, associatedEventUID, isSnappedToScreen));
     }
 
     public void AddStatusTag(TagType tagType, string ID, int tagPriority, SubTagTypes objectStatusTags, SubTagTypes icon, GameObject objectToTag, Vector3 objectToTagPosition, int associatedMessagetype = -1, string associatedEventUID = "-1", bool isSnappedToScreen = false)
     {
-        OnAddObjectStatusTag?.Invoke(this, CreateNewTagInformation(tagType, ID, tagPriority, objectStatusTags, icon, objectToTag, objectToTagPosition, associatedMessagetype, associatedEventUID));
+        OnAddObjectStatusTag?.Invoke(this, CreateNewTagInformation(tagType, ID, tagPriority, objectStatusTags, icon, objectToTag, objectToTagPosition, associatedMessagetype, associatedEventUID, isSnappedToScreen));
     }
 
     public void RemoveObjectStatusTag(string tagID)
