@@ -191,7 +191,7 @@ public class DemolitionBeaconModule : MonoBehaviour, IBuildingFunctions, ISaveab
         DemolitionBeaconModule.SaveEntityData savableData = new DemolitionBeaconModule.SaveEntityData
         {
             bombsDetonated = bombsDetonated,
-            parentId = parentSonarTowerModule.buildingModule.savableEntity.uniqueID
+            parentId = parentSonarTowerModule != null ? parentSonarTowerModule.buildingModule.savableEntity.uniqueID : string.Empty
         };
 
         return savableData;
