@@ -291,6 +291,7 @@ public class DestroyedLabModule : MonoBehaviour, ISaveable, IBuildingFunctions
         {
             AnimalInstance sample = SceneReferenceController.SR.wildlifeAcquisitionManager.GetAnimalFromId(saveData.currentAnimalId);
             AssignSample(sample);
+            this.researchProgress = saveData.researchProgress;
         }
 
         if (isRepaired)
