@@ -447,7 +447,7 @@ public class GameController : MonoBehaviour
         sceneReferenceController.modLoader.allMods = Game.current.modActivationInfo.mods;
         sceneReferenceController.modLoader.buildingMods = Game.current.modActivationInfo.buildingMods;
 
-        for (int i = 0; i < sceneReferenceController.modLoader.modToggles.Count; i++)
+        for (int i = 0; i < sceneReferenceController.modLoader.modToggles.Count && i < sceneReferenceController.modLoader.allMods.Count(); i++)
         {
             sceneReferenceController.modLoader.modToggles[i].toggle.isOn = sceneReferenceController.modLoader.allMods[i].active;
         }
