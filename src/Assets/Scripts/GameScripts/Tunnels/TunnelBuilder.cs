@@ -2045,7 +2045,10 @@ public class TunnelBuilder : MonoBehaviour, IPathBuilder
             tunnelConnectionPrefabs[i].TunnelConnectionMeshRenderer.materials = mats;
 
             tunnelConnectionPrefabs[i].parentTunnelModule = thisTunnel;
-            tunnelConnectionPrefabs[i].tunnelConnectionBuildingModule.buildingVolumeCollider.enabled = true;
+            if (tunnelConnectionPrefabs[i].tunnelConnectionBuildingModule.buildingVolumeCollider != null)
+            {
+                tunnelConnectionPrefabs[i].tunnelConnectionBuildingModule.buildingVolumeCollider.enabled = true;
+            }
 
             tunnelConnectionPrefabs[i].tunnelConnectionBuildingModule.buildingFootprintCollider.gameObject.SetActive(true);
             pathController.buildingManager.tunnelConnectionPointModules.Add(tunnelConnectionPrefabs[i].tunnelConnectionBuildingModule);
