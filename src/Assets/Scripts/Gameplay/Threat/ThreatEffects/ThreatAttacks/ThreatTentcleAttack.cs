@@ -297,6 +297,9 @@ public class ThreatTentcleAttack : ThreatPrimaryAttack
                 targetedBuildingModule.UnderAttackFromThreat = false;
 
 
+                if (targetedBuildingModule.savableEntity.uniqueID != null)
+                    ThreatWave.buildingsHit.Add(targetedBuildingModule.savableEntity.uniqueID);
+
                 this.targetedBuildingModule = null;
                 HasHit = true;
                 SceneReferenceController.SR.gameAudioController.threatAttackEffect.Play();
