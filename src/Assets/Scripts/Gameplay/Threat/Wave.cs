@@ -178,7 +178,7 @@ public class Wave
             {
                 maxNumberofAttacks = (int)(maxNumberofAttacks * attackNumberMultipliers[0]);
             }
-            else if (waveNumber > 2 && waveNumber < 4)
+            else if (waveNumber >= 2 && waveNumber < 4)
             {
                 maxNumberofAttacks = (int)(maxNumberofAttacks * attackNumberMultipliers[1]);
             }
@@ -204,7 +204,7 @@ public class Wave
             {
                 timer *= stateMultipliers[0];
             }
-            else if (waveNumber > 2 && waveNumber < 4)
+            else if (waveNumber >= 2 && waveNumber < 4)
             {
                 timer *= stateMultipliers[1];
             }
