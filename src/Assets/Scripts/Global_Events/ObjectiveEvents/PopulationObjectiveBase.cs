@@ -55,6 +55,10 @@ public class PopulationObjectiveBase:ObjectiveEventBase
             {
                 targetBuildingModule.OnBuildingFullyFunctional += BuildingFunctional;
             }
+            else
+            {
+                ActivateOutcome();
+            }
         }
     }
     public void BuildingConstructed(object o, bool value)
