@@ -12,6 +12,7 @@ public class ActivateUVModeTask : EventTaskBase
         if (SceneReferenceController.SR.threatManager.UVMode)
         {
             this.TaskComplete();
+            return;
         }
         SceneReferenceController.SR.threatManager.OnUVModeToggle += UVModeToggled;
         base.TaskEnter();
