@@ -14,6 +14,7 @@ public class AudioEventTask : EventTaskBase
         if (audio == null)
         {
             TaskComplete();
+            return;
         }
         SceneReferenceController.SR.gameAudioController.audioEventSource.OnPlaybackFinished += OnPlaybackFinished;
         SceneReferenceController.SR.gameAudioController.audioEventSource.Play(this);
