@@ -428,6 +428,8 @@ public class PowerGridManager : MonoBehaviour, ISaveable, IInitialise
             g.powerGridRef = null;
         }
 
+        allPowerGrids.Remove(powerGrid);
+
         foreach (var g in generators)
         {
             CreateNewGrid(g, previousGridUID);
