@@ -113,9 +113,9 @@ public class HUDStatUIItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHa
         if (resourceType == ResourceType.Uranium)
         {
             int uraniumDaysRemaining = SceneReferenceController.SR.powerPriorityManager.GetUraniumDaysRemaining();
-            if (uraniumDaysRemaining != -1 && uraniumDaysRemaining <= 5)
+            if (uraniumDaysRemaining != -1)
             {
-                if (statText.color == Color.white)
+                if (uraniumDaysRemaining <= 5)
                 {
                     lowWarningAnimator.SetBoolParam(warningHash, true);
                 }
