@@ -156,7 +156,7 @@ public class InputController : MonoBehaviour, InputManager.IPlayerControlsAction
                 currentPrimaryRay = mainCamera.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0));
             }
         }
-        if (inGameRayCastActive && Mouse.current.rightButton.isPressed)
+        if (inGameRayCastActive && Mouse.current != null && Mouse.current.rightButton.isPressed)
         {
             if (rightClickMove)
             {
@@ -441,6 +441,7 @@ public class InputController : MonoBehaviour, InputManager.IPlayerControlsAction
         inputManager.Intro.SetCallbacks(this);
         inputManager.CinematicCamera.SetCallbacks(this);
         inputManager.Photomode.SetCallbacks(this);
+        inputManager.ConsoleSelectionWheelControls.SetCallbacks(this);
     }
 
     public void OnDisconnectedController()
