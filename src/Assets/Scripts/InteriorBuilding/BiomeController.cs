@@ -254,12 +254,12 @@ public class BiomeController : MonoBehaviour, IInitialise
                 {
                     if (filter(generatedBiomes[i]))
                     {
-                        minDist = Mathf.Min(distX, distZ);
+                        minDist = distY;
                         index =  i;
                     }
                 } else
                 {
-                    minDist = Mathf.Min(distX, distZ);
+                    minDist = distY;
                     index = i;
                 }
             }
