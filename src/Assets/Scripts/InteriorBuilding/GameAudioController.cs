@@ -99,6 +99,9 @@ public class GameAudioController : MonoBehaviour
     private AudioSource currentMusicAudioSource = null;
     private AudioSource previousMusicAudioSource = null;
     private int audioSourceIndex;
+    private Coroutine tickCoroutine = null;
+    private Coroutine trackEndedCoroutine = null;
+    private Coroutine fadeCoroutine = null;
     
     [Header("Cinematic")] 
     public AudioSource cinematicBiomeDiscovery;
@@ -137,7 +140,7 @@ public class GameAudioController : MonoBehaviour
     public void PlayFirstMusicTrackAfterIntro()
     {
         PlaySpecificTrack(gameStartMusicAudioSource);
-        StartCoroutine(Tick());
+        tickCoroutine = StartCoroutine(Tick());
         SceneReferenceController.SR.threatManager.OnThreatWaveAttack += UpdateTensionScoreLarge;
         SceneReferenceController.SR.resourceController.EmergencyModeActivateEventHandler += UpdateTensionScoreMedium;
     }
@@ -210,19 +213,21 @@ public class GameAudioController : MonoBehaviour
 
         audioSource.Play();
         currentMusicAudioSource = audioSource;
-        StartCoroutine(TrackEnded(audioSource.clip.length - 5));
+        trackEndedCoroutine = StartCoroutine(TrackEnded(audioSource.clip.length - 5));
         
     }
 
     private void PlayRandomTrack()
     {
         isTrackCurrentlyPlaying = true;
-        StopAllCoroutines();
+        if (tickCoroutine != null) StopCoroutine(tickCoroutine);
+        if (trackEndedCoroutine != null) StopCoroutine(trackEndedCoroutine);
 
         if (currentMusicAudioSource != null)
         {
+            if (fadeCoroutine != null) { StopCoroutine(fadeCoroutine); previousMusicAudioSource.Stop(); }
             previousMusicAudioSource = currentMusicAudioSource;
-            StartCoroutine(SceneReferenceController.SR.persistentAudioController.StartFade(previousMusicAudioSource,5f,0f,0));
+            fadeCoroutine = StartCoroutine(SceneReferenceController.SR.persistentAudioController.StartFade(previousMusicAudioSource,5f,0f,0));
         }
         
         if (TensionScore < 30)
@@ -232,7 +237,7 @@ public class GameAudioController : MonoBehaviour
             musicAudioSources[newMusicTrackIndex].volume = 0.3f;
             
             currentMusicAudioSource = musicAudioSources[newMusicTrackIndex];
-            StartCoroutine(TrackEnded(musicAudioSources[newMusicTrackIndex].clip.length - 5));
+            trackEndedCoroutine = StartCoroutine(TrackEnded(musicAudioSources[newMusicTrackIndex].clip.length - 5));
         }
         else if (TensionScore < 50)
         {
@@ -241,7 +246,7 @@ public class GameAudioController : MonoBehaviour
             mediumTensionAudioSources[newMusicTrackIndex].volume = 0.3f;
             
             currentMusicAudioSource = mediumTensionAudioSources[newMusicTrackIndex];
-            StartCoroutine(TrackEnded(mediumTensionAudioSources[newMusicTrackIndex].clip.length - 5));
+            trackEndedCoroutine = StartCoroutine(TrackEnded(mediumTensionAudioSources[newMusicTrackIndex].clip.length - 5));
         }
         else
         {
@@ -250,10 +255,10 @@ public class GameAudioController : MonoBehaviour
             highTensionAudioSources[newMusicTrackIndex].volume = 0.3f;
             
             currentMusicAudioSource = highTensionAudioSources[newMusicTrackIndex];
-            StartCoroutine(TrackEnded(highTensionAudioSources[newMusicTrackIndex].clip.length - 5));
+            trackEndedCoroutine = StartCoroutine(TrackEnded(highTensionAudioSources[newMusicTrackIndex].clip.length - 5));
         }
 
-        StartCoroutine(Tick());
+        tickCoroutine = StartCoroutine(Tick());
     }
     
 public int RandomExcept(int fromNr, int exclusiveToNr, int exceptNr)
@@ -287,13 +292,14 @@ public int RandomExcept(int fromNr, int exclusiveToNr, int exceptNr)
         int index = updateActions.Count;
         float originalVolume = source.volume;
 
-        Action action = () => {
+        Action action = null;
+        action = () => {
             if (source.time >= end)
             {
                 
                 source.Stop();
                 source.volume = originalVolume;
-                updateActions.RemoveAt(index);
+                updateActions.Remove(action);
             }
             else if (source.time > end - fadeOutTime)
             {
