@@ -79,6 +79,8 @@ public class FishInventory : MonoBehaviour, IInventorySharedFunctionality
             }
             else //empty species
             {
+                inventoryItem.buttons[(int)InventoryButtonData.Submit].gameObject.SetActive(false);
+                inventoryItem.buttons[(int)InventoryButtonData.RemoveFromSelection].gameObject.SetActive(false);
                 inventoryItem.gameObjects[(int)InventoryGameObjectData.ActiveSlotIndicator].SetActive(false);
                 inventoryItem.gameObjects[(int)InventoryGameObjectData.NoSlotIndicator].SetActive(true);
                 inventoryItem.gameObjects[(int)InventoryGameObjectData.GeneCostPanel].SetActive(false);
@@ -90,6 +92,8 @@ public class FishInventory : MonoBehaviour, IInventorySharedFunctionality
             inventoryItem.gameObjects[(int)InventoryGameObjectData.ActiveSlotIndicator].SetActive(false);
             inventoryItem.gameObjects[(int)InventoryGameObjectData.NoSlotIndicator].SetActive(false);
             inventoryItem.gameObjects[(int)InventoryGameObjectData.GeneCostPanel].SetActive(true);
+            inventoryItem.buttons[(int)InventoryButtonData.Submit].gameObject.SetActive(false);
+            inventoryItem.buttons[(int)InventoryButtonData.RemoveFromSelection].gameObject.SetActive(false);
 
         }
 
