@@ -53,14 +53,14 @@ public class AnimalTypeList
     /// <param name="animal">The animal you want to remove.</param>
     public void Remove(AnimalInstance animal)
     {
-        AnimalTypeListing listing = animalListings.FirstOrDefault(x => x.animalID == animal.animalDefinition.animalID);
+        AnimalTypeListing listing = animalListings.FirstOrDefault(x => x.animals.Contains(animal));
 
         if (listing == null)
         {
             return;
         }
 
-        listing.RemoveAnimalFromList(listing.GetAnimal());
+        listing.RemoveAnimalFromList(animal);
 
         // If this listing is empty, disregard it.
         if (listing.animals.Count == 0)
