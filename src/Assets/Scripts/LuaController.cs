@@ -94,7 +94,11 @@ public class LuaController : MonoBehaviour
         }    
         else
         {
-            Resources.Load<TextAsset>(fn);
+            TextAsset asset = Resources.Load<TextAsset>(fn);
+            if (asset != null)
+            {
+                result = asset.bytes;
+            }
         }
 
         //Return the bytes.
