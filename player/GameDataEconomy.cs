@@ -31,8 +31,8 @@ public static partial class GameData
 
         var hub = B(BuildingTypesEnum.CentralHub);
         // The hub's stockpile sits on a child object: the hub counts as a stockpile (mining subs deliver to it), while its
-        // construction raises no cap (a new game's caps are startingStockpileLimit, set after the hub is built).
-        var hubStockpile = hub.stockpileModule = Obj("Stockpile", hub.transform, typeof(StockpileModule)).GetComponent<StockpileModule>(); hubStockpile.buildingModule = hub; hubStockpile.stockpileType = StockpileTypeEnum.AllResources; hubStockpile.maxStockpileIncreaseAmount = 500; // what a loaded game's caps start from (ResourceController.SetStockpileMaxStorage), as a new game's startingStockpileLimit
+        // construction raises no cap (a new or loaded game's caps start from startingStockpileLimit).
+        var hubStockpile = hub.stockpileModule = Obj("Stockpile", hub.transform, typeof(StockpileModule)).GetComponent<StockpileModule>(); hubStockpile.buildingModule = hub; hubStockpile.stockpileType = StockpileTypeEnum.AllResources;
         var foodStockpile = B(BuildingTypesEnum.FoodStockpile).GetComponent<StockpileModule>(); foodStockpile.stockpileType = StockpileTypeEnum.Food; foodStockpile.maxStockpileIncreaseAmount = 300;
 
         var farm = B(BuildingTypesEnum.LowQualityFarm);

@@ -210,7 +210,7 @@ public class ResourceController : MonoBehaviour, IInitialise, ISaveable
         else
         {
             resourceCount = System.Enum.GetNames(typeof(ResourceType)).Length;
-            allResourcesMaxStorage = new ObservableCollection<float>(new float[resourceCount]);
+            allResourcesMaxStorage = new ObservableCollection<float>(Enumerable.Repeat((float)startingStockpileLimit, resourceCount));
             SetStockpileMaxStorage();
         }
 
@@ -326,7 +326,7 @@ public class ResourceController : MonoBehaviour, IInitialise, ISaveable
             {
                 allResources[resourceIndex] += amount;
                 resourceFullValueApplied = true;
-            } else if (allResources[resourceIndex] > allResourcesMaxStorage[resourceIndex])
+            } else if (allResources[resourceIndex] >= allResourcesMaxStorage[resourceIndex])
             {
                 overCapacity = amount;
                 resourceFullValueApplied = false;
@@ -466,6 +466,10 @@ public class ResourceController : MonoBehaviour, IInitialise, ISaveable
     public BuildingModule GetNearestStockpile(Vector3 origin)
     {
         List<BuildingModule> buildingModules = buildingManager.buildingModules.Where(x => x.stockpileModule != null).Where(x => x.BuildingStage == BuildingModule.BuildingConstructionStage.ConstructionComplete).ToList();
+        if (buildingModules.Count == 0)
+        {
+            return null;
+        }
         BuildingModule closestStockpile = buildingModules[0];
         float closestStockpileDistance = Vector3.Distance(origin, buildingModules[0].transform.position);
         for (int i = 0; i < buildingModules.Count; i++)
