@@ -47,7 +47,6 @@ public class MiningRelayInventory : MonoBehaviour, IInventorySharedFunctionality
     {
         ResourceCapacity resource = (ResourceCapacity)item;
 
-        for (int i = 0; i < resources.Count; i++)
         {
             inventoryItem.imagesItems[4].sprite = UIStyle.Instance.GetResourceSprite(resource.resourceType);
             inventoryItem.textItemsTMP[0].text = LocalizationManager.Localize($"_{resource.resourceType}Resource");
