@@ -83,6 +83,9 @@ public class MiningSubInventory : MonoBehaviour, IInventorySharedFunctionality
 
         for (int i = 0; i < inventoryBase.queuedSlots.Count; i++)
         {
+            if (inventoryBase.queuedSlots[i].controllableUnit == null)
+                continue;
+
             SetHighlight(inventoryBase.queuedSlots[i], index, miningCategories[index]);
         }
     }
