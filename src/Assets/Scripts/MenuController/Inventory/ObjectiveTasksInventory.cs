@@ -13,6 +13,8 @@ public class ObjectiveTasksInventory : MonoBehaviour, IInventorySharedFunctional
 
     public List<object> CreateInventory<T>(List<T> objectList)
     {
+        int slotIndex = 0;
+
         for (int i = 0; i < objectList.Count; i++)
         {
             EventTaskBase eventTask = objectList[i] as EventTaskBase;
@@ -27,16 +29,18 @@ public class ObjectiveTasksInventory : MonoBehaviour, IInventorySharedFunctional
                 continue;
             }
 
-            if (inventoryBase.queuedSlots.Count > i)
+            if (inventoryBase.queuedSlots.Count > slotIndex)
             {
-                InventoryItem item = inventoryBase.GetInventoryItem(i);
-                PopulateInventoryUIElements(item, objectList[i], i);
+                InventoryItem item = inventoryBase.GetInventoryItem(slotIndex);
+                PopulateInventoryUIElements(item, objectList[i], slotIndex);
             }
             else
             {
                 InventoryItem newItem = inventoryBase.CreateInventorySlot(objectList[i]);
-                PopulateInventoryUIElements(newItem, objectList[i], i);
+                PopulateInventoryUIElements(newItem, objectList[i], slotIndex);
             }
+
+            slotIndex++;
         }
 
         return inventoryBase.listOfInventoryItems;
