@@ -690,8 +690,13 @@ public class ScenarioManager : MonoBehaviour
 
         for (int i = 0; i < scenarioFileInfos.Length; i++)
         {
+            CustomScenarioSettings loadedSettings = LoadScenarioFromPath(scenarioFileInfos[i].FullName);
+            if (loadedSettings == null)
+            {
+                continue;
+            }
             ScenarioButton scenarioButton = Instantiate(scenarioButtonPrefab);
-            scenarioButton.customScenarioSettings = LoadScenarioFromPath(scenarioFileInfos[i].FullName);
+            scenarioButton.customScenarioSettings = loadedSettings;
             scenarioButton.customScenarioSettings.isCustom = true;
             scenarioButton.scenarioManager = this;
             scenarioButton.path = scenarioFileInfos[i].FullName;
