@@ -61,7 +61,7 @@ public class POIEvent : EventBase
                 }
             }
 
-            if (destroySubOnFailure && selectedIndex < decisions.Count && decisions[selectedIndex].hasFailedByChance)
+            if (destroySubOnFailure && explorationSubmarineModule != null && selectedIndex < decisions.Count && decisions[selectedIndex].hasFailedByChance)
             {
                 SceneReferenceController.SR.menuController.menuControllerAlerts.AlertPanel(LocalizationManager.Localize("_SubDestroyedAlert",explorationSubmarineModule.subName), OutcomePanels.Negative);
                 SceneReferenceController.SR.controllableUnitManager.DestroyControllableUnit(explorationSubmarineModule.controllableUnit, false, true, false);
