@@ -15,7 +15,7 @@ public class MeshCombiner : MonoBehaviour
         {
             MeshFilter mf = t.GetComponent<MeshFilter>();
 
-            Matrix4x4 parentMatrix = t.transform.worldToLocalMatrix;
+            Matrix4x4 parentMatrix = transform.worldToLocalMatrix;
 
             MeshRenderer meshRenderer = mf.GetComponent<MeshRenderer>();
 
