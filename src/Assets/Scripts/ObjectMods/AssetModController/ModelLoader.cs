@@ -37,6 +37,7 @@ public class ModelLoader : MonoBehaviour
     private void OnError(IContextualizedError obj)
     {
         Debug.LogError($"An error ocurred while loading your Model: {obj.GetInnerException()}");
+        _loadModelButton.interactable = true;
     }
 
     /// <summary>
@@ -62,6 +63,7 @@ public class ModelLoader : MonoBehaviour
         else
         {
             Debug.Log("Model could not be loaded.");
+            return;
         }
         
 
