@@ -49,7 +49,11 @@ public class PhotoModeFreeCamera : MonoBehaviour
 
     public void SetOrbit()
     {
-        Physics.Raycast(GetComponent<Camera>().ScreenPointToRay(Input.mousePosition), out var hitInfo, 1000f);
+        if (!Physics.Raycast(GetComponent<Camera>().ScreenPointToRay(Input.mousePosition), out var hitInfo, 1000f))
+        {
+            isOrbiting = false;
+            return;
+        }
         if ((bool)hitInfo.collider.GetComponentInParent<AnimalClickableObject>())
         {
             virtualCamera1.Follow = hitInfo.collider.GetComponentInParent<AnimalClickableObject>().transform;
