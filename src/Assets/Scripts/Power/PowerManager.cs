@@ -246,7 +246,7 @@ public class PowerManager : MonoBehaviour
         {
             if (buildingManager.isBuildingFunctional(poweredBuildings[i]))
             {
-                powerGenerated += allPowerGenerators[i].PowerOutput;
+                powerGenerated += poweredBuildings[i].powerGeneratorModule.PowerOutput;
             }            
         }
         
