@@ -328,8 +328,8 @@ public class PowerPriorityManager : MonoBehaviour, IInitialise
             return -1;
         }
 
-        return (int)SceneReferenceController.SR.resourceController.allResources[(int)ResourceType.Uranium] /
-                    (int)SceneReferenceController.SR.powerManager.TotalUraniumConsumedPerDay;
+        return (int)(SceneReferenceController.SR.resourceController.allResources[(int)ResourceType.Uranium] /
+                    SceneReferenceController.SR.powerManager.TotalUraniumConsumedPerDay);
     }
 
     private bool SearchBuildingComp(List<int> Buildings, int value)
