@@ -68,6 +68,7 @@ public class ThreatManager : MonoBehaviour, ISaveable, IInitialise
     public Wave ThreatWave;
     public List<SerializableVector2> AllActiveThreatAttacks { get; private set; } = new();
     List<ThreatConstantEffect> activeThreatEffects = new();
+    int activatedEffectsTier = -1;
     private WaitForSeconds threatLoopDelay = new WaitForSeconds(1);
     public ThreatBaseState CurrentThreatState;
 
@@ -361,6 +362,8 @@ public class ThreatManager : MonoBehaviour, ISaveable, IInitialise
 
     void ActivateThreatEffects(int threatTier)
     {
+        if (threatTier <= activatedEffectsTier) { return; }
+        activatedEffectsTier = threatTier;
         for (int i = 0; i < ThreatTiers[threatTier].ThreatEffects.Count; i++)
         {
             ThreatConstantEffect newA = BTBUtilities.CreateCopyScriptableObject<ThreatConstantEffect>(ThreatTiers[threatTier].ThreatEffects[i]);
