@@ -154,7 +154,7 @@ public class AudioSourceWithFinishedCallback : MonoBehaviour
 
     private void FinishPlayback()
     {
-        OnPlaybackFinished?.Invoke(currentAudioTask.uniqueId);
+        if (currentAudioTask != null) OnPlaybackFinished?.Invoke(currentAudioTask.uniqueId);
         SceneReferenceController.SR.gameAudioController.RestoreMusicAudio();
         SceneReferenceController.SR.menuController.MenuControllerAudioMessage.Hide();
         currentAudioTask = null;
