@@ -647,13 +647,15 @@ public class TerrainUtilities : MonoBehaviour
         {
             for (var y = 0; y < width; y++)
             {
-                float distance = (new Vector2(heightMapXPos, heightMapYPos) - new Vector2(x, y)).sqrMagnitude;
+                float distance = (new Vector2(halfWidth, halfWidth) - new Vector2(x, y)).sqrMagnitude;
                 if (distance < halfWidth * halfWidth)
                 {
                     heightMap[x, y] = 92 * (1 - distance / (halfWidth * halfWidth));
                 }
             }
         }
+
+        terrainData.SetHeights(heightMapXPos - halfWidth, heightMapYPos - halfWidth, heightMap);
     }
 
     public void EditSplatMap(float xPos, float yPos, float objectWidth, float objectLength, int terrainTex,
@@ -828,17 +830,21 @@ public class TerrainUtilities : MonoBehaviour
             {
                 for (int z = 0; z < terrainEditSizeInsideTerrain[terrainIndex].y; z++)
                 {
+                    float dist = Vector2.Distance(terrainCenter[terrainIndex], terrainPositions[terrainIndex] + new Vector2(x, z)) - radius / 4;
+                    if (dist < 0)
+                        dist = 0;
+                    float clamp = (.25f - dist / radius) * 2;
+                    if (clamp <= 0)
+                        clamp = .01f;
                     for (int a = 0; a < terrainDatas[terrainIndex].alphamapLayers; a++)
                     {
                         if (a == terrainTex)
                         {
-                            float dist = Vector2.Distance(terrainCenter[terrainIndex], terrainPositions[terrainIndex]) - radius / 4;
-                            if (dist < 0)
-                                dist = 0;
-                            float clamp = (.25f - dist / radius) * 2;
-                            if (clamp <= 0)
-                                clamp = .01f;
-                            alphaMaps[z, x, terrainTex] = 1f;
+                            alphaMaps[z, x, terrainTex] = Mathf.Lerp(alphaMaps[z, x, terrainTex], 1f, clamp);
+                        }
+                        else
+                        {
+                            alphaMaps[z, x, a] = Mathf.Lerp(alphaMaps[z, x, a], 0f, clamp);
                         }
                     }
                 }
