@@ -742,10 +742,10 @@ public class BuildingManager : MonoBehaviour, IInitialise
             }
         }
 
-        SceneReferenceController.SR.oxygenGridManager.RemoveBuildingFromGrid(currentBuildingModule.oxygenGridRef, currentBuildingModule);
+        SceneReferenceController.SR.oxygenGridManager.RemoveBuildingFromGrid(currentTunnel.buildingModule.oxygenGridRef, currentTunnel.buildingModule);
 
         GameObject.Destroy(currentTunnel.gameObject);
-        OnBuildingDestroyed?.Invoke(currentBuildingModule);
+        OnBuildingDestroyed?.Invoke(currentTunnel.buildingModule);
 
         if (recalculateNav)
         {
