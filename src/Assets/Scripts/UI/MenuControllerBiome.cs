@@ -160,7 +160,7 @@ public class MenuControllerBiome : MonoBehaviour
             if (speciesInfos[i].animalDefinition.animalID == habitant.AnimalDefinition.animalID)
             {
                 var speciesInfo = speciesInfos[i];
-                speciesInfo.currentAmount = value;
+                speciesInfo.currentAmount = value + cacheHabitants.Where(h => !ReferenceEquals(h, habitant) && h.AnimalDefinition.animalID == habitant.AnimalDefinition.animalID).Sum(h => h.Population);
                 speciesInfos[i] = speciesInfo;
             }
         }
@@ -180,6 +180,7 @@ public class MenuControllerBiome : MonoBehaviour
 
     public List<SpeciesInfo> GetBiomeSpeciesInfo(Biome biome)
     {
+        UnsubscribeUpdatingFishUI();
         var wam = SceneReferenceController.SR.wildlifeAcquisitionManager;
 
         speciesInfos = new List<SpeciesInfo>(0);
