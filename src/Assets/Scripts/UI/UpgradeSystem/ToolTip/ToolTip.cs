@@ -19,7 +19,10 @@ public class ToolTip
         header = _header;
         description = _description;
         toolTipinfos = new List<ToolTipInfo>();
-        icon = _icon;
+        if (_icon != null)
+        {
+            icon = _icon;
+        }
     }
 
     public ToolTip(ToolTipManager.ToolTipID _id, string _header, string _description, string _headerAmount, Action<ToolTip> _callback = null, Sprite _icon = null)
@@ -36,7 +39,10 @@ public class ToolTip
             callback = _callback;
         }
 
-        icon = _icon;
+        if (_icon != null)
+        {
+            icon = _icon;
+        }
     }
 
     public void UpdateHeaderAmountText(object sender, int value)
