@@ -98,6 +98,7 @@ public class BuildingFunctionUIItem : MonoBehaviour
                     effectAmount.text = amount.ToString();
                     break;
                 case BuildingFunctionType.Resource:
+                    if (module.productionModule == null) break;
                     float baseProductionTime = module.productionModule.BaseProductionTime;
                     effectAmount.text = string.Format("+{0} per day", module.productionModule.productionRate * (lengthOfDay / baseProductionTime));
                     break;
