@@ -242,7 +242,6 @@ public class UpgradeController : MonoBehaviour, ISaveable, IInitialise
     {
         List<BuildingModule> allBuildingModulesFromType = SceneReferenceController.SR.buildingManager.buildingModules.Where(x => x.buildingType == BuildingTypesEnum.CloningLab).ToList();
         TechTreeUpgradeItem foundItem = (TechTreeUpgradeItem)techTreeController.allTechTreeItems.FirstOrDefault(x => x.techTreeItemType == TechTreeItemType.Upgrade && x.itemID == ID);
-        for (int i = 0; i < allBuildingModulesFromType.Count; i++)
         {
             if (foundItem.itemID == 40)
             {
