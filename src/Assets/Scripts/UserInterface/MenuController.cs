@@ -62,7 +62,8 @@ public class MenuController : MonoBehaviour
     public void Awake()
     {
         FindObjectOfType<GameController>().StartAfterAdditiveSceneLoad(this);
-        SceneReferenceController.SR.persistantController.selectedLanguage = "English";
+        if (string.IsNullOrEmpty(SceneReferenceController.SR.persistantController.selectedLanguage))
+            SceneReferenceController.SR.persistantController.selectedLanguage = "English";
     }
 
 
