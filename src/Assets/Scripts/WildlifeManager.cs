@@ -146,9 +146,12 @@ public class WildlifeManager : MonoBehaviour, IInitialise , ISaveable
 
     public IEnumerator UpdateCurrentState()
     {
+        float lastStateUpdateTime = Time.time;
         yield return updateAnimalStateDelay;
         while (updatingAnimalStates)
         {
+            float elapsedStateTime = Time.time - lastStateUpdateTime;
+            lastStateUpdateTime = Time.time;
             activeWildlife = allAnimals.Where(x => x.currentStateInterface != animalPooledState).ToList();
             for (int i = 0; i < activeWildlife.Count; i++)
             {
@@ -160,7 +163,7 @@ public class WildlifeManager : MonoBehaviour, IInitialise , ISaveable
 
                 activeWildlife[i].terrainHeight = SceneReferenceController.SR.terrainUtilities.SampleTerrainHeight(activeWildlife[i].animalObject.transform.position);
 
-                activeWildlife[i].stateTime -= Time.deltaTime;
+                activeWildlife[i].stateTime -= elapsedStateTime;
 
                 if (activeWildlife[i].currentStateInterface != activeWildlife[i].previousStateInterface)
                 {
