@@ -279,7 +279,7 @@ public class MenuControllerBuildingPlacement : MonoBehaviour
       for (int i = 0; i < temp.Count; i++)
       {
          int index = resources.FindIndex(x => x.resourceType == temp[i].resourceType);
-         resources[index] = temp[i];
+         resources[index] = new ResourceCapacity { resourceType = temp[i].resourceType, resourceCategory = temp[i].resourceCategory, amount = temp[i].amount, maxAmount = temp[i].maxAmount };
       }
       for (int i = 0; i < temp.Count; i++)
       {
