@@ -481,6 +481,11 @@ public class MiningRelayModule : MonoBehaviour, IBuildingFunctions, IMoveBuildin
 
     public void OnMoveBuildingCancel()
     {
+        if (miningRelayListings.Count > 0)
+        {
+            miningRelayListings.CollectionChanged += DepositCheck;
+        }
+
         Destroy(lineRenderer.gameObject);
     }
 
