@@ -124,7 +124,10 @@ public class PopulateNotification : MonoBehaviour
                     item.textItemsTMP[1].text = Assets.SimpleLocalization.LocalizationManager.Localize("_CrewDeathLocation");
                 }
 
-                item.imagesItems[1].sprite = SceneReferenceController.SR.prefabManager.GetBuildingSprite(SceneReferenceController.SR.prefabManager.prefabManagerScriptableObject.GetBuildingListIndex(cc.currentBuildingModule.buildingType));
+                if (cc.currentBuildingModule != null)
+                {
+                    item.imagesItems[1].sprite = SceneReferenceController.SR.prefabManager.GetBuildingSprite(SceneReferenceController.SR.prefabManager.prefabManagerScriptableObject.GetBuildingListIndex(cc.currentBuildingModule.buildingType));
+                }
                 break;
             case OutcomePanels.EmergencyLowFuel:
 
