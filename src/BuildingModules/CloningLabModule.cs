@@ -227,8 +227,8 @@ public class CloningLabModule : MonoBehaviour, ISaveable, IBuildingFunctions
         {
             if (animalsInBatch[i].uniqueId.Equals(animalinstance.uniqueId))
             {
+                genomesInBatch.Remove(animalsInBatch[i].animalDefinition.genomeData);
                 animalsInBatch.RemoveAt(i);
-                genomesInBatch.RemoveAt(i);
                 if (creatingClone)
                 {
                     cloneProcessCanceled = true;
