@@ -50,8 +50,12 @@ public class CoolingModule : MonoBehaviour, ISaveable, IBuildingFunctions, IMove
         {
             foreach (BuildingModule newbm in e.NewItems)
             {
-                if (newbm != null)
+                if (newbm != null && !exculsionList.Contains(newbm.buildingType))
                 {
+                    if (!inRangeBuildingModules.Contains(newbm))
+                    {
+                        inRangeBuildingModules.Add(newbm);
+                    }
                     newbm.coolingModulesInRange.Add(buildingModule);
                 }
             }
