@@ -13,7 +13,8 @@ public class SetVariableResources : MonoBehaviour
 
     public void ChangeResourceAmount(int amount)
     {
-        resourceAmount.text = (int.Parse(resourceAmount.text) + amount).ToString();
+        int.TryParse(resourceAmount.text, out int currentAmount);
+        resourceAmount.text = (currentAmount + amount).ToString();
 
         if (int.Parse(resourceAmount.text) < 0)
         {
