@@ -217,7 +217,7 @@ public class TechTreeUIObject : MonoBehaviour
             {
                 if (j == techTreeConnections[i].connectionTechTreeSlots.Count - 1)
                 {
-                    return;
+                    break;
                 }
                 techTreeConnections[i].connectionTechTreeSlots[j].TechTreeSlotState = techTreeSlotStates;
             }
