@@ -86,14 +86,19 @@ public class EventSystemController : MonoBehaviour
             // Handle in-game outline
             if (previouslySelectedGameObject != null && eventSystem.currentInputModule != previouslySelectedGameObject)
             {
-                previouslySelectedGameObject.GetComponent<Image>().material = null;
+                Image previousImage = previouslySelectedGameObject.GetComponent<Image>();
+                if (previousImage != null)
+                {
+                    previousImage.material = null;
+                }
             }
 
-            if (eventSystem.currentSelectedGameObject.GetComponent<Image>().material != uiHighLight)
+            Image currentImage = eventSystem.currentSelectedGameObject.GetComponent<Image>();
+            if (currentImage != null && currentImage.material != uiHighLight)
             {
                 previouslySelectedGameObject = eventSystem.currentSelectedGameObject;
 
-                eventSystem.currentSelectedGameObject.GetComponent<Image>().material = uiHighLight;
+                currentImage.material = uiHighLight;
             }
            
         }
