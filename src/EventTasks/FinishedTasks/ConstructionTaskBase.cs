@@ -87,7 +87,7 @@ public class ConstructionTaskBase : EventTaskBase {
         if (requiresFullyFunctional && !buildingModule.FullyFunctional) {
             buildingModule.OnBuildingFullyFunctional += BuildingFunctional;
         }
-        else {
+        else if (SceneReferenceController.SR.buildingManager.buildingModules.Count(x => x.buildingType == taskBuildingType && (x == buildingModule || (requiresFullyFunctional ? x.FullyFunctional : x.BuildingStage == BuildingModule.BuildingConstructionStage.ConstructionComplete))) >= targetNumberOfBuildings) {
             TaskComplete();
         }
     }
@@ -110,7 +110,7 @@ public class ConstructionTaskBase : EventTaskBase {
                 Debug.LogError("No Active Subscription of this type");
             }
 
-            if (targetBuildingModules[i].buildingType == BuildingTypesEnum.DrillExtractor) {
+            if (targetBuildingModules[i].buildingType == BuildingTypesEnum.DrillExtractor && largeResource != null) {
                 largeResource.objectiveObjectHighlight = false;
                 largeResource.HighlightExitObject();
             }
