@@ -115,7 +115,7 @@ public class GatherGenomesTaskBase : EventTaskBase {
                 break;
         }
 
-        if (count >= numToGather) {
+        if (GatherGenomeTaskType == GatherGenomeTaskType.Rarity && count >= numToGather) {
             TaskComplete();
             return;
         }
