@@ -14,6 +14,7 @@ public class HousedCrewTask : EventTaskBase {
             }
 
         }
+        TaskComplete();
     }
 
     public void EventUpdate(object o, int housedCrewCount) {
