@@ -49,7 +49,7 @@ public class GameplayEventManager : MonoBehaviour, IInitialise
     public void SelectGameplayEvent()
     {
         int randomGameplayEvent = UnityEngine.Random.Range(0, allGameplayEvent.Count);
-        GameplayEvent gameplaEvent = allGameplayEvent[1];
+        GameplayEvent gameplaEvent = allGameplayEvent[randomGameplayEvent];
         gameplayEventQueue.Enqueue(gameplaEvent);
     }
 
@@ -153,7 +153,7 @@ public class GameplayEventManager : MonoBehaviour, IInitialise
             eventObject.transform.position = lightTower.gameObject.transform.position + new Vector3(0f, -2f, 0f);
             eventObject.transform.LookAt(centralHubMod.transform);
 
-            CheckEndEvent();
+            StartCoroutine(CheckEndEvent());
 
             eventObject.SetActive(true);
             eventObjectAnimator.SetBoolParam(hideTentacleHash, false);
