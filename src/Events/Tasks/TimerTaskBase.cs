@@ -26,12 +26,14 @@ public class TimerTaskBase : EventTaskBase
         if (args.NewItems != null)
         {
             taskFailed = true;
+            SceneReferenceController.SR.crewManager.allDeadCrew.CollectionChanged -= TimerObjectiveCheck;
             parentObjective.ActivateOutcome(false);
         }
     }
 
     public override void TaskComplete()
     {
+        SceneReferenceController.SR.crewManager.allDeadCrew.CollectionChanged -= TimerObjectiveCheck;
         parentObjective.ActivateOutcome(true);
     }
 }
