@@ -86,9 +86,12 @@ public class FlashingImageModule : MonoBehaviour
 
             if (elapsedTime >= flashRate)
             {
-                if(direction == false && audioSource != null)
+                if(direction == false)
                 {
-                    audioSource.Play();
+                    if(audioSource != null)
+                    {
+                        audioSource.Play();
+                    }
                     if(active == false)
                     {
                         yield break;
