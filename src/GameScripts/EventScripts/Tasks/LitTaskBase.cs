@@ -10,7 +10,7 @@ public class LitTaskBase : EventTaskBase
     public override void TaskEnter()
     {
         // Check if objective already done;
-        if (SceneReferenceController.SR.resourceManager.litResources.FirstOrDefault(x => x.resourceType == taskResourceType && x.isLargeResourceDeposit) != null)
+        if (SceneReferenceController.SR.resourceManager.litResources.FirstOrDefault(x => x.resourceType == taskResourceType && x.isLargeResourceDeposit == islargeResource) != null)
         {
             TaskComplete();
             return;
