@@ -10,8 +10,8 @@ public class SonarTowerFindResourceTask : EventTaskBase
     public override void TaskEnter()
     {
         // Check if objective already done;
-        if (SceneReferenceController.SR.sonarTowerManager.scannedResources.FirstOrDefault(x=>x.resourceType == taskResourceType && x.isLargeResourceDeposit) != null ||
-            SceneReferenceController.SR.resourceManager.litResources.FirstOrDefault(x => x.resourceType == taskResourceType && x.isLargeResourceDeposit) != null)
+        if (SceneReferenceController.SR.sonarTowerManager.scannedResources.FirstOrDefault(x=>x.resourceType == taskResourceType && x.isLargeResourceDeposit == islargeResource) != null ||
+            SceneReferenceController.SR.resourceManager.litResources.FirstOrDefault(x => x.resourceType == taskResourceType && x.isLargeResourceDeposit == islargeResource) != null)
         {
             TaskComplete();
             return;
