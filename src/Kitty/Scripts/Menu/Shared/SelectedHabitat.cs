@@ -70,7 +70,7 @@ public class SelectedHabitat : MonoBehaviour
         UIStyle uiStyle = UIStyle.Instance;
         surroundingElements.objectIconBG.color = uiStyle.GetColour(UIColours.Purple);
         surroundingElements.objectIcon.sprite = uiStyle.GetSprite(UISprites.Habitat);
-        if (habitat.habitant.IsDepleted())
+        if (habitat.habitant != null && habitat.habitant.IsDepleted())
         {
             surroundingElements.objectName.text = LocalizationManager.Localize("_DepletedHabitatTitle");
             surroundingElements.objectDescription.text = LocalizationManager.Localize("_DepletedHabitatDescription");
@@ -86,8 +86,11 @@ public class SelectedHabitat : MonoBehaviour
             surroundingElements.objectName.text = LocalizationManager.Localize("_Habitat");
             surroundingElements.objectDescription.text = LocalizationManager.Localize(habitat.objectDescription);
         }
-        surroundingElements.objectStatus.text = LocalizationManager.Localize(habitat.habitant.AnimalDefinition.GetAnimalRarityString());
-        UpdateSelectedHabitatUI(habitat);
+        if (habitat.habitant != null)
+        {
+            surroundingElements.objectStatus.text = LocalizationManager.Localize(habitat.habitant.AnimalDefinition.GetAnimalRarityString());
+            UpdateSelectedHabitatUI(habitat);
+        }
     }
 
     public void UpdateSelectedHabitatUI(Habitat habitat)
