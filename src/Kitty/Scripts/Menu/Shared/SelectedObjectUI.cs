@@ -247,7 +247,7 @@ public class SelectedObjectUI : MonoBehaviour
     {
         objectDescription.text = LocalizationManager.Localize(animal.animalDescriptionLocalisationKey);
         objectName.text = LocalizationManager.Localize(animal.animalNameLocalisationKey);
-        objectStatus.text = LocalizationManager.Localize($"_Wildlife{LocalizationManager.Localize(SceneReferenceController.SR.menuController.menuControllerClickableObject.FaunaRarityStrings[(int)animal.animalRarity])}RarityText");
+        objectStatus.text = LocalizationManager.Localize($"_Wildlife{SceneReferenceController.SR.menuController.menuControllerClickableObject.FaunaRarityStrings[(int)animal.animalRarity]}RarityText");
     }
 
     public void OnPOIButtonClicked()
