@@ -341,6 +341,14 @@ public class OxygenGridManager : MonoBehaviour, ISaveable, IInitialise
             oxygenGrid.BuildingModules[i].OnBuildingFullyFunctional -= BuildingOnGridUnfunctional;
         }
 
+        for (int i = 0; i < oxygenGrid.TunnelModules.Count; i++)
+        {
+            for (int j = 0; j < oxygenGrid.TunnelModules[i].tunnelConnectionPrefabs.Count; j++)
+            {
+                oxygenGrid.TunnelModules[i].tunnelConnectionPrefabs[j].tunnelConnectionBuildingModule.oxygenGridRef = null;
+            }
+        }
+
         //collect the oxygen generators of the old grid
         List<BuildingModule> listOfDestroyedGenerators = oxygenGrid.BuildingModules.Where(x => x.oxygenGeneratorModule != null).ToList();
 
