@@ -199,6 +199,7 @@ public class MenuGenerator : MonoBehaviour, IInitialise
         // This could be some weird debris since we don't have the building module.
         indexOfListForButton = 8;
         // If it's not a building, we don't have a building menu for new things yet
+        continue;
       }
 
       //Create buttons with proper parents
