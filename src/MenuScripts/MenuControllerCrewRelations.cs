@@ -137,7 +137,7 @@ public class MenuControllerCrewRelations : MonoBehaviour, IInitialise
                 }
             }
 
-            if (eventBase.decisions.Count > uIPromptSelections.Count)
+            if (eventBase != null && eventBase.decisions.Count > uIPromptSelections.Count)
             {
                 Debug.LogError(eventBase.eventBaseName + " has " + eventBase.decisions.Count + " decisions. " + uIPromptSelections.Count + " UI buttons available.");
             }
