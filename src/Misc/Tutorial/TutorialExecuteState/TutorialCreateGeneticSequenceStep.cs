@@ -19,7 +19,7 @@ public class TutorialCreateGeneticSequenceStep : ITutorialExecuteState
         {
             return advisorController.introductionToGeneticsEndStep;
         }
-        return advisorController.introductionToGeneticsEndStep;
+        return this;
     }
     /// <summary>
     /// Check the First Objective in this step
