@@ -97,6 +97,7 @@ public class PrefabManagerScriptableObject : ScriptableObject
         }
         for (int i = 0; i < allPrefabs.Count; i++)
         {
+            if (allPrefabs[i] == null || allPrefabs[i].GetComponent<SavableEntity>() == null) continue;
             if (allPrefabs[i].GetComponent<BuildingModule>() != null || allPrefabs[i].GetComponent<TunnelSplineModule>() != null || allPrefabs[i].GetComponent<TunnelModule>() != null || allPrefabs[i].GetComponent<PowerLineModule>() != null)
             {
                 allPrefabs[i].GetComponent<SavableEntity>().isReadyToSave = false;
@@ -211,7 +212,7 @@ public class PrefabManagerScriptableObject : ScriptableObject
     {
         for (int i = 0; i < allPrefabs.Count; i++)
         {
-            if (allPrefabs[i].GetComponent<BuildingModule>() != null)
+            if (allPrefabs[i] != null && allPrefabs[i].GetComponent<BuildingModule>() != null)
             {
                 if (allPrefabs[i].GetComponent<BuildingModule>().buildingType != BuildingTypesEnum.DestroyedCentralHub)
                 {
@@ -529,7 +530,7 @@ public class PrefabManagerScriptableObject : ScriptableObject
     {
         for (int i = 0; i < allPrefabs.Count; i++)
         {
-            if (allPrefabs[i].GetComponent<BuildingModule>() != null)
+            if (allPrefabs[i] != null && allPrefabs[i].GetComponent<BuildingModule>() != null)
             {
                 allPrefabs[i].GetComponent<BuildingModule>().timeToRepair = allPrefabs[i].GetComponent<BuildingModule>().timeToConstruct / 2f;
                 allPrefabs[i].GetComponent<BuildingModule>().RemainingTimeToRepair = allPrefabs[i].GetComponent<BuildingModule>().timeToRepair;
