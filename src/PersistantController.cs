@@ -91,6 +91,7 @@ public class PersistantController : MonoBehaviour
         List<FileInfo> fileInfos = new List<FileInfo>();
 
         //Loop and add them to the file info list
+        if (saveGameController.autoSaveFileInfo != null)
         for (int i = 0; i < saveGameController.autoSaveFileInfo.Length; i++)
         {
             fileInfos.Add(saveGameController.autoSaveFileInfo[i]);
