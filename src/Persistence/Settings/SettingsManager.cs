@@ -1495,16 +1495,16 @@ public partial class SettingsManager : MonoBehaviour, ISaveable
 
         SetTextureQuality(config.selectedTextureQuality);
 
-        SetShadowToggle(config.shadowToggle);
         SetShadowSetting(config.shadowSetting);
+        if (!config.shadowToggle) SetShadowToggle(false);
 
         SetLODBias(config.lodBiasIndex);
 
         SetFogLevel(config.volumetricFogQualityIndex);
         SetVolumetricLights(config.affectsVolumetric);
 
-        SetAmbientOcclusionToggle(config.ambientOcclusionToggle);
         SetAmbientOcclusionLevel(config.ambientOcclusionLevel);
+        if (!config.ambientOcclusionToggle) SetAmbientOcclusionToggle(false);
 
         SetVSyncCount(config.vSyncCount);
         SetTargetFramerate(config.targetFrameRate);
@@ -1512,11 +1512,11 @@ public partial class SettingsManager : MonoBehaviour, ISaveable
 
         SetFoV(config.fieldOfView);
 
-        SetBloomToggle(config.isBloom);
         SetBloomQuality(config.bloomQuality);
+        if (!config.isBloom) SetBloomToggle(false);
 
-        SetIsDepthOfFieldToggle(config.isDepthOfField);
         SetDepthOfFieldQuality(config.depthOfFieldLevel);
+        if (!config.isDepthOfField) SetIsDepthOfFieldToggle(false);
 
         SetMotionBlurToggle(config.isMotionBlur);
         SetMotionBlurQuality(config.motionBlurQuality);
@@ -1524,6 +1524,7 @@ public partial class SettingsManager : MonoBehaviour, ISaveable
         SetQualityLevel(config.qualitySettingsLevel);
 
         ToggleEdgeScrolling(config.edgeScrollingActive);
+        ToggleReactiveSchool(config.reactiveSchoolsActive);
 
     }
 
