@@ -101,6 +101,9 @@ public class AreaOfEffectModule : MonoBehaviour, IModdable, ISaveable, IBuilding
         _luaHabitatCallbackFunction = values._luaHabitatCallbackFunction;
         _luaPOICallbackFunction = values._luaPOICallbackFunction;
 
+        if (AOECoroutine != null)
+            StopCoroutine(AOECoroutine);
+
         if (tickRate > 0)
         {
             AOECoroutine = CoroutineTick(tickRate);
@@ -286,6 +289,11 @@ public class AreaOfEffectModule : MonoBehaviour, IModdable, ISaveable, IBuilding
 
     public void FindAllRetroactively()
     {
+        if (active)
+        {
+            FindAllInRadius();
+            return;
+        }
         active = true;
         AOECoroutine = CoroutineTick(tickRate);
         StartCoroutine(AOECoroutine);
