@@ -37,6 +37,7 @@ public partial class MenuControllerClickableObject : MonoBehaviour, IInitialise 
             if (SceneReferenceController.SR.controllableUnitManager.resourceController.HasRequiredResources(costList))
             {
                 awaitingConstructionText.text = LocalizationManager.Localize("_AwaitingConstructionText");
+                waitingConstructionInventory.inventoryBase.ClearInventory();
                 waitingConstructionInventory.CreateInventory(costList);
                 for (int i = 0; i < waitingConstructionInventory.inventoryBase.inventorySlots.Count; ++i)
                 {
@@ -49,6 +50,7 @@ public partial class MenuControllerClickableObject : MonoBehaviour, IInitialise 
             {
                 awaitingConstructionText.text = LocalizationManager.Localize("_RequiresResourceForConstruction");
                 List<ResourceCapacity> missingCosts = SceneReferenceController.SR.controllableUnitManager.resourceController.GetMissingResources(costList);
+                waitingConstructionInventory.inventoryBase.ClearInventory();
                 waitingConstructionInventory.CreateInventory(missingCosts);
 
                 for (int i = 0; i < waitingConstructionInventory.inventoryBase.inventorySlots.Count; ++i)
