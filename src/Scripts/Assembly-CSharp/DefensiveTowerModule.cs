@@ -49,7 +49,7 @@ public class DefensiveTowerModule : ScanModule, IBuildingFunctions
     }
     public void PlaceDemoBeacon(DemolitionBeaconModule beacon, Vector3 position)
     {
-        var forward = transform.position - position;
+        var forward = (transform.position - position).normalized;
         StartCoroutine(DeployBombsCo(beacon, position, 20f, forward));
         StartCoroutine(StartCooldown());
     }
