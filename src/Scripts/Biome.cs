@@ -205,7 +205,7 @@ public class Biome : ScriptableObject
     public bool CheckWithinBiomeThreshold(float positionXworldPos, float positionZworldPos, float terrainHeightMapResolution)
     {
 
-        perlinBiome = ((Mathf.PerlinNoise((positionXworldPos / 2) / (float)terrainHeightMapResolution * frequencyBiome, (positionZworldPos / 2) / (float)terrainHeightMapResolution * frequencyBiome)) / reduction);
+        perlinBiome = ((Mathf.PerlinNoise(((positionXworldPos / 2) + xOffset) / (float)terrainHeightMapResolution * frequencyBiome, ((positionZworldPos / 2) + zOffset) / (float)terrainHeightMapResolution * frequencyBiome)) / reduction);
 
         if (perlinBiome > biomeThreshold)
         {
