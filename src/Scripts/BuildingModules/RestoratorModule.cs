@@ -36,7 +36,7 @@ public class RestoratorModule : AttachmentBase, IBuildingFunctions
     protected override void OnAttachmentDeactivate()
     {
         attachmentActive = false;
-        OnBuildingFunctionalityChange(this, attachmentBuildingModule.FullyFunctional);
+        OnBuildingFunctionalityChange(this, false);
         attachmentBuildingModule.OnBuildingFullyFunctional -= OnBuildingFunctionalityChange;
         if (costsAppliedToBuilding)
         {
