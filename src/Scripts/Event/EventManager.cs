@@ -342,10 +342,10 @@ public class EventManager : MonoBehaviour, ISaveable
     {
         eventObjectTags.Remove(eventObjectTags.FirstOrDefault(x => x.associatedEventUID.Contains(currentEvent.uniqueID)));
 
+        RemovePinnedEvent(currentEvent.uniqueID);
+
         currentActiveEvents.Remove(currentEvent);
         completedEvents.Add(currentEvent);
-
-        RemovePinnedEvent(currentEvent.uniqueID);
 
         eventTriggerManager.CheckForNewEventStrandUnlocks(currentEvent);
 
@@ -651,7 +651,7 @@ public class EventManager : MonoBehaviour, ISaveable
         else if (o is EventBase.SavableEntityData)
         {
             EventBase eventBase = GetLoadedEventBase(o, eventIsComplete);
-            if (!eventBase.isLoaded)
+            if (eventBase == null || !eventBase.isLoaded)
             {
                 return;
             }
@@ -721,6 +721,7 @@ public class EventManager : MonoBehaviour, ISaveable
         if (currentEvent == null)
         {
             Debug.LogError("Couldn't find event id:" + eventBaseData.eventID + " within EventSCManager");
+            return null;
         }
 
         EventBase eventBase = (EventBase)eventTriggerManager.CreateCopyScriptableObject(currentEvent);
