@@ -163,6 +163,7 @@ public class MenuControllerHUD : MonoBehaviour, IInitialise
         resourceTypeToUIItem.Add(ResourceType.Aluminium, aluminiumStatUIItem);
         resourceTypeToUIItem.Add(ResourceType.Lead, leadStatUIItem);
         resourceTypeToUIItem.Add(ResourceType.Ammo, ammoStatUIItem);
+        resourceTypeToUIItem.Add(ResourceType.Uranium, uraniumStatUIItem);
     }
 
     private int GetResourceAmount(ResourceType resourceType)
@@ -231,6 +232,7 @@ public class MenuControllerHUD : MonoBehaviour, IInitialise
         foodStatExplorationUIItem.SetText(SceneReferenceController.SR.resourceController.TotalFoodCount(), ResourceType.LowQualityFood);
         coalStatExplorationUIItem.SetText((int)SceneReferenceController.SR.resourceController.allResources[3], ResourceType.Coal);
         oilStatExplorationUIItem.SetText((int)SceneReferenceController.SR.resourceController.allResources[17], ResourceType.Oil);
+        uraniumStatExplorationUIItem.SetText((int)SceneReferenceController.SR.resourceController.allResources[9], ResourceType.Uranium);
     }
 
     public void UpdatePowerText(object o, PowerGrid newGrid)
