@@ -29,7 +29,8 @@ public class MenuControllerFullscreenMenus : MonoBehaviour
     {
         _missionRewardUiItem = SceneReferenceController.SR.menuController.menuControllerMissionRewards.missionRewardUiItem;
         Invoker.InvokeDelayed(_missionRewardUiItem.DestroyNotification, 1f);
-        paused = false;
+        if (!fullScreenPanelOpen)
+            paused = false;
 
         SceneReferenceController.SR.objectPlacement.CancelBuildingPlacement();
         SceneReferenceController.SR.objectPlacement.CancelBuildingPlacement();
