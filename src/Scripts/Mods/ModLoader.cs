@@ -63,7 +63,7 @@ public class ModLoader : MonoBehaviour
             if (scriptFileFound)
             {
                 DirectoryInfo resourcesinfo = new DirectoryInfo(directoryNames[i]+"/Resources");
-                FileInfo[] modelFiles = resourcesinfo.GetFiles("*.fbx");
+                FileInfo[] modelFiles = resourcesinfo.Exists ? resourcesinfo.GetFiles("*.fbx") : new FileInfo[0];
                 
                 BuildingMod buildingMod = new BuildingMod();
                 buildingMod.modName = directoryNames[i];
@@ -143,7 +143,7 @@ public class ModLoader : MonoBehaviour
         for (int i = 0; i < activeModNames.Count; i++)
         {
             DirectoryInfo info = new DirectoryInfo(activeModNames[i]+"/Scripts");
-            FileInfo[] scriptFiles = info.GetFiles("*.lua");
+            FileInfo[] scriptFiles = info.Exists ? info.GetFiles("*.lua") : new FileInfo[0];
 
             for (int j = 0; j < scriptFiles.Length; j++)
             {
