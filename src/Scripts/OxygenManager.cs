@@ -178,6 +178,7 @@ public class OxygenManager : MonoBehaviour, IInitialise
 			// Finally we store the remaining oxygen on the generator module.
             oxygenGenBM.oxygenGeneratorModule.oxygenRemaining = Mathf.Max(0, pushAmount);
         }
+        TotalOxygenOutput = tempTotalOxygen;
 
         for (int i = 0; i < buildingModules.Count(); i++)
         {
@@ -319,8 +320,8 @@ public class OxygenManager : MonoBehaviour, IInitialise
 			if (buildingModules[i].oxygenSupplyFloat >= buildingModules[i].RequiredOxygen)
 			{
 				buildingModules[i].TempOxygen = buildingModules[i].RequiredOxygen;
-				pushAmount -= buildingModules[i].CurrentOxygen;
-				remainingPushAmount += buildingModules[i].CurrentOxygen;
+				pushAmount -= buildingModules[i].TempOxygen;
+				remainingPushAmount += buildingModules[i].TempOxygen;
 			}
 			else
 			{
