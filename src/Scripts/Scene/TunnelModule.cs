@@ -245,7 +245,7 @@ public class TunnelModule : MonoBehaviour, ISaveable, IBuildingFunctions
                 {
                     rotInDegrees = 360 - rotInDegrees;
                 }
-                int numberOf45s = (int)(rotInDegrees / 45);
+                int numberOf45s = Mathf.RoundToInt(rotInDegrees / 45);
                 if(numberOf45s < 0)
                 {
                     antiClockwiseRotations = numberOf45s * -1;
@@ -303,7 +303,7 @@ public class TunnelModule : MonoBehaviour, ISaveable, IBuildingFunctions
                 foreach (RaycastHit hit in hits)
                 {
                     BuildingModule bm = hit.collider.GetComponentInParent<BuildingModule>();
-                    if (!hitModules.Contains(bm) && (tunnelConnectionPrefabs == null || !bm.Equals(tunnelConnectionPrefabs[i])))
+                    if (!hitModules.Contains(bm) && (tunnelConnectionBuildingModules == null || !tunnelConnectionBuildingModules.Contains(bm)))
                     {
                         SceneReferenceController.SR.terrainUtilities.terrainGridHandler.SetBlockedConnections(bm);
                         hitModules.Add(bm);
@@ -321,7 +321,7 @@ public class TunnelModule : MonoBehaviour, ISaveable, IBuildingFunctions
                 foreach (RaycastHit hit in hits)
                 {
                     BuildingModule bm = hit.collider.GetComponentInParent<BuildingModule>();
-                    if (!hitModules.Contains(bm) && (tunnelConnectionPrefabs == null || !bm.Equals(tunnelConnectionPrefabs[0])))
+                    if (!hitModules.Contains(bm) && (tunnelConnectionBuildingModules == null || !tunnelConnectionBuildingModules.Contains(bm)))
                     {
                         SceneReferenceController.SR.terrainUtilities.terrainGridHandler.SetBlockedConnections(bm);
                         hitModules.Add(bm);
