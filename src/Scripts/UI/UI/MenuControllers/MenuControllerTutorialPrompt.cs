@@ -24,7 +24,7 @@ public class MenuControllerTutorialPrompt : MonoBehaviour
         set
         {
             disableTutorial = value;
-            SceneReferenceController.SR.tutorialManager.isTutorialsAllowed = value;
+            SceneReferenceController.SR.tutorialManager.isTutorialsAllowed = !value;
         }
     }
 
