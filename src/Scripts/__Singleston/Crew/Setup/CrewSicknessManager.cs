@@ -92,6 +92,11 @@ public partial class CrewSicknessManager : MonoBehaviour, ISaveable, IInitialise
 
     private void CheckForNewSickCase()
     {
+        if (!SicknessBufferComplete())
+        {
+            return;
+        }
+
         var crewPotentiallyAtRisk = crewManager.allCrew
             .Where(x => 
             x.Health < 99 && // all crew should have a chance of getting ill in some way, the chance is increased as their health becomes worse
