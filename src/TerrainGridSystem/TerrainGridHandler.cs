@@ -962,8 +962,8 @@ public class TerrainGridHandler : MonoBehaviour, ISaveable
         int width = searchSize;
         int height = searchSize;
 
-        int arrayPosX = Mathf.RoundToInt((startTransform.position.x - offset) / 4);
-        int arrayPosZ = Mathf.RoundToInt((startTransform.position.z - offset) / 4);
+        int arrayPosX = Mathf.RoundToInt((startTransform.position.x - offset) / 8);
+        int arrayPosZ = Mathf.RoundToInt((startTransform.position.z - offset) / 8);
 
         if (arrayPosX >= 0 && arrayPosZ >= 0)
         {
@@ -979,7 +979,7 @@ public class TerrainGridHandler : MonoBehaviour, ISaveable
                 {
                     if (validCheck[j, k] != currentInvalidColour)
                     {
-                        closestValidPoint = new Vector3((k + arrayPosX) * 4, 0, (j + arrayPosZ) * 4);
+                        closestValidPoint = new Vector3((k + arrayPosX) * 8, 0, (j + arrayPosZ) * 8);
                         foundPointInner = true;
                         break;
                     }
@@ -1008,8 +1008,8 @@ public class TerrainGridHandler : MonoBehaviour, ISaveable
 
         for (int i = 0; i < 2; i++)
         {
-            int arrayPosX = Mathf.RoundToInt((startTransform.position.x - offset) / 4);
-            int arrayPosZ = Mathf.RoundToInt((startTransform.position.z - offset) / 4);
+            int arrayPosX = Mathf.RoundToInt((startTransform.position.x - offset) / 8);
+            int arrayPosZ = Mathf.RoundToInt((startTransform.position.z - offset) / 8);
 
             if (arrayPosX >= 0 && arrayPosZ >= 0)
             {
@@ -1029,7 +1029,7 @@ public class TerrainGridHandler : MonoBehaviour, ISaveable
                     {
                         if (ColourDifference(validCheck[j, k], currentInvalidColour) > 0.1f)
                         {
-                            Vector3 checkClosestPoint = new Vector3((k + arrayPosX) * 4, 0, (j + arrayPosZ) * 4);
+                            Vector3 checkClosestPoint = new Vector3((k + arrayPosX) * 8, 0, (j + arrayPosZ) * 8);
                             float checkDistance = Vector3.Distance(checkClosestPoint, new Vector3(startTransform.position.x, checkClosestPoint.y, startTransform.position.z));
                             if (checkDistance < currentClosest)
                             {
@@ -1190,6 +1190,10 @@ public class TerrainGridHandler : MonoBehaviour, ISaveable
                             {
                                 colors.Add(new Color(1, 0, 0, 0));
                                 gN.Walkable = false;
+                            }
+                            else
+                            {
+                                colors.Add(texMain.GetPixel(x + (int)gridTerrains[v].transform.position.x / 8, z + (int)gridTerrains[v].transform.position.z / 8));
                             }
 
                             if (steepness > 20)                                     // Anything above this should be very slow
