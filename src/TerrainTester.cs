@@ -72,6 +72,8 @@ public class TerrainTester : MonoBehaviour
 
                         int sizeToPush = 25;
 
+                        x = Mathf.Min(x, largeTerrainData.heightmapResolution - sizeToPush);
+                        z = Mathf.Min(z, largeTerrainData.heightmapResolution - sizeToPush);
                         float[,] heightRing = largeTerrainData.GetHeights(x, z, sizeToPush, sizeToPush);
                         
 
@@ -129,6 +131,8 @@ public class TerrainTester : MonoBehaviour
                         //Applies Height Vector
 
                         int sizeToPush = 25;
+                        x = Mathf.Min(x, currentTerrainDataToChange.heightmapResolution - sizeToPush);
+                        z = Mathf.Min(z, currentTerrainDataToChange.heightmapResolution - sizeToPush);
                         float[,] heightRing = currentTerrainDataToChange.GetHeights(x, z, sizeToPush, sizeToPush);
 
                         for (int i = 0; i < sizeToPush; i++)
