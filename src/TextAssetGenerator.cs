@@ -90,7 +90,7 @@ public class TextAssetGenerator : MonoBehaviour
         int i = 1;
         foreach (FieldInfo info in fields)
         {
-            var value = info.GetValue(prefab.buildingModule.attachedModules);
+            var value = prefab.buildingModule != null ? info.GetValue(prefab.buildingModule.attachedModules) : null;
             if (value != null)
             {
                 //Cast and get values
@@ -182,17 +182,17 @@ public class TextAssetGenerator : MonoBehaviour
         if (assetLoaderContextExterior != null)
         {
             path = assetLoaderContextExterior.Filename;
-            System.IO.File.Copy(path, base_dir + modNameInputField.text + "/Resources/" + buildingNameInputField.text + "_Exterior.fbx");
+            System.IO.File.Copy(path, base_dir + modNameInputField.text + "/Resources/" + buildingNameInputField.text + "_Exterior.fbx", true);
         }
         if (assetLoaderContextInterior != null)
         {
             path = assetLoaderContextInterior.Filename;
-            System.IO.File.Copy(path, base_dir + modNameInputField.text + "/Resources/" + buildingNameInputField.text + "_Interior.fbx");
+            System.IO.File.Copy(path, base_dir + modNameInputField.text + "/Resources/" + buildingNameInputField.text + "_Interior.fbx", true);
         }
         if (assetLoaderContextNav != null)
         {
             path = assetLoaderContextNav.Filename;
-            System.IO.File.Copy(path, base_dir + modNameInputField.text + "/Resources/" + buildingNameInputField.text + "_Nav.fbx");
+            System.IO.File.Copy(path, base_dir + modNameInputField.text + "/Resources/" + buildingNameInputField.text + "_Nav.fbx", true);
         }
     }
 }
