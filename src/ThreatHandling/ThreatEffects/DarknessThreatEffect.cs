@@ -14,10 +14,11 @@ public class DarknessThreatEffect : ThreatConstantEffect
     private float maxAttackDelay = 6f;
 
     List<BuildingModule> unlitBuildings;
+    private Coroutine damageCheckRoutine;
 
     public override void StartEffect()
     {
-        Manager.StartCoroutine(DamageCheck());
+        damageCheckRoutine = Manager.StartCoroutine(DamageCheck());
     }
   
 
@@ -27,7 +28,11 @@ public class DarknessThreatEffect : ThreatConstantEffect
 
     public override void StopEffect()
     {
-        Manager.StopCoroutine(DamageCheck());
+        if (damageCheckRoutine != null)
+        {
+            Manager.StopCoroutine(damageCheckRoutine);
+            damageCheckRoutine = null;
+        }
     }
 
     void HitBuilding(BuildingModule bm)
