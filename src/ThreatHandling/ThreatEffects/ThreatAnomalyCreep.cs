@@ -68,7 +68,7 @@ public class ThreatAnomalyCreep : ThreatPrimaryAttack
 	{
 		SaveEntityData data = (SaveEntityData)loadData;
 		targetLight = SceneReferenceController.SR.prefabManager.GetUniqueBuildingModule(data.targetLightUID);
-		ThreatWave.ResetWaveToCheckPoint(HasTurnedOffLight);
+		ThreatWave.ResetWaveToCheckPoint(data.hasTurnedOffLight);
     }
 
 
