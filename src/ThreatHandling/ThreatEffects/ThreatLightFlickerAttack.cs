@@ -135,6 +135,7 @@ public class ThreatLightFlickerAttack : ThreatPrimaryAttack
 
         SceneReferenceController.SR.objectPlacement.SpawnTimedIconAtLocation(targetModules[0].transform.position, SubTagTypes.UnderAttack, 60f);
         SceneReferenceController.SR.buildingManager.DestroyBuilding(targetModules[0], true);
+        targetBuildingDestroyed = true;
         targetModules[0].BuildingIntegrity = 0;
         SceneReferenceController.SR.gameAudioController.threatAttackEffect.Play();
         SceneReferenceController.SR.gameAudioController.PlayRandomBuildingImpact(targetModules[0].transform.position);
@@ -218,9 +219,18 @@ public class ThreatLightFlickerAttack : ThreatPrimaryAttack
             return;
         }
 
+        var loadedTarget = SceneReferenceController.SR.prefabManager.GetUniqueBuildingModule(loadedData.targetBuildingID);
+        if (loadedTarget == null)
+        {
+            Debug.LogError("Lost a building loading threat attack: light Flicker");
+            targetBuildingDestroyed = true;
+            isFinished = true;
+            return;
+        }
+
         targetModules = new List<BuildingModule>()
         {
-            SceneReferenceController.SR.prefabManager.GetUniqueBuildingModule(loadedData.targetBuildingID)
+            loadedTarget
         };
 
         targetTunnels = targetModules[0].GetConnectedTunnelParents();
