@@ -147,7 +147,6 @@ public class CloneBatchInventory : MonoBehaviour, IInventorySharedFunctionality
 
 
             //set lifespan
-            inventoryItem.textItems[1].text = string.Format("{0} DAYS", SceneReferenceController.SR.cloningManager.CalculateCrewLifeSpan(SceneReferenceController.SR.cloningManager.selectedCloningLabModule.cloningLabModule));
             inventoryItem.textItems[1].color = textColours[2];
             //set the gameobject active
             inventoryItem.gameObjects[2].SetActive(true);
