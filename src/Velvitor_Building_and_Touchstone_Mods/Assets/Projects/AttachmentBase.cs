@@ -177,7 +177,7 @@ public class AttachmentBase : MonoBehaviour, ISaveable, IBuildingFunctions
 			connectedBMUID = connectedToBuildingModule.savableEntity.uniqueID;
 		}
 		int indexInAttachmentModules = -1;
-		if (this is ResearchAttachmentModule)
+		if (this is ResearchAttachmentModule && connectedToBuildingModule != null)
 		{
 			ResearchAttachmentModule researchAttachmentModule = (ResearchAttachmentModule)this;
 			indexInAttachmentModules = connectedToBuildingModule.researchModule.ReturnIndexOfAttachment(researchAttachmentModule);
@@ -196,6 +196,11 @@ public class AttachmentBase : MonoBehaviour, ISaveable, IBuildingFunctions
 		SaveEntityData saveEntityData = (SaveEntityData)loadData;
 		costsAppliedToBuilding = saveEntityData.costsApplied;
 		connectedToBuildingModule = SceneReferenceController.SR.prefabManager.GetUniqueBuildingModule(saveEntityData.connectedBMUID);
+		if (connectedToBuildingModule == null)
+		{
+			UnityEngine.Debug.LogError("AttachmentBase: Couldn't load connected building module for " + base.gameObject.name);
+			return;
+		}
 		connectedToBuildingModule.attachmentModules.Add(this);
 		int num = 0;
 		if (saveEntityData.indexInAttachmentModules != -1)
