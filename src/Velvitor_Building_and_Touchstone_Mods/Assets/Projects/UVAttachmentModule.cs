@@ -121,8 +121,11 @@ public class UVAttachmentModule : AttachmentBase, ISaveable, IInitialise
 		costsAppliedToBuilding = saveEntityData.appliedCostToBuilding;
 		isActive = saveEntityData.isActive;
 		connectedToBuildingModule = SceneReferenceController.SR.prefabManager.GetUniqueBuildingModule(saveEntityData.connectedBMUID);
-		connectedToBuildingModule.attachmentModules.Add(this);
-		if (connectedToBuildingModule.lightModule != null)
+		if (connectedToBuildingModule != null)
+		{
+			connectedToBuildingModule.attachmentModules.Add(this);
+		}
+		if (connectedToBuildingModule != null && connectedToBuildingModule.lightModule != null)
 		{
 			connectedToBuildingModule.lightModule.attachmentSlot.hasSnapped = true;
 			connectedToBuildingModule.lightModule.attachmentSlot.attachedModule = this;
