@@ -248,6 +248,7 @@ public class ObjectTag : UITag, IPointerClickHandler
         }
         catch (Exception)
         {
+            SceneReferenceController.SR.menuController.menuControllerMessagingSystem.selectedEvent = null;
         }
 
         ActivateCrewTag();
