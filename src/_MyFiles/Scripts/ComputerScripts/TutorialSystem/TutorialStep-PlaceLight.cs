@@ -28,6 +28,7 @@ public class TutorialPlaceLightStep : ITutorialExecuteState
     {
         advisorController.listOfObjectiveBuildingModules = advisorController.GetBuildingModuleList(BuildingTypesEnum.IncandescentLight);
         //Check if its placed at the edge of the base (25 is the base radius)
+        advisorController.isLightPlacedOnEdgeOfLitArea = false;
         for (int i = 0; i < advisorController.listOfObjectiveBuildingModules.Count; i++)
         {
             if (Vector3.Distance(advisorController.listOfObjectiveBuildingModules[i].transform.position, advisorController.buildingManager.centralHubModule.transform.position) > 25f)
