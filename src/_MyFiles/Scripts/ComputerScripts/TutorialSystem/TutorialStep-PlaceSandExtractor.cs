@@ -19,7 +19,7 @@ public class TutorialPlaceSandExtractorStep : ITutorialExecuteState
             return advisorController.tutorialEndStep;
         }
         //Continue with current step
-        return advisorController.tutorialPlaceConcreteExtractorStep;
+        return this;
     }
 
     public bool TutorialExecuteObjetive1(AdvisorController advisorController)
