@@ -161,7 +161,7 @@ public class TerrainGenerator3 : MonoBehaviour, IInitialise, ISaveable
             {
                 for (int x = 0; x < tileDatar.heightmapResolution; x++)
                 {
-                    heightsr[x, y] = defaultHeight;
+                    heightsr[x, y] = defaultHeight / tileDatar.size.y;
                 }
             }
 
