@@ -263,7 +263,7 @@ public class EventTriggerManager : MonoBehaviour, IInitialise
                     int eventStepIndex = currentActiveObjectiveEventStrands[i].currentStepInObjectiveStrand;
 
                     //If there is a delay before this event step, don't add it
-                    if (currentActiveObjectiveEventStrands[i].delayTimeBeforeEventStep[eventStepIndex] > 0)
+                    if (eventStepIndex < currentActiveObjectiveEventStrands[i].delayTimeBeforeEventStep.Count && currentActiveObjectiveEventStrands[i].delayTimeBeforeEventStep[eventStepIndex] > 0)
                         continue;
 
                     //Make a copy of this new event, so we don't overwrite the base event every time its copied/instantiated
