@@ -259,11 +259,16 @@ public class CoolingModule : MonoBehaviour, ISaveable, IBuildingFunctions, IMove
 
     public void OnMoveBuildingComplete()
     {
+        foreach (BuildingModule module in inRangeBuildingModules)
+        {
+            module.coolingModulesInRange.Remove(buildingModule);
+        }
         OnPrePlacement();
         inRangeBuildingModules.CollectionChanged -= HighlightTargetBuildingModules;
         DeactivateBuildingModuleHighlight();
         areaOfEffectModule.FindAllInRadius();
         areaOfEffectModule.AOEBuildingEvent.BTBRemoveListener(checkBuildingModulesAction);
+        OnBuildingFunctionalityChange(buildingModule, isFullyFunctional);
     }
 
     public void OnNoEnergy()
