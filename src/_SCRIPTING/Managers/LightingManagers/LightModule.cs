@@ -120,6 +120,7 @@ public class LightModule : MonoBehaviour, ISaveable, IModdable, IBuildingFunctio
 
     [SerializeField]
     private bool updatingLight;
+    private Coroutine updateLightCoroutine;
     public Vector3 cachedPosition
     {
         get;
@@ -305,10 +306,10 @@ public class LightModule : MonoBehaviour, ISaveable, IModdable, IBuildingFunctio
     public void ToggleLightUpdate(bool toggle)
     {
         updatingLight = toggle;
-        StopCoroutine(UpdateLight());
+        if (updateLightCoroutine != null) StopCoroutine(updateLightCoroutine);
         if (updatingLight)
         {
-            StartCoroutine(UpdateLight());
+            updateLightCoroutine = StartCoroutine(UpdateLight());
         }
     }
 
