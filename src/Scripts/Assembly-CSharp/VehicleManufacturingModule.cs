@@ -23,6 +23,7 @@ public class VehicleManufacturingModule : MonoBehaviour, ISaveable
     private float baseProductionTime;
 
     public bool isProducing;
+    private Coroutine produceDroneCoroutine;
 
     [HideInInspector]
     public float currentProductionPercentage;
@@ -51,7 +52,7 @@ public class VehicleManufacturingModule : MonoBehaviour, ISaveable
             droneToBeProduced = SceneReferenceController.SR.prefabManager.prefabManagerScriptableObject.controllableUnitPrefabs.FirstOrDefault(x => (int)x.controllableUnitScript.submarineType == vehicleID).controllableUnitScript;
 
             CalculateVehicleManufacturingSpeedFromScore();
-            StartCoroutine(ProduceDrone());
+            produceDroneCoroutine = StartCoroutine(ProduceDrone());
             controllableUnitManager.DeductPlayerResourcesForSubmarine(vehicleTypeToSpawn, true);
             SceneReferenceController.SR.menuController.menuControllerBuilding.HideBuildingCost();
             SceneReferenceController.SR.menuController.menuControllerClickableObject.vehicleConstructionProgressText.text = Assets.SimpleLocalization.LocalizationManager.Localize("_WaitingToConstructDroneText");
@@ -61,7 +62,7 @@ public class VehicleManufacturingModule : MonoBehaviour, ISaveable
     public void CancelDroneProduction(int vehicleID)
     {
         isProducing = false;
-        StopCoroutine(ProduceDrone());
+        if (produceDroneCoroutine != null) StopCoroutine(produceDroneCoroutine);
         currentProductionPercentage = 0f;
         controllableUnitManager.RefundCostFromCancelledDroneConstruction(vehicleID);
         SceneReferenceController.SR.menuController.menuControllerBuilding.HideBuildingCost();
@@ -199,7 +200,7 @@ public class VehicleManufacturingModule : MonoBehaviour, ISaveable
 
         if (isProducing)
         {
-            StartCoroutine(ProduceDrone());
+            produceDroneCoroutine = StartCoroutine(ProduceDrone());
         }
     }
     [Serializable]
