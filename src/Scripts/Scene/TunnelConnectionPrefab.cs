@@ -36,7 +36,7 @@ public class TunnelConnectionPrefab : MonoBehaviour, ISaveable
     void Awake()
     {
         int count = 0;
-        cubeLayer = tunnelConnectionBuildingModule.buildingVolumeCollider.gameObject.layer;
+        if (tunnelConnectionBuildingModule.buildingVolumeCollider != null) cubeLayer = tunnelConnectionBuildingModule.buildingVolumeCollider.gameObject.layer;
         childFloorObjects = new GameObject[floorPrefab.transform.childCount];
         foreach (Transform child in floorPrefab.transform)
         {
@@ -127,7 +127,7 @@ public class TunnelConnectionPrefab : MonoBehaviour, ISaveable
     {
         if (on)
         {
-            tunnelConnectionBuildingModule.buildingVolumeCollider.gameObject.layer = cubeLayer;
+            if (tunnelConnectionBuildingModule.buildingVolumeCollider != null) tunnelConnectionBuildingModule.buildingVolumeCollider.gameObject.layer = cubeLayer;
             foreach (GameObject childFloor in childFloorObjects)
             {
                 childFloor.layer = floorLayer;
@@ -135,7 +135,7 @@ public class TunnelConnectionPrefab : MonoBehaviour, ISaveable
         }
         else
         {
-            tunnelConnectionBuildingModule.buildingVolumeCollider.gameObject.layer = 0;
+            if (tunnelConnectionBuildingModule.buildingVolumeCollider != null) tunnelConnectionBuildingModule.buildingVolumeCollider.gameObject.layer = 0;
             foreach (GameObject childFloor in childFloorObjects)
             {
                 childFloor.layer = 0;
