@@ -236,7 +236,7 @@ public class PowerPriorityManager : MonoBehaviour, IInitialise
         return totalPowerTransferred; // Return the total power transferred if no more buildings can be powered
     }
 
-    public int GetPowerDeficit() => TotalPowerOutput == 0 || totalRequiredPower == 0 ? 0 : (int)TotalPowerOutput / (int)totalRequiredPower;
+    public int GetPowerDeficit() => TotalPowerOutput == 0 || totalRequiredPower == 0 ? 0 : (int)(TotalPowerOutput / totalRequiredPower);
 
     public int GetFuelDaysRemaining()
     {
