@@ -212,7 +212,6 @@ public class UpgradeController : MonoBehaviour, ISaveable, IInitialise
             }
         }  else if (buildingType == BuildingTypesEnum.SonarTower)
         {
-            for (int i = 0; i < allBuildingModulesFromType.Count; i++)
             {
                 if (ID == 36)
                 {
