@@ -206,7 +206,7 @@ public partial class MenuControllerClickableObject : MonoBehaviour, IInitialise 
             for (int i = 0; i < miningSubs.Count; i++) {
                 if (SceneReferenceController.SR.resourceController.isResourceStockpileLimitReached((int) miningSubs[i].miningSubmarineModule.targetResourceToMine.resourceType)) {
                     availableSub = miningSubs[i];
-                    MiningRelayModule oldRelayModule = availableSub.miningSubmarineModule.targetMiningRelayModule;
+                    MiningRelayModule oldRelayModule = availableSub.miningSubmarineModule.targetMiningRelayModule != null ? availableSub.miningSubmarineModule.targetMiningRelayModule : CurrentBuildingModule.miningRelayModule;
                     oldRelayModule.UnassignFromMiningRelay(availableSub);
                     oldRelayModule.UnassignMiningSubmarineFromResource(availableSub, false);
                     UpdateMiningRelayUI();
