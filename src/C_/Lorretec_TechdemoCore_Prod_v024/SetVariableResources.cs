@@ -28,7 +28,8 @@ public class SetVariableResources : MonoBehaviour
 
     public void RDAmountAdjust(int amount)
     {
-        resourceAmount.text = (int.Parse(resourceAmount.text) + amount).ToString();
+        int.TryParse(resourceAmount.text, out int currentAmount);
+        resourceAmount.text = (currentAmount + amount).ToString();
 
         if (int.Parse(resourceAmount.text) < 0)
         {
