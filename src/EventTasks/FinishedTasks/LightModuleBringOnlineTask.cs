@@ -12,9 +12,8 @@ public class LightModuleBringOnlineTask : LightModuleBuildingTask {
             targetNumberOfBuildings = 1;
         }
 
+        SceneReferenceController.SR.buildingManager.buildingModules.CollectionChanged += ConstructionObjectiveCheck;
         CheckPreplacedBuildings();
         CheckBuildingModuleList();
-
-        SceneReferenceController.SR.buildingManager.buildingModules.CollectionChanged += ConstructionObjectiveCheck;
     }
 }

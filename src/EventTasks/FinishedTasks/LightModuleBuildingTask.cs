@@ -12,10 +12,9 @@ public class LightModuleBuildingTask : ConstructionTaskBase {
             targetNumberOfBuildings = 1;
         }
 
+        SceneReferenceController.SR.buildingManager.buildingModules.CollectionChanged += ConstructionObjectiveCheck;
         CheckPreplacedBuildings();
         CheckBuildingModuleList();
-    
-        SceneReferenceController.SR.buildingManager.buildingModules.CollectionChanged += ConstructionObjectiveCheck;
     }
 
     public override void CheckPreplacedBuildings() {

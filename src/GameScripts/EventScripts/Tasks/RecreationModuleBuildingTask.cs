@@ -15,9 +15,9 @@ public class RecreationModuleBuildingTask : ConstructionTaskBase
             targetNumberOfBuildings = 1;
         }
 
+        SceneReferenceController.SR.buildingManager.buildingModules.CollectionChanged += ConstructionObjectiveCheck;
         CheckPreplacedBuildings();
         CheckBuildingModuleList();
-        SceneReferenceController.SR.buildingManager.buildingModules.CollectionChanged += ConstructionObjectiveCheck;
     }
 
     public override void CheckPreplacedBuildings()
