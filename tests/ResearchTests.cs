@@ -18,6 +18,7 @@ public class ResearchTests
         Play.Start();
         Play.NewGame();
         var tree = SR.techTreeController;
+        int speed = SR.timeController.currentTimeSpeed;
         Assert.Equal(60, tree.TotalResearchData);
         Assert.False(tree.isBuildingUnlocked(BuildingTypesEnum.GenomeHunter));
         Assert.False(tree.isBuildingUnlocked(BuildingTypesEnum.CloningLab));
@@ -50,6 +51,10 @@ public class ResearchTests
         Play.Type("call MenuControllerTechTree.OpenUnlockTierPanel 1", "call MenuControllerTechTree.UnlockTechTreeTier", "wait 0.5");
         Assert.Equal(1, tree.currentUnlockedTier);
         Assert.True(SR.menuController.menuControllerTechTree.tierGroupInfos[1].TierUnlocked);
+
+        // From the tech tree to the map, then closed: the game runs again at its speed before the tech tree paused it.
+        Play.Type("call MenuControllerFullscreenMenus.OpenFullScreenPanels 2", "wait 0.5", "call MenuControllerFullscreenMenus.CloseFullScreenPanels", "wait 0.5");
+        Assert.Equal(speed, SR.timeController.currentTimeSpeed);
     }
 
     [Fact]

@@ -46,6 +46,7 @@ public class SaveLoadTests
         Play.DrawTunnel(hub.transform.position + new Vector3(-4, 2, -16), quarters.transform.position + new Vector3(-4, 5, 7.5f));
         int pieces = Assert.Single(SceneReferenceController.SR.buildingManager.tunnels).tunnelSegments.Count;
         float steel = Steel;
+        var caps = SceneReferenceController.SR.resourceController.allResourcesMaxStorage.ToArray();
         int crew = Play.Print<int>("CrewManager.allCrew.Count");
         int buildings = Play.Print<int>("BuildingManager.buildingModules.Count");
         var world = World();
@@ -60,6 +61,7 @@ public class SaveLoadTests
         Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
         Assert.True(Play.Print<bool>("GameController.loadedFromSaveFile"));
         Assert.Equal(steel, Steel);
+        Assert.Equal(caps, SceneReferenceController.SR.resourceController.allResourcesMaxStorage); // each cap as the new game had it
         Assert.True(Quaternion.Angle(view, Camera.main.transform.rotation) < 1, "the loaded camera looks along " + Camera.main.transform.forward);
         Assert.Equal(crew, Play.Print<int>("CrewManager.allCrew.Count"));
         Assert.Equal(buildings, Play.Print<int>("BuildingManager.buildingModules.Count"));
