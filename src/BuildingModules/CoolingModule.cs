@@ -332,21 +332,21 @@ public class CoolingModule : MonoBehaviour, ISaveable, IBuildingFunctions, IMove
 
         for (int i = 0; i < bs.inRangeBuildingModulesUIDs.Count; i++)
         {
-            BuildingModule modboi = SceneReferenceController.SR.prefabManager.GetUniqueBuildingModule(
+            BuildingModule inRangeBuildingModule = SceneReferenceController.SR.prefabManager.GetUniqueBuildingModule(
                 bs.inRangeBuildingModulesUIDs[i]);
-            if (modboi == null)
+            if (inRangeBuildingModule == null)
             {
                 Debug.LogError("Error on Load: Couldn't find inRangeBuildingModule at UID: " +
                                bs.inRangeBuildingModulesUIDs[i]);
                 continue;
             }
 
-            inRangeBuildingModules.Add(modboi);
+            inRangeBuildingModules.Add(inRangeBuildingModule);
 
             //Only add if it's functional
             if (isFullyFunctional)
             {
-                modboi.coolingModulesInRange.Add(buildingModule);
+                inRangeBuildingModule.coolingModulesInRange.Add(buildingModule);
             }
         }
     }

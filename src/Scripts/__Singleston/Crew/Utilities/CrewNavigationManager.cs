@@ -231,7 +231,7 @@ public class CrewNavigationManager : MonoBehaviour
 
             Vector3 destination = hit2.position;
 
-            NavMeshPath newNavissuePath = new NavMeshPath();
+            NavMeshPath newNavMeshPath = new NavMeshPath();
 
             if (crewClickableObject == null)
             {
@@ -245,9 +245,9 @@ public class CrewNavigationManager : MonoBehaviour
 
             Vector3 startPoint = GetNavMeshPosition(crewClickableObject.transform.position);
 
-            NavMesh.CalculatePath(GetNavMeshPosition(crewClickableObject.transform.position), destination, NavMesh.AllAreas, newNavissuePath);
+            NavMesh.CalculatePath(GetNavMeshPosition(crewClickableObject.transform.position), destination, NavMesh.AllAreas, newNavMeshPath);
 
-            if (newNavissuePath.status == NavMeshPathStatus.PathComplete)
+            if (newNavMeshPath.status == NavMeshPathStatus.PathComplete)
             {
                 canFindPath = true;
             }
@@ -263,7 +263,7 @@ public class CrewNavigationManager : MonoBehaviour
                     newPathDetails.destinationPosition = destination;
                     newPathDetails.endDestinationBuildingModule = endDestintaionBuildingModule;
 
-                    currentCrew.navMeshPath = newNavissuePath;
+                    currentCrew.navMeshPath = newNavMeshPath;
                     currentCrew.crewNavMeshPathDetails = newPathDetails;
                     currentCrew.pathTimeElapsed = 0.0f;
 

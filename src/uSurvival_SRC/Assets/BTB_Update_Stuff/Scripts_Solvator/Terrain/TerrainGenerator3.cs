@@ -152,21 +152,21 @@ public class TerrainGenerator3 : MonoBehaviour, IInitialise, ISaveable
     {
         for (int i = 0; i < terrainUtilities.terrainDataList.Count; i++)
         {
-            TerrainData tileDatar = terrainUtilities.terrainDataList[i];
-            Terrain tiler = terrainUtilities.terrainList[i];
-            float[,] heightsr = tileDatar.GetHeights(0, 0, tileDatar.heightmapResolution,
-                tileDatar.heightmapResolution);
+            TerrainData tileData = terrainUtilities.terrainDataList[i];
+            Terrain tile = terrainUtilities.terrainList[i];
+            float[,] heights = tileData.GetHeights(0, 0, tileData.heightmapResolution,
+                tileData.heightmapResolution);
 
-            for (int y = 0; y < tileDatar.heightmapResolution; y++)
+            for (int y = 0; y < tileData.heightmapResolution; y++)
             {
-                for (int x = 0; x < tileDatar.heightmapResolution; x++)
+                for (int x = 0; x < tileData.heightmapResolution; x++)
                 {
-                    heightsr[x, y] = defaultHeight / tileDatar.size.y;
+                    heights[x, y] = defaultHeight / tileData.size.y;
                 }
             }
 
-            tileDatar.SetHeights(0, 0, heightsr);
-            tiler.Flush();
+            tileData.SetHeights(0, 0, heights);
+            tile.Flush();
         }
     }
 
