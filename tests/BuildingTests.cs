@@ -152,7 +152,7 @@ public class BuildingTests
         Play.NewGame();
         var hub = SR.buildingManager.centralHubModule;
 
-        // A crew member walking out to a farm (placed, joined by a tunnel and staffed as the crew issue does it) is clicked: their panel shows them.
+        // A crew member walking out to a farm (placed, joined by a tunnel and staffed as the crew list's assign button does it) is clicked: their panel shows them.
         var farm = Play.PlaceNearHub(BuildingTypesEnum.LowQualityFarm, new Vector3(0, 0, -56));
         Play.DrawTunnel(hub, farm);
         var worker = SR.crewManager.allCrew[0];

@@ -26,7 +26,7 @@ public static class Play
         SceneReferenceController.SR.prefabManager.prefabManagerScriptableObject.GetBuildingListIndex(type), SceneReferenceController.SR.buildingManager.centralHubModule.transform.position + offset);
 
     /// <summary>Each workplace slot of a building filled with a crew member who has no workplace (what the crew list's assign
-    /// button does for each slot), where a test stands in for the crew issue's clicks.</summary>
+    /// button does for each slot), where a test stands in for the crew list's clicks.</summary>
     public static void Staff(BuildingModule building)
     {
         foreach (var role in building.buildingRoles.Where(r => r.roleType == RoleType.Workplace))

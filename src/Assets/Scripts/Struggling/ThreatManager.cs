@@ -413,7 +413,7 @@ public class ThreatManager : MonoBehaviour, ISaveable, IInitialise
     }
     
     /// <summary>
-    /// Having a cooldown of startAttackCooldown now on this - causing the Drone not to be killed in the drone attack too often - #741
+    /// Having a cooldown of startAttackCooldown now on this - causing the Drone not to be killed in the drone attack too often
     /// </summary>
     /// <param name="timeUntilWaveStart"></param>
     public void StartThreatWave(float timeUntilWaveStart = 0)
@@ -427,7 +427,7 @@ public class ThreatManager : MonoBehaviour, ISaveable, IInitialise
     }
 
     /// <summary>
-    /// Having a cooldown of startAttackCooldown now on StartThreatWave - #741
+    /// Having a cooldown of startAttackCooldown now on StartThreatWave
     /// </summary>
     /// <param name="timeUntilWaveStart"></param>
     public void StartModifiedThreatWave(float timeUntilWaveStart, float waveLength, int maxNumberOfAttacks, float attackCooldown)
