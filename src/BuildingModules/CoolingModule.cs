@@ -50,8 +50,12 @@ public class CoolingModule : MonoBehaviour, ISaveable, IBuildingFunctions, IMove
         {
             foreach (BuildingModule newbm in e.NewItems)
             {
-                if (newbm != null)
+                if (newbm != null && !exculsionList.Contains(newbm.buildingType))
                 {
+                    if (!inRangeBuildingModules.Contains(newbm))
+                    {
+                        inRangeBuildingModules.Add(newbm);
+                    }
                     newbm.coolingModulesInRange.Add(buildingModule);
                 }
             }
@@ -255,11 +259,16 @@ public class CoolingModule : MonoBehaviour, ISaveable, IBuildingFunctions, IMove
 
     public void OnMoveBuildingComplete()
     {
+        foreach (BuildingModule module in inRangeBuildingModules)
+        {
+            module.coolingModulesInRange.Remove(buildingModule);
+        }
         OnPrePlacement();
         inRangeBuildingModules.CollectionChanged -= HighlightTargetBuildingModules;
         DeactivateBuildingModuleHighlight();
         areaOfEffectModule.FindAllInRadius();
         areaOfEffectModule.AOEBuildingEvent.BTBRemoveListener(checkBuildingModulesAction);
+        OnBuildingFunctionalityChange(buildingModule, isFullyFunctional);
     }
 
     public void OnNoEnergy()
@@ -323,21 +332,21 @@ public class CoolingModule : MonoBehaviour, ISaveable, IBuildingFunctions, IMove
 
         for (int i = 0; i < bs.inRangeBuildingModulesUIDs.Count; i++)
         {
-            BuildingModule modboi = SceneReferenceController.SR.prefabManager.GetUniqueBuildingModule(
+            BuildingModule inRangeBuildingModule = SceneReferenceController.SR.prefabManager.GetUniqueBuildingModule(
                 bs.inRangeBuildingModulesUIDs[i]);
-            if (modboi == null)
+            if (inRangeBuildingModule == null)
             {
                 Debug.LogError("Error on Load: Couldn't find inRangeBuildingModule at UID: " +
                                bs.inRangeBuildingModulesUIDs[i]);
                 continue;
             }
 
-            inRangeBuildingModules.Add(modboi);
+            inRangeBuildingModules.Add(inRangeBuildingModule);
 
             //Only add if it's functional
             if (isFullyFunctional)
             {
-                modboi.coolingModulesInRange.Add(buildingModule);
+                inRangeBuildingModule.coolingModulesInRange.Add(buildingModule);
             }
         }
     }

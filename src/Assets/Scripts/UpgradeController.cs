@@ -212,7 +212,6 @@ public class UpgradeController : MonoBehaviour, ISaveable, IInitialise
             }
         }  else if (buildingType == BuildingTypesEnum.SonarTower)
         {
-            for (int i = 0; i < allBuildingModulesFromType.Count; i++)
             {
                 if (ID == 36)
                 {
@@ -242,7 +241,6 @@ public class UpgradeController : MonoBehaviour, ISaveable, IInitialise
     {
         List<BuildingModule> allBuildingModulesFromType = SceneReferenceController.SR.buildingManager.buildingModules.Where(x => x.buildingType == BuildingTypesEnum.CloningLab).ToList();
         TechTreeUpgradeItem foundItem = (TechTreeUpgradeItem)techTreeController.allTechTreeItems.FirstOrDefault(x => x.techTreeItemType == TechTreeItemType.Upgrade && x.itemID == ID);
-        for (int i = 0; i < allBuildingModulesFromType.Count; i++)
         {
             if (foundItem.itemID == 40)
             {

@@ -68,6 +68,7 @@ public class ThreatManager : MonoBehaviour, ISaveable, IInitialise
     public Wave ThreatWave;
     public List<SerializableVector2> AllActiveThreatAttacks { get; private set; } = new();
     List<ThreatConstantEffect> activeThreatEffects = new();
+    int activatedEffectsTier = -1;
     private WaitForSeconds threatLoopDelay = new WaitForSeconds(1);
     public ThreatBaseState CurrentThreatState;
 
@@ -361,6 +362,8 @@ public class ThreatManager : MonoBehaviour, ISaveable, IInitialise
 
     void ActivateThreatEffects(int threatTier)
     {
+        if (threatTier <= activatedEffectsTier) { return; }
+        activatedEffectsTier = threatTier;
         for (int i = 0; i < ThreatTiers[threatTier].ThreatEffects.Count; i++)
         {
             ThreatConstantEffect newA = BTBUtilities.CreateCopyScriptableObject<ThreatConstantEffect>(ThreatTiers[threatTier].ThreatEffects[i]);
@@ -410,7 +413,7 @@ public class ThreatManager : MonoBehaviour, ISaveable, IInitialise
     }
     
     /// <summary>
-    /// Having a cooldown of startAttackCooldown now on this - causing the Drone not to be killed in the drone attack too often - #741
+    /// Having a cooldown of startAttackCooldown now on this - causing the Drone not to be killed in the drone attack too often
     /// </summary>
     /// <param name="timeUntilWaveStart"></param>
     public void StartThreatWave(float timeUntilWaveStart = 0)
@@ -424,7 +427,7 @@ public class ThreatManager : MonoBehaviour, ISaveable, IInitialise
     }
 
     /// <summary>
-    /// Having a cooldown of startAttackCooldown now on StartThreatWave - #741
+    /// Having a cooldown of startAttackCooldown now on StartThreatWave
     /// </summary>
     /// <param name="timeUntilWaveStart"></param>
     public void StartModifiedThreatWave(float timeUntilWaveStart, float waveLength, int maxNumberOfAttacks, float attackCooldown)
