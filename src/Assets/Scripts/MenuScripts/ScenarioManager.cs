@@ -791,6 +791,7 @@ public class ScenarioManager : MonoBehaviour
         }
 
         BinaryFormatter formatter = new BinaryFormatter();
+        formatter.Binder = new SaveSerializationBinder();
         FileStream file = File.Open(path, FileMode.Open);
         try
         {
