@@ -64,6 +64,7 @@ public class SettingsSaveController: MonoBehaviour
     public object GetLoadData()
     {
         BinaryFormatter bf = new BinaryFormatter();
+        bf.Binder = new SaveSerializationBinder();
         FileStream fileStream = File.Open(saveSettingsPath, FileMode.Open);
         try
         {
