@@ -91,7 +91,7 @@ public static class SaveLoadGame
         FileStream fileStream = File.Open(path, FileMode.Open);
         try
         {
-            return new BinaryFormatter().Deserialize(fileStream);
+            return new BinaryFormatter { Binder = new SaveSerializationBinder() }.Deserialize(fileStream);
         }
         catch (Exception e)
         {
