@@ -196,6 +196,7 @@ public class MenuControllerCrewRelations : MonoBehaviour, IInitialise
             Debug.LogError("uIPromptSelections count: " + uIPromptSelections.Count);
             Debug.LogError("eventSelectionPrompts count: " + eventSelectionPrompts.Count);
             Debug.LogError(" message.choiceTextList count: " + message.choiceTextList.Count);
+            DeactivatePromptTextCanvas();
         }
     }
 
