@@ -62,7 +62,7 @@ public class AccidentAtWorkEvent : EmergentEvent
 
     public List<BuildingModule> ReturnOxygenGens()
     {
-        return SceneReferenceController.SR.buildingManager.buildingModules.Where(x => x.buildingType != BuildingTypesEnum.CentralHub && x.powerGeneratorModule != null && x.currentBuildingIntegrityState == BuildingModule.BuildingIntegrityState.Normal && x.buildingEfficiencyScore < 100 && x.FullyFunctional).ToList();
+        return SceneReferenceController.SR.buildingManager.buildingModules.Where(x => x.buildingType != BuildingTypesEnum.CentralHub && x.oxygenGeneratorModule != null && x.currentBuildingIntegrityState == BuildingModule.BuildingIntegrityState.Normal && x.buildingEfficiencyScore < 100 && x.FullyFunctional).ToList();
     }
 
 
