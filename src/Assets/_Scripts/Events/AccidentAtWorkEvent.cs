@@ -68,7 +68,7 @@ public class AccidentAtWorkEvent : EmergentEvent
 
     public List<BuildingModule> ReturnResearchLabs()
     {
-        return SceneReferenceController.SR.buildingManager.buildingModules.Where(x => x.buildingType != BuildingTypesEnum.CentralHub && x.powerGeneratorModule != null && x.currentBuildingIntegrityState == BuildingModule.BuildingIntegrityState.Normal && x.buildingEfficiencyScore < 100 && x.FullyFunctional).ToList();
+        return SceneReferenceController.SR.buildingManager.buildingModules.Where(x => x.buildingType != BuildingTypesEnum.CentralHub && x.researchModule != null && x.currentBuildingIntegrityState == BuildingModule.BuildingIntegrityState.Normal && x.buildingEfficiencyScore < 100 && x.FullyFunctional).ToList();
     }
 
     public enum MalfunctionBuildingType
