@@ -146,7 +146,7 @@ public class LastDitchEvent : EventBase {
                 
             }
             
-            currentPowerDemand = (int) (currentPowerDemand * lightsGoalMultiplier);
+            currentPowerDemand = (int) ((currentPowerDemand / 10) * lightsGoalMultiplier);
             currentPowerDemand = currentPowerDemand < 1 ? 1 : currentPowerDemand;
 
             ConstructionTaskBase lightsTaskCopy = (ConstructionTaskBase)SceneReferenceController.SR.eventTriggerManager.CreateCopyScriptableObject(lightsTask);
