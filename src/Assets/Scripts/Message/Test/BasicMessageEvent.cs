@@ -15,6 +15,7 @@ public class BasicMessageEvent : MessageEventBase
         Crew selectedCrew = SceneReferenceController.SR.crewManager.allCrew[Random.Range(0, SceneReferenceController.SR.crewManager.allCrew.Count)];
         rnd = Random.Range(0, selectedMessageBucket.messages.Count);
         selectedMessageBucket.messages[rnd].messageSenderTextValuesForInjection = new[]{ selectedCrew.crewFirstName, selectedCrew.crewLastName };
+        SceneReferenceController.SR.menuController.menuControllerMessagingSystem.RecieveMessage(selectedMessageBucket.messages[rnd], null);
         ActivateOutcome();
     }
 
