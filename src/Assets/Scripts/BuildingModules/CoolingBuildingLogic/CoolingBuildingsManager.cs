@@ -25,9 +25,9 @@ public class CoolingBuildingsManager : MonoBehaviour, IInitialise
     // Fired by Cooling Building states when a destroyed buildings needs signing.
     public void BuildingDestroyedInCoolingRange(BuildingModule destroyedBuilding)
     {
-        for (int i = 0; i < destroyedBuilding.recreationModulesInRange.Count; i++)
+        foreach (BuildingModule coolingBuilding in destroyedBuilding.coolingModulesInRange)
         {
-            destroyedBuilding.recreationModulesInRange[i].recreationalModule.inRangeBuildingModules.Remove(destroyedBuilding);
+            coolingBuilding.coolingModule.inRangeBuildingModules.Remove(destroyedBuilding);
         }
     }
 
