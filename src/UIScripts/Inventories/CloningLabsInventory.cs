@@ -40,7 +40,7 @@ public class CloningLabsInventory : MonoBehaviour, IInventorySharedFunctionality
         BuildingModule cloningLab = (BuildingModule)item;
 
         inventoryItem.textItems[0].text = LocalizationManager.Localize(cloningLab.objectName);
-        inventoryItem.textItems[1].text = string.Format("{0}/{1}", cloningLab.cloningLabModule.CurrentUnlockedSlots, cloningLab.cloningLabModule.CurrentUnlockedSlots);
+        inventoryItem.textItems[1].text = string.Format("{0}/{1}", cloningLab.cloningLabModule.animalsInBatch.Count, cloningLab.cloningLabModule.CurrentUnlockedSlots);
     }
 
     #endregion
