@@ -58,10 +58,10 @@ public class ResearchAttachmentModule : AttachmentBase
 				connectedToBuildingModule.researchModule.baseResearchMultiplier -= baseResearchMultiplier;
 				break;
 			}
-		}
-		if ((bool)effectorAttachmentModule)
-		{
-			effectorAttachmentModule.AttachmentDeactivate();
+			if ((bool)effectorAttachmentModule)
+			{
+				effectorAttachmentModule.AttachmentDeactivate();
+			}
 		}
 	}
 
