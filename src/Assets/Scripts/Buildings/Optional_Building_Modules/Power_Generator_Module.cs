@@ -446,6 +446,10 @@ public class PowerGeneratorModule : MonoBehaviour, ISaveable, IModdable, IBuildi
         this.powerOutputPenaltyModifier = data.powerPenaltyMult;
 
         this.requiresFuel = data.requiresFuel;
+        if (buildingModule.buildingType == BuildingTypesEnum.BiomassGenerator && !this.requiresFuel)
+        {
+            this.requiresFuel = true;
+        }
         this.remainingBurnTimeSeconds = data.remainingBurnTimeSeconds;
 
         this.generatorState = data.generatorState;
@@ -460,11 +464,6 @@ public class PowerGeneratorModule : MonoBehaviour, ISaveable, IModdable, IBuildi
             {
                 SceneReferenceController.SR.powerManager.allActiveCombustionGenerators.Add(this);
             }
-        }
-
-        if (buildingModule.buildingType == BuildingTypesEnum.BiomassGenerator && !this.requiresFuel)
-        {
-            this.requiresFuel = true;
         }
     }
     #endregion
