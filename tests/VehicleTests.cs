@@ -304,6 +304,11 @@ public class VehicleTests
         Assert.Equal(deposits + 1, sonar.scannedResources.Count);
         Assert.True(Assert.Single(sonar.scannedHabitats).IsTaggedBySonar);
         Assert.True(Assert.Single(sonar.scannedPointsOfInterest).IsTaggedBySonar);
+
+        // The three beacons hold the tower's three slots; its cooldown (60 s) frees one a time, the first a minute after the last launch.
+        Assert.Equal(3, tower.scanModule.currentNumberOfSonarBeacons);
+        Play.Type("wait 9");
+        Assert.Equal(2, tower.scanModule.currentNumberOfSonarBeacons);
     }
 
     [Fact]

@@ -132,7 +132,8 @@ public class ScanModule : MonoBehaviour, IBuildingFunctions
     {
         currentNumberOfSonarBeacons++;
         CurrentBeaconCooldown = launchBeaconCooldown;
-        StartCoroutine(DecreaseCurrentNumberOfSonarBeacons());
+        if (currentNumberOfSonarBeacons == 1)
+            StartCoroutine(DecreaseCurrentNumberOfSonarBeacons());
     }
 
     private IEnumerator DecreaseCurrentNumberOfSonarBeacons()
@@ -149,7 +150,7 @@ public class ScanModule : MonoBehaviour, IBuildingFunctions
                 CurrentBeaconCooldown = launchBeaconCooldown;
             }
         }
-        else if (currentNumberOfSonarBeacons > 0)
+        if (currentNumberOfSonarBeacons > 0)
         {
             StartCoroutine(DecreaseCurrentNumberOfSonarBeacons());
         }
