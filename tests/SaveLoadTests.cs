@@ -45,6 +45,17 @@ public class SaveLoadTests
         var quarters = Play.PlaceNearHub(BuildingTypesEnum.LivingQuarters, new Vector3(0, 0, -56));
         Play.DrawTunnel(hub.transform.position + new Vector3(-4, 2, -16), quarters.transform.position + new Vector3(-4, 5, 7.5f));
         int pieces = Assert.Single(SceneReferenceController.SR.buildingManager.tunnels).tunnelSegments.Count;
+        // A sonar tower out by the nearest tumour, clicked, launches a creep-tumour beacon put down beside it: the tumours in its reach wait for the tower's scan.
+        var tumor = SceneReferenceController.SR.tumorManager.allTumors.OrderBy(t => Vector3.Distance(t.transform.position, hub.transform.position)).First();
+        var toHub = (hub.transform.position - tumor.transform.position).normalized;
+        var tower = Play.PlaceNearHub(BuildingTypesEnum.SonarTower, tumor.transform.position + toHub * 120 - hub.transform.position);
+        Play.MapClick(tumor.transform.position);
+        Play.PointAt(tower.transform.position + Vector3.up * 4);
+        Play.Type("wait 1", "key Mouse0", "wait 0.5", $"call MenuControllerClickableObject.OnClickLaunchSonarBeacon {(int)SonarScanType.CreepTumor}", "wait 0.5");
+        Play.PointAt(tumor.transform.position + toHub * 30, 0.5f);
+        Play.Type("wait 1", "key Mouse0", "wait 1");
+        int inReach = Assert.Single(SceneReferenceController.SR.sonarTowerManager.sonarBeacons).sonarModule.InRangeTumors.Count;
+        Assert.True(inReach > 0);
         float steel = Steel;
         var caps = SceneReferenceController.SR.resourceController.allResourcesMaxStorage.ToArray();
         int crew = Play.Print<int>("CrewManager.allCrew.Count");
@@ -74,6 +85,8 @@ public class SaveLoadTests
         Play.Type("wait 10");
         Assert.True(Vector3.Distance(resident.transform.position, loadedQuarters.transform.position) < 12, "the resident stands at " + resident.transform.position);
         Assert.Equal(world, World());
+        // The loaded beacon still knows the tumours in its reach: the tower's scan reveals one.
+        Assert.Single(SceneReferenceController.SR.sonarTowerManager.scannedTumors);
     }
 
     /// <summary>The habitats (animal and population), points of interest and tumours, each with its place.</summary>

@@ -518,6 +518,7 @@ public class SonarModule : MonoBehaviour, ISaveable, IBuildingFunctions
         public List<string> inRangeResourceIDs;
         public List<string> inRangeHabitatIDs;
         public List<string> inRangePOIIDs;
+        public List<string> inRangeTumorIDs;
     }
 
     public object SaveData()
@@ -545,6 +546,14 @@ public class SonarModule : MonoBehaviour, ISaveable, IBuildingFunctions
             if (inRangePOIs[i].savableEntity != null)
                 inRangePOIIDs.Add(inRangePOIs[i].savableEntity.uniqueId);
         }
+
+        var inRangeTumorIDs = new List<string>();
+
+        for (int i = 0; i < InRangeTumors.Count; i++)
+        {
+            if (InRangeTumors[i].savableEntity != null)
+                inRangeTumorIDs.Add(InRangeTumors[i].savableEntity.uniqueId);
+        }
         
         return new SavableEntityData()
         {
@@ -556,7 +565,8 @@ public class SonarModule : MonoBehaviour, ISaveable, IBuildingFunctions
             isCoolingDown = this.isCoolingDown,
             inRangeResourceIDs = inRangeResourceIDs,
             inRangeHabitatIDs = inRangeHabitatIDs,
-            inRangePOIIDs = inRangePOIIDs
+            inRangePOIIDs = inRangePOIIDs,
+            inRangeTumorIDs = inRangeTumorIDs
         };
     }
     
@@ -587,6 +597,12 @@ public class SonarModule : MonoBehaviour, ISaveable, IBuildingFunctions
         {
             this.inRangePOIs.Add(SceneReferenceController.SR.prefabManager.GetUniquePointOfInterest(savableEntityData.inRangePOIIDs[i]));
         }
+        
+        if (savableEntityData.inRangeTumorIDs != null)
+            for (int i = 0; i < savableEntityData.inRangeTumorIDs.Count; i++)
+            {
+                this.InRangeTumors.Add(SceneReferenceController.SR.prefabManager.GetUniqueTumor(savableEntityData.inRangeTumorIDs[i]));
+            }
         
         this.areaOfEffectCylinder.transform.localScale = new Vector3(0, 0, 0);
         this.areaOfEffectCylinder.gameObject.SetActive(false);
