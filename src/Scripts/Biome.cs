@@ -313,7 +313,7 @@ public class Biome : ScriptableObject
 
     public int CalculateSingleResourceTotal(ResourceType resourceType)
     {
-        ResourceCapacity rc = totalResourceAmount.FirstOrDefault(x => x.resourceType == resourceType);
+        ResourceCapacity rc = totalResourceAmount.FirstOrDefault(x => x.resourceType == resourceType) ?? new ResourceCapacity { resourceType = resourceType };
         rc.amount = 0;
         for (int i = 0; i < resources.Count; i++)
         {
