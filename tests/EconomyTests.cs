@@ -136,6 +136,13 @@ public class EconomyTests
         Assert.Empty(placed.miningRelayModule.assignedMiningSubmarines);
         Play.Type($"call MenuControllerClickableObject.AssignAllAvailableSubsToResource {row}");
         Assert.Equal(deposit, sub.miningSubmarineModule.targetResourceToMine);
+        // With the resource lens on, the deposit's figure's tooltip, hovered, follows the discovered amount as the sub mines it.
+        Play.Type("call MenuControllerLenses.ToggleResourceLens", $"call ToolTipModule[{char.ToLowerInvariant(((ResourceType)kind).ToString()[0])}{((ResourceType)kind).ToString().Substring(1)}StatUIItem].ActivateToolTip");
+        string discovered = tips.toolTipInfoItems[1].infoAmount.text;
+        Play.TopSpeed();
+        Play.Type("wait 12", "key 1");
+        Assert.NotEqual(discovered, tips.toolTipInfoItems[1].infoAmount.text);
+        Assert.Equal(lenses.GetTotalResources((ResourceType)kind).ToString(), tips.toolTipInfoItems[1].infoAmount.text);
     }
 
     [Fact]

@@ -19,11 +19,13 @@ public class ResourceUIManager
     public void SubscribeToModel(ResourceModel resourceModel)
     {
         if (resourceModel == null) return;
-        subscribedModels.Add(resourceModel);
+        if (subscribedModels.Add(resourceModel)) resourceModel.AttributeChanged += OnAttributeChanged;
         UpdateUIElements(resourceModel);
     }
 
-    public void UnSubscribeToModel(ResourceModel resourceModel) => subscribedModels.Remove(resourceModel);
+    public void UnSubscribeToModel(ResourceModel resourceModel) { if (subscribedModels.Remove(resourceModel)) resourceModel.AttributeChanged -= OnAttributeChanged; }
+
+    void OnAttributeChanged(ResourceModel resourceModel, ResourceAttributeType attributeType) => UpdateUIElements(resourceModel);
 
     void UpdateUIElements(ResourceModel resourceModel)
     {
