@@ -189,6 +189,10 @@ public class EconomyTests
         Assert.False(stock.IsEmergencyMode);
         Play.Type($"call ResourceController.AddResource {coal} {-(int)stock.allResources[coal] + 5}", "wait 2");
         Assert.True(stock.IsEmergencyMode);
+        // The emergency's alert, a few seconds on, shows the days that the fuel left lasts.
+        Play.Type($"call ResourceController.AddResource {coal} {(int)(3.5f * SR.powerManager.TotalCoalConsumedPerDay) - (int)stock.allResources[coal]}", "wait 5");
+        var alert = UnityEngine.Object.FindObjectsOfType<NotificationUIItem>().Single(n => n.name == "Notification" && ((System.Collections.Generic.List<GameObject>)n.Get("outcomePanels"))[(int)OutcomePanels.EmergencyLowFuel].activeSelf);
+        Assert.Equal("3", ((InventoryItem[])alert.Get("outcomePanelInventories"))[(int)OutcomePanels.EmergencyLowFuel].textItemsTMP[0].text);
         Play.Type($"call ResourceController.AddResource {coal} {-(int)stock.allResources[coal]}", "wait 9");
         Assert.Equal(0, stock.allResources[coal]);
         Assert.Equal(BuildingProductionState.Inactive, power.GeneratorState);

@@ -131,6 +131,7 @@ public class PopulateNotification : MonoBehaviour
                 break;
             case OutcomePanels.EmergencyLowFuel:
 
+                burnTimeRemaining = SceneReferenceController.SR.powerPriorityManager.GetFuelDaysRemaining();
                 item.textItemsTMP[0].text = burnTimeRemaining.ToString();
 
                 break;
