@@ -28,6 +28,7 @@ public class ModSceneInputController : MonoBehaviour
         inputManager ??= new InputManager();
         inputManager.PlayerControls.Pitch.performed += ctx => pitchVector2 = ctx.ReadValue<Vector2>();
         inputManager.PlayerControls.MouseDelta.performed += ctx => middleMouseDeltaValue = ctx.ReadValue<Vector2>();
+        inputManager.PlayerControls.MouseDelta.canceled += ctx => middleMouseDeltaValue = Vector2.zero;
         inputManager.PlayerControls.Orbit.performed += ctx => orbitVector2 = ctx.ReadValue<Vector2>();
         inputManager.PlayerControls.MiddleMouse.performed += ctx => middleMouseInputValue = ctx.ReadValue<float>();
         inputManager.PlayerControls.MiddleMouse.canceled += ctx => middleMouseInputValue = 0f;
