@@ -136,6 +136,13 @@ public class EconomyTests
         Assert.Empty(placed.miningRelayModule.assignedMiningSubmarines);
         Play.Type($"call MenuControllerClickableObject.AssignAllAvailableSubsToResource {row}");
         Assert.Equal(deposit, sub.miningSubmarineModule.targetResourceToMine);
+        // With the resource lens on, the deposit's figure's tooltip, hovered, follows the discovered amount as the sub mines it.
+        Play.Type("call MenuControllerLenses.ToggleResourceLens", $"call ToolTipModule[{char.ToLowerInvariant(((ResourceType)kind).ToString()[0])}{((ResourceType)kind).ToString().Substring(1)}StatUIItem].ActivateToolTip");
+        string discovered = tips.toolTipInfoItems[1].infoAmount.text;
+        Play.TopSpeed();
+        Play.Type("wait 12", "key 1");
+        Assert.NotEqual(discovered, tips.toolTipInfoItems[1].infoAmount.text);
+        Assert.Equal(lenses.GetTotalResources((ResourceType)kind).ToString(), tips.toolTipInfoItems[1].infoAmount.text);
     }
 
     [Fact]
@@ -182,6 +189,10 @@ public class EconomyTests
         Assert.False(stock.IsEmergencyMode);
         Play.Type($"call ResourceController.AddResource {coal} {-(int)stock.allResources[coal] + 5}", "wait 2");
         Assert.True(stock.IsEmergencyMode);
+        // The emergency's alert, a few seconds on, shows the days that the fuel left lasts.
+        Play.Type($"call ResourceController.AddResource {coal} {(int)(3.5f * SR.powerManager.TotalCoalConsumedPerDay) - (int)stock.allResources[coal]}", "wait 5");
+        var alert = UnityEngine.Object.FindObjectsOfType<NotificationUIItem>().Single(n => n.name == "Notification" && ((System.Collections.Generic.List<GameObject>)n.Get("outcomePanels"))[(int)OutcomePanels.EmergencyLowFuel].activeSelf);
+        Assert.Equal("3", ((InventoryItem[])alert.Get("outcomePanelInventories"))[(int)OutcomePanels.EmergencyLowFuel].textItemsTMP[0].text);
         Play.Type($"call ResourceController.AddResource {coal} {-(int)stock.allResources[coal]}", "wait 9");
         Assert.Equal(0, stock.allResources[coal]);
         Assert.Equal(BuildingProductionState.Inactive, power.GeneratorState);
